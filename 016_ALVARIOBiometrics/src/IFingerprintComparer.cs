@@ -1,0 +1,7 @@
+namespace ALVARIO.Biometrics
+{
+    interface IFingerprintComparer
+    {
+        bool Verify(byte[] template, byte[] templateToCompare);
+    }
+}

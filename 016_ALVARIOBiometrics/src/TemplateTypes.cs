@@ -1,0 +1,7 @@
+namespace ALVARIO.Biometrics
+{
+    enum TemplateTypes
+    {
+        ISO_19794_2_FMR
+    }
+}

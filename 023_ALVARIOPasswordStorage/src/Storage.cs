@@ -1,0 +1,23 @@
+namespace ALVARIO.PasswordStorage
+{
+    using Interfaces;
+    using Managers.WinRegistry;
+    using Server.Shared.Enums;
+
+    /// <summary>
+    /// Chooses the storage backend from the configured storage type.
+    /// </summary>
+    static class Storage
+    {
+        public static IStorage GetInstance(StorageTypes storageType)
+        {
+            // Only SERVER selects remote storage; every other value falls back to local.
+            if (storageType == StorageTypes.SERVER)
+            {
+                return new StorageRemote();
+            }
+
+            return new StorageLocal();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace ALVARIO.Reader.Shared.Enums
+{
+    /// <summary>
+    /// Odd values mark a card entering the field and the next even value marks it leaving.
+    /// </summary>
+    internal enum StatusEventTypes : byte
+    {
+        None = 0x00,
+        InFieldMifare = 0x01,
+        OutFieldMifare = 0x02,
+        InFieldSmartcard = 0x03,
+        OutFieldSmartcard = 0x04,
+        InFieldRfid = 0x05,
+        OutFieldRfid = 0x06
+    }
+}

@@ -1,0 +1,10 @@
+namespace ALVARIO.Server.Shared.Results
+{
+    /// <summary>
+    /// Carries only the shared status fields from BaseResult.
+    /// </summary>
+    internal class ResultAddLoginHistory : BaseResult
+    {
+        public ResultAddLoginHistory() { }
+    }
+}

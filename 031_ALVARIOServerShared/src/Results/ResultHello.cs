@@ -1,0 +1,11 @@
+namespace ALVARIO.Server.Shared.Results
+{
+    /// <summary>
+    /// Carries only the shared status fields from BaseResult.
+    /// </summary>
+    internal class ResultHello : BaseResult
+    {
+        public ResultHello() { }
+
+    }
+}

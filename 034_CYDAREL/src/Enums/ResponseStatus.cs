@@ -1,0 +1,13 @@
+using System;
+
+namespace CYDAREL.Enums
+{
+    /// <summary>
+    /// Exception covers every failure the client catches.
+    /// </summary>
+    public enum ResponseStatus
+    {
+        Success,
+        Exception
+    }
+}
