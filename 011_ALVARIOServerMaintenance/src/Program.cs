@@ -27,7 +27,7 @@ namespace ALVARIO.Server.Maintenance
 
                     LoginHistoryFilter filter = new LoginHistoryFilter
                     {
-                        TimeRange = LoginHistoryFilterTimeRange.WholeTime
+                        TimeRange = LoginHistoryFilterTimeRange.AllTime
                     };
 
                     // Blocking on .Result keeps Main synchronous; a failure surfaces as an

@@ -166,7 +166,7 @@ namespace ALVARIO.Server.Db
                         break;
                     case LoginHistoryFilterType.Logout:
                         // Logout matches both manual and automatic logouts.
-                        currentRecords = currentRecords.Where(x => x.Type == LoginHistoryType.LogoutManual || x.Type == LoginHistoryType.LogoutAutomatic);
+                        currentRecords = currentRecords.Where(x => x.Type == LoginHistoryType.Logout || x.Type == LoginHistoryType.LogoutAuto);
                         break;
                 }
 

@@ -1,0 +1,50 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+namespace ALVARIO.Tests
+{
+    /// <summary>Starts a built program under Mono, the way the README starts it, and collects what it prints.</summary>
+    internal static class ProgramRunner
+    {
+        // The code base, not Location: the test runner shadow-copies the test assembly.
+        public static string BinDirectory => Path.GetDirectoryName(new Uri(typeof(ProgramRunner).Assembly.CodeBase).LocalPath);
+
+        /// <summary>Copies the named files from bin/ into a new temporary folder.</summary>
+        public static string CopyToTempFolder(params string[] files)
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "alvario-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (var f in files)
+                File.Copy(Path.Combine(BinDirectory, f), Path.Combine(dir, f));
+            return dir;
+        }
+
+        public static string Run(string exe, string workingDirectory, string args = "", int timeoutMs = 60000)
+        {
+            var psi = new ProcessStartInfo("mono", $"\"{exe}\" {args}")
+            {
+                WorkingDirectory = workingDirectory,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                RedirectStandardInput = true,
+            };
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (var p = Process.Start(psi))
+            {
+                p.StandardInput.Write("\n");
+                p.StandardInput.Close();
+                var output = p.StandardOutput.ReadToEndAsync();
+                var error = p.StandardError.ReadToEndAsync();
+                if (!p.WaitForExit(timeoutMs))
+                {
+                    p.Kill();
+                    throw new TimeoutException(exe + " did not end: " + output.Result);
+                }
+                return output.Result + error.Result;
+            }
+        }
+    }
+}
