@@ -133,15 +133,15 @@ namespace ALVARIO.PasswordManager.Shared
 			passwordStorageLocal = new StorageLocal();
 			if (passwordAppType == PasswordAppTypes.Server)
 			{
-				mainMenu.SetGroupType(GroupTypes.ServerTheme, false, false);
+				mainMenu.SetGroupType(GroupTypes.Server, false, false);
 			}
 			else
 			{
-				if (currentStorageType == StorageTypes.Remote)
+				if (currentStorageType == StorageTypes.Network)
 				{
 					passwordStorageRemote?.Dispose();
 					passwordStorageRemote = new StorageRemote();
-					mainMenu.SetGroupType(GroupTypes.Online, true, false);
+					mainMenu.SetGroupType(GroupTypes.Remote, true, false);
 				}
 			}
 
@@ -180,7 +180,7 @@ namespace ALVARIO.PasswordManager.Shared
 			storageCheckTimer?.Dispose();
 			storageCheckTimer = null;
 
-			mainMenu.SetGroupType(GroupTypes.Online, false, false);
+			mainMenu.SetGroupType(GroupTypes.Remote, false, false);
 			mainMenu.SetSelectedItems(false, false);
 			listViewGroups.Items.Clear();
 			listViewEntries.Items.Clear();
@@ -223,13 +223,13 @@ namespace ALVARIO.PasswordManager.Shared
 				{
 					case StorageTypes.Local:
 						passwordStorageRemote?.Dispose();
-						mainMenu.SetGroupType(GroupTypes.Online, false, true);
+						mainMenu.SetGroupType(GroupTypes.Remote, false, true);
 						break;
 
-					case StorageTypes.Remote:
+					case StorageTypes.Network:
 						passwordStorageRemote?.Dispose();
 						passwordStorageRemote = new StorageRemote();
-						mainMenu.SetGroupType(GroupTypes.Online, true, false);
+						mainMenu.SetGroupType(GroupTypes.Remote, true, false);
 						break;
 				}
 			}
@@ -660,7 +660,7 @@ namespace ALVARIO.PasswordManager.Shared
 				case MenuTypes.GroupDelete:
 				case MenuTypes.ToolsExport:
 				case MenuTypes.ToolsImport:
-					result = mainMenu.GetGroupType() != GroupTypes.ServerTheme || passwordAppType == PasswordAppTypes.Server;
+					result = mainMenu.GetGroupType() != GroupTypes.Server || passwordAppType == PasswordAppTypes.Server;
 					break;
 			}
 
@@ -702,14 +702,14 @@ namespace ALVARIO.PasswordManager.Shared
 					}
 					else
 					{
-						if (mainMenu.GetGroupType() != GroupTypes.Online)
+						if (mainMenu.GetGroupType() != GroupTypes.Remote)
 						{
-							mainMenu.SetGroupType(GroupTypes.Online, true, true);
+							mainMenu.SetGroupType(GroupTypes.Remote, true, true);
 						}
 					}
 					// Context menus follow the same rule as CheckAllowedMethod: on ServerTheme,
 					// only the server app may edit.
-					bool isEditingAllowedOnServerTheme = mainMenu.GetGroupType() != GroupTypes.ServerTheme || passwordAppType == PasswordAppTypes.Server;
+					bool isEditingAllowedOnServerTheme = mainMenu.GetGroupType() != GroupTypes.Server || passwordAppType == PasswordAppTypes.Server;
 					listViewGroups.AllowContextMenu(isEditingAllowedOnServerTheme);
 					listViewEntries.AllowContextMenu(isEditingAllowedOnServerTheme);
 					break;
@@ -830,11 +830,11 @@ namespace ALVARIO.PasswordManager.Shared
 					break;
 
 				case MenuTypes.ToolsExport:
-					ExportImport(ExportFormTabs.Export, groupType, credentials.Domain + "\\" + credentials.UserName, credentials.Password);
+					ExportImport(ExportFormTabs.ExportTab, groupType, credentials.Domain + "\\" + credentials.UserName, credentials.Password);
 					break;
 
 				case MenuTypes.ToolsImport:
-					ExportImport(ExportFormTabs.Import, groupType, credentials.Domain + "\\" + credentials.UserName, credentials.Password);
+					ExportImport(ExportFormTabs.ImportTab, groupType, credentials.Domain + "\\" + credentials.UserName, credentials.Password);
 					break;
 			}
 		}
@@ -1186,7 +1186,7 @@ namespace ALVARIO.PasswordManager.Shared
 							// Only a client app showing the ServerTheme type honours the entry's
 							// AllowClipboard flag. The server app and other group types copy
 							// regardless.
-							if (mainMenu.GetGroupType() == GroupTypes.ServerTheme && passwordAppType == PasswordAppTypes.Client && !entry.AllowClipboard)
+							if (mainMenu.GetGroupType() == GroupTypes.Server && passwordAppType == PasswordAppTypes.Client && !entry.AllowClipboard)
 							{
 								MessageBox.Show(Errors.ClipboardNotAllowedDescription, Errors.ClipboardNotAllowedTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 								return false;

@@ -146,7 +146,7 @@ namespace ALVARIO.PasswordManager.Shared {
                     case AutoTypeTypes.Window:
                         this.radioButtonAutoTypeWindow.Checked = true;
                         break;
-                    case AutoTypeTypes.Remote_Desktop:
+                    case AutoTypeTypes.RDP:
                         this.radioButtonAutoTypeRDP.Checked = true;
                         break;
                 }
@@ -565,13 +565,13 @@ namespace ALVARIO.PasswordManager.Shared {
                     this.entryModel.AutoTypeType = AutoTypeTypes.Window;
                 }
                 else if (this.radioButtonAutoTypeRDP.Checked) {
-                    this.entryModel.AutoTypeType = AutoTypeTypes.Remote_Desktop;
+                    this.entryModel.AutoTypeType = AutoTypeTypes.RDP;
                 }
 
                 // For a private group on the server edition, sharing with neither auto-type nor
                 // clipboard allowed needs confirmation. Any answer but Yes returns before
                 // savedHandler is raised.
-                if (this.groupModel.GroupType == GroupTypes.Private) {
+                if (this.groupModel.GroupType == GroupTypes.Local) {
                     if (this.passwordAppType == PasswordAppTypes.Server) {
                         if (this.groupModel.Shared.Count > 0 || this.entryModel.Shared.Count > 0) {
                             if (!this.entryModel.AutoTypeEnable && !this.entryModel.AllowClipboard) {

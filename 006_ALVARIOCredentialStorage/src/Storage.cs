@@ -16,7 +16,7 @@ namespace ALVARIO.CredentialStorage
             // Only Remote selects remote storage. Local and any other value, including an unknown
             // one, fall back to local.
             Server.Shared.Enums.StorageTypes type = new Server.Shared.StorageClientConfig().GetStorageType();
-            if (Server.Shared.Enums.StorageTypes.Remote == type)
+            if (Server.Shared.Enums.StorageTypes.Network == type)
             {
                 return new StorageRemote();
             }

@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 using ALVARIO.CredentialStorage.Resources;
 using ALVARIO.Log;
-using ALVARIO.Log.Resources;
 using System;
 using System.Diagnostics;
 
@@ -32,7 +31,7 @@ namespace ALVARIO.CredentialStorage
             catch (Exception ex)
             {
                 baseRegistryKey = null;
-                eventLog?.LogEntry(LogErrors.RegistryException + ex, EventLogEntryType.Error);
+                eventLog?.LogEntry(Errors.ErrorRegistryRead + ex, EventLogEntryType.Error);
             }
         }
 
@@ -79,7 +78,7 @@ namespace ALVARIO.CredentialStorage
                 }
                 catch (Exception ex)
                 {
-                    eventLog?.LogEntry(Errors.RegistryException + ex, EventLogEntryType.Error);
+                    eventLog?.LogEntry(Errors.ErrorRegistryWrite + ex, EventLogEntryType.Error);
                 }
             }
             else
@@ -132,7 +131,7 @@ namespace ALVARIO.CredentialStorage
                 }
                 catch (Exception ex)
                 {
-                    eventLog?.LogEntry(Errors.RegistryException + ex, EventLogEntryType.Error);
+                    eventLog?.LogEntry(Errors.ErrorRegistryWrite + ex, EventLogEntryType.Error);
                 }
             }
             else
@@ -158,12 +157,12 @@ namespace ALVARIO.CredentialStorage
                     registry1 = baseRegistryKey.OpenSubKey(Configuration.REGISTRY_ALVARIO_SUBKEY, writable);
                     if (registry1 == null)
                     {
-                        eventLog?.LogEntry(Errors.RegistryNotOpen, EventLogEntryType.Error);
+                        eventLog?.LogEntry(Errors.ErrorRegistryRead, EventLogEntryType.Error);
                     }
                 }
                 catch (Exception ex)
                 {
-                    eventLog?.LogEntry(Errors.RegistryNotOpen + "\n" + ex.ToString(), EventLogEntryType.Error);
+                    eventLog?.LogEntry(Errors.ErrorRegistryRead + "\n" + ex.ToString(), EventLogEntryType.Error);
                 }
             }
             return registry1;

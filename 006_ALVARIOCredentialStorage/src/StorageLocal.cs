@@ -255,12 +255,12 @@ namespace ALVARIO.CredentialStorage
 							// credential type is skipped.
 							switch (credentialType)
 							{
-								case CredentialTypes.Fingerprint:
+								case CredentialTypes.Finger:
 									var ciFingerprintTemplate = currentRegKey.GetValue("C_F_T");
 									if (ciFingerprintTemplate == null) return;
 
 									var id = ciFingerprintTemplate.ToString();
-									if (!FingerprintComparerEngine.Verify(TemplateTypes.ISO, id, template)) return;
+									if (!FingerprintComparerEngine.Verify(TemplateTypes.ISO_19794_2_FMR, id, template)) return;
 									break;
 
 								default:
@@ -327,9 +327,9 @@ namespace ALVARIO.CredentialStorage
 					if (modulesParam != null)
 					{
 						// Obtencion de conteo de identificadores locales remotos y locales pendientes de mezclar
-						if (entityType == EntityTypes.RemoteLocal)
+						if (entityType == EntityTypes.Remote)
 						{
-							var remoteTask = Task.Run(() => this.GetCountOfIdentifiers(EntityTypes.RemoteLocal));
+							var remoteTask = Task.Run(() => this.GetCountOfIdentifiers(EntityTypes.Remote));
 							var pendingTask = Task.Run(() => this.GetCountOfIdentifiers(EntityTypes.Pending));
 							await Task.WhenAll(remoteTask, pendingTask);
 							var countRemote = remoteTask.Result;
@@ -359,7 +359,7 @@ namespace ALVARIO.CredentialStorage
 
 					// A fingerprint credential that comes with an id uses that id as its subkey
 					// name. Other new entries get a fresh random GUID as their subkey.
-					if (alvarioCredentials.CredentialType == CredentialTypes.Fingerprint && !string.IsNullOrEmpty(alvarioCredentials.Id))
+					if (alvarioCredentials.CredentialType == CredentialTypes.Finger && !string.IsNullOrEmpty(alvarioCredentials.Id))
 					{
 						getByIdResult.SubKey = alvarioCredentials.Id;
 					}
@@ -481,7 +481,7 @@ namespace ALVARIO.CredentialStorage
 
 					if (getByIdResult.AlvarioCredentials == null)
 					{
-						if (credential.CredentialType == CredentialTypes.Fingerprint && !string.IsNullOrEmpty(credential.Id))
+						if (credential.CredentialType == CredentialTypes.Finger && !string.IsNullOrEmpty(credential.Id))
 						{
 							getByIdResult.SubKey = credential.Id;
 						}
@@ -1001,7 +1001,7 @@ namespace ALVARIO.CredentialStorage
 
 		public bool SaveNetworkCredential(IRDXCredentialsSimple alvarioSimpleCredential)
 		{
-			var registryKey = GetIdentifiersRegistryKey(Entities.Enums.EntityTypes.RemoteLocal, true);
+			var registryKey = GetIdentifiersRegistryKey(Entities.Enums.EntityTypes.Remote, true);
 			if (registryKey != null)
 			{
 				using (var currentRegKey = registryKey.OpenSubKey(alvarioSimpleCredential.SubKey, true))
@@ -1200,7 +1200,7 @@ namespace ALVARIO.CredentialStorage
 			
 			invalidPassword = false;
 			var parallelOptions = new ParallelOptions { MaxDegreeOfParallelism = MAX_DEGREE_OF_PARALLELISM };
-			if (entityType == EntityTypes.RemoteLocal)
+			if (entityType == EntityTypes.Remote)
 			{
 				// Changes store info
 				Parallel.ForEach(registryKey.GetSubKeyNames(), parallelOptions, (subKey) =>
@@ -1377,7 +1377,7 @@ namespace ALVARIO.CredentialStorage
 							case EntityTypes.Local:
 								result = result.CreateSubKey("IdentifiersLocal", writable);
 								break;
-							case EntityTypes.RemoteLocal:
+							case EntityTypes.Remote:
 							case EntityTypes.Pending:
 								// Remote-local and pending entries live under one shared key and
 								// are told apart only by their stored type value.

@@ -38,7 +38,7 @@ namespace ALVARIO.CredentialStorage
         /// </summary>
         private readonly StorageLocal storageLocal;
 
-        public StorageTypes StorageType { get => StorageTypes.Remote; }
+        public StorageTypes StorageType { get => StorageTypes.Network; }
 
         /// <summary>
         /// The parameterless constructor relies on the base class's default connection. Both flags
@@ -283,7 +283,7 @@ namespace ALVARIO.CredentialStorage
         /// removed is decided by the server from the DeleteInvalidated flag, which is true by
         /// default.
         /// </summary>
-        public async Task<ResultGetByIdentity> GetByIdentityAsync(IRDXCredentialIdentity credentialIdentity, string password, bool deleteInvalidated = true)
+        public async Task<ResultGetByIdentity> GetByIdentityAsync(IRDXCredentialIdentity credentialIdentity, string password, bool deleteInvalidated = false)
         {
             if (!await PingServer())
             {

@@ -76,11 +76,11 @@ namespace ALVARIO.CredentialStorage
 			{
 				// Only entries sharing both hashes count as the same entity; the newest of them is
 				// compared.
-				var entityRemote = entitiesRemote.Where(x => x.IdentityHash == entityCurrent.IdentityHash && x.IdHash == entityCurrent.IdHash).OrderByDescending(x => Math.Max(Mapper.ParseTimestamp(x.Created), Math.Max(Mapper.ParseTimestamp(x.Updated), Mapper.ParseTimestamp(x.Deleted)))).FirstOrDefault();
+				var entityRemote = entitiesRemote.Where(x => x.IdentityHash == entityCurrent.IdentityHash && x.IdHash == entityCurrent.IdHash).OrderByDescending(x => Math.Max(Entities.Mapper.ParseTimestamp(x.Created), Math.Max(Entities.Mapper.ParseTimestamp(x.Updated), Entities.Mapper.ParseTimestamp(x.Deleted)))).FirstOrDefault();
 
 				//Сравниваем время изменения данных
-				var currentStamp = Math.Max(Mapper.ParseTimestamp(entityCurrent.Created), Math.Max(Mapper.ParseTimestamp(entityCurrent.Updated), Mapper.ParseTimestamp(entityCurrent.Deleted)));
-				var remoteStamp = entityRemote == null ? 0 : Math.Max(Mapper.ParseTimestamp(entityRemote.Created), Math.Max(Mapper.ParseTimestamp(entityRemote.Updated), Mapper.ParseTimestamp(entityRemote.Deleted)));
+				var currentStamp = Math.Max(Entities.Mapper.ParseTimestamp(entityCurrent.Created), Math.Max(Entities.Mapper.ParseTimestamp(entityCurrent.Updated), Entities.Mapper.ParseTimestamp(entityCurrent.Deleted)));
+				var remoteStamp = entityRemote == null ? 0 : Math.Max(Entities.Mapper.ParseTimestamp(entityRemote.Created), Math.Max(Entities.Mapper.ParseTimestamp(entityRemote.Updated), Entities.Mapper.ParseTimestamp(entityRemote.Deleted)));
 
 				//Если данные в удаленном хранилище новее - помещяем в массив для передачи
 				if (entityRemote != null && currentStamp < remoteStamp) uploadRemote.Add(entityRemote);
@@ -132,7 +132,7 @@ namespace ALVARIO.CredentialStorage
 
 					for (var i = 0; i < localUpdate.Count; i++)
 					{
-						localUpdate[i].EntityType = EntityTypes.Credentials;
+						localUpdate[i].EntityType = EntityTypes.Local;
 
 						if (String.IsNullOrEmpty(localUpdate[i].Domain) || localUpdate[i].Domain == "*")
 						{
@@ -149,7 +149,7 @@ namespace ALVARIO.CredentialStorage
 					// than or missing from the remote set.
 					var remoteUpdate = Sync(credentialsRemote.Credentials, credentialsLocal.Credentials);
 
-					for (var i = 0; i < remoteUpdate.Count; i++) remoteUpdate[i].EntityType = EntityTypes.Delete;
+					for (var i = 0; i < remoteUpdate.Count; i++) remoteUpdate[i].EntityType = EntityTypes.Remote;
 
 					//Обновляем данные в локальном хранилище
 					await storageLocal.SaveCredentialsAsync(localUpdate);

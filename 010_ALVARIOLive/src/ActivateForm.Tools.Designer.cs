@@ -42,6 +42,11 @@ namespace ALVARIO.Live
 
         #endregion Protected Methods
 
+        /// <summary>
+        /// The licence code this form activates.
+        /// </summary>
+        protected virtual string LicenseCode => License.Configuration.TOOLS_LICENSE_CODE;
+
         #region Private Methods
 
         private void InitializeComponent()
@@ -225,7 +230,7 @@ namespace ALVARIO.Live
             {
                 string name = textboxName.Text;
                 string email = textboxEmail.Text;
-                string licenseCode = "TOOLS-ALVARIO";
+                string licenseCode = LicenseCode;
 
                 LicenseCodeEventArgs licenseEventArgs = new LicenseCodeEventArgs(name, email, licenseCode);
                 OnActivateClick?.Invoke(sender, licenseEventArgs);

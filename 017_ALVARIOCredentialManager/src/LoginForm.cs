@@ -7,6 +7,8 @@ using System.Windows.Forms;
 using ALVARIO.Reader.Config;
 using ALVARIO.App;
 using ALVARIO.Devices;
+using ALVARIO.Devices.Enums;
+using ALVARIO.Devices.Forms;
 
 namespace ALVARIO.CredentialManager
 {
@@ -82,12 +84,12 @@ namespace ALVARIO.CredentialManager
             }
 
             // Defaults are refreshed before reading, so the read below sees them.
-            this.config.TryToUpdateDefaultAppTypeDevices(AppTypes.CredentialManager);
+            this.config.TryToUpdateDefaultAppTypeDevices(AppTypes.CredentialProvider);
 
             // A failed read and an empty device list get different messages. Both stop before the
             // credential prompt.
             if (!this.config.TryToGet(
-                    AppTypes.CredentialManager,
+                    AppTypes.CredentialProvider,
                     out var devices))
             {
                 MessageBox.Show(
@@ -179,6 +181,18 @@ namespace ALVARIO.CredentialManager
             if (this.mainForm != null && !mainForm.IsDisposed)
             {
                 this.mainForm.Close();
+            }
+        }
+
+        /// <summary>
+        /// Opens the reader configuration of this application; saving it refreshes the buttons of
+        /// an open main form.
+        /// </summary>
+        public void ButtonConfiguration_Click(object sender, EventArgs e)
+        {
+            using (var deviceForm = new DeviceForm(AppTypes.CredentialProvider, new[] { DeviceTypes.Any }, DeviceForm_Save, ".", Resources.Assets.ALVARIO))
+            {
+                deviceForm.ShowDialog();
             }
         }
 

@@ -9,11 +9,13 @@ using ALVARIO.Reader.Shared.Models;
 using ALVARIO.Biometrics;
 using ALVARIO.Devices;
 using ALVARIO.Devices.Enums;
+using ALVARIO.Devices.Forms;
 using ALVARIO.Devices.Interfaces;
 using ALVARIO.Forms;
 using ALVARIO.Forms.Enums;
 using ALVARIO.Forms.Models;
 using Morpho.MorphoAcquisition;
+using ALVARIO.Reader.Client;
 using ALVARIO.Reader.Config;
 using ALVARIO.Reader.Shared;
 using ALVARIO.License;
@@ -78,7 +80,7 @@ namespace ALVARIO.CredentialManager
 
         public MainForm(LoginForm loginForm, NetworkCredential credentials)
         {
-            this.storage = Storage.GetInstance();
+            this.storage = CredentialStorage.Storage.GetInstance();
             this.config = new ALVARIOReaderConfig();
 
             this.loginForm = loginForm;
@@ -276,7 +278,7 @@ namespace ALVARIO.CredentialManager
             credentialTypeImages.Add(CredentialTypes.Card, i++);
             credentialsImageList.Images.Add(Assets.Card);
 
-            credentialTypeImages.Add(CredentialTypes.Biometry, i++);
+            credentialTypeImages.Add(CredentialTypes.Finger, i++);
             credentialsImageList.Images.Add(Assets.Finger);
 
             credentialTypeImages.Add(CredentialTypes.Certificate, i++);
@@ -433,10 +435,10 @@ namespace ALVARIO.CredentialManager
 
             // ToDictionary throws ArgumentException if two devices report the same DeviceID
             // string.
-            var deviceInfos = DeviceUtils.GetDevices(DeviceTypes.USB).ToDictionary(k => k.DeviceID.ToString(), v => v);
+            var deviceInfos = DeviceUtils.GetDevices(DeviceTypes.Any).ToDictionary(k => k.DeviceID.ToString(), v => v);
             // A button is enabled only for a device that is both configured for the Credentials
             // app and currently found on USB. Configured devices that are not present are ignored.
-            if (config.TryToGet(AppTypes.Credentials, out IList<DeviceConfig> deviceConfigList) && deviceConfigList != null)
+            if (config.TryToGet(AppTypes.CredentialProvider, out IList<DeviceConfig> deviceConfigList) && deviceConfigList != null)
             {
                 foreach (var deviceConfig in deviceConfigList)
                 {
@@ -444,26 +446,26 @@ namespace ALVARIO.CredentialManager
                     {
                         switch (deviceBase.UsageType)
                         {
-                            case DeviceUsageTypes.CardReader:
-                            case DeviceUsageTypes.CardReaderFinger:
-                            case DeviceUsageTypes.All:
+                            case DeviceUsageTypes.RfidReader:
+                            case DeviceUsageTypes.MifareReader:
+                            case DeviceUsageTypes.TcpReader:
                                 if (!buttonAddCard.Enabled)
                                     buttonAddCard.Enabled = true;
                                 break;
 
-                            case DeviceUsageTypes.FingerReader:
+                            case DeviceUsageTypes.FingerprintReader:
                                 if (!buttonAddFingerprint.Enabled)
                                     buttonAddFingerprint.Enabled = true;
                                 break;
 
-                            case DeviceUsageTypes.CertificateReader:
+                            case DeviceUsageTypes.SmartcardReader:
                                 if (!buttonAddCertificate.Enabled)
                                     buttonAddCertificate.Enabled = true;
                                 break;
 
                             // An attestation-capable certificate reader enables both card and
                             // certificate enrolment.
-                            case DeviceUsageTypes.CertificateReaderAttestation:
+                            case DeviceUsageTypes.CombinedMifareSmartcardReader:
                                 if (!buttonAddCard.Enabled)
                                     buttonAddCard.Enabled = true;
                                 if (!buttonAddCertificate.Enabled)
@@ -480,13 +482,13 @@ namespace ALVARIO.CredentialManager
             // Network settings are read first. After the merge, at most one side is written back:
             // the server copy if merging changed it, otherwise the local copy if that changed.
             var userSettingsResult = await storage.GetUserSettingsAsync(identity);
-            var userSettings = Mapper.Map(userSettingsResult);
+            var userSettings = CredentialStorage.Mapper.Map(userSettingsResult);
 
             if (storage.StorageType == StorageTypes.Network)
             {
                 using (var storageLocal = new StorageLocal())
                 {
-                    var userSettingsLocal = Mapper.Map(await storageLocal.GetUserSettingsAsync(identity));
+                    var userSettingsLocal = CredentialStorage.Mapper.Map(await storageLocal.GetUserSettingsAsync(identity));
 
                     if (userSettings.Merge(userSettingsLocal))
                         await storage.SaveUserSettingsAsync(identity, userSettings);
@@ -539,7 +541,7 @@ namespace ALVARIO.CredentialManager
             // given types and it reports itself connected.
             var list = new List<IDeviceBase>();
 
-            foreach (var deviceInfo in DeviceUtils.GetDevices(DeviceTypes.USB))
+            foreach (var deviceInfo in DeviceUtils.GetDevices(DeviceTypes.Any))
             {
                 if (usageType.Contains(deviceInfo.UsageType) && deviceInfo.IsConnected())
                     list.Add(deviceInfo);
@@ -551,11 +553,11 @@ namespace ALVARIO.CredentialManager
         {
             switch (args.DataType)
             {
-                case ReaderTypes.Card:
+                case DataEventArgs.DATA_TYPE_CARD:
                     DataReceivedCard(sender, args);
                     break;
 
-                case ReaderTypes.Certificate:
+                case DataEventArgs.DATA_TYPE_CERTIFICATE:
                     DataReceivedCertificate(sender, args);
                     break;
             }
@@ -641,6 +643,31 @@ namespace ALVARIO.CredentialManager
         }
 
         /// <summary>
+        /// Buttons add card click.
+        /// </summary>
+        /// <param name="sender">The sender.</param>
+        /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
+        private void ButtonAddCard_Click(object sender, EventArgs e)
+        {
+            if (!CheckLicenseAndService())
+                return;
+
+            // The same usage types that InitializeButtons lets enable Add Card.
+            var onlineDevices = GetOnlineDevices(DeviceUsageTypes.RfidReader, DeviceUsageTypes.MifareReader, DeviceUsageTypes.TcpReader, DeviceUsageTypes.CombinedMifareSmartcardReader);
+            if (onlineDevices.Count > 0)
+            {
+                using (var reader = new ReaderDialog(AppTypes.CredentialProvider, ClientTypes.Default, ReaderTypes.CardReaders, DataReceived, new ReaderDialogContent { Title = Labels.ReadCardTitle }))
+                {
+                    this.ShowActivityMonitoredDialog(reader);
+                }
+            }
+            else
+            {
+                MessageBox.Show(Errors.ErrorNoCardDeviceConnected, Errors.ErrorNoDeviceConnected, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+        }
+
+        /// <summary>
         /// Buttons add fingerprint click.
         /// </summary>
         /// <param name="sender">The sender.</param>
@@ -650,7 +677,7 @@ namespace ALVARIO.CredentialManager
             if (!CheckLicenseAndService())
                 return;
 
-            var onlineDevices = GetOnlineDevices(DeviceUsageTypes.FingerReader);
+            var onlineDevices = GetOnlineDevices(DeviceUsageTypes.FingerprintReader);
             var c = onlineDevices.Count;
 
             // With more than one finger reader, the user picks one, and the last pick is
@@ -687,7 +714,7 @@ namespace ALVARIO.CredentialManager
 
             // Devices are enumerated again so a reader unplugged while the chooser was open is
             // caught. A device that has disappeared gives no message.
-            var deviceInfo = DeviceUtils.GetDevices(DeviceTypes.USB).Where(x => x.DeviceID.Equals(e.DeviceID)).FirstOrDefault();
+            var deviceInfo = DeviceUtils.GetDevices(DeviceTypes.Any).Where(x => x.DeviceID.Equals(e.DeviceID)).FirstOrDefault();
             if (deviceInfo != null)
             {
                 lastSelectedDeviceID = selectedDeviceID;
@@ -764,7 +791,7 @@ namespace ALVARIO.CredentialManager
                 }
 
                 var existingName = GetExistingCredentialNames();
-                var AlvarioCredentialsFinger = new ALVARIOCredentialsFinger(string.Empty, FingerTypes.Other, template, string.Empty, networkCredentials);
+                var AlvarioCredentialsFinger = new ALVARIOCredentialsFinger(string.Empty, FingerTypes.Any, template, string.Empty, networkCredentials);
                 infoFingerForm = new InfoFingerForm(true, AlvarioCredentialsFinger, existingName, InfoFingerForm_Saved);
                 this.ShowActivityMonitoredDialog(infoFingerForm);
             }
@@ -824,11 +851,11 @@ namespace ALVARIO.CredentialManager
             if (!CheckLicenseAndService())
                 return;
 
-            var onlineDevices = GetOnlineDevices(DeviceUsageTypes.CertificateReader, DeviceUsageTypes.CertificateReaderAttestation);
+            var onlineDevices = GetOnlineDevices(DeviceUsageTypes.SmartcardReader, DeviceUsageTypes.CombinedMifareSmartcardReader);
             var c = onlineDevices.Count;
             if (c > 0)
             {
-                using (var reader = new ReadForm(Labels.ReadCertTitle, ReaderTypes.Certificate, DataReceived))
+                using (var reader = new ReaderDialog(AppTypes.CredentialProvider, ClientTypes.Default, ReaderTypes.CertificateReaders, DataReceived, new ReaderDialogContent { Title = Labels.ReadCertTitle }))
                 {
                     this.ShowActivityMonitoredDialog(reader);
                 }
@@ -924,7 +951,7 @@ namespace ALVARIO.CredentialManager
                             infoCardForm = new InfoCardForm(false, (IRDXCredentialsCard)getByIdResult.AlvarioCredentials, existingName, InfoCardForm_Edited);
                             this.ShowActivityMonitoredDialog(infoCardForm);
                             break;
-                        case CredentialTypes.Biometry:
+                        case CredentialTypes.Finger:
                             infoFingerForm = new InfoFingerForm(false, (IRDXCredentialsFinger)getByIdResult.AlvarioCredentials, existingName, InfoFingerForm_Edited);
                             this.ShowActivityMonitoredDialog(infoFingerForm);
                             break;
@@ -975,7 +1002,7 @@ namespace ALVARIO.CredentialManager
 
                 if (saveResult.Success)
                 {
-                    credentialTypeImages.TryGetValue(CredentialTypes.Biometry, out int imageIndex);
+                    credentialTypeImages.TryGetValue(CredentialTypes.Finger, out int imageIndex);
 
                     listViewCredentials.SelectedItems[0].ImageIndex = imageIndex;
                     listViewCredentials.SelectedItems[0].Text = e.ALVARIOCredentials.Name;
@@ -1101,7 +1128,7 @@ namespace ALVARIO.CredentialManager
         {
             using (var dialog = new ALVARIOExportImportForm(new ExportImportFormConfigModel()
             {
-                SelectedTab = ExportFormTabs.All,
+                SelectedTab = ExportFormTabs.ExportTab,
                 Icon = Assets.ALVARIO,
                 FormCaption = Global.AppTitleCredential,
                 FormTitle = Labels.BackupRestoreTitle,

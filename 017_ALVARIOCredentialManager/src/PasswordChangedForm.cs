@@ -116,13 +116,13 @@ namespace ALVARIO.CredentialManager
                     return await this.storage.GetByIdentityAsync(new ALVARIOCredentialIdentity(this.networkCredentials), oldPassword, false);
                 }).Result;
                
-                if (this.storage.StorageType == StorageTypes.Cloud)
+                if (this.storage.StorageType == StorageTypes.Network)
                 {
                     // In cloud mode, the local copy is read with the same old password, so the two
                     // can be re-saved together.
                     oldResultLocal = Task.Run(async () =>
                     {
-                        return await storageLocal.GetByIdentityAsync(new ALVARIOCredentialIdentity(this.networkCredentials), oldPassword, false, EntityTypes.SimpleCredential);
+                        return await storageLocal.GetByIdentityAsync(new ALVARIOCredentialIdentity(this.networkCredentials), oldPassword, false, EntityTypes.Local);
                     }).Result;
                 }
 
@@ -153,7 +153,7 @@ namespace ALVARIO.CredentialManager
 
                                 var resultLocal = Task.Run(async () =>
                                 {
-                                    return await storageLocal.SaveAsync(credentialItem, EntityTypes.SimpleCredential);
+                                    return await storageLocal.SaveAsync(credentialItem, EntityTypes.Local);
                                 }).Result;
 
                                 if (!resultLocal.Success)
@@ -165,7 +165,7 @@ namespace ALVARIO.CredentialManager
 
                         // In cloud mode, both the cloud items and the local copies are saved, each
                         // set with the new sign-in password.
-                        if (this.storage.StorageType == StorageTypes.Cloud)
+                        if (this.storage.StorageType == StorageTypes.Network)
                         {
                             foreach (IRDXCredentialsBase credentialItem in oldResult.Credentials)
                             {
@@ -226,7 +226,7 @@ namespace ALVARIO.CredentialManager
                 return await this.storage.GetByIdentityAsync(new ALVARIOCredentialIdentity(this.networkCredentials), this.networkCredentials.Password, true);
             }).Result;
 
-            if (this.storage.StorageType == StorageTypes.Cloud)
+            if (this.storage.StorageType == StorageTypes.Network)
             {
                 StorageLocal storageLocal = new StorageLocal();
                 ResultGetByIdentity resultLocal = Task.Run(async () =>

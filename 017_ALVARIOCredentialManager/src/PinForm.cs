@@ -182,7 +182,7 @@ namespace ALVARIO.CredentialManager
         private void ButtonSave_Click(object sender, EventArgs e)
         {
             // Edits go into model. The checks below read the loaded values from currentSettings.
-            var model = Mapper.Map(currentSettings);
+            var model = CredentialStorage.Mapper.Map(currentSettings);
             string pinNew, pinConfirm;
             // If read-only textboxes hold the placeholder, don't use it
             pinNew = (textBoxPinNew.ReadOnly) ? String.Empty : textBoxPinNew.Text;
@@ -274,7 +274,7 @@ namespace ALVARIO.CredentialManager
 
                 // Only HTTP storage gets a server save. Other storage types count as success, so
                 // the local save alone decides the outcome.
-                if (this.storage.StorageType == StorageTypes.Http)
+                if (this.storage.StorageType == StorageTypes.Network)
                 {
                     success1 = Task.Run(async () =>
                     {

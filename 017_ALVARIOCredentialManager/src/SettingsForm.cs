@@ -93,7 +93,7 @@ namespace ALVARIO.CredentialManager {
         }
 
         private void ButtonSave_Click(object sender, EventArgs e) {
-            SettingsUserModel model = Mapper.Map(this.currentSettings);
+            SettingsUserModel model = CredentialStorage.Mapper.Map(this.currentSettings);
             bool changed = false;
             // A locked box shows the administrator's value, not the user's own. Only enabled boxes
             // are compared, so an enforced value is never copied into the user's setting.
@@ -120,7 +120,7 @@ namespace ALVARIO.CredentialManager {
                 model.Updated = 0;
                 bool success = false;
                 bool successLocal = false;
-                if (this.storage.StorageType == StorageTypes.Online) {
+                if (this.storage.StorageType == StorageTypes.Network) {
                     success = Task.Run(async () => await this.storage
                         .SaveUserSettingsAsync((IRDXCredentialIdentity)this.identity, model)
                     ).Result.Success;

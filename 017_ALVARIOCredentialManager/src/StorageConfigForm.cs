@@ -153,7 +153,7 @@ namespace ALVARIO.CredentialManager
 
             // Check license
 
-            using (var licenseInfo = new LicenseInfo(autoDispose: false))
+            using (var licenseInfo = new LicenseInfo(autoRefresh: false))
             {
                 // Without the "Server" license module, the network option and its checkboxes are
                 // disabled, and the license label is shown to explain why.

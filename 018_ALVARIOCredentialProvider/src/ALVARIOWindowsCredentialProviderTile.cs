@@ -438,9 +438,9 @@ namespace ALVARIO.CredentialProvider
                     {
                         // The sign-in device is recorded only after packing succeeds.
                         this.loginParams.SetSignInDevice(this.deviceID);
-                        // Login history is written only for Laptop storage, on both success and
+                        // Login history is written only for Local storage, on both success and
                         // failure.
-                        if (this.alvarioOnDemandLogon.GetStorageType() == StorageTypes.Laptop)
+                        if (this.alvarioOnDemandLogon.GetStorageType() == StorageTypes.Local)
                         {
                             LoginHistoryModel loginHistoryModel = new LoginHistoryModel()
                             {
@@ -449,7 +449,7 @@ namespace ALVARIO.CredentialProvider
                                 User = this.credentials.User,
                                 Host = Environment.MachineName,
                                 Identifier = this.credentials.Name,
-                                Type = this.credentials.CredentialType,
+                                Type = (LoginHistoryType)this.credentials.CredentialType,
                                 Status = LoginHistoryStatus.Success
                             };
                             // The history record is queued on a thread-pool task that is not
@@ -461,7 +461,7 @@ namespace ALVARIO.CredentialProvider
                         pcpsiOptionalStatusIcon = _CREDENTIAL_PROVIDER_STATUS_ICON.CPSI_SUCCESS;
                         return 0;
                     }
-                    if (this.alvarioOnDemandLogon.GetStorageType() == StorageTypes.Laptop)
+                    if (this.alvarioOnDemandLogon.GetStorageType() == StorageTypes.Local)
                     {
                         LoginHistoryModel loginHistoryModel = new LoginHistoryModel()
                         {
@@ -470,8 +470,8 @@ namespace ALVARIO.CredentialProvider
                             User = this.credentials.User,
                             Host = Environment.MachineName,
                             Identifier = this.credentials.Name,
-                            Type = this.credentials.CredentialType,
-                            Status = LoginHistoryStatus.Failure
+                            Type = (LoginHistoryType)this.credentials.CredentialType,
+                            Status = LoginHistoryStatus.Error
                         };
                         Task.Run(() => LoginHistoryQueue.AddRecordAsync(loginHistoryModel).ConfigureAwait(false));
                     }
@@ -542,11 +542,11 @@ namespace ALVARIO.CredentialProvider
         {
             // Devices are keyed by the string form of DeviceID. ToDictionary throws if two devices
             // share an ID.
-            this.devices = DeviceUtils.GetDevices(DeviceTypes.Finger).ToDictionary<IDeviceBase, string, IDeviceBase>((Func<IDeviceBase, string>)(k => k.DeviceID.ToString()), (Func<IDeviceBase, IDeviceBase>)(v => v));
+            this.devices = DeviceUtils.GetDevices(DeviceTypes.Any).ToDictionary<IDeviceBase, string, IDeviceBase>((Func<IDeviceBase, string>)(k => k.DeviceID.ToString()), (Func<IDeviceBase, IDeviceBase>)(v => v));
             IList<DeviceConfig> deviceConfigs;
             // If no configuration is found, deviceConfigurations stays null, and InitTile treats
             // that as no device configured.
-            if (new ALVARIOReaderConfig().TryToGet(AppTypes.CredProvider, out deviceConfigs))
+            if (new ALVARIOReaderConfig().TryToGet(AppTypes.CredentialProvider, out deviceConfigs))
                 this.deviceConfigurations = deviceConfigs;
             // The status is computed after the configurations are loaded, because it counts only
             // configured devices.

@@ -56,7 +56,7 @@ namespace ALVARIO.Devices.Forms
             if (String.IsNullOrEmpty(deviceID)) { throw new ArgumentNullException("deviceID"); }
             this.deviceID = deviceID;
             this.device = DeviceUtils.GetDevice(deviceID);
-            this.reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Network, ReaderTypes.Local, serverName);
+            this.reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.All, serverName);
         }
 
         #endregion
@@ -131,7 +131,7 @@ namespace ALVARIO.Devices.Forms
             var command = Encoding.ASCII.GetBytes("#");
             var request = new CommandSendDataRequest(deviceID, command, true);
             // send command
-            reader.SendCommand(Commands.ReaderSendData, request.SerializeAsByteArray(), Reader_ResponseReceived_Version);
+            reader.SendCommand(Commands.SendDataToReader, request.SerializeAsByteArray(), Reader_ResponseReceived_Version);
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace ALVARIO.Devices.Forms
             var command = Encoding.ASCII.GetBytes("#");
             var request = new CommandSendDataRequest(deviceID, command, true);
             // send command
-            reader.SendCommand(Commands.ReaderSendData, request.SerializeAsByteArray(), Reader_ResponseReceived_VersionSimple);
+            reader.SendCommand(Commands.SendDataToReader, request.SerializeAsByteArray(), Reader_ResponseReceived_VersionSimple);
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace ALVARIO.Devices.Forms
                 PopulateForm();
                 PopulateTabs();
             }
-            else if (resp.Status == ResponseStatus.WriteFault)
+            else if (resp.Status == ResponseStatus.CouldNotConnect)
             {
                 SetInfo(Forms.Resources.DevicesConfig.ReaderUnsupported, Color.Red);
                 ShowMessageBox(Forms.Resources.DevicesConfig.ErrorLoadingVersion, Forms.Resources.DevicesConfig.ErrorLoadingCannotOpen + "\n\n" + resp.Error, MessageBoxIcon.Error, true);
@@ -392,7 +392,7 @@ namespace ALVARIO.Devices.Forms
                         var command = Encoding.ASCII.GetBytes("$DFU\r\n");
                         var request = new CommandSendDataRequest(deviceID, command, true);
                         // send command
-                        reader.SendCommand(Commands.ReaderSendData, request.SerializeAsByteArray(), Reader_ResponseReceived_OnlineDfu);
+                        reader.SendCommand(Commands.SendDataToReader, request.SerializeAsByteArray(), Reader_ResponseReceived_OnlineDfu);
 
                     }
                     else
@@ -456,7 +456,7 @@ namespace ALVARIO.Devices.Forms
                         Thread.Sleep(2000);
 
                         // Refresh the state of the reader.
-                        reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Network, ReaderTypes.Local, serverName);
+                        reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.All, serverName);
 
                         ReloadVersion();
 
@@ -531,7 +531,7 @@ namespace ALVARIO.Devices.Forms
             var command = Encoding.ASCII.GetBytes("$DFU\r\n");
             var request = new CommandSendDataRequest(deviceID, command, true);
             // send command
-            reader.SendCommand(Commands.ReaderSendData, request.SerializeAsByteArray(), Reader_ResponseReceived_FileDfu);
+            reader.SendCommand(Commands.SendDataToReader, request.SerializeAsByteArray(), Reader_ResponseReceived_FileDfu);
         }
 
         /// <summary>
@@ -566,7 +566,7 @@ namespace ALVARIO.Devices.Forms
                         MessageBox.Show(Resources.FormFirmware.FirmwareUpdateSuccess, Resources.FormFirmware.FirmwareUpdateTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
 
                         // Refresh the state of the reader.
-                        reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Network, ReaderTypes.Local, serverName);
+                        reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.All, serverName);
 
                         ReloadVersion();
                     }

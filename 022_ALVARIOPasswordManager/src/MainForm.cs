@@ -48,7 +48,7 @@ namespace ALVARIO.PasswordManager
         /// <summary>
         /// Default constructor.
         /// </summary>
-        public MainForm() : base(PasswordAppTypes.Server)
+        public MainForm() : base(PasswordAppTypes.Client)
         {
             notifyIcon = new NotifyIcon
             {
@@ -210,6 +210,18 @@ namespace ALVARIO.PasswordManager
         internal override void EntryDeleted(string user, Guid entryUid, GroupTypes groupType)
         {
             mainTyper.DeletePersistentEntry(user, entryUid, groupType);
+        }
+
+        /// <summary>
+        /// Opens the device-selection form for this application; it saves the readers and tells
+        /// the reader service itself.
+        /// </summary>
+        private void ButtonConfiguration_Click(object sender, EventArgs e)
+        {
+            using (var deviceForm = new ALVARIO.Devices.Forms.DeviceForm(ALVARIO.Reader.Shared.AppTypes.PasswordManager, new[] { ALVARIO.Devices.Enums.DeviceTypes.Any }, null, ".", Resources.Assets.ALVARIO))
+            {
+                deviceForm.ShowDialog();
+            }
         }
 
         #endregion

@@ -96,7 +96,7 @@ namespace ALVARIO.PasswordManager
                 // rather than on the first timer pass.
                 if (ALVARIOConfig.TryToUpdateDefaultAppTypeDevices(AppTypes.PasswordManager))
                 {
-                    ALVARIOReader.SendCommand(Commands.GetState);
+                    ALVARIOReader.SendCommand(Commands.RefreshConfig);
                 }
                 CheckInField();
             }
@@ -143,7 +143,7 @@ namespace ALVARIO.PasswordManager
                 // and the caller rechecks the field.
                 if (ALVARIOConfig.TryToUpdateDefaultAppTypeDevices(AppTypes.PasswordManager))
                 {
-                    ALVARIOReader.SendCommand(Commands.GetState);
+                    ALVARIOReader.SendCommand(Commands.RefreshConfig);
                     updated = true;
                 }
                 return updated;
@@ -155,7 +155,7 @@ namespace ALVARIO.PasswordManager
             SendDataGetCertificatesRequest sendDataGetCertificatesRequest = new SendDataGetCertificatesRequest();
             sendDataGetCertificatesRequest.AddVerifiedThumbprint = true;
             CommandSendDataRequest commandSendDataRequest = new CommandSendDataRequest(deviceID, sendDataGetCertificatesRequest.SerializeAsByteArray(), true);
-            ALVARIOReader.SendCommand(Commands.SendData, commandSendDataRequest.SerializeAsByteArray(), delegate (byte[] response)
+            ALVARIOReader.SendCommand(Commands.SendDataToReader, commandSendDataRequest.SerializeAsByteArray(), delegate (byte[] response)
             {
                 CommandSendDataResponse commandSendDataResponse = new CommandSendDataResponse(response);
                 if (commandSendDataResponse.Status == ResponseStatus.Success)
@@ -277,7 +277,7 @@ namespace ALVARIO.PasswordManager
                         sendDataVerifyCertificateRequest.Dec = result.AlvarioCredentials.Password;
                     }
                     CommandSendDataRequest commandSendDataRequest = new CommandSendDataRequest(args.DeviceID, sendDataVerifyCertificateRequest.SerializeAsByteArray(), true);
-                    ALVARIOReader.SendCommand(Commands.SendData, commandSendDataRequest.SerializeAsByteArray(), delegate (byte[] response)
+                    ALVARIOReader.SendCommand(Commands.SendDataToReader, commandSendDataRequest.SerializeAsByteArray(), delegate (byte[] response)
                     {
                         CommandSendDataResponse commandSendDataResponse = new CommandSendDataResponse(response);
                         if (commandSendDataResponse.Status == ResponseStatus.Success)
@@ -295,7 +295,7 @@ namespace ALVARIO.PasswordManager
                                 }
                                 // Null data with UserSmartcard makes
                                 // ALVARIOReader_DataReceived_Finish raise a Certificate event.
-                                ALVARIOReader_DataReceived_Finish(result.AlvarioCredentials, new DataEventArgs(args.DeviceID, null, 0, 0), DeviceUsageTypes.UserSmartcard, null);
+                                ALVARIOReader_DataReceived_Finish(result.AlvarioCredentials, new DataEventArgs(args.DeviceID, null, 0, 0), DeviceUsageTypes.SmartcardReader, null);
                             }
                         }
                     });
@@ -334,7 +334,7 @@ namespace ALVARIO.PasswordManager
         {
             SendDataIsInFieldRequest sendDataIsInFieldRequest = new SendDataIsInFieldRequest();
             CommandSendDataRequest commandSendDataRequest = new CommandSendDataRequest(deviceID, sendDataIsInFieldRequest.SerializeAsByteArray(), true);
-            ALVARIOReader.SendCommand(Commands.SendData, commandSendDataRequest.SerializeAsByteArray(), delegate (byte[] response)
+            ALVARIOReader.SendCommand(Commands.SendDataToReader, commandSendDataRequest.SerializeAsByteArray(), delegate (byte[] response)
             {
                 CommandSendDataResponse commandSendDataResponse = new CommandSendDataResponse(response);
                 if (commandSendDataResponse.Status == ResponseStatus.Success)
@@ -347,7 +347,7 @@ namespace ALVARIO.PasswordManager
                         // Encoding.ASCII turns any non-ASCII character into '?'.
                         byte[] data = Encoding.ASCII.GetBytes(sendDataIsInFieldResponse.MifareCodeInField);
                         DataEventArgs dataEventArgs = new DataEventArgs(deviceID, data, 0, 0);
-                        ALVARIOReader_DataReceived_Card(dataEventArgs, DeviceUsageTypes.UserMifare);
+                        ALVARIOReader_DataReceived_Card(dataEventArgs, DeviceUsageTypes.MifareReader);
                     }
                 }
             });
@@ -382,7 +382,7 @@ namespace ALVARIO.PasswordManager
         {
             SendDataIsInFieldRequest sendDataIsInFieldRequest = new SendDataIsInFieldRequest();
             CommandSendDataRequest commandSendDataRequest = new CommandSendDataRequest(deviceID, sendDataIsInFieldRequest.SerializeAsByteArray(), true);
-            ALVARIOReader.SendCommand(Commands.SendData, commandSendDataRequest.SerializeAsByteArray(), delegate (byte[] response)
+            ALVARIOReader.SendCommand(Commands.SendDataToReader, commandSendDataRequest.SerializeAsByteArray(), delegate (byte[] response)
             {
                 CommandSendDataResponse commandSendDataResponse = new CommandSendDataResponse(response);
                 if (commandSendDataResponse.Status == ResponseStatus.Success)
@@ -392,7 +392,7 @@ namespace ALVARIO.PasswordManager
                     {
                         byte[] data = Encoding.ASCII.GetBytes(sendDataIsInFieldResponse.RfidCodeInField);
                         DataEventArgs dataEventArgs = new DataEventArgs(deviceID, data, 0, 0);
-                        ALVARIOReader_DataReceived_Card(dataEventArgs, DeviceUsageTypes.UserRfid);
+                        ALVARIOReader_DataReceived_Card(dataEventArgs, DeviceUsageTypes.RfidReader);
                     }
                 }
             });
@@ -415,7 +415,7 @@ namespace ALVARIO.PasswordManager
 
         private void ALVARIOReader_DataReceived(object sender, DataEventArgs args)
         {
-            IList<IDeviceBase> devices = DeviceUtils.GetDevices(DeviceTypes.Reader);
+            IList<IDeviceBase> devices = DeviceUtils.GetDevices(DeviceTypes.Any);
             DeviceUsageTypes deviceUsageTypes = DeviceUsageTypes.Undefined;
             foreach (IDeviceBase item in devices)
             {
@@ -426,24 +426,24 @@ namespace ALVARIO.PasswordManager
                 }
             }
             // Support readers are treated as Mifare readers, which the switch below ignores.
-            if (deviceUsageTypes == DeviceUsageTypes.Support)
+            if (deviceUsageTypes == DeviceUsageTypes.CombinedMifareSmartcardReader)
             {
-                deviceUsageTypes = DeviceUsageTypes.UserMifare;
+                deviceUsageTypes = DeviceUsageTypes.MifareReader;
             }
             // Data pushed from Mifare, smart-card, Support or unknown readers is dropped here.
             // Those readers are read through the status-driven polls instead.
             switch (deviceUsageTypes)
             {
-                case DeviceUsageTypes.UserRfid:
-                case DeviceUsageTypes.UserPasswordManager:
+                case DeviceUsageTypes.RfidReader:
+                case DeviceUsageTypes.TcpReader:
                     ALVARIOReader_DataReceived_Card(args, deviceUsageTypes);
                     break;
-                case DeviceUsageTypes.UserFingerprint:
+                case DeviceUsageTypes.FingerprintReader:
                     ALVARIOReader_DataReceived_Fingerprint(args, deviceUsageTypes);
                     break;
-                case DeviceUsageTypes.UserMifare:
-                case DeviceUsageTypes.UserSmartcard:
-                case DeviceUsageTypes.Support:
+                case DeviceUsageTypes.MifareReader:
+                case DeviceUsageTypes.SmartcardReader:
+                case DeviceUsageTypes.CombinedMifareSmartcardReader:
                     break;
             }
         }
@@ -502,7 +502,7 @@ namespace ALVARIO.PasswordManager
                             // raised and the device poll is not restarted.
                             if (resultGetIdByTemplate.Id != null)
                             {
-                                CredentialStorage.Results.ResultGetById resultGetById = await storage.GetByIdAsync(resultGetIdByTemplate.Id, true, Environment.MachineName, CredentialTypes.Fingerprint);
+                                CredentialStorage.Results.ResultGetById resultGetById = await storage.GetByIdAsync(resultGetIdByTemplate.Id, true, Environment.MachineName, CredentialTypes.Finger);
                                 if (resultGetById.Success)
                                 {
                                     credentials = resultGetById.AlvarioCredentials;
@@ -538,8 +538,8 @@ namespace ALVARIO.PasswordManager
                 // usage type, such as UserPasswordManager, raise nothing.
                 switch (usageType)
                 {
-                    case DeviceUsageTypes.UserRfid:
-                    case DeviceUsageTypes.UserFingerprint:
+                    case DeviceUsageTypes.RfidReader:
+                    case DeviceUsageTypes.FingerprintReader:
                         {
                             // Drops a pending RFID poll so it does not look the same card up
                             // again.
@@ -569,10 +569,10 @@ namespace ALVARIO.PasswordManager
                             }
                             break;
                         }
-                    case DeviceUsageTypes.UserMifare:
+                    case DeviceUsageTypes.MifareReader:
                         OnCredentialsReceived?.Invoke(null, new MainReaderEventArgs(args.DeviceID, ReaderCredentialsTypes.Mifare, credentials));
                         break;
-                    case DeviceUsageTypes.UserSmartcard:
+                    case DeviceUsageTypes.SmartcardReader:
                         OnCredentialsReceived?.Invoke(null, new MainReaderEventArgs(args.DeviceID, ReaderCredentialsTypes.Certificate, credentials));
                         break;
                 }
@@ -593,7 +593,7 @@ namespace ALVARIO.PasswordManager
             }
             // Fingerprint and password-manager readers return here, before the pending polls are
             // touched.
-            if (deviceBase.UsageType != DeviceUsageTypes.UserMifare && deviceBase.UsageType != DeviceUsageTypes.UserSmartcard && deviceBase.UsageType != DeviceUsageTypes.Support && deviceBase.UsageType != DeviceUsageTypes.UserRfid)
+            if (deviceBase.UsageType != DeviceUsageTypes.MifareReader && deviceBase.UsageType != DeviceUsageTypes.SmartcardReader && deviceBase.UsageType != DeviceUsageTypes.CombinedMifareSmartcardReader && deviceBase.UsageType != DeviceUsageTypes.RfidReader)
             {
                 return;
             }
@@ -609,7 +609,7 @@ namespace ALVARIO.PasswordManager
             loadRfidTimer = null;
             switch ((StatusEventTypes)e.EventType)
             {
-                case StatusEventTypes.mifare_device_in_field:
+                case StatusEventTypes.InFieldMifare:
                     deviceIDsInFieldLock.EnterWriteLock();
                     try
                     {
@@ -623,7 +623,7 @@ namespace ALVARIO.PasswordManager
                         deviceIDsInFieldLock.ExitWriteLock();
                     }
                     break;
-                case StatusEventTypes.mifare_device_out_of_field:
+                case StatusEventTypes.OutFieldMifare:
                     deviceIDsInFieldLock.EnterWriteLock();
                     try
                     {
@@ -640,7 +640,7 @@ namespace ALVARIO.PasswordManager
                     // list.
                     OnCredentialsReceived?.Invoke(null, new MainReaderEventArgs(e.DeviceID, ReaderCredentialsTypes.MifareDeviceOutOfField));
                     break;
-                case StatusEventTypes.smartcard_device_in_field:
+                case StatusEventTypes.InFieldSmartcard:
                     deviceIDsInFieldLock.EnterWriteLock();
                     try
                     {
@@ -654,7 +654,7 @@ namespace ALVARIO.PasswordManager
                         deviceIDsInFieldLock.ExitWriteLock();
                     }
                     break;
-                case StatusEventTypes.smartcard_device_out_of_field:
+                case StatusEventTypes.OutFieldSmartcard:
                     deviceIDsInFieldLock.EnterWriteLock();
                     try
                     {
@@ -669,7 +669,7 @@ namespace ALVARIO.PasswordManager
                     }
                     OnCredentialsReceived?.Invoke(null, new MainReaderEventArgs(e.DeviceID, ReaderCredentialsTypes.SmartcardDeviceOutOfField));
                     break;
-                case StatusEventTypes.rfid_device_in_field:
+                case StatusEventTypes.InFieldRfid:
                     deviceIDsInFieldLock.EnterWriteLock();
                     try
                     {
@@ -683,7 +683,7 @@ namespace ALVARIO.PasswordManager
                         deviceIDsInFieldLock.ExitWriteLock();
                     }
                     break;
-                case StatusEventTypes.rfid_device_out_of_field:
+                case StatusEventTypes.OutFieldRfid:
                     deviceIDsInFieldLock.EnterWriteLock();
                     try
                     {
@@ -760,27 +760,27 @@ namespace ALVARIO.PasswordManager
             // list.
             if (sendDataIsInFieldResponse.IsInFieldSmartcard)
             {
-                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.smartcard_device_in_field));
+                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.InFieldSmartcard));
             }
             else
             {
-                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.smartcard_device_out_of_field));
+                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.OutFieldSmartcard));
             }
             if (sendDataIsInFieldResponse.IsInFieldMifare)
             {
-                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.mifare_device_in_field));
+                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.InFieldMifare));
             }
             else
             {
-                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.mifare_device_out_of_field));
+                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.OutFieldMifare));
             }
             if (sendDataIsInFieldResponse.IsInFieldRfid)
             {
-                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.rfid_device_in_field));
+                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.InFieldRfid));
             }
             else
             {
-                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.rfid_device_out_of_field));
+                ALVARIOReader_StatusReceived(null, new StatusEventArgs(deviceID, (byte)StatusEventTypes.OutFieldRfid));
             }
         }
     }

@@ -324,7 +324,7 @@ namespace ALVARIO.PasswordManager
 
 				using (StorageLocal storage = new StorageLocal())
 				{
-					ResultGetEntry result = await storage.GetEntryAsync(user, currentWindowModel, GroupTypes.Private, credentials.Password);
+					ResultGetEntry result = await storage.GetEntryAsync(user, currentWindowModel, GroupTypes.Local, credentials.Password);
 					if (result.Success && (result.PasswordEntry != null))
 					{
 						AutoTypeModel typerData = BuildAutoTypeModel(currentWindow.Handle, credentials, result.PasswordEntry);
@@ -340,11 +340,11 @@ namespace ALVARIO.PasswordManager
 					}
 				}
 
-				if (!matchingEntryFound && (storageClientConfig.GetStorageType() == StorageTypes.Remote))
+				if (!matchingEntryFound && (storageClientConfig.GetStorageType() == StorageTypes.Network))
 				{
 					using (StorageRemote storage = new StorageRemote())
 					{
-						ResultGetEntry result = await storage.GetEntryAsync(user, currentWindowModel, GroupTypes.Group, credentials.Password);
+						ResultGetEntry result = await storage.GetEntryAsync(user, currentWindowModel, GroupTypes.Remote, credentials.Password);
 						if (result.Success && (result.PasswordEntry != null))
 						{
 							AutoTypeModel typerData = BuildAutoTypeModel(currentWindow.Handle, credentials, result.PasswordEntry);
@@ -357,7 +357,7 @@ namespace ALVARIO.PasswordManager
 
 						if (!matchingEntryFound)
 						{
-							result = await storage.GetEntryAsync(user, currentWindowModel, GroupTypes.Shared, credentials.Password);
+							result = await storage.GetEntryAsync(user, currentWindowModel, GroupTypes.Server, credentials.Password);
 							if (result.Success && (result.PasswordEntry != null))
 							{
 								AutoTypeModel typerData = BuildAutoTypeModel(currentWindow.Handle, credentials, result.PasswordEntry);
@@ -408,7 +408,7 @@ namespace ALVARIO.PasswordManager
 			{
 				using (StorageLocal storage = new StorageLocal())
 				{
-					ResultGetGroupsAndEntries result = await storage.GetGroupsAndEntriesAsync(user, GroupTypes.Private, credentials.Password);
+					ResultGetGroupsAndEntries result = await storage.GetGroupsAndEntriesAsync(user, GroupTypes.Local, credentials.Password);
 					if (result.Success)
 					{
 						List<IPasswordEntryModel> sorted = new List<IPasswordEntryModel>();
@@ -425,17 +425,17 @@ namespace ALVARIO.PasswordManager
 						// A group gets a key only when its fetch succeeds. The tick stops at the
 						// first missing group, so a failed Private fetch also hides Group and
 						// Shared entries.
-						entriesPersistent.Add(GroupTypes.Private, sorted);
+						entriesPersistent.Add(GroupTypes.Local, sorted);
 					}
 				}
 
 				// Group and Shared are fetched only when the configured storage type is Remote.
 				// Otherwise only Private is loaded.
-				if (storageClientConfig.GetStorageType() == StorageTypes.Remote)
+				if (storageClientConfig.GetStorageType() == StorageTypes.Network)
 				{
 					using (StorageRemote storage = new StorageRemote())
 					{
-						ResultGetGroupsAndEntries result = await storage.GetGroupsAndEntriesAsync(user, GroupTypes.Group, credentials.Password);
+						ResultGetGroupsAndEntries result = await storage.GetGroupsAndEntriesAsync(user, GroupTypes.Remote, credentials.Password);
 						if (result.Success)
 						{
 							List<IPasswordEntryModel> sorted = new List<IPasswordEntryModel>();
@@ -449,10 +449,10 @@ namespace ALVARIO.PasswordManager
 									}
 								}
 							}
-							entriesPersistent.Add(GroupTypes.Group, sorted);
+							entriesPersistent.Add(GroupTypes.Remote, sorted);
 						}
 
-						result = await storage.GetGroupsAndEntriesAsync(user, GroupTypes.Shared, credentials.Password);
+						result = await storage.GetGroupsAndEntriesAsync(user, GroupTypes.Server, credentials.Password);
 						if (result.Success)
 						{
 							List<IPasswordEntryModel> sorted = new List<IPasswordEntryModel>();
@@ -466,7 +466,7 @@ namespace ALVARIO.PasswordManager
 									}
 								}
 							}
-							entriesPersistent.Add(GroupTypes.Shared, sorted);
+							entriesPersistent.Add(GroupTypes.Server, sorted);
 						}
 					}
 				}
@@ -719,9 +719,9 @@ namespace ALVARIO.PasswordManager
 				if (persistentSmartcardEntries != null)
 				{
 					List<GroupTypes> groups = new List<GroupTypes>();
-					groups.Add(GroupTypes.Private);
-					groups.Add(GroupTypes.Group);
-					groups.Add(GroupTypes.Shared);
+					groups.Add(GroupTypes.Local);
+					groups.Add(GroupTypes.Remote);
+					groups.Add(GroupTypes.Server);
 
 					foreach (GroupTypes group in groups)
 					{
@@ -762,9 +762,9 @@ namespace ALVARIO.PasswordManager
 				if (persistentMifareEntries != null)
 				{
 					List<GroupTypes> groups = new List<GroupTypes>();
-					groups.Add(GroupTypes.Private);
-					groups.Add(GroupTypes.Group);
-					groups.Add(GroupTypes.Shared);
+					groups.Add(GroupTypes.Local);
+					groups.Add(GroupTypes.Remote);
+					groups.Add(GroupTypes.Server);
 
 					foreach (GroupTypes group in groups)
 					{
@@ -800,9 +800,9 @@ namespace ALVARIO.PasswordManager
 				if (persistentRfidEntries != null)
 				{
 					List<GroupTypes> groups = new List<GroupTypes>();
-					groups.Add(GroupTypes.Private);
-					groups.Add(GroupTypes.Group);
-					groups.Add(GroupTypes.Shared);
+					groups.Add(GroupTypes.Local);
+					groups.Add(GroupTypes.Remote);
+					groups.Add(GroupTypes.Server);
 
 					foreach (GroupTypes group in groups)
 					{
@@ -849,7 +849,7 @@ namespace ALVARIO.PasswordManager
 		{
 			// SingleEntry uses the entry's own sequence and keypress setting. Any other type
 			// builds a fixed remote-desktop sequence.
-			if (passwordEntry.AutoTypeType == AutoTypeTypes.SingleEntry)
+			if (passwordEntry.AutoTypeType == AutoTypeTypes.Window)
 			{ /* just use the entry data and autotype sequence */
 				return new AutoTypeModel()
 				{

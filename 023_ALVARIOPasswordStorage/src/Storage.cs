@@ -1,7 +1,6 @@
 namespace ALVARIO.PasswordStorage
 {
     using Interfaces;
-    using Managers.WinRegistry;
     using Server.Shared.Enums;
 
     /// <summary>
@@ -11,8 +10,8 @@ namespace ALVARIO.PasswordStorage
     {
         public static IStorage GetInstance(StorageTypes storageType)
         {
-            // Only SERVER selects remote storage; every other value falls back to local.
-            if (storageType == StorageTypes.SERVER)
+            // Only Network selects remote storage; every other value falls back to local.
+            if (storageType == StorageTypes.Network)
             {
                 return new StorageRemote();
             }

@@ -43,12 +43,12 @@ namespace ALVARIO.PasswordStorage
         //General
         private readonly ICryptoProvider cryptoProvider;
         /// <summary>
-        /// Always Registry, whichever group type a call uses. Local, Network and Server differ only
+        /// Always Local, whichever group type a call uses. Local, Network and Server differ only
         /// in the subkey they use.
         /// </summary>
         public StorageTypes StorageType
         {
-            get { return StorageTypes.Registry; }
+            get { return StorageTypes.Local; }
         }
 
         // License Info
@@ -63,7 +63,7 @@ namespace ALVARIO.PasswordStorage
         public StorageLocal()
         {
             this.eventLog = new ALVARIOEventLog();
-            this.mapper = new Mapper();
+            this.mapper = new Entities.Mapper();
             this.hashProvider = new HashProvider();
             this.clientSetting = new ClientSetting();
             this.cryptoProvider = new CryptoProvider();
@@ -136,7 +136,7 @@ namespace ALVARIO.PasswordStorage
                                         // sequence, because there would be nothing to type. The
                                         // entry's AutoTypeWindow is the pattern, so "*Remote*"
                                         // matches any title containing "Remote".
-                                        if (entry.AutoTypeType == AutoTypeTypes.WindowTitle
+                                        if (entry.AutoTypeType == AutoTypeTypes.Window
                                             && !string.IsNullOrEmpty(entry.AutoTypeSequence)
                                             && StorageLocal.CompareWildcardString(window.Title, entry.AutoTypeWindow))
                                         {
@@ -147,7 +147,7 @@ namespace ALVARIO.PasswordStorage
                                             return result;
                                         }
                                     }
-                                    else if (entry.AutoTypeType == AutoTypeTypes.Rdp
+                                    else if (entry.AutoTypeType == AutoTypeTypes.RDP
                                         && !string.IsNullOrEmpty(entry.AutoTypeRdpHost)
                                         && entry.AutoTypeRdpHost.Trim().ToLower() == window.AdditionalInfo.ToLower())
                                     {
@@ -233,7 +233,7 @@ namespace ALVARIO.PasswordStorage
                             RegistryKey rkGroup = rkGroups.OpenSubKey(option, false);
                             // Groups whose stored GT value differs from the requested type are
                             // ignored, even when they sit under this storage.
-                            if (Mapper.ParseGroupType(rkGroup.GetValue("GT")) == groupType)
+                            if (Entities.Mapper.ParseGroupType(rkGroup.GetValue("GT")) == groupType)
                             {
                                 object groupSecureObject = rkGroup.GetValue("GSH");
                                 // A group with no GSH value counts as protected by a different
@@ -376,7 +376,7 @@ namespace ALVARIO.PasswordStorage
                                 if (option.Length == 36 && Guid.TryParse(option, out entryUid))
                                 {
                                     RegistryKey rkEntry = rkGroup.OpenSubKey(option, false);
-                                    if (Mapper.ParseGroupType(rkGroup.GetValue("GT")) == groupType)
+                                    if (Entities.Mapper.ParseGroupType(rkGroup.GetValue("GT")) == groupType)
                                     {
                                         // Each entry carries its own password hash (EPH). Entries
                                         // that don't match are skipped silently rather than
@@ -573,6 +573,14 @@ namespace ALVARIO.PasswordStorage
             {
                 ResultSaveGroup result = new ResultSaveGroup();
 
+                // Server groups live under the fixed server account and key, the same ones the
+                // reads use, whoever writes them.
+                if (groupType == GroupTypes.Server)
+                {
+                    user = "$ALVARIO\\$server";
+                    password = "<server-encryption-key>";
+                }
+
                 //Update the group type to save with
                 groupModel.GroupType = groupType;
 
@@ -672,6 +680,14 @@ namespace ALVARIO.PasswordStorage
             {
                 ResultSaveEntry result = new ResultSaveEntry();
 
+                // Server groups live under the fixed server account and key, the same ones the
+                // reads use, whoever writes them.
+                if (groupType == GroupTypes.Server)
+                {
+                    user = "$ALVARIO\\$server";
+                    password = "<server-encryption-key>";
+                }
+
                 //Generates a new GUID if needed
                 if (entryModel.Uid == Guid.Empty)
                 {
@@ -695,7 +711,7 @@ namespace ALVARIO.PasswordStorage
                         // and the group's stored type matches the requested one. Otherwise the
                         // generic save error is returned.
                         if (groupHashObject != null && this.hashProvider.CompareHash((string)groupHashObject, passwordHash)
-                            && Mapper.ParseGroupType(rkGroup.GetValue("GT")) == groupType)
+                            && Entities.Mapper.ParseGroupType(rkGroup.GetValue("GT")) == groupType)
                         {                            
                             RegistryKey rkEntry;
                             try
@@ -783,6 +799,12 @@ namespace ALVARIO.PasswordStorage
             {
                 ResultDeleteGroup result = new ResultDeleteGroup();
 
+                // Server groups live under the fixed server account, as in the reads.
+                if (groupType == GroupTypes.Server)
+                {
+                    user = "$ALVARIO\\$server";
+                }
+
                 // Deletion checks no password. Any caller that can reach the key can remove a
                 // group with all its entries.
                 RegistryKey rkGroups = this.GetPasswordsRegistryKey(groupType, user, true);
@@ -837,6 +859,12 @@ namespace ALVARIO.PasswordStorage
             return await Task.Run<ResultDeleteEntry>(() =>
             {
                 ResultDeleteEntry result = new ResultDeleteEntry();
+
+                // Server groups live under the fixed server account, as in the reads.
+                if (groupType == GroupTypes.Server)
+                {
+                    user = "$ALVARIO\\$server";
+                }
 
                 RegistryKey rkGroups = this.GetPasswordsRegistryKey(groupType, user, true);
                 if (rkGroups != null)
@@ -987,7 +1015,7 @@ namespace ALVARIO.PasswordStorage
                     {
                         switch (groupType)
                         {
-                            case GroupTypes.Network:
+                            case GroupTypes.Remote:
                                 //Set the RegistryKey as the PasswordsNetwork subkey of ALVARIO folder
                                 rkGroups = rkGroups.CreateSubKey("PasswordsNetwork", true)
                                     .CreateSubKey(user, writable);

@@ -24,7 +24,7 @@ namespace ALVARIO.PasswordStorage
 		/// Created in both constructors but not read by any call shown here.
 		/// </summary>
 		private StorageLocal storageLocal;
-		public StorageTypes StorageType => StorageTypes.Remote;
+		public StorageTypes StorageType => StorageTypes.Network;
 		public StorageRemote() : base()
 		{
 			this.storageLocal = new StorageLocal();
@@ -309,7 +309,7 @@ namespace ALVARIO.PasswordStorage
 				saveRequest.Password = password;
 
 				var req = new ServerRequest();
-				req.RequestType = ServerRequestTypes.SaveGroupAndEntries;
+				req.RequestType = ServerRequestTypes.SaveGroupsAndEntries;
 				req.Data = saveRequest.SerializeAsByteArray();
 
 				var resp = this.BroadcastServerRequest(req);

@@ -168,8 +168,8 @@ namespace ALVARIO.Reader {
             }
 
             if (inFieldMifareInitied == null && inFieldSmartcardInitied == null) {
-                OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.FingerRemoved));
-                OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.CertificateOut));
+                OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldMifare));
+                OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldSmartcard));
             }
 
             // The read timer is rescheduled by its own callback, so the existing one is disposed
@@ -241,7 +241,7 @@ namespace ALVARIO.Reader {
                 if (connectCardMifare()) {
                     if (!cardConnectedMifare) {
                         cardConnectedMifare = true;
-                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.FingerAcquired));
+                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.InFieldMifare));
 
                         // set scanned value to cardConnectedMifareCode
                         inFieldMifareInitied = true;
@@ -272,7 +272,7 @@ namespace ALVARIO.Reader {
                     if (cardConnectedMifare) {
                         cardConnectedMifare = false;
                         cardConnectedMifareCode = null;
-                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.FingerRemoved));
+                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldMifare));
 
                         inFieldMifareInitied = false;
                     }
@@ -286,7 +286,7 @@ namespace ALVARIO.Reader {
                 if (connectCardSmartcard()) {
                     if (!cardConnectedSmartcard) {
                         cardConnectedSmartcard = true;
-                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.CertificateIn));
+                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.InFieldSmartcard));
                         inFieldSmartcardInitied = true;
 
                         // Inserting a chip card cancels the pending UID delivery started by
@@ -299,7 +299,7 @@ namespace ALVARIO.Reader {
                     // if card wasn't connected before, don't callback anything
                     if (cardConnectedSmartcard) {
                         cardConnectedSmartcard =  false;
-                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.CertificateOut));
+                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldSmartcard));
 
                         inFieldSmartcardInitied = false;
                     }
@@ -502,26 +502,26 @@ namespace ALVARIO.Reader {
                 var request = new BaseSendDataCommandRequest(data);
 
                 switch (request.Command) {
-                    case SendDataCommands.SmartCardReader_GetCertificates:
+                    case SendDataCommands.GetCertificates:
                         args = SendData_GetCertificates(pipeUid, data, tag);
                         break;
-                    case SendDataCommands.SmartCardReader_VerifyCertificate:
+                    case SendDataCommands.VerifyCertificate:
                         args = SendData_VerifyCertificate(pipeUid, data, tag);
                         break;
-                    case SendDataCommands.SmartCardReader_CertificatePinEntered:
+                    case SendDataCommands.CertificatePinEntered:
                         args = SendData_CertificatePinEntered(pipeUid, data, tag);
                         break;
-                    case SendDataCommands.SmartCardReader_IsInField:
+                    case SendDataCommands.IsInField:
                         args = SendData_IsInField(pipeUid, data, tag);
                         break;
                 }
 
-                if (args == null || args.Status == ResponseStatus.Unknown) {
-                    args = new ReaderResponseEventArgs(pipeUid, ResponseStatus.UnexpectedError, Exceptions.SendDataBadRequest, DeviceID.ToString(), data, null, tag);
+                if (args == null || args.Status == ResponseStatus.None) {
+                    args = new ReaderResponseEventArgs(pipeUid, ResponseStatus.Error, Exceptions.SendDataBadRequest, DeviceID.ToString(), data, null, tag);
                 }
             }
             catch (Exception e) {
-                args = new ReaderResponseEventArgs(pipeUid, ResponseStatus.UnexpectedError, e.Message, DeviceID.ToString(), data, null, tag);
+                args = new ReaderResponseEventArgs(pipeUid, ResponseStatus.Error, e.Message, DeviceID.ToString(), data, null, tag);
             }
 
             // notify response

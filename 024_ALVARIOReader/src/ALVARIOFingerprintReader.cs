@@ -207,9 +207,9 @@ namespace ALVARIO.Reader
         {
             switch (fingerprintTemplateFormat)
             {
-                case FingerprintTemplateFormats.Raw:
+                case FingerprintTemplateFormats.ISO_19794_2_FMR:
                     return TemplateFormat.MANDATORY;
-                case FingerprintTemplateFormats.PKCompV2:
+                case FingerprintTemplateFormats.PKCOMPV2:
                     return TemplateFormat.PKCOMPV2;
                 default:
                     return TemplateFormat.MANDATORY;

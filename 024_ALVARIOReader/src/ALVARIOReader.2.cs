@@ -16,22 +16,22 @@ namespace ALVARIO.Reader
             // An unlisted usage type leaves reader null, so callers must handle a null result.
             switch (device.UsageType)
             {
-                case DeviceUsageTypes.Rfid:
+                case DeviceUsageTypes.RfidReader:
                     reader = new ALVARIORfidReader(device, readerService);
                     break;
-                case DeviceUsageTypes.Fingerprint:
+                case DeviceUsageTypes.FingerprintReader:
                     reader = new ALVARIOFingerprintReader(device, readerService);
                     break;
-                case DeviceUsageTypes.Mifare:
+                case DeviceUsageTypes.MifareReader:
                     reader = new ALVARIOMifareReader(device, readerService);
                     break;
-                case DeviceUsageTypes.Smartcard:
+                case DeviceUsageTypes.SmartcardReader:
                     reader = new ALVARIOSmartcardReader(device, readerService);
                     break;
-                case DeviceUsageTypes.Tcp:
+                case DeviceUsageTypes.TcpReader:
                     reader = new ALVARIOTcpReader(device, readerService);
                     break;
-                case DeviceUsageTypes.MifareSmartcardReader:
+                case DeviceUsageTypes.CombinedMifareSmartcardReader:
                     reader = new ALVARIOCombinedMifareSmartcardReader(device, readerService);
                     break;
             }

@@ -206,7 +206,7 @@ namespace ALVARIO.Reader
 					response = SendData_IsInField(pipeUid, data, tag);
 
 				if (response == null || response.Status == ResponseStatus.None)
-					response = new ReaderResponseEventArgs(pipeUid, ResponseStatus.GenericError, Exceptions.SendDataBadRequest, DeviceID.ToString(), data, null, tag);
+					response = new ReaderResponseEventArgs(pipeUid, ResponseStatus.Error, Exceptions.SendDataBadRequest, DeviceID.ToString(), data, null, tag);
 
 				handled = true;
 				ResponseReceived?.Invoke(null, response);
@@ -315,12 +315,12 @@ namespace ALVARIO.Reader
 
 		private void TimeoutTimer_Callback(object state)
 		{
-			SendResponse(ResponseStatus.Timeout, Exceptions.SendDataNoResponseException, null);
+			SendResponse(ResponseStatus.NoResponse, Exceptions.SendDataNoResponseException, null);
 		}
 
 		private void SendResponse(Exception e)
 		{
-			SendResponse(ResponseStatus.GenericError, e.Message, null);
+			SendResponse(ResponseStatus.Error, e.Message, null);
 		}
 
 		private void SendResponse(byte[] data)
@@ -393,10 +393,10 @@ namespace ALVARIO.Reader
 					// With no queued command, a frame is taken as complete once a line feed
 					// arrives. Omnikey devices send no line feed, so whatever has arrived is
 					// processed straight away.
-					if (ByteUtils.IndexOfLF(data) != -1 || device.DeviceType == DeviceTypes.Omnikey)
+					if (ByteUtils.IndexOfLF(data) != -1 || device.DeviceType == DeviceTypes.OMNIKEY_5x21)
 					{
 						data = ByteUtils.TrimAfterLF(data);
-						if (device.DeviceType == DeviceTypes.Omnikey)
+						if (device.DeviceType == DeviceTypes.OMNIKEY_5x21)
 							data = ByteUtils.ConvertOmnikeyBytes(data);
 
 						serialPort.DiscardInBuffer();
@@ -419,7 +419,7 @@ namespace ALVARIO.Reader
 									checkTimerConfirm?.Dispose();
 									checkInField = false;
 
-									OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.RfidCardNotInField));
+									OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldRfid));
 									inFieldInitied = true;
 								}
 								else
@@ -432,7 +432,7 @@ namespace ALVARIO.Reader
 									// replies while no card is present stay silent.
 									if (!inFieldInitied)
 									{
-										OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.RfidCardNotInField));
+										OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldRfid));
 										inFieldInitied = true;
 									}
 								}
@@ -455,7 +455,7 @@ namespace ALVARIO.Reader
 							{
 								SetCardConnectedRfidCode(DeviceID.ToString(), text);
 								cardConnected = true;
-								OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.RfidCardInField));
+								OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.InFieldRfid));
 								inFieldInitied = true;
 							}
 
@@ -497,7 +497,7 @@ namespace ALVARIO.Reader
 
 		private bool InFieldSupported()
 		{
-			if (device.DeviceType == DeviceTypes.Rfid)
+			if (device.DeviceType == DeviceTypes.RD3)
 				return true;
 
 			if (device.DeviceType == DeviceTypes.RD5 && device.DeviceName == DeviceRD5.DEVICE_NAME_RH5MC)
@@ -803,11 +803,11 @@ namespace ALVARIO.Reader
 					response = SendData_IsInField(pipeUid, data, tag);
 
 				if (response == null || response.Status == ResponseStatus.None)
-					response = new ReaderResponseEventArgs(pipeUid, ResponseStatus.GenericError, Exceptions.SendDataBadRequest, DeviceID.ToString(), data, null, tag);
+					response = new ReaderResponseEventArgs(pipeUid, ResponseStatus.Error, Exceptions.SendDataBadRequest, DeviceID.ToString(), data, null, tag);
 			}
 			catch (Exception e)
 			{
-				response = new ReaderResponseEventArgs(pipeUid, ResponseStatus.GenericError, e.Message, DeviceID.ToString(), data, null, tag);
+				response = new ReaderResponseEventArgs(pipeUid, ResponseStatus.Error, e.Message, DeviceID.ToString(), data, null, tag);
 			}
 
 			ResponseReceived?.Invoke(null, response);
@@ -870,7 +870,7 @@ namespace ALVARIO.Reader
 			// Raises NotInField once on every run until a card has been seen, because
 			// inFieldMifareInitied stays null until then.
 			if (!inFieldMifareInitied.HasValue)
-				OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.MifareCardNotInField));
+				OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldMifare));
 
 			statusTimer = new Timer(StatusTimer_Callback, null, 1000, Timeout.Infinite);
 		}
@@ -924,7 +924,7 @@ namespace ALVARIO.Reader
 					if (!cardConnected)
 					{
 						cardConnected = true;
-						OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.MifareCardInField));
+						OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.InFieldMifare));
 						inFieldMifareInitied = true;
 
 						string uid = getCardUID();
@@ -945,7 +945,7 @@ namespace ALVARIO.Reader
 				{
 					cardConnected = false;
 					cardConnectedMifareCode = null;
-					OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.MifareCardNotInField));
+					OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldMifare));
 					inFieldMifareInitied = false;
 				}
 			}

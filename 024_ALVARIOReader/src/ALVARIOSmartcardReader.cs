@@ -8,7 +8,6 @@ using ALVARIO.Reader.Shared.Interfaces;
 using ALVARIO.Reader.Shared.Requests;
 using ALVARIO.Reader.Shared.Resources;
 using ALVARIO.Reader.Shared.Response;
-using Utils.Shared;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -154,7 +153,7 @@ namespace ALVARIO.Reader
             if (!inFieldSmartcardInitied.HasValue)
             {
                 OnStatus?.Invoke(null,
-                    new ReaderStatusEventArgs(DeviceID, StatusEventTypes.TokenPinVerificationPending));
+                    new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldSmartcard));
             }
             
             // Start status timer
@@ -227,7 +226,7 @@ namespace ALVARIO.Reader
                     if (!cardConnected)
                     {
                         cardConnected = true;
-                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.TokenInTray));
+                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.InFieldSmartcard));
                         this.inFieldSmartcardInitied = true;
                     }
                 }
@@ -236,7 +235,7 @@ namespace ALVARIO.Reader
                     if (cardConnected)
                     {
                         cardConnected = false;
-                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.TokenPinVerificationPending));
+                        OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldSmartcard));
                         this.inFieldSmartcardInitied = false;
                     }
                 }
@@ -351,16 +350,16 @@ namespace ALVARIO.Reader
                 BaseSendDataCommandRequest baseSendDataCommandRequest = new BaseSendDataCommandRequest(data);
                 switch (baseSendDataCommandRequest.Command)
                 {
-                    case SendDataCommands.SmartcardGetCertificates:
+                    case SendDataCommands.GetCertificates:
                         responseEventArgs = SendData_GetCertificates(pipeUid, data, tag);
                         break;
-                    case SendDataCommands.SmartcardVerifyCertificate:
+                    case SendDataCommands.VerifyCertificate:
                         responseEventArgs = SendData_VerifyCertificate(pipeUid, data, tag);
                         break;
-                    case SendDataCommands.SmartcardCertificatePinEntered:
+                    case SendDataCommands.CertificatePinEntered:
                         responseEventArgs = SendData_CertificatePinEntered(pipeUid, data, tag);
                         break;
-                    case SendDataCommands.SmartcardIsInField:
+                    case SendDataCommands.IsInField:
                         responseEventArgs = SendData_IsInField(pipeUid, data, tag);
                         break;
         }
@@ -402,7 +401,7 @@ namespace ALVARIO.Reader
 
             byte[] responseData = response.SerializeAsByteArray();
 
-            return new ReaderResponseEventArgs(pipeUid, ResponseStatus.OK, null, DeviceID.ToString(),
+            return new ReaderResponseEventArgs(pipeUid, ResponseStatus.Success, null, DeviceID.ToString(),
                     data, responseData, tag);
         }
 

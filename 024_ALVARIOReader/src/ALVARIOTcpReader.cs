@@ -300,8 +300,7 @@ namespace ALVARIO.Reader
         }
 
         /// <summary>
-        /// The caller always gets InProgress at once; the real result follows in a later
-        /// ResponseReceived.
+        /// The result follows in a later ResponseReceived.
         /// </summary>
         public void SendData(Guid pipeUid, byte[] data, Guid tag, bool waitForResponse)
         {
@@ -313,10 +312,6 @@ namespace ALVARIO.Reader
             // reply.
             if (!writeDataInProgress)
                 DoSendData();
-
-            ReaderResponseEventArgs responseEventArgs = new ReaderResponseEventArgs(pipeUid, ResponseStatus.InProgress, null,
-                    DeviceID.ToString(), null, data, tag);
-            ResponseReceived?.Invoke(null, responseEventArgs);
         }
 
         private void DoSendData()
@@ -363,7 +358,7 @@ namespace ALVARIO.Reader
 
         private void TimeoutTimer_Callback(object state)
         {
-            SendResponse(ResponseStatus.InProgress, Exceptions.SendDataNoResponseException, null);
+            SendResponse(ResponseStatus.NoResponse, Exceptions.SendDataNoResponseException, null);
         }
 
         private void SendResponse(Exception e)
@@ -373,7 +368,7 @@ namespace ALVARIO.Reader
 
         private void SendResponse(byte[] data)
         {
-            SendResponse(ResponseStatus.OK, null, data);
+            SendResponse(ResponseStatus.Success, null, data);
         }
 
         /// <summary>

@@ -20,8 +20,50 @@ namespace ALVARIO.Reader
     {
         private Stream theBaseStream;
 
+        /// <summary>
+        /// Mono never raises SerialPort.DataReceived: there the port is polled and the event raised
+        /// whenever more bytes have arrived than were waiting at the last poll.
+        /// </summary>
+        private static readonly bool polled = Environment.OSVersion.Platform != PlatformID.Win32NT;
+        private const int POLL_PERIOD = 20; // [ms]
+        private System.Threading.Timer pollTimer;
+        private int bytesWaiting;
+        private SerialDataReceivedEventHandler dataReceived;
+
         public SafeSerialPort()
         {
+        }
+
+        public new event SerialDataReceivedEventHandler DataReceived
+        {
+            add
+            {
+                if (polled)
+                    dataReceived += value;
+                else
+                    base.DataReceived += value;
+            }
+            remove
+            {
+                if (polled)
+                    dataReceived -= value;
+                else
+                    base.DataReceived -= value;
+            }
+        }
+
+        private void Poll(object state)
+        {
+            try
+            {
+                int bytes = IsOpen ? BytesToRead : 0;
+                if (bytes > bytesWaiting)
+                    dataReceived?.Invoke(this, null);
+                bytesWaiting = bytes;
+            }
+            catch
+            {
+            }
         }
 
         /// <summary>
@@ -36,6 +78,13 @@ namespace ALVARIO.Reader
 
                 theBaseStream = this.BaseStream;
                 GC.SuppressFinalize(this.BaseStream);
+
+                if (polled)
+                {
+                    bytesWaiting = 0;
+                    pollTimer?.Dispose();
+                    pollTimer = new System.Threading.Timer(Poll, null, POLL_PERIOD, POLL_PERIOD);
+                }
             }
             catch
             {
@@ -50,6 +99,9 @@ namespace ALVARIO.Reader
 
         protected override void Dispose(bool disposing)
         {
+            pollTimer?.Dispose();
+            pollTimer = null;
+
             if (disposing)
             {
                 if (Container != null)

@@ -2,20 +2,16 @@ using Microsoft.Win32;
 using ALVARIO.CredentialStorage.Entities;
 using ALVARIO.Devices;
 using ALVARIO.Devices.Enums;
-using ALVARIO.Devices.Events;
 using ALVARIO.Devices.Interfaces;
-using ALVARIO.Devices.Tokens;
 using ALVARIO.License;
 using ALVARIO.Log;
 using ALVARIO.Reader.Config;
 using ALVARIO.Reader.Shared;
 using ALVARIO.Reader.Shared.Enums;
-using ALVARIO.Reader.Shared.Exceptions;
 using ALVARIO.Reader.Shared.Interfaces;
 using ALVARIO.Reader.Shared.Requests;
 using ALVARIO.Reader.Shared.Resources;
 using ALVARIO.Reader.Shared.Responses;
-using ALVARIO.Reader.Shared.Utils;
 using ALVARIO.Server.Shared.Requests;
 using ALVARIO.Server.Shared.Responses;
 using System;
@@ -117,13 +113,20 @@ namespace ALVARIO.Reader.Service
 
             readerConfig = new ALVARIOReaderConfig();
 
-            using (NamedPipeServerStream namedPipeServerStream = new NamedPipeServerStream("ALVARIOPipe", PipeDirection.InOut, -1, PipeTransmissionMode.Message, PipeOptions.Asynchronous, 256, 256))
+            // Mono has neither message mode nor pipe security: elsewhere the pipe is a plain
+            // byte-mode pipe (a Unix socket); the protocol is lines and closes anyway.
+            if (IsWindows)
             {
-                seedPipeSecurity = namedPipeServerStream.GetAccessControl();
+                using (NamedPipeServerStream namedPipeServerStream = new NamedPipeServerStream("ALVARIOPipe", PipeDirection.InOut, -1, PipeTransmissionMode.Message, PipeOptions.Asynchronous, 256, 256))
+                {
+                    seedPipeSecurity = namedPipeServerStream.GetAccessControl();
+                }
+                PipeAccessRule everyoneRule = new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), PipeAccessRights.ReadWrite, AccessControlType.Allow);
+                seedPipeSecurity.AddAccessRule(everyoneRule);
             }
-            PipeAccessRule everyoneRule = new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), PipeAccessRights.ReadWrite, AccessControlType.Allow);
-            seedPipeSecurity.AddAccessRule(everyoneRule);
         }
+
+        private static bool IsWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
 
         /// <summary>
         /// For testing the service as console application
@@ -168,7 +171,9 @@ namespace ALVARIO.Reader.Service
 
         private void WaitForClientNP()
         {
-            NamedPipeServerStream serverPipe = new NamedPipeServerStream("ALVARIOPipe", PipeDirection.InOut, -1, PipeTransmissionMode.Message, PipeOptions.Asynchronous, 256, 256, seedPipeSecurity);
+            NamedPipeServerStream serverPipe = IsWindows
+                ? new NamedPipeServerStream("ALVARIOPipe", PipeDirection.InOut, -1, PipeTransmissionMode.Message, PipeOptions.Asynchronous, 256, 256, seedPipeSecurity)
+                : new NamedPipeServerStream("ALVARIOPipe", PipeDirection.InOut, -1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 256, 256);
             PipeServer newPipeServer = new PipeServer(serverPipe);
             Guid newPipeServerUid = Guid.NewGuid();
 
@@ -524,7 +529,7 @@ namespace ALVARIO.Reader.Service
                 {
                     foreach (PipeServer pipeServer in pipeServers)
                     {
-                        if (pipeServer.IsOpened && (pipeServer.Listen || pipeServer.Type == PipeServerType.NAMED_PIPE_SERVER) && (pipeServer.Request.RequestType == ServiceRequestTypes.ConnectRequest || pipeServer.Type == PipeServerType.WEB_SOCKET_SERVER))
+                        if (pipeServer.IsOpened && (pipeServer.Listen || pipeServer.Type == PipeServerType.NAMED_PIPE_SERVER) && (pipeServer.Request.RequestType == ServiceRequestTypes.Connect || pipeServer.Type == PipeServerType.WEB_SOCKET_SERVER))
                         {
                             ServiceConnectRequest serviceConnectRequest = new ServiceConnectRequest(pipeServer.Request.Data);
                             (AppTypes, ReaderTypes) app = new(serviceConnectRequest.AppType, serviceConnectRequest.ReaderType);
@@ -551,7 +556,7 @@ namespace ALVARIO.Reader.Service
                     foreach ((AppTypes, ReaderTypes) app in apps)
                     {
                         var (appType, readerType) = app;
-                        if (readerType == ReaderTypes.ALL || readerType == ReaderTypes.RFID)
+                        if (readerType == ReaderTypes.All || readerType == ReaderTypes.CardReaders)
                         {
                             foreach (KeyValuePair<FingerprintTemplateFormats, IList<AppTypes>> keyValuePair in fingerprintTemplateFormats)
                             {
@@ -587,17 +592,17 @@ namespace ALVARIO.Reader.Service
                                 {
                                     switch (readerType)
                                     {
-                                        case ReaderTypes.ALL:
+                                        case ReaderTypes.All:
                                             isDeviceUsedByApp = true;
                                             break;
-                                        case ReaderTypes.FINGERPRINT:
-                                            isDeviceUsedByApp = devise.UsageType == DeviceUsageTypes.FINGERPRINT || devise.UsageType == DeviceUsageTypes.TEMPLATE || devise.UsageType == DeviceUsageTypes.SIGNATURE_OR_FINGERPRINT || devise.UsageType == DeviceUsageTypes.SIGNATURE_OR_TEMPLATE;
+                                        case ReaderTypes.FingerprintReaders:
+                                            isDeviceUsedByApp = devise.UsageType == DeviceUsageTypes.FingerprintReader;
                                             break;
-                                        case ReaderTypes.RFID:
-                                            isDeviceUsedByApp = devise.UsageType == DeviceUsageTypes.RFID;
+                                        case ReaderTypes.CardReaders:
+                                            isDeviceUsedByApp = devise.UsageType == DeviceUsageTypes.RfidReader || devise.UsageType == DeviceUsageTypes.MifareReader || devise.UsageType == DeviceUsageTypes.TcpReader || devise.UsageType == DeviceUsageTypes.CombinedMifareSmartcardReader;
                                             break;
-                                        case ReaderTypes.SIGNATURE:
-                                            isDeviceUsedByApp = devise.UsageType == DeviceUsageTypes.SIGNATURE || devise.UsageType == DeviceUsageTypes.SIGNATURE_OR_TEMPLATE;
+                                        case ReaderTypes.CertificateReaders:
+                                            isDeviceUsedByApp = devise.UsageType == DeviceUsageTypes.SmartcardReader || devise.UsageType == DeviceUsageTypes.CombinedMifareSmartcardReader;
                                             break;
                                     }
                                 }
@@ -840,7 +845,7 @@ namespace ALVARIO.Reader.Service
             {
                 switch (serviceRequest.RequestType)
                 {
-                    case ServiceRequestTypes.CommandRequest:
+                    case ServiceRequestTypes.Command:
                         ServiceCommandRequest serviceCommandRequest = new ServiceCommandRequest(serviceRequest.Data);
                         PerformCommandAction(pipeUid, serviceCommandRequest);
                         break;
@@ -853,31 +858,31 @@ namespace ALVARIO.Reader.Service
             List<AppTypes> apps = new List<AppTypes>();
             if (licenseInfo.IsLicenseActive())
             {
-                List<string> modules = licenseInfo.GetModules();
+                IList<string> modules = licenseInfo.GetModules();
                 foreach (string module in modules)
                 {
                     switch (module)
                     {
                         case "Login":
-                            apps.Add(AppTypes.LOGIN);
-                            if (!apps.Contains(AppTypes.ALL))
+                            apps.Add(AppTypes.CredentialProvider);
+                            if (!apps.Contains(AppTypes.PasswordManager))
                             {
-                                apps.Add(AppTypes.ALL);
+                                apps.Add(AppTypes.PasswordManager);
                             }
                             break;
                         case "Keyboard":
-                            apps.Add(AppTypes.KEYBOARD);
+                            apps.Add(AppTypes.Keyboard);
                             break;
                         case "Tools":
-                            apps.Add(AppTypes.TOOLS);
+                            apps.Add(AppTypes.Tools);
                             break;
                         case "Server":
-                            apps.Add(AppTypes.SERVER);
+                            apps.Add(AppTypes.Server);
                             break;
                         case "Passwords":
-                            if (!apps.Contains(AppTypes.ALL))
+                            if (!apps.Contains(AppTypes.PasswordManager))
                             {
-                                apps.Add(AppTypes.ALL);
+                                apps.Add(AppTypes.PasswordManager);
                             }
                             break;
                     }
@@ -892,9 +897,9 @@ namespace ALVARIO.Reader.Service
                             apps.Add(apiKeysKeyValuePair.Value);
                         }
                     }
-                    if (!apps.Contains(AppTypes.NONE))
+                    if (!apps.Contains(AppTypes.None))
                     {
-                        apps.Add(AppTypes.NONE);
+                        apps.Add(AppTypes.None);
                     }
                 }
             }
@@ -919,7 +924,7 @@ namespace ALVARIO.Reader.Service
 
         private void SendStatusToClients(ReaderStatusEventArgs args)
         {
-            if (!TryToSendStatusToSpecialClient(args, ClientTypes.ALVARIO_READER_SERVICE))
+            if (!TryToSendStatusToSpecialClient(args, ClientTypes.Authorization))
             {
                 SendStatusToAllClients(args);
             }
@@ -946,7 +951,7 @@ namespace ALVARIO.Reader.Service
                 for (int i = pipeServers.Count - 1; i >= 0 && pipeStreamToSend == null; i--)
                 {
                     PipeServer ps = pipeServers[i];
-                    if (ps.Type == PipeServerType.NAMED_PIPE_SERVER && ps.IsOpened && ps.Request.RequestType == ServiceRequestTypes.ConnectRequest)
+                    if (ps.Type == PipeServerType.NAMED_PIPE_SERVER && ps.IsOpened && ps.Request.RequestType == ServiceRequestTypes.Connect)
                     {
                         ServiceConnectRequest serviceConnectRequest = new ServiceConnectRequest(ps.Request.Data);
                         if (serviceConnectRequest.ClientType == specialClientType && ps.Stream != null && ps.Stream.IsConnected && relatedAppTypes.Contains(serviceConnectRequest.AppType) && apps.Contains(serviceConnectRequest.AppType))
@@ -967,7 +972,7 @@ namespace ALVARIO.Reader.Service
                 {
                     StatusEventArgs statusEventArgs = args.ToStatusEventArgs();
                     byte[] statusEventArgsByteArray = statusEventArgs.SerializeAsByteArray();
-                    ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.StatusEventArgs, statusEventArgsByteArray);
+                    ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.Status, statusEventArgsByteArray);
                     string message = serviceResponse.SerializeAsBase64();
 
                     using (StreamWriter writer = new StreamWriter(pipeStreamToSend))
@@ -1003,14 +1008,14 @@ namespace ALVARIO.Reader.Service
             {
                 Parallel.ForEach(pipeServers, (pipeServer) =>
                 {
-                    if (pipeServer.IsOpened && (pipeServer.Request.RequestType == ServiceRequestTypes.ConnectRequest || pipeServer.Type == PipeServerType.WEB_SOCKET_SERVER))
+                    if (pipeServer.IsOpened && (pipeServer.Request.RequestType == ServiceRequestTypes.Connect || pipeServer.Type == PipeServerType.WEB_SOCKET_SERVER))
                     {
                         ServiceConnectRequest serviceConnectRequest = new ServiceConnectRequest(pipeServer.Request.Data);
                         if (relatedAppTypes.Contains(serviceConnectRequest.AppType) && apps.Contains(serviceConnectRequest.AppType))
                         {
                             StatusEventArgs statusEventArgs = args.ToStatusEventArgs();
                             byte[] statusEventArgsByteArray = statusEventArgs.SerializeAsByteArray();
-                            ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.StatusEventArgs, statusEventArgsByteArray);
+                            ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.Status, statusEventArgsByteArray);
                             string message = serviceResponse.SerializeAsBase64();
 
                             switch (pipeServer.Type)
@@ -1059,7 +1064,7 @@ namespace ALVARIO.Reader.Service
 
         private void SendDataToClients(ReaderDataEventArgs args)
         {
-            if (!TryToSendDataToSpecialClient(args, ClientTypes.PERIPHERY_DEVICES_INITIALIZER))
+            if (!TryToSendDataToSpecialClient(args, ClientTypes.ReaderDialog))
             {
                 SendDataToAllClients(args);
             }
@@ -1086,7 +1091,7 @@ namespace ALVARIO.Reader.Service
                 for (int i = pipeServers.Count - 1; i >= 0 && pipeStreamToSend == null; i--)
                 {
                     PipeServer ps = pipeServers[i];
-                    if (ps.Type == PipeServerType.NAMED_PIPE_SERVER && ps.IsOpened && ps.Request.RequestType == ServiceRequestTypes.ConnectRequest)
+                    if (ps.Type == PipeServerType.NAMED_PIPE_SERVER && ps.IsOpened && ps.Request.RequestType == ServiceRequestTypes.Connect)
                     {
                         ServiceConnectRequest serviceConnectRequest = new ServiceConnectRequest(ps.Request.Data);
                         if (serviceConnectRequest.ClientType == specialClientType && ps.Stream != null && ps.Stream.IsConnected && relatedAppTypes.Contains(serviceConnectRequest.AppType) && apps.Contains(serviceConnectRequest.AppType) && IsValidDataForApp(args, serviceConnectRequest.AppType))
@@ -1107,7 +1112,7 @@ namespace ALVARIO.Reader.Service
                 {
                     DataEventArgs dataEventArgs = args.ToDataEventArgs();
                     byte[] dataEventArgsByteArray = dataEventArgs.SerializeAsByteArray();
-                    ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.DataEventArgs, dataEventArgsByteArray);
+                    ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.Data, dataEventArgsByteArray);
                     string message = serviceResponse.SerializeAsBase64();
 
                     using (StreamWriter writer = new StreamWriter(pipeStreamToSend))
@@ -1143,14 +1148,14 @@ namespace ALVARIO.Reader.Service
             {
                 Parallel.ForEach(pipeServers, (pipeServer) =>
                 {
-                    if (pipeServer.IsOpened && (pipeServer.Request.RequestType == ServiceRequestTypes.ConnectRequest || pipeServer.Type == PipeServerType.WEB_SOCKET_SERVER))
+                    if (pipeServer.IsOpened && (pipeServer.Request.RequestType == ServiceRequestTypes.Connect || pipeServer.Type == PipeServerType.WEB_SOCKET_SERVER))
                     {
                         ServiceConnectRequest serviceConnectRequest = new ServiceConnectRequest(pipeServer.Request.Data);
                         if (relatedAppTypes.Contains(serviceConnectRequest.AppType) && apps.Contains(serviceConnectRequest.AppType))
                         {
                             DataEventArgs dataEventArgs = args.ToDataEventArgs();
                             byte[] dataEventArgsByteArray = dataEventArgs.SerializeAsByteArray();
-                            ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.DataEventArgs, dataEventArgsByteArray);
+                            ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.Data, dataEventArgsByteArray);
                             string message = serviceResponse.SerializeAsBase64();
 
                             if (IsValidDataForApp(args, serviceConnectRequest.AppType))
@@ -1189,40 +1194,40 @@ namespace ALVARIO.Reader.Service
         {
             switch (serviceCommandRequest.Command)
             {
-                case Commands.CMD_REFRESH_CONFIG:
+                case Commands.RefreshConfig:
                     Command_RefreshConfig(pipeUid, serviceCommandRequest);
                     break;
-                case Commands.CMD_REFRESH_FINGERPRINT_TEMPLATE_FORMATS:
+                case Commands.RefreshFingerprintTemplateFormats:
                     Command_RefreshFingerprintTemplateFormats(pipeUid, serviceCommandRequest);
                     break;
-                case Commands.CMD_SEND_DATA_TO_READER:
+                case Commands.SendDataToReader:
                     Command_SendDataToReader(pipeUid, serviceCommandRequest);
                     break;
-                case Commands.CMD_SET_DEVICES_CONFIGURATION:
+                case Commands.SetDevicesConfiguration:
                     Command_SetDevicesConfiguration(pipeUid, serviceCommandRequest);
                     break;
-                case Commands.CMD_GET_DEVICES_CONFIGURATION:
+                case Commands.GetDevicesConfiguration:
                     Command_GetDevicesConfiguration(pipeUid, serviceCommandRequest);
                     break;
-                case Commands.CMD_GET_DEVICES:
+                case Commands.GetDevices:
                     Command_GetDevices(pipeUid, serviceCommandRequest);
                     break;
-                case Commands.CMD_ADD_LISTENER:
+                case Commands.AddListener:
                     Command_AddListener(pipeUid, serviceCommandRequest);
                     break;
-                case Commands.CMD_REMOVE_LISTENER:
+                case Commands.RemoveListener:
                     Command_RemoveListener(pipeUid, serviceCommandRequest);
                     break;
-                case Commands.CMD_SET_FINGERPRINT_TEMPLATE_FORMAT:
+                case Commands.SetFingerprintTemplateFormat:
                     Command_SetFingerprintTemplateFormat(pipeUid, serviceCommandRequest);
                     break;
-                case Commands.CMD_GET_FINGERPRINT_TEMPLATE_FORMAT:
+                case Commands.GetFingerprintTemplateFormat:
                     Command_GetFingerprintTemplateFormat(pipeUid, serviceCommandRequest);
                     break;
-                case Commands.CMD_ADD_EXTERNAL_DEVICE:
+                case Commands.AddExternalDevice:
                     Command_AddExternalDevice(pipeUid, serviceCommandRequest);
                     break;
-                case Commands.CMD_REMOVE_EXTERNAL_DEVICE:
+                case Commands.RemoveExternalDevice:
                     Command_RemoveExternalDevice(pipeUid, serviceCommandRequest);
                     break;
             }
@@ -1235,11 +1240,11 @@ namespace ALVARIO.Reader.Service
             {
                 foreach (PipeServer ps in pipeServers)
                 {
-                    if (ps.Uid == pipeUid && ps.IsOpened && ps.Request.RequestType == ServiceRequestTypes.CommandRequest && ((ps.Type == PipeServerType.NAMED_PIPE_SERVER && ps.Stream.IsConnected) || ps.Type == PipeServerType.WEB_SOCKET_SERVER))
+                    if (ps.Uid == pipeUid && ps.IsOpened && ps.Request.RequestType == ServiceRequestTypes.Command && ((ps.Type == PipeServerType.NAMED_PIPE_SERVER && ps.Stream.IsConnected) || ps.Type == PipeServerType.WEB_SOCKET_SERVER))
                     {
                         byte[] ss = serviceCommandResponse.SerializeAsByteArray();
 
-                        ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.CommandResponse, ss);
+                        ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.Response, ss);
                         string message = serviceResponse.SerializeAsBase64();
 
                         switch (ps.Type)
@@ -1292,7 +1297,7 @@ namespace ALVARIO.Reader.Service
             }
             catch (Exception exception)
             {
-                args = new ReaderResponseEventArgs(pipeUid, ResponseStatus.INVALID_DATA, exception.Message, String.Empty, serviceCommandRequest.Data, null, serviceCommandRequest.Tag);
+                args = new ReaderResponseEventArgs(pipeUid, ResponseStatus.Error, exception.Message, String.Empty, serviceCommandRequest.Data, null, serviceCommandRequest.Tag);
                 ALVARIOReader_ResponseReceived(null, args);
                 return;
             }
@@ -1309,7 +1314,7 @@ namespace ALVARIO.Reader.Service
             }
             else
             {
-                args = new ReaderResponseEventArgs(pipeUid, ResponseStatus.INVALID_DATA, Exceptions.SendDataInvalidDeviceException, String.Empty, serviceCommandRequest.Data, null, serviceCommandRequest.Tag);
+                args = new ReaderResponseEventArgs(pipeUid, ResponseStatus.InvalidDevice, Exceptions.SendDataInvalidDeviceException, String.Empty, serviceCommandRequest.Data, null, serviceCommandRequest.Tag);
                 ALVARIOReader_ResponseReceived(null, args);
             }
         }
@@ -1318,8 +1323,6 @@ namespace ALVARIO.Reader.Service
         {
             int commandThreadId = (int)threadId;
             DateTime start = DateTime.UtcNow;
-
-            bool timeout = false;
 
             SendDataToReaderRequest sendDataToReaderRequest = null;
 
@@ -1341,10 +1344,21 @@ namespace ALVARIO.Reader.Service
                 IList<AppTypes> apps = GetLicenseActiveApps();
                 if (!apps.Contains(sendDataToReaderRequest.AppType))
                 {
-                    ALVARIOReader_ResponseReceived(null, new ReaderResponseEventArgs(sendDataToReaderRequest.PipeUid, ResponseStatus.INVALID_LICENSE, Exceptions.SendDataInvalidLicenseException, sendDataToReaderRequest.DeviceID, sendDataToReaderRequest.Data, null, sendDataToReaderRequest.Tag));
+                    ALVARIOReader_ResponseReceived(null, new ReaderResponseEventArgs(sendDataToReaderRequest.PipeUid, ResponseStatus.InvalidLicense, Exceptions.SendDataInvalidLicenseException, sendDataToReaderRequest.DeviceID, sendDataToReaderRequest.Data, null, sendDataToReaderRequest.Tag));
                     return;
                 }
 
+                SendDataToReader(sendDataToReaderRequest, start);
+            }
+        }
+
+        /// <summary>
+        /// The request of a licensed application: hands the data to the device's reader, or answers why it cannot.
+        /// </summary>
+        internal void SendDataToReader(SendDataToReaderRequest sendDataToReaderRequest, DateTime start)
+        {
+            bool timeout = false;
+            {
                 IDeviceBase device = null;
 
                 devicesLock.EnterReadLock();
@@ -1399,13 +1413,13 @@ namespace ALVARIO.Reader.Service
                             {
                                 if (deviceOccupied)
                                 {
-                                    ALVARIOReader_ResponseReceived(null, new ReaderResponseEventArgs(sendDataToReaderRequest.PipeUid, ResponseStatus.DEVICE_OCCUPIED, Exceptions.SendDataCouldNotConnectException, sendDataToReaderRequest.DeviceID, sendDataToReaderRequest.Data, null, sendDataToReaderRequest.Tag));
+                                    ALVARIOReader_ResponseReceived(null, new ReaderResponseEventArgs(sendDataToReaderRequest.PipeUid, ResponseStatus.CouldNotConnect, Exceptions.SendDataCouldNotConnectException, sendDataToReaderRequest.DeviceID, sendDataToReaderRequest.Data, null, sendDataToReaderRequest.Tag));
                                 }
                                 else
                                 {
                                     if (start.AddMilliseconds(5000) < DateTime.UtcNow)
                                     {
-                                        ALVARIOReader_ResponseReceived(null, new ReaderResponseEventArgs(sendDataToReaderRequest.PipeUid, ResponseStatus.TIME_OUT, Exceptions.SendDataTimeoutException, sendDataToReaderRequest.DeviceID, sendDataToReaderRequest.Data, null, sendDataToReaderRequest.Tag));
+                                        ALVARIOReader_ResponseReceived(null, new ReaderResponseEventArgs(sendDataToReaderRequest.PipeUid, ResponseStatus.TimeoutException, Exceptions.SendDataTimeoutException, sendDataToReaderRequest.DeviceID, sendDataToReaderRequest.Data, null, sendDataToReaderRequest.Tag));
                                         timeout = true;
                                     }
                                     else
@@ -1425,12 +1439,12 @@ namespace ALVARIO.Reader.Service
                     }
                     else
                     {
-                        ALVARIOReader_ResponseReceived(null, new ReaderResponseEventArgs(sendDataToReaderRequest.PipeUid, ResponseStatus.DEVICE_CONNECTION_LOST, Exceptions.SendDataDeviceNotConnectedException, sendDataToReaderRequest.DeviceID, sendDataToReaderRequest.Data, null, sendDataToReaderRequest.Tag));
+                        ALVARIOReader_ResponseReceived(null, new ReaderResponseEventArgs(sendDataToReaderRequest.PipeUid, ResponseStatus.DeviceNotConnected, Exceptions.SendDataDeviceNotConnectedException, sendDataToReaderRequest.DeviceID, sendDataToReaderRequest.Data, null, sendDataToReaderRequest.Tag));
                     }
                 }
                 else
                 {
-                    ALVARIOReader_ResponseReceived(null, new ReaderResponseEventArgs(sendDataToReaderRequest.PipeUid, ResponseStatus.INVALID_DEVICE, Exceptions.SendDataInvalidDeviceException, sendDataToReaderRequest.DeviceID, sendDataToReaderRequest.Data, null, sendDataToReaderRequest.Tag));
+                    ALVARIOReader_ResponseReceived(null, new ReaderResponseEventArgs(sendDataToReaderRequest.PipeUid, ResponseStatus.InvalidDevice, Exceptions.SendDataInvalidDeviceException, sendDataToReaderRequest.DeviceID, sendDataToReaderRequest.Data, null, sendDataToReaderRequest.Tag));
                 }
             }
         }
@@ -1505,7 +1519,7 @@ namespace ALVARIO.Reader.Service
         {
             CommandSendDataResponse commandSendDataResponse = new CommandSendDataResponse(args.Status, args.Error, args.DeviceID, args.OriginData, args.Data);
 
-            ServiceCommandResponse serviceCommandResponse = new ServiceCommandResponse(Commands.CMD_SEND_DATA_TO_READER, commandSendDataResponse.SerializeAsByteArray(), args.Tag);
+            ServiceCommandResponse serviceCommandResponse = new ServiceCommandResponse(Commands.SendDataToReader, commandSendDataResponse.SerializeAsByteArray(), args.Tag);
             SendCommandResponse(args.PipeUid, serviceCommandResponse);
 
             RemoveSendDataCommandThread(args.Tag);
@@ -1707,7 +1721,7 @@ namespace ALVARIO.Reader.Service
             devicesLock.EnterWriteLock();
             try
             {
-                devices = DeviceUtils.GetDevices([DeviceTypes.USB]).ToDictionary(k => k.DeviceID.ToString(), v => v);
+                devices = DeviceUtils.GetDevices([DeviceTypes.Any]).ToDictionary(k => k.DeviceID.ToString(), v => v);
                 deviceConfigurations = readerConfig.GetConfigurations();
             }
             finally

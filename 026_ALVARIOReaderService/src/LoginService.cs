@@ -80,7 +80,7 @@ namespace ALVARIO.Reader.Service
                     signOutDeviceID = currentSingInDeviceID;
                 }
             }
-            else if (this.storageClientConfig.GetStorageType() == ALVARIO.Server.Shared.Enums.StorageTypes.Remote)
+            else if (this.storageClientConfig.GetStorageType() == ALVARIO.Server.Shared.Enums.StorageTypes.Network)
             {
                 ALVARIOCredentialIdentity credentialIdentity = new ALVARIOCredentialIdentity(identity);
                 LoginHistoryModel loginHistoryModel = new LoginHistoryModel
@@ -90,8 +90,8 @@ namespace ALVARIO.Reader.Service
                     User = credentialIdentity.User,
                     Host = Environment.MachineName,
                     Identifier = string.Empty,
-                    Type = LoginHistoryType.StationUnlockOmnikey,
-                    Status = LoginHistoryStatus.Successful
+                    Type = LoginHistoryType.Other,
+                    Status = LoginHistoryStatus.Success
                 };
                 _ = Task.Run(() => { return LoginHistoryQueue.AddRecordAsync(loginHistoryModel).ConfigureAwait(false); });
             }
@@ -113,7 +113,7 @@ namespace ALVARIO.Reader.Service
             loginParams.ClearPostSignOutDevice();
             loginParams.ClearPostSignOutInfo();
 
-            if (this.storageClientConfig.GetStorageType() == ALVARIO.Server.Shared.Enums.StorageTypes.Remote)
+            if (this.storageClientConfig.GetStorageType() == ALVARIO.Server.Shared.Enums.StorageTypes.Network)
             {
                 ALVARIOCredentialIdentity credentialIdentity = new ALVARIOCredentialIdentity(identity);
                 LoginHistoryModel loginHistoryModel = new LoginHistoryModel
@@ -123,8 +123,8 @@ namespace ALVARIO.Reader.Service
                     User = credentialIdentity.User,
                     Host = Environment.MachineName,
                     Identifier = string.Empty,
-                    Type = signOutDeviceID is null ? LoginHistoryType.StationLockNoOmnikey : LoginHistoryType.StationLockOmnikey,
-                    Status = LoginHistoryStatus.Successful
+                    Type = signOutDeviceID is null ? LoginHistoryType.Logout : LoginHistoryType.LogoutAuto,
+                    Status = LoginHistoryStatus.Success
                 };
                 _ = Task.Run(() => { return LoginHistoryQueue.AddRecordAsync(loginHistoryModel).ConfigureAwait(false); });
             }
@@ -144,7 +144,7 @@ namespace ALVARIO.Reader.Service
                 IStorage storage = Storage.GetInstance();
                 try
                 {
-                    if (storage.StorageType == StorageTypes.Remote)
+                    if (storage.StorageType == StorageTypes.Network)
                     {
                         var getUserSettingsRemoteResult = Task.Run(async () => { return await storage.GetUserSettingsAsync(credentialIdentity); }).Result;
                         if (getUserSettingsRemoteResult.Success)
@@ -199,7 +199,10 @@ namespace ALVARIO.Reader.Service
         {
             try
             {
-                ProcessStartInfo procStartInfo = new ProcessStartInfo("cmd.exe", "/c " + command)
+                // cmd.exe exists on Windows only; elsewhere the command goes to the POSIX shell.
+                ProcessStartInfo procStartInfo = Environment.OSVersion.Platform == PlatformID.Win32NT
+                    ? new ProcessStartInfo("cmd.exe", "/c " + command)
+                    : new ProcessStartInfo("/bin/sh", "-c \"" + command.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"")
                 {
                     CreateNoWindow = true,
                     UseShellExecute = false,
@@ -231,9 +234,9 @@ namespace ALVARIO.Reader.Service
                 {
                     if (AutoSignOutAllowed(out ResultGetUserSettings userSettings))
                     {
-                        if (args.EventType == StatusEventTypes.NFC_SESSION_CLOSED
-                            || args.EventType == StatusEventTypes.HID_SESSION_CLOSED
-                            || args.EventType == StatusEventTypes.SESSION_CLOSED)
+                        if (args.EventType == StatusEventTypes.OutFieldMifare
+                            || args.EventType == StatusEventTypes.OutFieldRfid
+                            || args.EventType == StatusEventTypes.OutFieldSmartcard)
                         {
                             var performPostSignOut = this.loginParams.GetPostSignOutInfo();
                             if (!string.IsNullOrEmpty(performPostSignOut) && performPostSignOut.ToLower() == bool.TrueString.ToLower())
@@ -251,9 +254,9 @@ namespace ALVARIO.Reader.Service
                                 PerformLogout(userSettings);
                             }
                         }
-                        else if (args.EventType == StatusEventTypes.NFC_SESSION_OPENED
-                            || args.EventType == StatusEventTypes.HID_SESSION_OPENED
-                            || args.EventType == StatusEventTypes.SESSION_OPENED)
+                        else if (args.EventType == StatusEventTypes.InFieldMifare
+                            || args.EventType == StatusEventTypes.InFieldRfid
+                            || args.EventType == StatusEventTypes.InFieldSmartcard)
                         {
                             if (!string.IsNullOrEmpty(this.loginParams.GetPostSignOutDevice()))
                             {

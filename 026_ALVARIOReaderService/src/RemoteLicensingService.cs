@@ -69,7 +69,7 @@ namespace ALVARIO.Reader.Service
                             {
                                 // Switch to HTTP storage before disabling licensing, so a license
                                 // is never recorded without its storage type.
-                                this.storageClientConfig.SetStorageType(Server.Shared.Enums.StorageTypes.HTTP);
+                                this.storageClientConfig.SetStorageType(Server.Shared.Enums.StorageTypes.Network);
                                 this.serverConfig.SetServerLicensingDisabled(true);
                             }
                         }

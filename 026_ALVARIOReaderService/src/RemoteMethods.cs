@@ -1,4 +1,4 @@
-using ALVARIO.Reader.Service.Resources;
+using ALVARIO.Server.Shared.Resources;
 using ALVARIO.Server.Shared;
 using ALVARIO.Server.Shared.Enums;
 using ALVARIO.Server.Shared.Requests;

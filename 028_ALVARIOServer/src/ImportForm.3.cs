@@ -1,4 +1,3 @@
-using ALVARIO.Server.Utils.Logic;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,7 +7,6 @@ using ALVARIO.Forms;
 using ALVARIO.Log;
 using ALVARIO.Server.Db;
 using ALVARIO.Server.Utils;
-using ALVARIO.Server.Utils.Enums;
 using ALVARIO.Server.Utils.Helpers;
 using ALVARIO.Server.Utils.Models;
 

@@ -14,13 +14,8 @@ using ALVARIO.Reader.Shared;
 using ALVARIO.Reader.Shared.Enums;
 using ALVARIO.Reader.Shared.Extensions;
 using ALVARIO.Reader.Shared.Models;
-using ALVARIO.Server.Db.Context;
-using ALVARIO.Server.Managers;
 using ALVARIO.Server.Utils;
 using ALVARIO.Server.Utils.Models;
-using ALVARIO.Server.Utils.Utils;
-using ALVARIO.Utils.Extensions;
-using ALVARIO.Utils.Utils;
 
 namespace ALVARIO.Server
 {

@@ -2,6 +2,7 @@ using ALVARIO.Biometrics;
 using ALVARIO.CredentialStorage.Entities.Interfaces;
 using ALVARIO.Forms;
 using ALVARIO.Server.Resources;
+using ComboBoxItem = ALVARIO.PasswordManager.Shared.ComboBoxItem;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -65,24 +66,24 @@ namespace ALVARIO.Server {
 		}
 
 		private void BuildHands() {
-			ComboBoxItem left = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Left, FingerTypes.LeftHand);
-			ComboBoxItem right = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Right, FingerTypes.RightHand);
+			ComboBoxItem left = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Left, FingerTypes.Left);
+			ComboBoxItem right = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Right, FingerTypes.Right);
 			comboBoxHands.Items.Add(left);
 			comboBoxHands.Items.Add(right);
 			// Left is tested before right. If FingerType holds neither bit, no hand is selected.
-			if ((alvarioCredentials.FingerType & FingerTypes.LeftHand) == FingerTypes.LeftHand) {
+			if ((alvarioCredentials.FingerType & FingerTypes.Left) == FingerTypes.Left) {
 				comboBoxHands.SelectedItem = left;
-			} else if ((alvarioCredentials.FingerType & FingerTypes.RightHand) == FingerTypes.RightHand) {
+			} else if ((alvarioCredentials.FingerType & FingerTypes.Right) == FingerTypes.Right) {
 				comboBoxHands.SelectedItem = right;
 			}
 		}
 
 		private void BuildFingers() {
 			ComboBoxItem thumb = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Thumb, FingerTypes.Thumb);
-			ComboBoxItem index = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Index, FingerTypes.IndexFinger);
-			ComboBoxItem middle = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Middle, FingerTypes.MiddleFinger);
-			ComboBoxItem ring = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Ring, FingerTypes.RingFinger);
-			ComboBoxItem little = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Little, FingerTypes.LittleFinger);
+			ComboBoxItem index = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Index, FingerTypes.Index);
+			ComboBoxItem middle = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Middle, FingerTypes.Middle);
+			ComboBoxItem ring = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Ring, FingerTypes.Ring);
+			ComboBoxItem little = new ComboBoxItem(ALVARIO.Server.Resources.Fingers.Little, FingerTypes.Little);
 			comboBoxFingers.Items.Add(thumb);
 			comboBoxFingers.Items.Add(index);
 			comboBoxFingers.Items.Add(middle);
@@ -91,13 +92,13 @@ namespace ALVARIO.Server {
 			// The first matching finger bit wins. If none matches, no finger is selected.
 			if ((alvarioCredentials.FingerType & FingerTypes.Thumb) == FingerTypes.Thumb) {
 				comboBoxFingers.SelectedItem = thumb;
-			} else if ((alvarioCredentials.FingerType & FingerTypes.IndexFinger) == FingerTypes.IndexFinger) {
+			} else if ((alvarioCredentials.FingerType & FingerTypes.Index) == FingerTypes.Index) {
 				comboBoxFingers.SelectedItem = index;
-			} else if ((alvarioCredentials.FingerType & FingerTypes.MiddleFinger) == FingerTypes.MiddleFinger) {
+			} else if ((alvarioCredentials.FingerType & FingerTypes.Middle) == FingerTypes.Middle) {
 				comboBoxFingers.SelectedItem = middle;
-			} else if ((alvarioCredentials.FingerType & FingerTypes.RingFinger) == FingerTypes.RingFinger) {
+			} else if ((alvarioCredentials.FingerType & FingerTypes.Ring) == FingerTypes.Ring) {
 				comboBoxFingers.SelectedItem = ring;
-			} else if ((alvarioCredentials.FingerType & FingerTypes.LittleFinger) == FingerTypes.LittleFinger) {
+			} else if ((alvarioCredentials.FingerType & FingerTypes.Little) == FingerTypes.Little) {
 				comboBoxFingers.SelectedItem = little;
 			}
 		}
@@ -225,9 +226,9 @@ namespace ALVARIO.Server {
 		/// </summary>
 		private String GetFingerName(FingerTypes fingerType) {
 			StringBuilder sb = new StringBuilder();
-			if ((fingerType & FingerTypes.LeftHand) == FingerTypes.LeftHand) {
+			if ((fingerType & FingerTypes.Left) == FingerTypes.Left) {
 				sb.Append(ALVARIO.Server.Resources.Fingers.Left);
-			} else if ((fingerType & FingerTypes.RightHand) == FingerTypes.RightHand) {
+			} else if ((fingerType & FingerTypes.Right) == FingerTypes.Right) {
 				sb.Append(ALVARIO.Server.Resources.Fingers.Right);
 			}
 			if (sb.Length > 0) {
@@ -235,13 +236,13 @@ namespace ALVARIO.Server {
 			}
 			if ((fingerType & FingerTypes.Thumb) == FingerTypes.Thumb) {
 				sb.Append(ALVARIO.Server.Resources.Fingers.Thumb);
-			} else if ((fingerType & FingerTypes.IndexFinger) == FingerTypes.IndexFinger) {
+			} else if ((fingerType & FingerTypes.Index) == FingerTypes.Index) {
 				sb.Append(ALVARIO.Server.Resources.Fingers.Index);
-			} else if ((fingerType & FingerTypes.MiddleFinger) == FingerTypes.MiddleFinger) {
+			} else if ((fingerType & FingerTypes.Middle) == FingerTypes.Middle) {
 				sb.Append(ALVARIO.Server.Resources.Fingers.Middle);
-			} else if ((fingerType & FingerTypes.RingFinger) == FingerTypes.RingFinger) {
+			} else if ((fingerType & FingerTypes.Ring) == FingerTypes.Ring) {
 				sb.Append(ALVARIO.Server.Resources.Fingers.Ring);
-			} else if ((fingerType & FingerTypes.LittleFinger) == FingerTypes.LittleFinger) {
+			} else if ((fingerType & FingerTypes.Little) == FingerTypes.Little) {
 				sb.Append(ALVARIO.Server.Resources.Fingers.Little);
 			}
 			return sb.ToString();

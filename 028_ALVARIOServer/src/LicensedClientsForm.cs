@@ -130,7 +130,7 @@ namespace ALVARIO.Server
                     // The call runs on the thread pool, so blocking on Result here does not wait
                     // on the UI thread's synchronization context.
                     var t = Task.Run(async () => {
-                        return await LicenseInfo.DeactivateAsync(code, hardwareStamp, hardwareInfo);
+                        return await LicenseInfo.DeactivateAsync(code, hardwareStamp, hardwareInfo, false);
                     });
                     var msg = t.Result;
                     messageForm.Close();

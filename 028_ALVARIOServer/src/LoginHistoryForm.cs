@@ -13,6 +13,7 @@ using ALVARIO.Server.Resources;
 using ALVARIO.Services.Shared;
 using ALVARIO.Utils;
 using SortOrder = System.Windows.Forms.SortOrder;
+using ComboBoxItem = ALVARIO.PasswordManager.Shared.ComboBoxItem;
 
 namespace ALVARIO.Server
 {
@@ -212,7 +213,7 @@ namespace ALVARIO.Server
           switch (type)
           {
             case LoginHistoryType.Logout:
-            case LoginHistoryType.Lock:
+            case LoginHistoryType.LogoutAuto:
               return Resources.Assets.SignOut16;
             default: return Resources.Assets.SignIn16;
           }

@@ -15,9 +15,7 @@ using ALVARIO.Server.Shared.Enums;
 using ALVARIO.Server.Shared.Requests;
 using ALVARIO.Server.Shared.Responses;
 using ALVARIO.Server.Shared.Results;
-using ALVARIO.Server.Shared.Settings;
 using ALVARIO.Services.Shared;
-using ALVARIO.Utils.Serialization;
 using System;
 using System.Linq;
 using System.ServiceProcess;
@@ -101,6 +99,7 @@ namespace ALVARIO.Server.Service
             {
                 wsServer.Stop();
                 Start();
+                return;
             }
             portTimer = new Timer(PortTimer_Ended, this, PORT_TIMER_DELAY, -1);
         }
@@ -162,7 +161,7 @@ namespace ALVARIO.Server.Service
                             var requestGetById = new RequestGetById(request.Data);
                             response = Mapper.Map(Task.Run(async () =>
                             {
-                                return await storage.GetByIdAsync(requestGetById.Id, EntityTypes.Server, false,
+                                return await storage.GetByIdAsync(requestGetById.Id, EntityTypes.Remote, false,
                                     requestGetById.LoginRequest,
                                     requestGetById.HostName,
                                     requestGetById.CredentialType != 0 ? (CredentialTypes?)requestGetById.CredentialType : null);
@@ -179,7 +178,7 @@ namespace ALVARIO.Server.Service
                             var requestGetByIds = new RequestGetByIds(request.Data);
                             response = Mapper.Map(Task.Run(async () =>
                             {
-                                return await storage.GetByIdsAsync(requestGetByIds.Ids, EntityTypes.Server);
+                                return await storage.GetByIdsAsync(requestGetByIds.Ids, EntityTypes.Remote);
                             }).Result).SerializeAsByteArray();
                         }
                         break;
@@ -195,7 +194,7 @@ namespace ALVARIO.Server.Service
                             response = Mapper.Map(Task.Run(async () =>
                             {
                                 return await storage.GetByIdentityAsync(requestGetByIdentity.CredentialIdentity,
-                                    requestGetByIdentity.Password, requestGetByIdentity.DeleteInvalidated, EntityTypes.Server);
+                                    requestGetByIdentity.Password, requestGetByIdentity.DeleteInvalidated, EntityTypes.Remote);
                             }).Result).SerializeAsByteArray();
                         }
                         break;
@@ -211,7 +210,7 @@ namespace ALVARIO.Server.Service
                             response = Mapper.Map(Task.Run(async () =>
                             {
                                 return await storage.GetByStampAsync(requestGetByStamp.CredentialIdentity,
-                                    requestGetByStamp.Password, requestGetByStamp.Timestamp, EntityTypes.Server);
+                                    requestGetByStamp.Password, requestGetByStamp.Timestamp, EntityTypes.Remote);
                             }).Result).SerializeAsByteArray();
                         }
                         break;
@@ -225,7 +224,7 @@ namespace ALVARIO.Server.Service
                             var requestGetIdByTemplate = new RequestGetIdByTemplate(request.Data);
                             response = Mapper.Map(Task.Run(async () =>
                             {
-                                return await storage.GetIdByTemplateAsync(requestGetIdByTemplate.Template, EntityTypes.Server);
+                                return await storage.GetIdByTemplateAsync(requestGetIdByTemplate.Template, EntityTypes.Remote);
                             }).Result).SerializeAsByteArray();
                         }
                         break;
@@ -240,7 +239,7 @@ namespace ALVARIO.Server.Service
                             UpdateIgnoredDomain(requestSave.AlvarioCredentials);
                             response = Mapper.Map(Task.Run(async () =>
                             {
-                                return await storage.SaveAsync(requestSave.AlvarioCredentials, EntityTypes.Server);
+                                return await storage.SaveAsync(requestSave.AlvarioCredentials, EntityTypes.Remote);
                             }).Result).SerializeAsByteArray();
                         }
                         break;
@@ -259,7 +258,7 @@ namespace ALVARIO.Server.Service
                             var credentials = requestSaveCredentials.AlvarioCredentials.Select(x => (IRDXCredentialsBase)x).ToList();
                             response = Mapper.Map(Task.Run(async () =>
                             {
-                                return await storage.SaveCredentialsAsync(credentials, EntityTypes.Server);
+                                return await storage.SaveCredentialsAsync(credentials, EntityTypes.Remote);
                             }).Result).SerializeAsByteArray();
                         }
                         break;
@@ -273,7 +272,7 @@ namespace ALVARIO.Server.Service
                             var requestDelete = new RequestDelete(request.Data);
                             response = Mapper.Map(Task.Run(async () =>
                             {
-                                return await storage.DeleteAsync(requestDelete.Id, EntityTypes.Server);
+                                return await storage.DeleteAsync(requestDelete.Id, EntityTypes.Remote);
                             }).Result).SerializeAsByteArray();
                         }
                         break;

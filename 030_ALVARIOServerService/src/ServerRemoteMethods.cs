@@ -87,7 +87,7 @@ namespace ALVARIO.Server.Service
                 {
                     try
                     {
-                        var blockData = await filePath.ReadFileBlockAsync(request.BlockIndex, request.BlockSize);
+                        var blockData = await FileExtensions.ReadFileBlockAsync(filePath, request.BlockIndex, request.BlockSize);
                         if (blockData != null)
                         {
                             responseModel.FileName = GetUpdateFileName(verInfo.CurrentVersion, request.X64Bit);

@@ -560,15 +560,15 @@ namespace ALVARIO.Server.Utils
                     {
                         // An entry lacking any required attribute, or a configured optional one,
                         // is skipped without a report line.
-                        if (value.Properties[propDomain].Count > 0 &&
-                             value.Properties[propUsername].Count > 0 &&
-                             value.Properties[propId].Count > 0)
+                        if (value.Properties[propDomain]?.Count > 0 &&
+                             value.Properties[propUsername]?.Count > 0 &&
+                             value.Properties[propId]?.Count > 0)
                         {
                             if (string.IsNullOrEmpty(propName) ||
-                                value.Properties[propName].Count > 0)
+                                value.Properties[propName]?.Count > 0)
                             {
                                 if (string.IsNullOrEmpty(propPassword) ||
-                                    value.Properties[propPassword].Count > 0)
+                                    value.Properties[propPassword]?.Count > 0)
                                 {
                                     // Only the first value of a multi-valued attribute is used.
                                     string domainOrig = value.Properties[propDomain][0].ToString();

@@ -132,7 +132,7 @@ namespace ALVARIO.Version
 
 			// Failed responses leave all cached values untouched and are only handed back to the
 			// caller.
-			if ( response.Status == ResponseStatus.OK )
+			if ( response.Status == ResponseStatus.Success )
 			{
 				// An OK response with no body still updates lastCheck but leaves the previous
 				// version data in place.

@@ -21,7 +21,8 @@ namespace ALVARIO.Tests
             return dir;
         }
 
-        public static string Run(string exe, string workingDirectory, string args = "", int timeoutMs = 60000)
+        /// <param name="environment">Variables to set for the program besides those it inherits (a registry folder of its own).</param>
+        public static string Run(string exe, string workingDirectory, string args = "", int timeoutMs = 60000, System.Collections.Generic.IDictionary<string, string> environment = null)
         {
             var psi = new ProcessStartInfo("mono", $"\"{exe}\" {args}")
             {
@@ -32,6 +33,9 @@ namespace ALVARIO.Tests
                 RedirectStandardInput = true,
             };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (environment != null)
+                foreach (var variable in environment)
+                    psi.EnvironmentVariables[variable.Key] = variable.Value;
             using (var p = Process.Start(psi))
             {
                 p.StandardInput.Write("\n");

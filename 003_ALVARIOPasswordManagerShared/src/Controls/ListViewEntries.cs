@@ -261,25 +261,25 @@ namespace ALVARIO.PasswordManager.Shared.Controls
 
         private void BuildContextMenu()
         {
-            entryAddMenu = new ToolStripMenuItem(Menu.EntryAdd);
+            entryAddMenu = new ToolStripMenuItem(Resources.Menu.EntryAdd);
             entryAddMenu.Image = Assets.EntryAdd;
             entryAddMenu.ShortcutKeyDisplayString = "Ctrl+N";
             entryAddMenu.Enabled = allowContextMenu;
             entryAddMenu.Click += EntryAddMenu_Click;
 
-            entryEditMenu = new ToolStripMenuItem(Menu.EntryEdit);
+            entryEditMenu = new ToolStripMenuItem(Resources.Menu.EntryEdit);
             entryEditMenu.Image = Assets.EntryEdit;
             entryEditMenu.ShortcutKeyDisplayString = "Enter";
             entryEditMenu.Enabled = allowContextMenu;
             entryEditMenu.Click += EntryEditMenu_Click;
 
-            entryDeleteMenu = new ToolStripMenuItem(Menu.EntryDelete);
+            entryDeleteMenu = new ToolStripMenuItem(Resources.Menu.EntryDelete);
             entryDeleteMenu.Image = Assets.EntryDelete;
             entryDeleteMenu.ShortcutKeyDisplayString = "Delete";
             entryDeleteMenu.Enabled = allowContextMenu;
             entryDeleteMenu.Click += EntryDeleteMenu_Click;
 
-            entryCopyUsernameMenu = new ToolStripMenuItem(Menu.EntryCopyUsername);
+            entryCopyUsernameMenu = new ToolStripMenuItem(Resources.Menu.EntryCopyUsername);
             entryCopyUsernameMenu.Image = Assets.CopyUsername;
             // The shortcut strings are display text only; Ctrl+U and Ctrl+P are not handled in
             // OnKeyDown here.
@@ -287,7 +287,7 @@ namespace ALVARIO.PasswordManager.Shared.Controls
             entryCopyUsernameMenu.Enabled = true;
             entryCopyUsernameMenu.Click += EntryCopyUsernameMenu_Click;
 
-            entryCopyPasswordMenu = new ToolStripMenuItem(Menu.EntryCopyPassword);
+            entryCopyPasswordMenu = new ToolStripMenuItem(Resources.Menu.EntryCopyPassword);
             entryCopyPasswordMenu.Image = Assets.CopyPassword;
             entryCopyPasswordMenu.ShortcutKeyDisplayString = "Ctrl+P";
             entryCopyPasswordMenu.Enabled = true;

@@ -164,19 +164,19 @@ namespace ALVARIO.PasswordManager.Shared.Controls
 
         private void BuildContextMenu()
         {
-            groupAddMenu = new ToolStripMenuItem(Menu.GroupAdd);
+            groupAddMenu = new ToolStripMenuItem(Resources.Menu.GroupAdd);
             groupAddMenu.Image = Assets.GroupAdd;
             groupAddMenu.ShortcutKeyDisplayString = "Ctrl+N";
             groupAddMenu.Enabled = allowContextMenu;
             groupAddMenu.Click += GroupAddMenu_Click;
 
-            groupEditMenu = new ToolStripMenuItem(Menu.GroupEdit);
+            groupEditMenu = new ToolStripMenuItem(Resources.Menu.GroupEdit);
             groupEditMenu.Image = Assets.GroupEdit;
             groupEditMenu.ShortcutKeyDisplayString = "Enter";
             groupEditMenu.Enabled = allowContextMenu;
             groupEditMenu.Click += GroupEditMenu_Click;
 
-            groupDeleteMenu = new ToolStripMenuItem(Menu.GroupDelete);
+            groupDeleteMenu = new ToolStripMenuItem(Resources.Menu.GroupDelete);
             groupDeleteMenu.Image = Assets.GroupDelete;
             groupDeleteMenu.ShortcutKeyDisplayString = "Delete";
             groupDeleteMenu.Enabled = allowContextMenu;

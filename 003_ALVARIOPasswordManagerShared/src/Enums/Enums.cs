@@ -7,7 +7,11 @@ namespace ALVARIO.PasswordManager.Shared.Enums
     internal enum PasswordAppTypes
     {
         Client,
-        Server
+        Server,
+        /// <summary>
+        /// The client edition, named for its private (unshared) groups.
+        /// </summary>
+        Private = Client
     }
 
     internal enum MenuTypes

@@ -21,7 +21,7 @@ namespace ALVARIO.PasswordManager.Shared.Helpers
 
                 // Shared groups go remote only in the client edition; the server edition holds
                 // them locally.
-                case GroupTypes.Shared:
+                case GroupTypes.Server:
                     // client and shared is remote
                     if (passwordAppType == PasswordAppTypes.Client) return remoteStorage == null ? new StorageRemote() : remoteStorage;
 

@@ -7,6 +7,8 @@ namespace ALVARIO.CredentialStorage.Entities.Enums
 	{
 		Regular = 1,
 
-		Imported = 2
+		Imported = 2,
+
+		UserEntered = 3
 	}
 }

@@ -71,7 +71,7 @@ namespace ALVARIO.CredentialStorage.Interfaces
 		/// <param name="password">Пароль от хранилища</param>
 		/// <param name="deleteInvalidated">Удалить поврежденные данные</param>
 		/// <returns></returns>
-		Task<ResultGetByIdentity> GetByIdentityAsync(IRDXCredentialIdentity credentialIdentity, string password, bool deleteInvalidated = true);
+		Task<ResultGetByIdentity> GetByIdentityAsync(IRDXCredentialIdentity credentialIdentity, string password, bool deleteInvalidated = false);
 
 		/// <summary>
 		/// Получить данные выборочно по дате обновления. Работает только с serverStorage == true.

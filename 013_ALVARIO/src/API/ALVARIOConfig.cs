@@ -69,7 +69,7 @@ namespace ALVARIO.API
 
             // The service is always notified on the local machine "." with no app type, whatever
             // server a connection may use.
-            using (IRDXReaderClient reader = ALVARIOReaderClientFactory.Instance(AppTypes.None, ClientTypes.None, ReaderTypes.Unspecified, "."))
+            using (IRDXReaderClient reader = ALVARIOReaderClientFactory.Instance(AppTypes.None, ClientTypes.None, ReaderTypes.All, "."))
             {
                 reader.SendCommand(Commands.RefreshConfig, null, null);
             }
@@ -97,7 +97,7 @@ namespace ALVARIO.API
             ALVARIOReaderConfig readerConfig = new ALVARIOReaderConfig();
             readerConfig.SaveFingerprintTemplateFormat(appType, (FingerprintTemplateFormats)fingerprintTemplateFormat);
 
-            using (IRDXReaderClient reader = ALVARIOReaderClientFactory.Instance(AppTypes.None, ClientTypes.None, ReaderTypes.Unspecified, "."))
+            using (IRDXReaderClient reader = ALVARIOReaderClientFactory.Instance(AppTypes.None, ClientTypes.None, ReaderTypes.All, "."))
             {
                 reader.SendCommand(Commands.RefreshFingerprintTemplateFormats, null, null);
             }

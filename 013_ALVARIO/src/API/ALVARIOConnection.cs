@@ -53,7 +53,7 @@ namespace ALVARIO.API
             // Any previous client is unsubscribed and disposed first so a second SetApiKey call
             // doesn't leave two clients raising events.
             DisposeReader();
-            reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.Unspecified, serverName);
+            reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.All, serverName);
             this.reader.DataReceived += this.Reader_DataReceived;
             this.reader.StatusReceived += this.Reader_StatusReceived;
         }
@@ -66,7 +66,7 @@ namespace ALVARIO.API
             if (this.appType != AppTypes.None)
             {
                 DisposeReader();
-                reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.Unspecified, this.serverName);
+                reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.All, this.serverName);
                 this.reader.DataReceived += this.Reader_DataReceived;
                 this.reader.StatusReceived += this.Reader_StatusReceived;
             }

@@ -5,11 +5,14 @@ namespace ALVARIO.API
     /// </summary>
     public enum ResponseStatus
     {
+        None = -1,
         Success = 0,
-        DeviceNotConnected = 1,
-        InvalidDevice = 2,
-        TimeoutException = 3,
-        NoResponse = 4,
-        Error = 5
+        InvalidLicense = 1,
+        DeviceNotConnected = 2,
+        InvalidDevice = 3,
+        TimeoutException = 4,
+        NoResponse = 5,
+        Error = 6,
+        CouldNotConnect = 7
     }
 }

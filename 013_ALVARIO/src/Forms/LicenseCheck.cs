@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using StatusBar = ALVARIO.Forms.Resources.StatusBar;
 
 namespace ALVARIO.Forms
 {

@@ -53,7 +53,7 @@ namespace ALVARIO.API.Cmd.Commands
 				// becomes an Error result.
 				using (ALVARIOConfig alvario = new ALVARIOConfig(apiKey))
 				{
-					var devicesResult = new Outputs.Devices(alvario.GetDevices(DeviceTypes.ALVARIO));
+					var devicesResult = new Outputs.Devices(alvario.GetDevices(DeviceTypes.Any));
 					return devicesResult.OutputByFormat(outputFormat);
 				}
 			}

@@ -56,7 +56,7 @@ namespace ALVARIO.API.Cmd.Commands
 					{
 						// Matching is by the device ID's string form, so configured IDs for
 						// devices no longer installed are simply not shown.
-						devices = alvario.GetDevices(DeviceTypes.ALVARIO).Where(x => configured.Contains(x.DeviceID.ToString())).ToList();
+						devices = alvario.GetDevices(DeviceTypes.Any).Where(x => configured.Contains(x.DeviceID.ToString())).ToList();
 					}
 
 					var devicesResult = new Outputs.Devices(devices);

@@ -52,8 +52,8 @@ namespace ALVARIO.API.Cmd.Commands
 			}
 
 			string apiKey = args[1];
-			// None means no reader-type limit was given.
-			var readerType = ReaderTypes.None;
+			// All means no reader-type limit was given.
+			var readerType = ReaderTypes.All;
 			if (args.Length > 2)
 			{
 				readerType = GetReaderType(args[2]);
@@ -105,9 +105,9 @@ namespace ALVARIO.API.Cmd.Commands
 			// Reader names are compared in upper case, so "card" and "Card" both match.
 			switch (reader.ToUpper())
 			{
-				case READERS_CARD: return ALVARIO.Reader.Shared.ReaderTypes.Card;
-				case READERS_FINGERPRINT: return ALVARIO.Reader.Shared.ReaderTypes.Fingerprint;
-				default: return ALVARIO.Reader.Shared.ReaderTypes.None;
+				case READERS_CARD: return ALVARIO.Reader.Shared.ReaderTypes.CardReaders;
+				case READERS_FINGERPRINT: return ALVARIO.Reader.Shared.ReaderTypes.FingerprintReaders;
+				default: return ALVARIO.Reader.Shared.ReaderTypes.All;
 			}
 		}
 

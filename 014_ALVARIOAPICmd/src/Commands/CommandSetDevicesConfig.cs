@@ -54,7 +54,7 @@ namespace ALVARIO.API.Cmd.Commands
 				{
 					// Only IDs of installed devices are kept; unknown IDs are dropped without an
 					// error.
-					var devices = alvario.GetDevices(DeviceTypes.ALVARIO).Where(x => deviceIDs.Contains(x.DeviceID.ToString()));
+					var devices = alvario.GetDevices(DeviceTypes.Any).Where(x => deviceIDs.Contains(x.DeviceID.ToString()));
 					var devicesToSet = devices.Select(x => x.DeviceID.ToString()).ToArray();
 
 					alvario.SetDevicesConfiguration(devicesToSet);

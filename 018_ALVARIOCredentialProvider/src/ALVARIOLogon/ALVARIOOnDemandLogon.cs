@@ -32,6 +32,8 @@ using ALVARIO.Server.Shared.Models;
 using ALVARIO.Server.Shared.Results;
 using ALVARIO.Services.Shared;
 using ALVARIO.Utils.Cryptography;
+using DevicesStatus = ALVARIO.CredentialProvider.Resources.DevicesStatus;
+using Mapper = ALVARIO.CredentialStorage.Mapper;
 
 namespace ALVARIO.CredentialProvider.ALVARIOLogon
 {
@@ -89,7 +91,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
 
             if (ALVARIOReader == null)
             {
-                ALVARIOReader = ALVARIOReaderClientFactory.Instance(AppTypes.LogonWindows, ClientTypes.Managed, ReaderTypes.Unknown, ".");
+                ALVARIOReader = ALVARIOReaderClientFactory.Instance(AppTypes.CredentialProvider, ClientTypes.Default, ReaderTypes.All, ".");
                 ALVARIOReader.DataReceived += ALVARIOReader_DataReceived;
                 ALVARIOReader.StatusReceived += ALVARIOReader_StatusReceived;
                 ALVARIOReader.AllowOnLockedWorkstation = true;
@@ -98,9 +100,9 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
 
                 // When the default device list for LogonWindows is updated, the reader is
                 // restarted. CheckInField then asks each reader for cards already in its field.
-                if (ALVARIOConfig.TryToUpdateDefaultAppTypeDevices(AppTypes.LogonWindows))
+                if (ALVARIOConfig.TryToUpdateDefaultAppTypeDevices(AppTypes.CredentialProvider))
                 {
-                    ALVARIOReader.SendCommand(Commands.Restart);
+                    ALVARIOReader.SendCommand(Commands.RefreshConfig);
                 }
 
                 TurnOnReaderNotification(true);
@@ -129,9 +131,9 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
         {
             bool deviceUpdated = false;
 
-            if (ALVARIOConfig.TryToUpdateDefaultAppTypeDevices(AppTypes.LogonWindows))
+            if (ALVARIOConfig.TryToUpdateDefaultAppTypeDevices(AppTypes.CredentialProvider))
             {
-                ALVARIOReader.SendCommand(Commands.Restart);
+                ALVARIOReader.SendCommand(Commands.RefreshConfig);
                 deviceUpdated = true;
             }
 
@@ -295,22 +297,22 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
         {
             var devices = new List<IDeviceBase>();
 
-            if (this.ALVARIOConfig.TryToGet(AppTypes.LogonWindows, out var appDevices))
+            if (this.ALVARIOConfig.TryToGet(AppTypes.CredentialProvider, out var appDevices))
             {
                 // ToDictionary throws if two fingerprint devices report the same ID string. Only
                 // configured LogonWindows devices that are found here and are connected are
                 // returned.
-                var localDevices = DeviceUtils.GetDevices(DeviceTypes.LocalFingerprint, DeviceTypes.RemoteFingerprint).ToDictionary(k => k.DeviceID.ToString(), v => v);
+                var localDevices = DeviceUtils.GetDevices(DeviceTypes.RD3F, DeviceTypes.RD3F2, DeviceTypes.RD3F3).ToDictionary(k => k.DeviceID.ToString(), v => v);
                 foreach (var appDevice in appDevices)
                 {
                     if (localDevices.TryGetValue(appDevice.DeviceID, out var device) && device != null && device.IsConnected())
                     {
-                        switch (device.DeviceType)
+                        switch (device.ConnectionType)
                         {
-                            case DeviceTypes.LocalFingerprint:
+                            case ConnectionTypes.Win32_USBHub:
                                 devices.Add(device);
                                 break;
-                            case DeviceTypes.RemoteFingerprint:
+                            case ConnectionTypes.Win32_PnPEntity:
                                 devices.Add(device);
                                 break;
                         }
@@ -337,7 +339,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                 var userSettingsResult = await settingsStorage.GetUserSettingsAsync(identity);
                 var userSettings = Mapper.Map(userSettingsResult);
 
-                if (settingsStorage.StorageType == StorageTypes.Hybrid)
+                if (settingsStorage.StorageType == StorageTypes.Network)
                 {
                     using (var settingsStorageLocal = new ALVARIO.CredentialStorage.StorageLocal())
                     {
@@ -380,7 +382,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
         private async Task<bool> SettingsSynchronization(IStorage storage, IRDXCredentialIdentity identity)
         {
             // Returns true when one side was saved; the callers discard the result.
-            if (storage.StorageType == StorageTypes.Hybrid)
+            if (storage.StorageType == StorageTypes.Network)
             {
                 var userSettings = Mapper.Map(await storage.GetUserSettingsAsync(identity));
                 using (var storageLocal = new StorageLocal())
@@ -409,7 +411,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
         {
             // Runs only for hybrid storage with auto-save enabled, and passes the credential's
             // password to StorageSync.
-            if (storage.StorageType != StorageTypes.Hybrid)
+            if (storage.StorageType != StorageTypes.Network)
             {
                 return false;
             }
@@ -439,9 +441,9 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
             InvalidCredentialsTimer_Stop();
             this.credentialProviderTile.SetLoginText(Global.ReadingIdentifier);
 
-            var devices = DeviceUtils.GetDevices(DeviceTypes.RFIDReader);
+            var devices = DeviceUtils.GetDevices(DeviceTypes.Any);
 
-            DeviceUsageTypes deviceUsageType = DeviceUsageTypes.Unknown;
+            DeviceUsageTypes deviceUsageType = DeviceUsageTypes.Undefined;
             foreach (var device in devices)
             {
                 if (device.DeviceID.ToString() == args.DeviceID)
@@ -462,18 +464,18 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
             // data and no request, and is handled like a login card lookup. The second time it
             // comes from VerifyCertificate with the request, and is handled as a certificate
             // response.
-            if (deviceUsageType == DeviceUsageTypes.Smartcard)
+            if (deviceUsageType == DeviceUsageTypes.SmartcardReader)
             {
                 //SEND SC LOGIN
                 if (sendDataVerifyCertificateRequest == null)
                 {
-                    deviceUsageType = DeviceUsageTypes.ALVARIOLogin;
+                    deviceUsageType = DeviceUsageTypes.MifareReader;
                 }
 
                 //VERIFIED CERT LOGIN
                 else
                 {
-                    deviceUsageType = DeviceUsageTypes.SmartcardResponse;
+                    deviceUsageType = DeviceUsageTypes.CombinedMifareSmartcardReader;
                 }
             }
 
@@ -481,9 +483,9 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
 
             switch (deviceUsageType)
             {
-                case DeviceUsageTypes.Identifier:
-                case DeviceUsageTypes.ALVARIOLogin:
-                case DeviceUsageTypes.IdentifierPin:
+                case DeviceUsageTypes.RfidReader:
+                case DeviceUsageTypes.MifareReader:
+                case DeviceUsageTypes.TcpReader:
 
                     {
                         try
@@ -494,15 +496,15 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                 // Task.Run runs the async call on the thread pool without the
                                 // caller's synchronization context, so blocking on Result waits
                                 // only for that work.
-                                var result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.HashPin)).Result;
+                                var result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
 
                                 // In hybrid mode, when the remote lookup returns no credential and
                                 // auto-switch is enabled, the local store is asked instead.
-                                if (storage.StorageType == StorageTypes.Hybrid && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
+                                if (storage.StorageType == StorageTypes.Network && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
                                 {
                                     using (var storageLocal = new ALVARIO.CredentialStorage.StorageLocal())
                                     {
-                                        result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.HashPin)).Result;
+                                        result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
                                     }
                                 }
 
@@ -513,13 +515,13 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                     _ = Task.Run(async () => await this.SettingsSynchronization(storage, result.AlvarioCredentials)).Result;
                                     _ = Task.Run(async () => await this.IdentifiersSynchronization(storage, result.AlvarioCredentials.ToNetworkCredential())).Result;
 
-                                    result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.HashPin)).Result;
+                                    result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
 
-                                    if (storage.StorageType == StorageTypes.Hybrid && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
+                                    if (storage.StorageType == StorageTypes.Network && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
                                     {
                                         using (var storageLocal = new ALVARIO.CredentialStorage.StorageLocal())
                                         {
-                                            result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.HashPin)).Result;
+                                            result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
                                         }
                                     }
                                 }
@@ -553,24 +555,24 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                 this.StopDeviceTimer();
                                 TurnOffReaderNotification();
 
-                                this.pinHashModel = new ALVARIOOnDemandLogon.PinHashHelperModel() { PinHash = pinHash, Credentials = credentials, Args = args, HistoryType = LoginHistoryType.HashPin };
+                                this.pinHashModel = new ALVARIOOnDemandLogon.PinHashHelperModel() { PinHash = pinHash, Credentials = credentials, Args = args, HistoryType = LoginHistoryType.Card };
                                 this.credentialProviderTile.UpdateStatus();
                                 this.WakeUpScreen();
                             }
                             else
                             {
-                                this.ALVARIOReader_DataReceived_Finish(null, args, LoginHistoryType.HashPin, Tile.PinRequired);
+                                this.ALVARIOReader_DataReceived_Finish(null, args, LoginHistoryType.Card, Tile.PinRequired);
                             }
                         }
                         else
                         {
-                            this.ALVARIOReader_DataReceived_Finish(credentials, args, LoginHistoryType.HashPin, error);
+                            this.ALVARIOReader_DataReceived_Finish(credentials, args, LoginHistoryType.Card, error);
                         }
 
                     }
                     break;
 
-                case DeviceUsageTypes.UserToken:
+                case DeviceUsageTypes.FingerprintReader:
 
                     {
                         try
@@ -580,7 +582,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                             {
                                 var templateResult = Task<ResultGetIdByTemplate>.Run(async () => await storage.GetIdByTemplateAsync(template)).Result;
 
-                                if (storage.StorageType == StorageTypes.Hybrid && templateResult.Id == null && storageConfig.GetStorageAutoSwitch())
+                                if (storage.StorageType == StorageTypes.Network && templateResult.Id == null && storageConfig.GetStorageAutoSwitch())
                                 {
                                     using (var storageLocal = new ALVARIO.CredentialStorage.StorageLocal())
                                     {
@@ -594,13 +596,13 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                 {
                                     if (templateResult.Id != null)
                                     {
-                                        var result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(templateResult.Id, true, System.Environment.MachineName, CredentialTypes.FingerprintTemplate)).Result;
+                                        var result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(templateResult.Id, true, System.Environment.MachineName, CredentialTypes.Finger)).Result;
 
-                                        if (storage.StorageType == StorageTypes.Hybrid && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
+                                        if (storage.StorageType == StorageTypes.Network && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
                                         {
                                             using (var storageLocal = new ALVARIO.CredentialStorage.StorageLocal())
                                             {
-                                                result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(templateResult.Id, true, System.Environment.MachineName, CredentialTypes.FingerprintTemplate)).Result;
+                                                result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(templateResult.Id, true, System.Environment.MachineName, CredentialTypes.Finger)).Result;
                                             }
                                         }
 
@@ -609,13 +611,13 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                             _ = Task.Run(async () => await this.SettingsSynchronization(storage, result.AlvarioCredentials)).Result;
                                             _ = Task.Run(async () => await this.IdentifiersSynchronization(storage, result.AlvarioCredentials.ToNetworkCredential())).Result;
 
-                                            result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(templateResult.Id, true, System.Environment.MachineName, CredentialTypes.FingerprintTemplate)).Result;
+                                            result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(templateResult.Id, true, System.Environment.MachineName, CredentialTypes.Finger)).Result;
 
-                                            if (storage.StorageType == StorageTypes.Hybrid && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
+                                            if (storage.StorageType == StorageTypes.Network && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
                                             {
                                                 using (var storageLocal = new ALVARIO.CredentialStorage.StorageLocal())
                                                 {
-                                                    result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(templateResult.Id, true, System.Environment.MachineName, CredentialTypes.FingerprintTemplate)).Result;
+                                                    result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(templateResult.Id, true, System.Environment.MachineName, CredentialTypes.Finger)).Result;
                                                 }
                                             }
                                         }
@@ -650,23 +652,23 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                 this.StopDeviceTimer();
                                 TurnOffReaderNotification();
 
-                                this.pinHashModel = new ALVARIOOnDemandLogon.PinHashHelperModel() { PinHash = pinHash, Credentials = credentials, Args = args, HistoryType = LoginHistoryType.FingerprintLogin };
+                                this.pinHashModel = new ALVARIOOnDemandLogon.PinHashHelperModel() { PinHash = pinHash, Credentials = credentials, Args = args, HistoryType = LoginHistoryType.Fingerprint };
                                 this.credentialProviderTile.UpdateStatus();
                                 this.WakeUpScreen();
                             }
                             else
                             {
-                                this.ALVARIOReader_DataReceived_Finish(null, args, LoginHistoryType.FingerprintLogin, Tile.PinRequired);
+                                this.ALVARIOReader_DataReceived_Finish(null, args, LoginHistoryType.Fingerprint, Tile.PinRequired);
                             }
                         }
                         else
                         {
-                            this.ALVARIOReader_DataReceived_Finish(credentials, args, LoginHistoryType.FingerprintLogin, error);
+                            this.ALVARIOReader_DataReceived_Finish(credentials, args, LoginHistoryType.Fingerprint, error);
                         }
                     }
                     break;
 
-                case DeviceUsageTypes.SmartcardResponse:
+                case DeviceUsageTypes.CombinedMifareSmartcardReader:
 
                     if (sendDataVerifyCertificateRequest != null)
                     {
@@ -678,12 +680,12 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
 
                             using (var storage = ALVARIO.CredentialStorage.Storage.GetInstance())
                             {
-                                var result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(id, true, System.Environment.MachineName, CredentialTypes.SmartCard)).Result;
-                                if (storage.StorageType == StorageTypes.Hybrid && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
+                                var result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(id, true, System.Environment.MachineName, CredentialTypes.Certificate)).Result;
+                                if (storage.StorageType == StorageTypes.Network && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
                                 {
                                     using (var storageLocal = new ALVARIO.CredentialStorage.StorageLocal())
                                     {
-                                        result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(id, true, System.Environment.MachineName, CredentialTypes.SmartCard)).Result;
+                                        result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(id, true, System.Environment.MachineName, CredentialTypes.Certificate)).Result;
                                     }
                                 }
 
@@ -692,13 +694,13 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                     _ = Task.Run(async () => await this.SettingsSynchronization(storage, result.AlvarioCredentials)).Result;
                                     _ = Task.Run(async () => await this.IdentifiersSynchronization(storage, result.AlvarioCredentials.ToNetworkCredential())).Result;
 
-                                    result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(id, true, System.Environment.MachineName, CredentialTypes.SmartCard)).Result;
+                                    result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(id, true, System.Environment.MachineName, CredentialTypes.Certificate)).Result;
 
-                                    if (storage.StorageType == StorageTypes.Hybrid && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
+                                    if (storage.StorageType == StorageTypes.Network && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
                                     {
                                         using (var storageLocal = new ALVARIO.CredentialStorage.StorageLocal())
                                         {
-                                            result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(id, true, System.Environment.MachineName, CredentialTypes.SmartCard)).Result;
+                                            result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(id, true, System.Environment.MachineName, CredentialTypes.Certificate)).Result;
                                         }
                                     }
                                 }
@@ -756,7 +758,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                             }
                                         }
 
-                                        this.ALVARIOReader_DataReceived_Finish(credentials, args, LoginHistoryType.SmartCardLogin, error);
+                                        this.ALVARIOReader_DataReceived_Finish(credentials, args, LoginHistoryType.Certificate, error);
                                     });
 
                                     // The outcome is reported from the reader callback, so
@@ -766,7 +768,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                 else
                                 {
                                     error = result.Error;
-                                    this.ALVARIOReader_DataReceived_Finish(credentials, args, LoginHistoryType.SmartCardLogin, error);
+                                    this.ALVARIOReader_DataReceived_Finish(credentials, args, LoginHistoryType.Certificate, error);
                                 }
                             }
                         }
@@ -787,12 +789,12 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
 
             if (device != null)
             {
-                if (device.UsageType == DeviceUsageTypes.SmartcardResponse ||
-                    device.UsageType == DeviceUsageTypes.Smartcard)
+                if (device.UsageType == DeviceUsageTypes.CombinedMifareSmartcardReader ||
+                    device.UsageType == DeviceUsageTypes.SmartcardReader)
                 {
                     switch ((StatusEventTypes)e.EventType)
                     {
-                        case StatusEventTypes.InField:
+                        case StatusEventTypes.InFieldSmartcard:
 
                             Log.LogFile("ALVARIOReader_StatusReceived: InField");
                             this.smartCardDeviceIDsInFieldLock.EnterWriteLock();
@@ -811,7 +813,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
 
                             break;
 
-                        case StatusEventTypes.OutField:
+                        case StatusEventTypes.OutFieldSmartcard:
                             Log.LogFile("ALVARIOReader_StatusReceived: OutField");
                             this.smartCardDeviceIDsInFieldLock.EnterWriteLock();
                             try
@@ -911,7 +913,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
 
                 // In hybrid mode, a failed attempt is queued to login history with empty domain,
                 // user and identifier. The queued write is not awaited.
-                if (this.GetStorageType() == StorageTypes.Hybrid)
+                if (this.GetStorageType() == StorageTypes.Network)
                 {
                     var loginHistoryModel = new LoginHistoryModel()
                     {
@@ -998,7 +1000,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                         // Re-enters the data handler with the serialized certificate and this
                         // request, so the stored signed thumbprint is checked in a second reader
                         // round trip.
-                        DataEventArgs args = new DataEventArgs(deviceID, certificateItem.SerializeAsByteArray(), (short)DataEventTypes.MessageDecoded, 0);
+                        DataEventArgs args = new DataEventArgs(deviceID, certificateItem.SerializeAsByteArray(), DataEventArgs.DATA_TYPE_CERTIFICATE, 0);
                         this.ALVARIOReader_DataReceived(this, args, verifyCertRequest);
                     }
                 }
@@ -1092,13 +1094,13 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
 
             try
             {
-                var devices = DeviceUtils.GetDevices(DeviceTypes.RFIDReader);
+                var devices = DeviceUtils.GetDevices(DeviceTypes.Any);
 
                 foreach (var device in devices)
                 {
                     Log.LogFile("Invalid timer_Ended: Run " + device.DeviceID.ToString());
 
-                    var byReaderType = Task<ResultGetByReaderType>.Run(async () => await storage.GetByReaderType(device.DriverType)).Result;
+                    var byReaderType = Task<ResultGetByReaderType>.Run(async () => await storage.GetByReaderType(device.UsageType)).Result;
 
                     // Readers whose driver type has no credentials in storage are not queried.
                     if (byReaderType.AlvarioCredentials != null && byReaderType.AlvarioCredentials.Any())
@@ -1116,7 +1118,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                     // status handler ignores for readers that are not smart card readers.
                     switch (device.UsageType)
                     {
-                        case DeviceUsageTypes.ALVARIOLogin:
+                        case DeviceUsageTypes.MifareReader:
                             var requestNoSC = new SendDataIsInFieldRequest(IsSmartcard: false, IsFingerprint: true);
                             var jsonRequestNoSC = new CommandSendDataRequest(device.DeviceID.ToString(), requestNoSC.SerializeAsByteArray(), true);
 
@@ -1125,8 +1127,8 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                             this.ALVARIOReader.SendCommand(Commands.SendDataToReader, jsonRequestNoSC.SerializeAsByteArray(), this.ProcessInFieldResponse);
                             break;
 
-                        case DeviceUsageTypes.Smartcard:
-                        case DeviceUsageTypes.SmartcardResponse:
+                        case DeviceUsageTypes.SmartcardReader:
+                        case DeviceUsageTypes.CombinedMifareSmartcardReader:
                             var requestSCOnly = new SendDataIsInFieldRequest(IsSmartcard: true, IsFingerprint: false);
                             var jsonRequestSCONly = new CommandSendDataRequest(device.DeviceID.ToString(), requestSCOnly.SerializeAsByteArray(), true);
 
@@ -1135,7 +1137,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                             this.ALVARIOReader.SendCommand(Commands.SendDataToReader, jsonRequestSCONly.SerializeAsByteArray(), this.ProcessInFieldResponse);
                             break;
 
-                        case DeviceUsageTypes.UserToken:
+                        case DeviceUsageTypes.FingerprintReader:
                             var requestFinger = new SendDataIsInFieldRequest(IsSmartcard: false, IsFingerprint: true);
                             var jsonRequestFinger = new CommandSendDataRequest(device.DeviceID.ToString(), requestFinger.SerializeAsByteArray(), true);
 
@@ -1170,7 +1172,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
             {
                 // NotSent marks a device that has not replied yet; the round is complete when none
                 // remain.
-                if (!devicesToNotify.Where(x => x.Value == ResponseStatus.NotSent).Any())
+                if (!devicesToNotify.Where(x => x.Value == ResponseStatus.None).Any())
                 {
                     notificationCompleted = true;
                 }
@@ -1180,9 +1182,9 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
             {
                 // An error is shown only when every device has replied and none returned Success
                 // or UnknownDriver. Occupied takes precedence over DeviceOff.
-                if (!devicesToNotify.Where(x => x.Value == ResponseStatus.Success || x.Value == ResponseStatus.UnknownDriver).Any())
+                if (!devicesToNotify.Where(x => x.Value == ResponseStatus.Success || x.Value == ResponseStatus.InvalidDevice).Any())
                 {
-                    if (devicesToNotify.Where(x => x.Value == ResponseStatus.DeviceOccupied).Any())
+                    if (devicesToNotify.Where(x => x.Value == ResponseStatus.CouldNotConnect).Any())
                     {
                         // occupiedBoxShowed is never cleared, so the occupied message appears once
                         // per instance, while DeviceOff is shown on every failed round.
@@ -1192,7 +1194,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                             occupiedBoxShowed = true;
                         }
                     }
-                    else if (devicesToNotify.Where(x => x.Value == ResponseStatus.DeviceOff).Any())
+                    else if (devicesToNotify.Where(x => x.Value == ResponseStatus.DeviceNotConnected).Any())
                     {
                         this.credentialProviderTile.SetErrorLoginText(DevicesStatus.DeviceErrorText);
                     }
@@ -1218,9 +1220,9 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                     // connected device that passes the type switch.
                     if (!firstCycle || device.DeviceID.ToString() != this.notifyingDevices.Where(x => x.DeviceID.ToString() == device.DeviceID.ToString()).FirstOrDefault()?.DeviceID.ToString())
                     {
-                        switch (device.DeviceType)
+                        switch (device.ConnectionType)
                         {
-                            case DeviceTypes.LocalFingerprint:
+                            case ConnectionTypes.Win32_USBHub:
                                 //Only the first cycle notifies a local device
                                 if (!firstCycle)
                                 {
@@ -1229,10 +1231,10 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                     continue;
                                 }
 
-                                devicesToNotify.Add(device.DeviceID, ResponseStatus.NotSent);
+                                devicesToNotify.Add(device.DeviceID, ResponseStatus.None);
                                 break;
-                            case DeviceTypes.RemoteFingerprint:
-                                devicesToNotify.Add(device.DeviceID, ResponseStatus.NotSent);
+                            case ConnectionTypes.Win32_PnPEntity:
+                                devicesToNotify.Add(device.DeviceID, ResponseStatus.None);
                                 break;
                         }
                     }
@@ -1271,15 +1273,15 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
             {
                 if (device != null && device.IsConnected())
                 {
-                    switch (device.DeviceType)
+                    switch (device.ConnectionType)
                     {
-                        case DeviceTypes.LocalFingerprint:
+                        case ConnectionTypes.Win32_USBHub:
                             // Local and remote devices take different stop values, and only the
                             // remote one registers a reply callback.
                             var sendDataToLocalReaderRequest = new CommandSendDataRequest(device.DeviceID.ToString(), ReaderCommands.Blink(1), true);
                             this.ALVARIOReader.SendCommand(Commands.SendDataToReader, sendDataToLocalReaderRequest.SerializeAsByteArray());
                             break;
-                        case DeviceTypes.RemoteFingerprint:
+                        case ConnectionTypes.Win32_PnPEntity:
                             var sendDataToRemoteReaderRequest = new CommandSendDataRequest(device.DeviceID.ToString(), ReaderCommands.Blink(0), true);
                             this.ALVARIOReader.SendCommand(Commands.SendDataToReader, sendDataToRemoteReaderRequest.SerializeAsByteArray(), (byte[] response) => { });
                             break;
@@ -1346,14 +1348,14 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                 // reader from the in-field list.
                 if (responseData.IsInFieldSmartcard)
                 {
-                    StatusEventArgs args = new StatusEventArgs(deviceID, (byte)StatusEventTypes.InField);
+                    StatusEventArgs args = new StatusEventArgs(deviceID, (byte)StatusEventTypes.InFieldSmartcard);
 
                     Log.LogFile("Status send to ALVARIOReader_StatusReceived: In field");
                     this.ALVARIOReader_StatusReceived(null, args);
                 }
                 else
                 {
-                    StatusEventArgs args = new StatusEventArgs(deviceID, (byte)StatusEventTypes.OutField);
+                    StatusEventArgs args = new StatusEventArgs(deviceID, (byte)StatusEventTypes.OutFieldSmartcard);
                     Log.LogFile("Status send to ALVARIOReader_StatusReceived: Out field");
                     this.ALVARIOReader_StatusReceived(null, args);
                 }

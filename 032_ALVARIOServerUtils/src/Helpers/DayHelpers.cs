@@ -1,4 +1,3 @@
-using ALVARIO.Server.Utils.Enums;
 using System;
 using System.Collections.Generic;
 

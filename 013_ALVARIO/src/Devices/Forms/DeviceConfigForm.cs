@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using ALVARIO.Devices.Enums;
 using ALVARIO.Devices.Forms.Helpers;
 using ALVARIO.Forms;
 using ALVARIO.Reader.Client;
@@ -132,7 +133,7 @@ namespace ALVARIO.Devices.Forms
             TrackBarLightLength_Scroll(null, EventArgs.Empty);
             TrackBarLightIntensity_Scroll(null, EventArgs.Empty);
             TrackBarBeepReadedLength_Scroll(null, EventArgs.Empty);
-            this.reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Local, ReaderTypes.Serial, serverName: serverName);
+            this.reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.All, serverName: serverName);
         }
 
         #endregion constructors
@@ -243,7 +244,7 @@ namespace ALVARIO.Devices.Forms
         private void Reader_ResponseReceived_Version(byte[] response)
         {
             var responseData = new CommandSendDataResponse(response);
-            if (responseData.Status == ResponseStatus.Ok)
+            if (responseData.Status == ResponseStatus.Success)
             {
                 // CR and LF are stripped. The version text selects the default list (by its "RD3"
                 // prefix), the title and the image.
@@ -304,7 +305,7 @@ namespace ALVARIO.Devices.Forms
         private void Reader_ResponseReceived_Config(byte[] response)
         {
             var responseData = new CommandSendDataResponse(response);
-            if (responseData.Status == ResponseStatus.Ok)
+            if (responseData.Status == ResponseStatus.Success)
             {
                 // Example: "BZO-BAF-CLT001\r\n" becomes ["BZO", "BAF", "CLT001"]. Empty pieces
                 // from leading, trailing or doubled dashes are dropped. The two ToList calls give
@@ -814,7 +815,7 @@ namespace ALVARIO.Devices.Forms
             var responseData = new CommandSendDataResponse(response);
             // Callbacks may run on reader threads at the same time, hence Interlocked. NoResponse
             // counts as success, the same as Ok.
-            if (responseData.Status == ResponseStatus.Ok || responseData.Status == ResponseStatus.NoResponse)
+            if (responseData.Status == ResponseStatus.Success || responseData.Status == ResponseStatus.NoResponse)
             {
                 System.Threading.Interlocked.Increment(ref this.countConfigsToSaveSuccess);
             }
@@ -936,7 +937,7 @@ namespace ALVARIO.Devices.Forms
         {
             var resultData = new CommandSendDataResponse(response);
 
-            if (resultData.Status == ResponseStatus.Ok || resultData.Status == ResponseStatus.NoResponse)
+            if (resultData.Status == ResponseStatus.Success || resultData.Status == ResponseStatus.NoResponse)
             {
                 // After a reset the controls are filled from the model defaults alone.
                 // originConfig keeps the pre-reset values, so the next save is compared against

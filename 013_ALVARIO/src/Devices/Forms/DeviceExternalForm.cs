@@ -249,7 +249,7 @@ namespace ALVARIO.Devices.Forms
                 alvarioClient.SendCommand(Commands.GetDevices, request.SerializeAsByteArray(), (response) =>
                 {
                     CommandGetDevicesResponse commandResponse = new CommandGetDevicesResponse(response);
-                    if (commandResponse.Status == ResponseStatus.Ok)
+                    if (commandResponse.Status == ResponseStatus.Success)
                     {
                         // The remote server's device list goes through the same duplicate check as
                         // the local list.
@@ -325,7 +325,7 @@ namespace ALVARIO.Devices.Forms
                 alvarioClient.SendCommand(Commands.AddExternalDevice, request.SerializeAsByteArray(), (response) =>
                 {
                     CommandAddExternalDeviceResponse commandResponse = new CommandAddExternalDeviceResponse(response);
-                    if (commandResponse.Status == ResponseStatus.Ok)
+                    if (commandResponse.Status == ResponseStatus.Success)
                     {
                         AddedExternalDevice(host, port, commandResponse.DeviceID);
                         return;

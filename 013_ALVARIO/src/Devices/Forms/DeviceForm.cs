@@ -78,7 +78,7 @@ namespace ALVARIO.Devices.Forms
             if (IsLocalServer()) {
                 this.alvarioConfig = new ALVARIOReaderConfig();
             } else {
-                this.alvarioClient = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.DYNAMIC, ReaderTypes.DYNAMIC, serverName);
+                this.alvarioClient = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.All, serverName);
             }
 
             // Remote connection state is polled ten times less often than local state.
@@ -240,7 +240,7 @@ namespace ALVARIO.Devices.Forms
                 this.alvarioClient.SendCommand(Commands.GetDevices, request.SerializeAsByteArray(), (byte[] response) =>
                 {
                     var result = new CommandGetDevicesResponse(response);
-                    if (result.Status == ResponseStatus.SUCCESS) {
+                    if (result.Status == ResponseStatus.Success) {
                         callback(result.GetRemoteDevices());
                     } else {
                         callback(new IDeviceBase[] { });
@@ -268,7 +268,7 @@ namespace ALVARIO.Devices.Forms
                 alvarioClient.SendCommand(Commands.GetDevicesConfiguration, request.SerializeAsByteArray(), (byte[] response) =>
                 {
                     var responseData = new CommandGetDevicesConfigResponse(response);
-                    if (responseData.Status == ResponseStatus.SUCCESS) {
+                    if (responseData.Status == ResponseStatus.Success) {
                         callback(responseData.DeviceIDs);
                     } else {
                         callback(new string[] { });
@@ -301,7 +301,7 @@ namespace ALVARIO.Devices.Forms
                     // The local reader service is told to reload its configuration. This happens
                     // after SaveDevicesConfigDone(true) has already raised onSave and closed the
                     // form. No payload is sent and no reply is awaited.
-                    using (var client = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.DYNAMIC, ReaderTypes.DYNAMIC, ".")) {
+                    using (var client = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.All, ".")) {
                         client.SendCommand(Commands.RefreshConfig, null, null);
                     }
                 } else {
@@ -312,7 +312,7 @@ namespace ALVARIO.Devices.Forms
                 alvarioClient.SendCommand(Commands.SetDevicesConfiguration, request.SerializeAsByteArray(), (byte[] response) =>
                 {
                     var result = new CommandSetDevicesConfigResponse(response);
-                    if (result.Status == ResponseStatus.SUCCESS) {
+                    if (result.Status == ResponseStatus.Success) {
                         SaveDevicesConfigDone(true);
                     } else {
                         SaveDevicesConfigDone(false);
@@ -512,7 +512,7 @@ namespace ALVARIO.Devices.Forms
                 alvarioClient.SendCommand(Commands.RemoveExternalDevice, request.SerializeAsByteArray(), (byte[] response) =>
                 {
                     CommandRemoveExternalDeviceResponse result = new CommandRemoveExternalDeviceResponse(response);
-                    if (result.Status == ResponseStatus.SUCCESS) {
+                    if (result.Status == ResponseStatus.Success) {
                         RemovedExternalDevice(deviceID, result.Success);
                     } else {
                         ShowError(Resources.FormExternal.ErrorDeviceNotRemoved + "\n" + result.Error, Resources.FormExternal.TitleUnexpectedError);

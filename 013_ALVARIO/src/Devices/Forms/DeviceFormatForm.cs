@@ -85,7 +85,7 @@ namespace ALVARIO.Devices.Forms
 
             this.deviceID = deviceID;
             this.device = DeviceUtils.GetDevice(deviceID);
-            this.reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.TCP, ReaderTypes.Standard, serverName);
+            this.reader = ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.All, serverName);
            
         }
 

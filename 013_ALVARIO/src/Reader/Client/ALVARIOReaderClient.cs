@@ -35,10 +35,11 @@ namespace ALVARIO.Reader.Client
 
         #region Events
         public event EventHandler<DataEventArgs> DataReceived;
+        public event EventHandler<StatusEventArgs> StatusReceived;
         #endregion
 
         #region Connect Request
-        readonly ServiceConnectRequest connectRequest = new ServiceConnectRequest(Shared.AppTypes.None, ClientTypes.None, ReaderTypes.None);
+        readonly ServiceConnectRequest connectRequest = new ServiceConnectRequest(Shared.AppTypes.None, ClientTypes.None, ReaderTypes.All);
         #endregion
 
         #region Readers
@@ -221,7 +222,7 @@ namespace ALVARIO.Reader.Client
                     if (pipeClient.IsConnected)
                     {
                         var writer = new StreamWriter(pipeClient);
-                        var serviceRequest = new ServiceRequest(Shared.Enums.ServiceRequestTypes.Connection, this.connectRequest.SerializeAsByteArray());
+                        var serviceRequest = new ServiceRequest(Shared.Enums.ServiceRequestTypes.Connect, this.connectRequest.SerializeAsByteArray());
                         string data = serviceRequest.SerializeAsBase64();
                         writer.WriteLine(data); // Write the connection request
                         writer.Flush();

@@ -280,7 +280,7 @@ namespace ALVARIO.Reader.Client
         /// constructor swaps in the caller's instance, and the other constructor changes fields on
         /// this one.
         /// </summary>
-        protected readonly ServiceConnectRequest connectRequest = new ServiceConnectRequest(AppTypes.None, ClientTypes.None, ReaderTypes.None);
+        protected readonly ServiceConnectRequest connectRequest = new ServiceConnectRequest(AppTypes.None, ClientTypes.None, ReaderTypes.All);
         protected EventHandler<DataEventArgs> dataReceived;
         protected IDictionary<Guid, Action<byte[]>> callbacks = new Dictionary<Guid, Action<byte[]>>();
         protected ReaderWriterLockSlim callbacksLock = new ReaderWriterLockSlim();

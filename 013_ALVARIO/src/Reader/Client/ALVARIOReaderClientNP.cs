@@ -135,7 +135,7 @@ namespace ALVARIO.Reader.Client
                     if (pipeClient.IsConnected)
                     {
                         StreamWriter sw = new StreamWriter(pipeClient);
-                        var registerRequest = new ServiceRequest(Shared.Enums.ServiceRequestTypes.Register, this.connectRequest.SerializeAsByteArray());
+                        var registerRequest = new ServiceRequest(Shared.Enums.ServiceRequestTypes.Connect, this.connectRequest.SerializeAsByteArray());
                         string data = registerRequest.SerializeAsBase64();
                         sw.WriteLine(data);
                         sw.Flush();
@@ -237,7 +237,7 @@ namespace ALVARIO.Reader.Client
                 if (pipeClient.IsConnected)
                 {
                     StreamWriter sw = new StreamWriter(pipeClient);
-                    var registerRequest = new ServiceRequest(Shared.Enums.ServiceRequestTypes.SendCommand, request.SerializeAsByteArray());
+                    var registerRequest = new ServiceRequest(Shared.Enums.ServiceRequestTypes.Command, request.SerializeAsByteArray());
                     string data = registerRequest.SerializeAsBase64();
                     sw.WriteLine(data);
                     sw.Flush();

@@ -48,5 +48,45 @@ namespace ALVARIO.Reader.Client
         /// Gets or sets the UseFingerDevice.
         /// </summary>
         public string UseFingerDevice { get; set; }
+
+        /// <summary>
+        /// Gets or sets the UseCardOrFingerDevice.
+        /// </summary>
+        public string UseCardOrFingerDevice { get; set; }
+
+        /// <summary>
+        /// Gets or sets the UseCardOrCertificateDevice.
+        /// </summary>
+        public string UseCardOrCertificateDevice { get; set; }
+
+        /// <summary>
+        /// Gets or sets the UseFingerOrCertificateDevice.
+        /// </summary>
+        public string UseFingerOrCertificateDevice { get; set; }
+
+        /// <summary>
+        /// Gets or sets the UseCertificateDevice.
+        /// </summary>
+        public string UseCertificateDevice { get; set; }
+
+        /// <summary>
+        /// Gets or sets the ConnectCardOrFingerDevice.
+        /// </summary>
+        public string ConnectCardOrFingerDevice { get; set; }
+
+        /// <summary>
+        /// Gets or sets the ConnectCardOrCertificateDevice.
+        /// </summary>
+        public string ConnectCardOrCertificateDevice { get; set; }
+
+        /// <summary>
+        /// Gets or sets the ConnectFingerOrCertificateDevice.
+        /// </summary>
+        public string ConnectFingerOrCertificateDevice { get; set; }
+
+        /// <summary>
+        /// Gets or sets the ConnectCertificateDevice.
+        /// </summary>
+        public string ConnectCertificateDevice { get; set; }
     }
 }

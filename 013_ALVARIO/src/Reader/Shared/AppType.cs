@@ -39,6 +39,18 @@ namespace ALVARIO.Reader.Shared
         ZenleNix81 = 0x6C,
         DradeRia = 0x6D,
         BraroDor = 0x6E,
+        MVCWeb8 = 0x6F,
+        MVCWebEuro = 0x70,
+        MVCWebDemoOld = 0x71,
+        CustomAskConfigAppType = 0x72,
+        DeviceServerService = 0x73,
+        ReadersConfigurator = 0x74,
+        CometCardReader = 0x75,
+        ShopCardsUpdater = 0x76,
+        ZenmetixExporter = 0x77,
+        DataReaderUtility = 0x78,
+        DataReaderUtilityMVC = 0x79,
+        WebSocketServer = 0x7A,
         
         Other = 0xFF
     }

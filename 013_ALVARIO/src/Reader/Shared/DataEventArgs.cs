@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using ALVARIO.Reader.Shared.Helpers;
-using ALVARIO.Reader.Shared.Parsers;
 
 namespace ALVARIO.Reader.Shared
 {

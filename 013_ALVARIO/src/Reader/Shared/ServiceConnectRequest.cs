@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using ALVARIO.Reader.Shared.Helpers;
-using ALVARIO.Reader.Shared.Parsers;
 using ALVARIO.Reader.Shared.Enums;
 
 namespace ALVARIO.Reader.Shared

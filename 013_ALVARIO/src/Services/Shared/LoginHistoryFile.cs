@@ -201,10 +201,9 @@ namespace ALVARIO.Services.Shared
                 int index = 0;
                 foreach (var item in allItems)
                 {
-                    // The index is compared before it is incremented, so the records at positions
-                    // 0 through count are dropped. Example: count 2 keeps records from position 3
-                    // onward.
-                    if (index++ > count)
+                    // The first count records are dropped. Example: count 2 keeps records from
+                    // position 2 onward.
+                    if (index++ >= count)
                     {
                         writeItems.Add(item);
                     }

@@ -1,5 +1,3 @@
-using ALVARIO.Reader.Shared.Logging;
-using ALVARIO.Reader.Shared.Serialization;
 using ALVARIO.Utils.Cryptography;
 using System;
 using System.Collections.Concurrent;

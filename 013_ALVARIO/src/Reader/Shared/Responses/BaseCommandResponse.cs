@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using ALVARIO.Reader.Shared.Helpers;
-using ALVARIO.Reader.Shared.Parsers;
 using ALVARIO.Reader.Shared.Enums;
 using ALVARIO.Reader.Shared.Interfaces;
 using ALVARIO.Reader.Shared.Requests;

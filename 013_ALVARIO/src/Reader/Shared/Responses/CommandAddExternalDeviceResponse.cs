@@ -1,6 +1,5 @@
 using ALVARIO.Devices;
 using ALVARIO.Reader.Shared.Enums;
-using ALVARIO.Reader.Shared.Parsers;
 using System;
 using System.Text;
 using ALVARIO.Reader.Shared.Requests;
@@ -60,8 +59,7 @@ namespace ALVARIO.Reader.Shared.Responses
 		{
 			CommandAddExternalDeviceResponse c = (CommandAddExternalDeviceResponse)obj;
 
-			// Throws if DeviceID is null on this instance, for example on an error response.
-			return base.Equals(c) && DeviceID.Equals(c.DeviceID);
+			return base.Equals(c) && DeviceID == c.DeviceID;
 		}
 	}
 }

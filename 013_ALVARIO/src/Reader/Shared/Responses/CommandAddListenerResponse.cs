@@ -1,5 +1,4 @@
 using ALVARIO.Reader.Shared.Enums;
-using ALVARIO.Reader.Shared.Parsers;
 using System;
 using System.Text;
 using ALVARIO.Reader.Shared.Requests;

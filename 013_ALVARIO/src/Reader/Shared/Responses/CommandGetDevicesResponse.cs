@@ -1,8 +1,6 @@
 using ALVARIO.Devices;
-using ALVARIO.Reader.Shared.Constants;
 using ALVARIO.Reader.Shared.Enums;
 using ALVARIO.Reader.Shared.Helpers;
-using ALVARIO.Reader.Shared.Parsers;
 using ALVARIO.Reader.Shared.Requests;
 using System;
 using System.Linq;

@@ -1,0 +1,16 @@
+using ALVARIO.CredentialStorage.Entities.Interfaces;
+
+namespace ALVARIO.CredentialManager
+{
+    internal class InfoCardEventArgs
+    {
+        public IRDXCredentialsCard ALVARIOCredentials { get; set; }
+
+        public InfoCardEventArgs() {}
+
+        public InfoCardEventArgs(IRDXCredentialsCard alvarioCredentials)
+        {
+            ALVARIOCredentials = alvarioCredentials;
+        }
+    }
+}

@@ -1,0 +1,162 @@
+using ALVARIO.Keyboard;
+using ALVARIO.Reader.Shared;
+using ALVARIO.Tests.Forms;
+using ALVARIO.Tests.PasswordManager;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+using KeyboardLabels = ALVARIO.Keyboard.Resources.Labels;
+
+namespace ALVARIO.Tests.Keyboard
+{
+    /// <summary>
+    /// The keyboard wedge (012): card numbers formatted by the saved options and typed into the focused window.
+    /// </summary>
+    [Collection("password-manager")]
+    public class KeyboardTests
+    {
+        static string Format(string card, KeyboardOptions options) => Encoding.UTF8.GetBytes(card).ToKeyboardString(options);
+
+        [Fact]
+        public void CardNumbersAreFormattedByTheOptions()
+        {
+            Assert.Equal("000A1234", Format("000A1234\r\n", new KeyboardOptions()));
+            Assert.Equal("660020", Format("000A1234", new KeyboardOptions { Format = OutputFormat.DEC }));
+            Assert.Equal("0466000000000000", Format("000A1234", new KeyboardOptions { Format = OutputFormat.Wiegand26 }));
+            Assert.Equal("046600000000000A", Format("000A1234", new KeyboardOptions { Format = OutputFormat.Wiegand26_site }));
+            Assert.Equal("C3B2A1", Format("A1B2C3", new KeyboardOptions { TurnBytes = true }));
+            Assert.Equal("84C2", Format("1234", new KeyboardOptions { ReverseBits = true }));
+            Assert.Equal("0A12", Format("000A1234", new KeyboardOptions { RemoveFromLeft = 2, RemoveFromRight = 2 }));
+            Assert.Equal("<A1234>\r\n", Format("000A1234", new KeyboardOptions { RemoveZeros = true, Prefix = "<", Suffix = ">", RemoveCrLf = false, AddCr = true }));
+            Assert.Equal("000A1234\n", Format("000A1234\n", new KeyboardOptions { RemoveCrLf = false }));
+            Assert.Equal("000A12", Format("000A1234", new KeyboardOptions { Length = 6 }));
+        }
+
+        [Fact]
+        public void CardReadIsFormattedAndTypedIntoTheFocusedWindow()
+        {
+            TestHost.Ready();
+            using (var ui = new UiThread())
+            {
+                var wedge = ui.Invoke(() => new MainForm());
+                try
+                {
+                    var title = "Wedge target " + Guid.NewGuid().ToString("N");
+                    TextBox box = null;
+                    ui.Show(() =>
+                    {
+                        var f = new TargetForm { Text = title };
+                        box = new TextBox { Multiline = true, Width = 200, Height = 60 };
+                        f.Controls.Add(box);
+                        return f;
+                    });
+                    ui.Invoke(() => box.Focus());
+                    AutoTypeTests.Xdotool("search --sync --name \"" + title + "\" windowfocus");
+
+                    // What the reader service hands over for a card (behind its licence gate: raised at the handler).
+                    typeof(MainForm).GetMethod("ReaderClient_DataReceived", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(wedge, new object[] { null, new DataEventArgs("1", Encoding.UTF8.GetBytes("000A1234+1\r\n"), DataEventArgs.DATA_TYPE_CARD, 0) });
+
+                    Assert.True(ui.WaitUntil(() => box.Text == "000A1234+1"), "typed: '" + ui.Invoke(() => box.Text) + "'");
+                }
+                finally
+                {
+                    ui.Invoke(() => wedge.Dispose());
+                }
+            }
+        }
+
+        [Fact]
+        public void OptionsAreSavedToOptionsXmlAndResetAfterConfirmation()
+        {
+            TestHost.Ready();
+            var file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(KeyboardOptions).Assembly.CodeBase).LocalPath), "Options.xml");
+            File.Delete(file);
+            using (var ui = new UiThread())
+            {
+                // Its window handle, as Application.Run gives it, without the start's licence check (OnShown).
+                var wedge = ui.Invoke(() => { var f = new MainForm(); _ = f.Handle; return f; });
+                // As the tray menu and a second start open it: modal, after which the wedge reads the file again.
+                OptionsForm Open()
+                {
+                    Assert.True(ui.WaitUntil(() => UiThread.Field<OptionsForm>(wedge, "optionsForm") == null));
+                    ui.Invoke(() => wedge.BeginInvoke((Action)(() => typeof(MainForm).GetMethod("ShowOptions", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(wedge, null))));
+                    OptionsForm shown = null;
+                    Assert.True(ui.WaitUntil(() => (shown = Application.OpenForms.OfType<OptionsForm>().FirstOrDefault(x => x.Visible)) != null));
+                    return shown;
+                }
+                try
+                {
+                    var form = Open();
+                    ui.Invoke(() =>
+                    {
+                        UiThread.Field<CheckBox>(form, "checkBoxTurnBytes").Checked = true;
+                        UiThread.Field<ComboBox>(form, "comboBoxFormat").SelectedIndex = (int)OutputFormat.DEC;
+                        UiThread.Field<TextBox>(form, "textBoxPrefix").Text = "#";
+                    });
+                    ui.Click(form, "buttonSave");
+                    Assert.True(ui.WaitUntil(() => UiThread.Field<KeyboardOptions>(wedge, "options").Prefix == "#"));
+                    var used = ui.Invoke(() => UiThread.Field<KeyboardOptions>(wedge, "options"));
+                    Assert.True(used.TurnBytes && used.Format == OutputFormat.DEC && File.Exists(file));
+
+                    form = Open();
+                    Assert.Equal("#", ui.Invoke(() => UiThread.Field<TextBox>(form, "textBoxPrefix").Text));
+                    ui.Answer = "No";
+                    ui.Click(form, "buttonReset");
+                    Assert.StartsWith(KeyboardLabels.ConfirmReset + ": ", ui.NextDialog());
+                    Assert.True(File.Exists(file));
+                    ui.Answer = "Yes";
+                    ui.Click(form, "buttonReset");
+                    Assert.NotNull(ui.NextDialog());
+                    Assert.False(File.Exists(file));
+                    Assert.Equal("", ui.Invoke(() => UiThread.Field<TextBox>(form, "textBoxPrefix").Text));
+                    Assert.Equal((int)OutputFormat.None, ui.Invoke(() => UiThread.Field<ComboBox>(form, "comboBoxFormat").SelectedIndex));
+                    ui.Click(form, "buttonCancel");
+                }
+                finally
+                {
+                    ui.Invoke(() => wedge.Dispose());
+                    File.Delete(file);
+                }
+            }
+        }
+
+        [Fact]
+        public void StartAsTheReadmeSaysShowsTheLicenceMessage()
+        {
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.Keyboard.exe") + "\"")
+            {
+                UseShellExecute = false,
+                WorkingDirectory = ProgramRunner.BinDirectory,
+                EnvironmentVariables = { ["MONO_IOMAP"] = "all" }
+            };
+            using (var wedge = Process.Start(start))
+            {
+                try
+                {
+                    // The refusing licence stand-in: the check's message box, titled by the status bar's "off" text.
+                    using (var search = Process.Start(new ProcessStartInfo("xdotool", "search --sync --onlyvisible --name \"^" + ALVARIO.Forms.Resources.StatusBar.LicenseOff + "$\"") { UseShellExecute = false, RedirectStandardOutput = true }))
+                    {
+                        var found = search.WaitForExit(30000) && search.ExitCode == 0;
+                        if (!search.HasExited)
+                            search.Kill();
+                        Assert.True(found, "no licence message");
+                    }
+                    Assert.False(wedge.HasExited);
+                }
+                finally
+                {
+                    if (!wedge.HasExited)
+                        wedge.Kill();
+                }
+            }
+        }
+
+        class TargetForm : Form { }
+    }
+}

@@ -1,0 +1,407 @@
+using ALVARIO.Forms;
+using ALVARIO.Live;
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using Res = ALVARIO.Live.Resources;
+
+namespace ALVARIO.Tests.Licence
+{
+    [CollectionDefinition("Live", DisableParallelization = true)]
+    public class LiveCollection { }
+
+    /// <summary>
+    /// ALVARIO Live started as its start command does (its Main on a thread of its own, which also makes it the
+    /// entry assembly, as the status bar expects), driven through the handlers its buttons call.
+    /// </summary>
+    internal sealed class LiveWindow : IDisposable
+    {
+        const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+        static readonly FieldInfo InvokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
+        object previousInvokeControl;
+        readonly Thread thread;
+        public Form Form;
+
+        public LiveWindow()
+        {
+            Exception error = null;
+            thread = new Thread(() =>
+            {
+                try
+                {
+                    // Mono posts every WinForms synchronization-context callback (WebClient's progress and completion)
+                    // to one control made on the first UI thread of the process; a test process has several.
+                    // The control that was there is put back when the program ends.
+                    var invokeControl = new Control();
+                    invokeControl.CreateControl();
+                    previousInvokeControl = InvokeControl?.GetValue(null);
+                    InvokeControl?.SetValue(null, invokeControl);
+
+                    AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.Live.exe"));
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Until(() => error != null || (Form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MainForm")) != null, "The main window was not shown.");
+            if (error != null)
+                throw new InvalidOperationException("ALVARIO Live did not start.", error);
+            Until(() => Ui(() => Form.Visible), "The main window was not shown.");
+        }
+
+        public static object Field(object target, string name)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, Members);
+                if (field != null)
+                    return field.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        public static object Method(object target, string name, params object[] args)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var method = type.GetMethods(Members).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
+                if (method != null)
+                    return method.Invoke(target, args);
+            }
+            throw new MissingMethodException(target.GetType().Name, name);
+        }
+
+        /// <summary>Runs on the UI thread and waits for the result.</summary>
+        public T Ui<T>(Func<T> func) => (T)Form.Invoke(func);
+
+        public void Ui(Action action) => Form.Invoke(action);
+
+        public T Get<T>(object target, string field) => Ui(() => (T)Field(target, field));
+
+        public T Get<T>(string field) => Get<T>(Form, field);
+
+        /// <summary>Clicks through a handler without waiting, for handlers that open a modal dialog.</summary>
+        public void Click(object target, string handler) => Form.BeginInvoke((Action)(() => Method(target, handler, target, EventArgs.Empty)));
+
+        public Form WaitFor(string typeName, Func<Form, bool> where = null)
+        {
+            for (var until = DateTime.UtcNow.AddSeconds(30); DateTime.UtcNow < until; Thread.Sleep(100))
+            {
+                var form = Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && (typeName == null || f.GetType().Name == typeName) && (where == null || where(f))));
+                if (form != null)
+                    return form;
+            }
+            throw new TimeoutException(typeName + " was not shown.");
+        }
+
+        public static void Until(Func<bool> condition, string what)
+        {
+            for (var until = DateTime.UtcNow.AddSeconds(30); !condition(); Thread.Sleep(100))
+                if (DateTime.UtcNow > until)
+                    throw new TimeoutException(what);
+        }
+
+        public ALVARIOMessageBoxContent WaitForResult()
+        {
+            var result = WaitFor("ResultForm");
+            var content = Get<ALVARIOMessageBoxContent>(result, "content");
+            Ui(() => result.Close());
+            return content;
+        }
+
+        /// <summary>Closes the dialogs left open (message boxes the program shows on its own).</summary>
+        public void CloseDialogs()
+        {
+            Ui(() =>
+            {
+                foreach (var dialog in Application.OpenForms.Cast<Form>().Where(f => f != Form && f.Visible).ToList())
+                    dialog.Close();
+            });
+        }
+
+        /// <summary>The tray menu's Exit.</summary>
+        public bool Exit(int wait = 30000)
+        {
+            Form.BeginInvoke((Action)(() => Method(Form, "ExitButton_Click", Form, EventArgs.Empty)));
+            return thread.Join(wait);
+        }
+
+        public void Dispose()
+        {
+            if (thread.IsAlive)
+            {
+                CloseDialogs();
+                Exit(5000);
+            }
+            InvokeControl?.SetValue(null, previousInvokeControl);
+        }
+    }
+
+    /// <summary>ALVARIO Live's jobs, from its main window, with the refusing licence stand-in and the update-service stand-in.</summary>
+    [Collection("Live")]
+    public class LiveTests : IClassFixture<UpdateServiceFixture>
+    {
+        readonly UpdateServiceFixture updateService;
+        static string Package => Path.Combine(Path.GetTempPath(), "ALVARIO.v9.9.9.msi");
+
+        public LiveTests(UpdateServiceFixture updateService)
+        {
+            this.updateService = updateService;
+            updateService.Start();
+            using (var key = TestRegistry.Open())
+            {
+                key.SetValue("Version", "1.0.0");
+                key.DeleteValue("DisableAutoUpdates", false);
+                key.DeleteValue("AllowBetaUpdates", false);
+            }
+            new ALVARIO.Version.VersionInfo().Reset();
+        }
+
+        [Fact]
+        public void EveryTextAndImageIsPresent()
+        {
+            var resources = typeof(MainForm).Assembly.GetTypes().Where(t => t.Namespace == "ALVARIO.Live.Resources").ToList();
+            Assert.Equal(new[] { "Assets", "Buttons", "Errors", "Global", "Labels", "License", "Modules", "Validation", "Version" }, resources.Select(t => t.Name).OrderBy(n => n));
+            foreach (var property in resources.SelectMany(t => t.GetProperties(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)))
+                if (property.PropertyType == typeof(string) || property.PropertyType == typeof(Icon) || property.PropertyType == typeof(Bitmap))
+                    Assert.True(property.GetValue(null) != null, property.DeclaringType.Name + "." + property.Name);
+            Assert.NotEqual(Res.Buttons.Activate, Res.Buttons.Refresh);
+        }
+
+        [Fact]
+        public void LicenceScreenShowsNotActivatedAndOffersActivate()
+        {
+            using (var live = new LiveWindow())
+            {
+                var status = live.Get<Label>("labelLicenseStatus");
+                var activate = live.Get<Button>("buttonActivate");
+                Assert.Equal(Res.License.StatusDescNotActive, live.Ui(() => status.Text));
+                Assert.Equal(Color.Red, live.Ui(() => status.ForeColor));
+                Assert.Equal(Res.License.Type + ": " + Res.License.TypeNoLicense, live.Ui(() => live.Get<Label>("labelLicenseType").Text));
+                Assert.True(live.Ui(() => activate.Visible));
+                Assert.Equal(Res.Buttons.Activate, live.Ui(() => activate.Text));
+                Assert.False(live.Ui(() => live.Get<Button>("buttonDeactivate").Visible));
+            }
+        }
+
+        [Fact]
+        public void ActivatingALicenceCodeOrATrialEndsInTheRefusal()
+        {
+            using (var live = new LiveWindow())
+            {
+                live.Click(live.Form, "ButtonActivate_Click");
+                var chooser = live.WaitFor("ActivateForm");
+                live.Click(chooser, "ButtonActivateLicense_Click");
+                var licenceForm = live.WaitFor("ActivateLicenseForm");
+                live.Ui(() =>
+                {
+                    live.Get<TextBox>(licenceForm, "textboxName").Text = "Anna";
+                    live.Get<TextBox>(licenceForm, "textboxEmail").Text = "anna@example.com";
+                    live.Get<TextBox>(licenceForm, "textboxLicenseCode").Text = "CODE-1234";
+                });
+                live.Click(licenceForm, "ButtonSubmit_Click");
+                var result = live.WaitForResult();
+                Assert.Equal(Res.License.StatusException, result.Title);
+                Assert.Contains(LCS.Client.Api.NOT_AVAILABLE, result.Description);
+                live.Ui(() => licenceForm.Close());
+                // MainForm hides the chooser before it shows the next form; on Mono a hidden dialog keeps its loop
+                // (and the program's exit waits for it) until its result is set.
+                live.Ui(() => chooser.DialogResult = DialogResult.Cancel);
+
+                live.Click(live.Form, "ButtonActivate_Click");
+                chooser = live.WaitFor("ActivateForm");
+                live.Click(chooser, "ButtonActivateTrial_Click");
+                var trialForm = live.WaitFor("ActivateTrialForm");
+                live.Ui(() =>
+                {
+                    live.Get<TextBox>(trialForm, "textboxName").Text = "Anna";
+                    live.Get<TextBox>(trialForm, "textboxEmail").Text = "anna@example.com";
+                });
+                live.Click(trialForm, "ButtonSubmit_Click");
+                result = live.WaitForResult();
+                Assert.Equal(Res.License.StatusException, result.Title);
+                Assert.Equal("Activate: " + LCS.Client.Api.NOT_AVAILABLE, result.Description);
+                live.Ui(() => trialForm.Close());
+            }
+        }
+
+        [Fact]
+        public void ActivationFormsRejectEmptyFieldsAndAMalformedEmail()
+        {
+            string message;
+            Assert.False(LicenseFormHelpers.IsNameValid("", false, out message));
+            Assert.Equal(Res.Validation.NameIsRequired, message);
+            Assert.True(LicenseFormHelpers.IsNameValid("", true, out message));
+            Assert.False(LicenseFormHelpers.IsEmailValid("", false, out message));
+            Assert.Equal(Res.Validation.EmailIsRequired, message);
+            Assert.False(LicenseFormHelpers.IsEmailValid("anna@", true, out message));
+            Assert.Equal(Res.Validation.ValidEmailIsRequired, message);
+            Assert.True(LicenseFormHelpers.IsEmailValid("anna@example.com", false, out message));
+            Assert.False(LicenseFormHelpers.IsLicenseCodeValid("", out message));
+            Assert.Equal(Res.Validation.LicenseCodeIsRequired, message);
+        }
+
+        [Fact]
+        public void CheckForUpdateShowsNewVersionUpToDateAndServiceDown()
+        {
+            using (var live = new LiveWindow())
+            {
+                var download = live.Get<Button>("buttonDownload");
+                var info = live.Get<Label>("labelProductInfo");
+
+                var response = live.Ui(() => (CYDAREL.Models.IServiceResponse)LiveWindow.Method(live.Form, "PerformCheckForUpdate"));
+                Assert.Equal(CYDAREL.Enums.ResponseStatus.Success, response.Status);
+                Assert.Equal(string.Format(Res.Version.NewVersionAvailable, "9.9.9"), live.Ui(() => info.Text));
+                Assert.True(live.Ui(() => download.Visible));
+                Assert.Equal(string.Format(Res.Buttons.DownloadVersion, "9.9.9"), live.Ui(() => download.Text));
+                string popupText = string.Format(Res.Version.NewVersionAvailablePopup, "9.9.9").Replace("\\n", "\n");
+                live.WaitFor(null, f => f.FormBorderStyle == FormBorderStyle.None && f.Controls.OfType<Label>().Any(l => l.Text == popupText));
+
+                using (var key = TestRegistry.Open())
+                    key.SetValue("Version", "9.9.9");
+                live.Click(live.Form, "ButtonCheckForUpdate_Click");
+                var result = live.WaitForResult();
+                Assert.Equal(Res.Version.UpToDate, result.Title);
+                Assert.Equal(string.Format(Res.Version.VersionUpToDateVersion, "9.9.9"), result.Description);
+                Assert.Equal(Res.Version.VersionUpToDate, live.Ui(() => info.Text));
+
+                updateService.Stop();
+                live.Click(live.Form, "ButtonCheckForUpdate_Click");
+                result = live.WaitForResult();
+                Assert.Equal(Res.Version.ResultException, result.Title);
+                Assert.False(string.IsNullOrEmpty(result.Description));
+            }
+        }
+
+        [Fact]
+        public void DownloadsTheNewVersionWithProgressAndCancels()
+        {
+            File.Delete(Package);
+            try
+            {
+                using (var live = new LiveWindow())
+                {
+                    live.Ui(() => LiveWindow.Method(live.Form, "PerformCheckForUpdate"));
+
+                    live.Click(live.Form, "ButtonDownload_Click");
+                    var downloadForm = live.WaitFor("DownloadForm");
+                    string completed = string.Format(Res.Labels.DownloadCompleted, "9.9.9");
+                    LiveWindow.Until(() => live.Ui(() => live.Get<Label>(downloadForm, "labelDownload").Text) == completed, "The download did not complete: " + live.Ui(() => string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + ":" + f.Text + ":" + string.Join(",", f.Controls.Cast<Control>().Select(c => c.Text))))));
+                    Assert.Equal(100, live.Ui(() => live.Get<ProgressBar>(downloadForm, "progressBarDownload").Value));
+                    Assert.True(live.Ui(() => live.Get<Button>(downloadForm, "buttonInstall").Enabled));
+                    Assert.Equal(1 << 20, new FileInfo(Package).Length);
+                    live.Ui(() => downloadForm.Close());
+
+                    live.Click(live.Form, "ButtonDownload_Click");
+                    downloadForm = live.WaitFor("DownloadForm");
+                    live.Click(downloadForm, "buttonCancel_Click");
+                    LiveWindow.Until(() => !live.Ui(() => downloadForm.Visible) && !File.Exists(Package), "The download was not cancelled.");
+                    // A download cancelled midway ends in the error box that the completion handler shows.
+                    Thread.Sleep(500);
+                }
+            }
+            finally
+            {
+                File.Delete(Package);
+            }
+        }
+
+        [Fact]
+        public void UpdateSettingsAreSavedAndShownAtTheNextStart()
+        {
+            using (var key = TestRegistry.Open())
+            {
+                key.SetValue("DisableAutoUpdates", 1);
+                key.SetValue("AllowBetaUpdates", 1);
+            }
+
+            using (var live = new LiveWindow())
+            {
+                var autoUpdates = live.Get<CheckBox>("checkBoxAutoUpdates");
+                var betaUpdates = live.Get<CheckBox>("checkBoxAllowBetaUpdates");
+                Assert.False(live.Ui(() => autoUpdates.Checked));
+                Assert.True(live.Ui(() => betaUpdates.Checked));
+
+                // Turning auto updates on and beta updates off asks nothing.
+                live.Ui(() => autoUpdates.Checked = true);
+                live.Ui(() => betaUpdates.Checked = false);
+            }
+
+            using (var key = TestRegistry.Open())
+            {
+                Assert.Equal(0, key.GetValue("DisableAutoUpdates"));
+                Assert.Equal(0, key.GetValue("AllowBetaUpdates"));
+            }
+
+            using (var live = new LiveWindow())
+            {
+                Assert.True(live.Ui(() => live.Get<CheckBox>("checkBoxAutoUpdates").Checked));
+                Assert.False(live.Ui(() => live.Get<CheckBox>("checkBoxAllowBetaUpdates").Checked));
+            }
+        }
+
+        [Fact]
+        public void HidesToTrayRestoresAndExits()
+        {
+            using (var live = new LiveWindow())
+            {
+                var tray = live.Get<NotifyIcon>("notifyIcon");
+
+                live.Ui(() => LiveWindow.Method(live.Form, "ButtonMinimize_Click", null, EventArgs.Empty));
+                Assert.False(live.Ui(() => live.Form.Visible));
+                Assert.True(live.Ui(() => tray.Visible));
+
+                live.Ui(() => LiveWindow.Method(live.Form, "OpenButton_Click", null, EventArgs.Empty));
+                Assert.True(live.Ui(() => live.Form.Visible));
+                Assert.False(live.Ui(() => tray.Visible));
+
+                Assert.True(live.Exit(), "The program did not exit.");
+            }
+        }
+
+        [Fact]
+        public void SecondStartHandsOverToTheFirst()
+        {
+            string temp = Path.Combine(Path.GetTempPath(), "alvario-live-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(temp);
+            Process Start()
+            {
+                var psi = new ProcessStartInfo("mono", $"\"{Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.Live.exe")}\"") { UseShellExecute = false };
+                psi.EnvironmentVariables["TMPDIR"] = temp;
+                psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+                return Process.Start(psi);
+            }
+
+            using (var first = Start())
+            {
+                try
+                {
+                    LiveWindow.Until(() => File.Exists(Path.Combine(temp, "ALVARIO.Live.pid")), "The first start did not begin.");
+                    using (var second = Start())
+                    {
+                        Assert.True(second.WaitForExit(60000), "The second start did not end.");
+                        Assert.Equal(0, second.ExitCode);
+                    }
+                    Assert.True(File.Exists(Path.Combine(temp, "ALVARIO.Live.show")));
+                    Assert.False(first.HasExited);
+                }
+                finally
+                {
+                    if (!first.HasExited)
+                        first.Kill();
+                    first.WaitForExit();
+                    Directory.Delete(temp, true);
+                }
+            }
+        }
+    }
+}

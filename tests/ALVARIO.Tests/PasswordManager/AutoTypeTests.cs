@@ -1,0 +1,142 @@
+using ALVARIO.CredentialStorage.Entities;
+using ALVARIO.Devices.Enums;
+using ALVARIO.PasswordManager;
+using ALVARIO.PasswordManager.Shared;
+using ALVARIO.PasswordManager.Shared.Models;
+using ALVARIO.PasswordStorage;
+using ALVARIO.PasswordStorage.Entities;
+using ALVARIO.PasswordStorage.Entities.Enums;
+using ALVARIO.Reader.Shared;
+using ALVARIO.Tests.Forms;
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ALVARIO.Tests.PasswordManager
+{
+    /// <summary>
+    /// Auto-type into another X window under Xvfb (through the WshShell stand-in and xdotool): a test window with a
+    /// focused text box receives what is typed.
+    /// </summary>
+    [Collection("password-manager")]
+    public class AutoTypeTests
+    {
+        /// <summary>Its own type, so that UiThread does not take it for a message box.</summary>
+        class TargetForm : Form { }
+
+        /// <summary>A window whose text box collects the typed keys; Tab moves to the second box.</summary>
+        static Form TargetWindow(UiThread ui, string title, out TextBox first, out TextBox second)
+        {
+            TextBox a = null, b = null;
+            var form = ui.Show(() =>
+            {
+                var f = new TargetForm { Text = title, Width = 400, Height = 200 };
+                a = new TextBox { Top = 10, Left = 10, Width = 300 };
+                b = new TextBox { Top = 50, Left = 10, Width = 300 };
+                f.Controls.Add(a);
+                f.Controls.Add(b);
+                return f;
+            });
+            ui.Invoke(() => a.Focus());
+            // Under Xvfb no window manager gives the window the keyboard: it is handed over as a user's click would.
+            Xdotool("search --sync --name \"" + title + "\" windowfocus");
+            first = a;
+            second = b;
+            return form;
+        }
+
+        internal static void Xdotool(string arguments)
+        {
+            using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
+            {
+                if (!p.WaitForExit(10000))
+                    p.Kill();
+            }
+        }
+
+        [Fact]
+        public void SequenceIsTypedIntoTheFocusedWindow()
+        {
+            using (var ui = new UiThread())
+            {
+                TargetWindow(ui, "Auto-type target " + Guid.NewGuid().ToString("N"), out var user, out var password);
+
+                AutoType.Perform(new AutoTypeModel { Username = "anna", Password = "s3cret", Sequence = "{USERNAME}{TAB}{PASSWORD}", Keypress = true });
+
+                Assert.True(ui.WaitUntil(() => password.Text == "s3cret"), "typed: '" + ui.Invoke(() => user.Text) + "' / '" + ui.Invoke(() => password.Text) + "'");
+                Assert.Equal("anna", ui.Invoke(() => user.Text));
+            }
+        }
+
+        [Fact]
+        public void CardEventAtTheReaderTypesTheEntryOfTheFocusedWindow()
+        {
+            const string password = "windows-password";
+            var title = "Card target " + Guid.NewGuid().ToString("N");
+            using (var storage = new StorageLocal())
+            {
+                var group = storage.SaveGroupAsync(@"DOM\carduser", new PasswordGroupModel { Name = "Web" }, GroupTypes.Local, password).Result;
+                Assert.True(group.Success, group.Error);
+                var entry = storage.SaveEntryAsync(@"DOM\carduser", new PasswordEntryModel
+                {
+                    Title = "Shop",
+                    Username = "anna",
+                    Password = "s3cret",
+                    AutoTypeEnable = true,
+                    AutoTypeType = AutoTypeTypes.Window,
+                    AutoTypeWindow = "Card target *",
+                    AutoTypeSequence = "{USERNAME}{TAB}{PASSWORD}",
+                    AutoTypeKeypress = true
+                }, group.Uid, GroupTypes.Local, password).Result;
+                Assert.True(entry.Success, entry.Error);
+            }
+
+            using (var ui = new UiThread())
+            {
+                TargetWindow(ui, title, out var user, out var pass);
+
+                // As MainForm joins them: the reader hands what it reads to the typer.
+                var typer = new MainTyper();
+                var reader = new MainReader(typer.CredentialsReceived);
+                try
+                {
+                    var card = new ALVARIOCredentialsCard("card", "0102030405", "DOM", "carduser", password);
+                    typeof(MainReader).GetMethod("ALVARIOReader_DataReceived_Finish", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(reader, new object[] { card, new DataEventArgs("1", new byte[] { 1, 2, 3, 4, 5 }, 0, 0), DeviceUsageTypes.FingerprintReader, null });
+
+                    Assert.True(ui.WaitUntil(() => pass.Text == "s3cret"), "typed: '" + ui.Invoke(() => user.Text) + "' / '" + ui.Invoke(() => pass.Text) + "'");
+                    Assert.Equal("anna", ui.Invoke(() => user.Text));
+                }
+                finally
+                {
+                    reader.Dispose();
+                }
+            }
+        }
+
+        [Fact]
+        public void WindowWatcherListsTheOpenWindows()
+        {
+            var title = "Watched window " + Guid.NewGuid().ToString("N");
+            using (var ui = new UiThread())
+            {
+                TargetWindow(ui, title, out _, out _);
+                var changed = new System.Threading.ManualResetEventSlim();
+                EventHandler<EventArgs> handler = (sender, e) => { if (AutoTypeWindowWatcher.GetWindows().Any(x => x.Title == title)) changed.Set(); };
+                AutoTypeWindowWatcher.OnChanged += handler;
+                try
+                {
+                    Assert.True(changed.Wait(TimeSpan.FromSeconds(20)), "the window was not listed");
+                    var window = AutoTypeWindowWatcher.GetWindows().First(x => x.Title == title);
+                    Assert.NotEqual(IntPtr.Zero, window.Handle);
+                }
+                finally
+                {
+                    AutoTypeWindowWatcher.OnChanged -= handler;
+                }
+            }
+        }
+    }
+}

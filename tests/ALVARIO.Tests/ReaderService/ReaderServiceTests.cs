@@ -1,0 +1,307 @@
+using ALVARIO.Devices;
+using ALVARIO.Devices.Enums;
+using ALVARIO.Reader.Shared;
+using ALVARIO.Reader.Shared.Enums;
+using ALVARIO.Reader.Shared.Requests;
+using ALVARIO.Reader.Shared.Resources;
+using ALVARIO.Reader.Shared.Responses;
+using ALVARIO.Devices.Interfaces;
+using ALVARIO.Reader.Service;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Pipes;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Xunit;
+
+namespace ALVARIO.Tests.ReaderService
+{
+    /// <summary>Every test that starts the reader service: they share its pipe name, so they run one after another.</summary>
+    [CollectionDefinition(Name)]
+    public class ReaderServiceCollection
+    {
+        public const string Name = "Reader service";
+    }
+
+    /// <summary>One reader service for the command tests; each command goes over the pipe from a library client.</summary>
+    public sealed class RunningReaderService : IDisposable
+    {
+        internal ReaderServiceHost Host { get; } = new ReaderServiceHost();
+        public void Dispose() => Host.Dispose();
+    }
+
+    [Collection(ReaderServiceCollection.Name)]
+    public class ReaderServiceCommandTests : IClassFixture<RunningReaderService>
+    {
+        const string Rd5 = @"USB\\VID_0483&PID_A33C\\rd5serial1";
+
+        [Fact]
+        public void RefreshesTheConfiguration()
+        {
+            using (var client = ReaderServiceHost.Client(AppTypes.Keyboard))
+            {
+                var answer = new CommandRefreshConfigResponse(ReaderServiceHost.Command(client, Commands.RefreshConfig, new CommandRefreshConfigRequest().SerializeAsByteArray()));
+                Assert.Equal(ResponseStatus.Success, answer.Status);
+            }
+        }
+
+        [Fact]
+        public void SavesTheDevicesOfEachApplication()
+        {
+            using (var keyboard = ReaderServiceHost.Client(AppTypes.Keyboard))
+            using (var server = ReaderServiceHost.Client(AppTypes.Server))
+            {
+                var set = new CommandSetDevicesConfigResponse(ReaderServiceHost.Command(keyboard, Commands.SetDevicesConfiguration, new CommandSetDevicesConfigRequest(new[] { Rd5 }).SerializeAsByteArray()));
+                Assert.Equal(ResponseStatus.Success, set.Status);
+                set = new CommandSetDevicesConfigResponse(ReaderServiceHost.Command(server, Commands.SetDevicesConfiguration, new CommandSetDevicesConfigRequest(new string[0]).SerializeAsByteArray()));
+                Assert.Equal(ResponseStatus.Success, set.Status);
+
+                var get = new CommandGetDevicesConfigResponse(ReaderServiceHost.Command(keyboard, Commands.GetDevicesConfiguration, new CommandGetDevicesConfigRequest().SerializeAsByteArray()));
+                Assert.Equal(ResponseStatus.Success, get.Status);
+                Assert.Equal(new[] { Rd5 }, get.DeviceIDs);
+                get = new CommandGetDevicesConfigResponse(ReaderServiceHost.Command(server, Commands.GetDevicesConfiguration, new CommandGetDevicesConfigRequest().SerializeAsByteArray()));
+                Assert.Empty(get.DeviceIDs);
+            }
+        }
+
+        [Fact]
+        public void AddsListsAndRemovesExternalReaders()
+        {
+            using (var client = ReaderServiceHost.Client(AppTypes.Keyboard))
+            {
+                var added = new CommandAddExternalDeviceResponse(ReaderServiceHost.Command(client, Commands.AddExternalDevice, new CommandAddExternalDeviceRequest("0001", "127.0.0.1", 13001).SerializeAsByteArray()));
+                Assert.Equal(ResponseStatus.Success, added.Status);
+                Assert.False(string.IsNullOrEmpty(added.DeviceID));
+                // Only the RD3B-TCP product can be added.
+                var other = new CommandAddExternalDeviceResponse(ReaderServiceHost.Command(client, Commands.AddExternalDevice, new CommandAddExternalDeviceRequest("0002", "127.0.0.1", 13002).SerializeAsByteArray()));
+                Assert.Null(other.DeviceID);
+
+                var devices = new CommandGetDevicesResponse(ReaderServiceHost.Command(client, Commands.GetDevices, new CommandGetDevicesRequest(new[] { DeviceTypes.Any }).SerializeAsByteArray())).GetRemoteDevices();
+                var reader = Assert.Single(devices);
+                Assert.Equal(added.DeviceID, reader.DeviceID.ToString());
+                Assert.Equal(DeviceTypes.RD3B_TCP, reader.DeviceType);
+                Assert.Equal("127.0.0.1:13001", reader.GetPortName());
+
+                var removed = new CommandRemoveExternalDeviceResponse(ReaderServiceHost.Command(client, Commands.RemoveExternalDevice, new CommandRemoveExternalDeviceRequest(new DeviceIdentity(added.DeviceID)).SerializeAsByteArray()));
+                Assert.True(removed.Success);
+                removed = new CommandRemoveExternalDeviceResponse(ReaderServiceHost.Command(client, Commands.RemoveExternalDevice, new CommandRemoveExternalDeviceRequest(new DeviceIdentity(added.DeviceID)).SerializeAsByteArray()));
+                Assert.False(removed.Success);
+                Assert.Empty(new CommandGetDevicesResponse(ReaderServiceHost.Command(client, Commands.GetDevices, new CommandGetDevicesRequest(new[] { DeviceTypes.Any }).SerializeAsByteArray())).GetRemoteDevices());
+            }
+        }
+
+        [Fact]
+        public void AddsAndRemovesAListener()
+        {
+            using (var client = ReaderServiceHost.Client(AppTypes.Keyboard))
+            {
+                Assert.Equal(ResponseStatus.Success, new CommandAddListenerResponse(ReaderServiceHost.Command(client, Commands.AddListener, new CommandAddListenerRequest().SerializeAsByteArray())).Status);
+                Assert.Equal(ResponseStatus.Success, new CommandRemoveListenerResponse(ReaderServiceHost.Command(client, Commands.RemoveListener, new CommandRemoveListenerRequest().SerializeAsByteArray())).Status);
+            }
+        }
+
+        [Fact]
+        public void SavesTheFingerprintTemplateFormatOfEachApplication()
+        {
+            using (var keyboard = ReaderServiceHost.Client(AppTypes.Keyboard))
+            using (var tools = ReaderServiceHost.Client(AppTypes.Tools))
+            {
+                var set = new CommandSetFingerprintTemplateFormatResponse(ReaderServiceHost.Command(keyboard, Commands.SetFingerprintTemplateFormat, new CommandSetFingerprintTemplateFormatRequest(FingerprintTemplateFormats.PKCOMPV2).SerializeAsByteArray()));
+                Assert.Equal(ResponseStatus.Success, set.Status);
+                set = new CommandSetFingerprintTemplateFormatResponse(ReaderServiceHost.Command(tools, Commands.SetFingerprintTemplateFormat, new CommandSetFingerprintTemplateFormatRequest(FingerprintTemplateFormats.ISO_19794_2_FMR).SerializeAsByteArray()));
+                Assert.Equal(ResponseStatus.Success, set.Status);
+
+                var get = new CommandGetFingerprintTemplateFormatResponse(ReaderServiceHost.Command(keyboard, Commands.GetFingerprintTemplateFormat, new CommandGetFingerprintTemplateFormatRequest().SerializeAsByteArray()));
+                Assert.Equal(ResponseStatus.Success, get.Status);
+                Assert.Equal(FingerprintTemplateFormats.PKCOMPV2, get.TemplateFormat);
+                get = new CommandGetFingerprintTemplateFormatResponse(ReaderServiceHost.Command(tools, Commands.GetFingerprintTemplateFormat, new CommandGetFingerprintTemplateFormatRequest().SerializeAsByteArray()));
+                Assert.Equal(FingerprintTemplateFormats.ISO_19794_2_FMR, get.TemplateFormat);
+
+                var refreshed = new CommandRefreshFingerprintTemplateFormatsResponse(ReaderServiceHost.Command(keyboard, Commands.RefreshFingerprintTemplateFormats, new CommandRefreshFingerprintTemplateFormatsRequest().SerializeAsByteArray()));
+                Assert.Equal(ResponseStatus.Success, refreshed.Status);
+            }
+        }
+
+        [Fact]
+        public void SendingDataToAReaderIsRefusedWithoutALicence()
+        {
+            using (var client = ReaderServiceHost.Client(AppTypes.Keyboard))
+            {
+                var answer = new CommandSendDataResponse(ReaderServiceHost.Command(client, Commands.SendDataToReader, new CommandSendDataRequest(Rd5, Encoding.ASCII.GetBytes("#")).SerializeAsByteArray()));
+                Assert.Equal(ResponseStatus.InvalidLicense, answer.Status);
+                Assert.Equal(Exceptions.SendDataInvalidLicenseException, answer.Error);
+                Assert.Equal(Rd5, answer.DeviceID);
+
+                // A request without a device is turned away before the licence is asked.
+                answer = new CommandSendDataResponse(ReaderServiceHost.Command(client, Commands.SendDataToReader, new CommandSendDataRequest("", Encoding.ASCII.GetBytes("#")).SerializeAsByteArray()));
+                Assert.Equal(ResponseStatus.InvalidDevice, answer.Status);
+            }
+        }
+    }
+
+    [Collection(ReaderServiceCollection.Name)]
+    public class ReaderServiceLifeTests
+    {
+        [Fact]
+        public void StartsUnderMonoServiceAndStopsOnTerm()
+        {
+            using (var host = new ReaderServiceHost())
+            {
+                Assert.True(host.Stop(), "the service did not end after SIGTERM");
+                using (var client = ReaderServiceHost.Client(AppTypes.Keyboard))
+                    Assert.False(client.HelloService(out _, 500));
+            }
+        }
+
+        /// <summary>
+        /// A TCP reader (RD3B-TCP) configured for the keyboard: the reader starts as soon as a keyboard client listens,
+        /// but the card it reads reaches no client, because no application is licensed.
+        /// </summary>
+        [Fact]
+        public void AListeningClientGetsNoDataWithoutALicenceWhileTheReaderRuns()
+        {
+            using (var host = new ReaderServiceHost())
+            using (var client = ReaderServiceHost.Client(AppTypes.Keyboard))
+            {
+                var listener = host.InNetwork(() => { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); return l; });
+                var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                var deviceId = new CommandAddExternalDeviceResponse(ReaderServiceHost.Command(client, Commands.AddExternalDevice, new CommandAddExternalDeviceRequest("0001", "127.0.0.1", port).SerializeAsByteArray())).DeviceID;
+                ReaderServiceHost.Command(client, Commands.SetDevicesConfiguration, new CommandSetDevicesConfigRequest(new[] { deviceId }).SerializeAsByteArray());
+
+                var received = new BlockingCollection<DataEventArgs>();
+                client.DataReceived += (s, e) => received.Add(e);
+
+                var accept = listener.AcceptTcpClientAsync();
+                Assert.True(accept.Wait(ReaderServiceHost.Wait), "the TCP reader did not connect");
+                Assert.True(host.Printed("INITIALIZE: " + deviceId, ReaderServiceHost.Wait));
+                using (var reader = accept.Result)
+                {
+                    var card = Encoding.ASCII.GetBytes("0012345678\r\n");
+                    reader.GetStream().Write(card, 0, card.Length);
+                    Assert.False(received.TryTake(out _, TimeSpan.FromSeconds(3)), "a client got data with no licence");
+                }
+                listener.Stop();
+            }
+        }
+    }
+
+    [Collection(ReaderServiceCollection.Name)]
+    public class ReaderServiceRemoteAccessTests
+    {
+        static bool Listens(ReaderServiceHost host, int port) => host.InNetwork(() =>
+        {
+            using (var probe = new TcpClient())
+            {
+                try { probe.Connect(IPAddress.Loopback, port); return true; }
+                catch (SocketException) { return false; }
+            }
+        });
+
+        /// <summary>With the marker file RemoteAccess.Allowed beside it, the service takes the same commands over the encrypted TCP transport.</summary>
+        [Fact]
+        public void AnswersCommandsOverTcpWhenRemoteAccessIsAllowed()
+        {
+            using (var host = new ReaderServiceHost(folder => File.WriteAllText(Path.Combine(folder, "RemoteAccess.Allowed"), "")))
+            {
+                // The TCP server starts beside the pipe; the client connects once, inside the service's namespace.
+                var end = DateTime.UtcNow + ReaderServiceHost.Wait;
+                while (!Listens(host, 8080) && DateTime.UtcNow < end)
+                    System.Threading.Thread.Sleep(100);
+                var client = host.InNetwork(() => ReaderServiceHost.Client(AppTypes.Keyboard, "127.0.0.1:8080"));
+                try
+                {
+                    while (!client.HelloService(out _, 500) && DateTime.UtcNow < end)
+                        System.Threading.Thread.Sleep(100);
+                    // The service keeps one request per connection, the last message: let the client's connect message
+                    // be handled before the first command.
+                    System.Threading.Thread.Sleep(500);
+
+                    var added = new CommandAddExternalDeviceResponse(ReaderServiceHost.Command(client, Commands.AddExternalDevice, new CommandAddExternalDeviceRequest("0001", "127.0.0.1", 13001).SerializeAsByteArray()));
+                    Assert.False(string.IsNullOrEmpty(added.DeviceID));
+                    var set = new CommandSetDevicesConfigResponse(ReaderServiceHost.Command(client, Commands.SetDevicesConfiguration, new CommandSetDevicesConfigRequest(new[] { added.DeviceID }).SerializeAsByteArray()));
+                    Assert.Equal(ResponseStatus.Success, set.Status);
+                    var get = new CommandGetDevicesConfigResponse(ReaderServiceHost.Command(client, Commands.GetDevicesConfiguration, new CommandGetDevicesConfigRequest().SerializeAsByteArray()));
+                    Assert.Equal(new[] { added.DeviceID }, get.DeviceIDs);
+                    var sent = new CommandSendDataResponse(ReaderServiceHost.Command(client, Commands.SendDataToReader, new CommandSendDataRequest(added.DeviceID, Encoding.ASCII.GetBytes("#")).SerializeAsByteArray()));
+                    Assert.Equal(ResponseStatus.InvalidLicense, sent.Status);
+                }
+                finally
+                {
+                    client.Dispose();
+                }
+            }
+        }
+
+        [Fact]
+        public void OpensNoTcpPortWithoutTheMarkerFile()
+        {
+            using (var host = new ReaderServiceHost())
+                Assert.False(Listens(host, 8080));
+        }
+    }
+
+    /// <summary>
+    /// What the service does with data for a reader once the application's licence is active (the code behind the
+    /// licence gate, called the way the service's command thread calls it), answered over a pipe of the service's own.
+    /// </summary>
+    public class ReaderServiceLicensedSendDataTests
+    {
+        static System.Reflection.FieldInfo Field(string name) =>
+            typeof(ALVARIOReaderService).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+
+        static CommandSendDataResponse Send(ALVARIOReaderService service, string deviceId)
+        {
+            var name = "alvario-test-" + Guid.NewGuid().ToString("N");
+            using (var server = new NamedPipeServerStream(name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte))
+            using (var client = new NamedPipeClientStream(".", name, PipeDirection.InOut))
+            {
+                var connecting = server.WaitForConnectionAsync();
+                client.Connect(5000);
+                connecting.Wait();
+
+                var tag = Guid.NewGuid();
+                var request = new CommandSendDataRequest(deviceId, Encoding.ASCII.GetBytes("#"));
+                var pipe = new PipeServer(server)
+                {
+                    Uid = Guid.NewGuid(),
+                    OpenedAt = DateTime.UtcNow,
+                    Request = new ServiceRequest(ServiceRequestTypes.Command, new ServiceCommandRequest(AppTypes.Keyboard, Commands.SendDataToReader, request.SerializeAsByteArray(), tag).SerializeAsByteArray())
+                };
+                var pipes = (IList<PipeServer>)Field("pipeServers").GetValue(null);
+                pipes.Add(pipe);
+                try
+                {
+                    service.SendDataToReader(new SendDataToReaderRequest(pipe.Uid, AppTypes.Keyboard, request, tag), DateTime.UtcNow);
+                    var answer = new ServiceCommandResponse(new ServiceResponse(new StreamReader(client).ReadToEnd()).Data);
+                    Assert.Equal(tag, answer.Tag);
+                    return new CommandSendDataResponse(answer.Data);
+                }
+                finally
+                {
+                    pipes.Remove(pipe);
+                }
+            }
+        }
+
+        [Fact]
+        public void AnswersAnUnknownAndADisconnectedDevice()
+        {
+            var service = new ALVARIOReaderService();
+            // An external reader that is not in the registry: known to the service, never connected.
+            var unplugged = new DeviceRD3B_TCP(@"EXTERNAL\\VID_0000&PID_0001\\99");
+            Field("devices").SetValue(null, new Dictionary<string, IDeviceBase> { { unplugged.DeviceID.ToString(), unplugged } });
+
+            var answer = Send(service, unplugged.DeviceID.ToString());
+            Assert.Equal(ResponseStatus.DeviceNotConnected, answer.Status);
+            Assert.Equal(Exceptions.SendDataDeviceNotConnectedException, answer.Error);
+
+            answer = Send(service, @"USB\\VID_0483&PID_A33C\\nosuchreader");
+            Assert.Equal(ResponseStatus.InvalidDevice, answer.Status);
+            Assert.Equal(Exceptions.SendDataInvalidDeviceException, answer.Error);
+        }
+    }
+}
