@@ -72,7 +72,7 @@ namespace ALVARIO.Tests.CredentialManager
 
                 session.PressLogin("Wrong1");
                 Assert.NotNull(session.Dialog(CredentialsDialog.LOGON_USER_ERRORS[1326]));
-                Assert.Empty(Application.OpenForms.OfType<MainForm>());
+                Assert.Empty(session.Ui.Invoke(() => Application.OpenForms.OfType<MainForm>().ToArray()));
 
                 var main = session.SignIn();
                 Assert.Equal(ManagerSession.Domain + "\\" + session.User, session.Get<Label>(main, "labelUser").Text);
@@ -132,7 +132,7 @@ namespace ALVARIO.Tests.CredentialManager
                 Assert.NotNull(session.Dialog(ManagerErrors.LicenseErrorText));
                 session.CallLater(main, "ButtonAddCertificate_Click", null, EventArgs.Empty);
                 Assert.NotNull(session.Dialog(ManagerErrors.LicenseErrorText));
-                Assert.Empty(Application.OpenForms.OfType<ALVARIO.Devices.Forms.ReaderDialog>());
+                Assert.Empty(session.Ui.Invoke(() => Application.OpenForms.OfType<ALVARIO.Devices.Forms.ReaderDialog>().ToArray()));
             }
         }
 

@@ -116,6 +116,14 @@ namespace ALVARIO.Tests.Forms
                     foreach (var form in OwnForms())
                         form.Close();
                 });
+                // Closing one form can end a modal loop and show another (the login window after the main one): a
+                // window left open on this thread would keep the next test's windows disabled.
+                for (var end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end && Invoke(() => OwnForms().Any(x => x.Visible || x.Modal)); Thread.Sleep(50))
+                    Invoke(() =>
+                    {
+                        foreach (var form in OwnForms().Where(x => x.Visible || x.Modal))
+                            form.Close();
+                    });
             }
             catch (ObjectDisposedException) { }
             catch (InvalidOperationException) { }

@@ -26,6 +26,24 @@ namespace ALVARIO.Tests.PasswordManager
         /// <summary>Its own type, so that UiThread does not take it for a message box.</summary>
         class TargetForm : Form { }
 
+        /// <summary>
+        /// A program's own message loop hands a key to the focused control's PreProcessMessage first (where Tab moves to the
+        /// next control); UiThread pumps with Application.DoEvents, which under Mono leaves that out: the target window does it.
+        /// </summary>
+        sealed class DialogKeys : IMessageFilter
+        {
+            readonly Form form;
+
+            public DialogKeys(Form form) => this.form = form;
+
+            public bool PreFilterMessage(ref Message m)
+            {
+                const int WM_KEYDOWN = 0x100;
+                var control = m.Msg == WM_KEYDOWN ? Control.FromHandle(m.HWnd) : null;
+                return control != null && control.FindForm() == form && control.PreProcessMessage(ref m);
+            }
+        }
+
         /// <summary>A window whose text box collects the typed keys; Tab moves to the second box.</summary>
         static Form TargetWindow(UiThread ui, string title, out TextBox first, out TextBox second)
         {
@@ -37,6 +55,9 @@ namespace ALVARIO.Tests.PasswordManager
                 b = new TextBox { Top = 50, Left = 10, Width = 300 };
                 f.Controls.Add(a);
                 f.Controls.Add(b);
+                var keys = new DialogKeys(f);
+                Application.AddMessageFilter(keys);
+                f.FormClosed += (s, e) => Application.RemoveMessageFilter(keys);
                 return f;
             });
             ui.Invoke(() => a.Focus());
