@@ -3,6 +3,7 @@ using ALVARIO.Reader.Shared.Enums;
 using ALVARIO.Reader.Shared.Requests;
 using ALVARIO.Reader.Shared.Responses;
 using ALVARIO.Tests.ReaderService;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -59,7 +60,8 @@ namespace ALVARIO.Tests.ApiCmd
                         items.Add(element.Elements().ToDictionary(e => e.Name.LocalName, e => e.Value));
                     break;
                 case "-JSON":
-                    var token = JToken.Parse(output);
+                    // The JSON value the tool prints; Mono may write a warning after it (standard error follows standard output).
+                    var token = JToken.ReadFrom(new JsonTextReader(new StringReader(output)));
                     foreach (JObject o in token is JArray array ? array.Children<JObject>().ToList() : new List<JObject> { (JObject)token })
                         items.Add(o.Properties().ToDictionary(p => p.Name, p => p.Value.Type == JTokenType.Null ? "" : p.Value.ToString()));
                     break;
