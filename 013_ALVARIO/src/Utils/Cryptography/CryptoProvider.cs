@@ -49,6 +49,10 @@ namespace ALVARIO.Utils.Cryptography
             {
                 return null;
             }
+            catch (DecoderFallbackException)
+            {
+                return null;
+            }
         }
 
         /// <summary>
@@ -87,7 +91,9 @@ namespace ALVARIO.Utils.Cryptography
         }
 
         /// <summary>
-        /// Throws CryptographicException or FormatException when the text does not decrypt.
+        /// Throws CryptographicException or FormatException when the text does not decrypt, and
+        /// DecoderFallbackException when what it decrypts to is no UTF-8 text (a wrong key whose
+        /// padding happens to fit).
         /// </summary>
         public string Decrypt(byte[] key, byte[] iv, string data)
         {
@@ -101,7 +107,7 @@ namespace ALVARIO.Utils.Cryptography
             {
                 var bytes = Convert.FromBase64String(data);
                 var plain = decryptor.TransformFinalBlock(bytes, 0, bytes.Length);
-                return Encoding.UTF8.GetString(plain);
+                return new UTF8Encoding(false, true).GetString(plain);
             }
         }
     }
