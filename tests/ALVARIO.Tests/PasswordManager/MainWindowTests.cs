@@ -5,6 +5,7 @@ using ALVARIO.PasswordManager.Shared.Enums;
 using ALVARIO.PasswordStorage;
 using ALVARIO.PasswordStorage.Entities;
 using ALVARIO.PasswordStorage.Entities.Enums;
+using ALVARIO.PasswordStorage.Entities.Interfaces;
 using ALVARIO.Tests.Forms;
 using System;
 using System.Diagnostics;
@@ -175,6 +176,110 @@ namespace ALVARIO.Tests.PasswordManager
                     Assert.Equal("s3cret", stored.PasswordEntriesByGroups.Values.Single().Single().Password);
                 }
                 Exit(ui, form);
+            }
+        }
+
+        [Fact]
+        public void GroupsAndEntriesAreEditedAndDeletedBehindTheLicence()
+        {
+            const string user = "DOM\\keeper";
+            Guid mail;
+            using (var storage = new StorageLocal())
+            {
+                mail = storage.SaveGroupAsync(user, new PasswordGroupModel { Name = "Mail" }, GroupTypes.Local, Password).Result.Uid;
+                foreach (var title in new[] { "Webmail", "Old account" })
+                    storage.SaveEntryAsync(user, new PasswordEntryModel { Title = title, Password = "old" }, mail, GroupTypes.Local, Password).Wait();
+                storage.SaveGroupAsync(user, new PasswordGroupModel { Name = "Bank" }, GroupTypes.Local, Password).Wait();
+            }
+
+            using (var ui = new UiThread())
+            {
+                var form = SignedIn(ui, "keeper");
+                var groups = Field<ListView>(form, "listViewGroups");
+                var entries = Field<ListView>(form, "listViewEntries");
+                ui.Invoke(() => groups.Items.Cast<ListViewItem>().Single(x => x.Text == "Mail").Selected = true);
+                ui.Invoke(() => entries.Items.Cast<ListViewItem>().Single(x => x.Text == "Old account").Selected = true);
+                ui.Invoke(() => Call(form, "MenuClick", null, MenuTypes.EntryDelete));
+                Assert.Equal(SharedResources.Errors.LicenseErrorTitle + ": " + SharedResources.Errors.LicenseErrorDescription, ui.NextDialog());
+                Assert.Equal(new[] { "Old account", "Webmail" }, ui.Invoke(() => Rows(entries).OrderBy(x => x).ToArray()));
+
+                // Behind the licence: the group and entry forms edit the cached models and hand them back to Save.
+                var cachedGroups = Field<System.Collections.Generic.Dictionary<GroupTypes, System.Collections.Generic.List<IPasswordGroupModel>>>(form, "groups")[GroupTypes.Local];
+                var cachedEntries = Field<System.Collections.Generic.Dictionary<Guid, System.Collections.Generic.List<IPasswordEntryModel>>>(form, "entries")[mail];
+                var group = cachedGroups.Single(x => x.Name == "Mail");
+                group.Name = "Mail (work)";
+                ui.Invoke(() => Call(form, "GroupSave", new Form(), new GroupFormEventArgs(group)));
+                var webmail = cachedEntries.Single(x => x.Title == "Webmail");
+                webmail.Password = "new";
+                ui.Invoke(() => Call(form, "EntrySave", new Form(), new EntryFormEventArgs(webmail)));
+
+                ui.Answer = "Yes";
+                ui.Invoke(() => Call(form, "EntryDelete", cachedEntries.Single(x => x.Title == "Old account")));
+                Assert.StartsWith(SharedResources.Labels.EntryDelete + ":", ui.NextDialog());
+                Assert.Equal(new[] { "Webmail" }, ui.Invoke(() => Rows(entries)));
+                ui.Invoke(() => Call(form, "GroupDelete", cachedGroups.Single(x => x.Name == "Bank")));
+                Assert.StartsWith(SharedResources.Labels.GroupDelete + ":", ui.NextDialog());
+                Assert.Equal(new[] { "Mail (work)" }, ui.Invoke(() => Rows(groups)));
+                Assert.Null(ui.NextDialog(1));
+                Exit(ui, form);
+            }
+
+            using (var storage = new StorageLocal())
+            {
+                var stored = storage.GetGroupsAndEntriesAsync(user, GroupTypes.Local, Password).Result;
+                Assert.Equal(new[] { "Mail (work)" }, stored.PasswordGroups.Select(x => x.Name));
+                Assert.Equal("new", stored.PasswordEntriesByGroups[mail.ToString()].Single().Password);
+            }
+        }
+
+        [Fact]
+        public void GroupTypeIsLocalOnlyWithoutTheLicenceAndSwitchesToTheServersGroupsBehindIt()
+        {
+            const string user = "DOM\\switcher";
+            using (var storage = new StorageLocal())
+                storage.SaveGroupAsync(user, new PasswordGroupModel { Name = "Mine" }, GroupTypes.Local, Password).Wait();
+            // The server's store, answered as its service answers GetGroups behind its licence.
+            var serverStorage = new StorageLocal();
+            serverStorage.SaveGroupAsync(user, new PasswordGroupModel { Name = "Team" }, GroupTypes.Remote, Password).Wait();
+            var config = new ALVARIO.Server.Shared.ServerConfig();
+            using (var server = new ALVARIO.Tests.Storage.LoopbackServer(request =>
+            {
+                if (request.RequestType != ALVARIO.Server.Shared.Enums.ServerRequestTypes.GetGroups)
+                    return null;
+                var asked = new ALVARIO.Server.Shared.Requests.RequestGetGroups(request.Data);
+                return ALVARIO.Server.Service.Mapper.Map(serverStorage.GetGroupsAsync(asked.User, asked.GroupType, asked.Password).Result).SerializeAsByteArray();
+            }))
+            using (var ui = new UiThread())
+            {
+                try
+                {
+                    Assert.True(config.SetStorageHost("127.0.0.1") && config.SetStoragePort(server.Port.ToString()));
+                    var form = SignedIn(ui, "switcher");
+                    var selector = UiThread.Field<ToolStripComboBox>(form.mainMenu, "groupTypeComboBox");
+                    var groups = Field<ListView>(form, "listViewGroups");
+                    Assert.Equal(new[] { SharedResources.Menu.GroupTypeLocal }, ui.Invoke(() => selector.Items.Cast<object>().Select(x => x.ToString()).ToArray()));
+                    Assert.False(ui.Invoke(() => selector.Enabled));
+                    Assert.Equal(new[] { "Mine" }, ui.Invoke(() => Rows(groups)));
+
+                    // Behind the licence the Network store enables the server's types, as Init does; then the user picks them.
+                    ui.Invoke(() => form.mainMenu.SetGroupType(GroupTypes.Remote, true, false));
+                    Assert.Equal(new[] { SharedResources.Menu.GroupTypeLocal, SharedResources.Menu.GroupTypeOnline, SharedResources.Menu.GroupTypeServerTheme },
+                        ui.Invoke(() => selector.Items.Cast<object>().Select(x => x.ToString()).ToArray()));
+                    ui.Invoke(() => selector.SelectedIndex = 0);
+                    Assert.Equal(new[] { "Mine" }, ui.Invoke(() => Rows(groups)));
+                    ui.Invoke(() => selector.SelectedIndex = 1);
+                    Assert.Equal(new[] { "Team" }, ui.Invoke(() => Rows(groups)));
+                    Assert.Null(ui.NextDialog(1));
+                    Exit(ui, form);
+                }
+                finally
+                {
+                    using (var key = TestRegistry.Open())
+                    {
+                        key.DeleteValue("AlvarioServerHost", false);
+                        key.DeleteValue("AlvarioServerPort", false);
+                    }
+                }
             }
         }
 
