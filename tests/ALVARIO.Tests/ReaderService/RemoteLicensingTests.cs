@@ -1,7 +1,6 @@
 using ALVARIO.Reader.Service;
 using ALVARIO.Tests.Server;
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Xunit;
@@ -16,31 +15,14 @@ namespace ALVARIO.Tests.ReaderService
     [Collection(ReaderServiceCollection.Name)]
     public class RemoteLicensingTests
     {
-        static void Ip(string args)
-        {
-            using (var p = Process.Start(new ProcessStartInfo("ip", args) { UseShellExecute = false, RedirectStandardError = true }))
-            {
-                var err = p.StandardError.ReadToEnd();
-                p.WaitForExit();
-                Assert.True(p.ExitCode == 0, "ip " + args + ": " + err);
-            }
-        }
-
         [Fact]
         public void ADiscoveredServerIsStoredAndRefusesTheLicence()
         {
-            var ns = "alvario-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var port = ServiceHost.FreePort();
             ServiceHost.SetServerPort(port);
-            Ip("netns add " + ns);
+            var ns = ServiceHost.AddBroadcastNetwork();
             try
             {
-                Ip($"-n {ns} link set lo up");
-                Ip($"-n {ns} link add v0 type veth peer name v1");
-                Ip($"-n {ns} addr add 10.77.0.1/24 dev v0");
-                Ip($"-n {ns} link set v0 up");
-                Ip($"-n {ns} link set v1 up");
-                Ip($"-n {ns} route add default dev v0");
                 using (var server = new ServiceHost())
                 {
                     server.Start(port, ns);
@@ -69,7 +51,7 @@ namespace ALVARIO.Tests.ReaderService
             }
             finally
             {
-                Ip("netns delete " + ns);
+                ServiceHost.Ip("netns delete " + ns);
             }
         }
     }

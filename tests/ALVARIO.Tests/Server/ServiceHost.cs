@@ -70,6 +70,38 @@ namespace ALVARIO.Tests.Server
             return condition();
         }
 
+        public static void Ip(string args)
+        {
+            using (var p = Process.Start(new ProcessStartInfo("ip", args) { UseShellExecute = false, RedirectStandardError = true }))
+            {
+                var err = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0)
+                    throw new Exception("ip " + args + ": " + err);
+            }
+        }
+
+        /// <summary>
+        /// Discovery broadcasts leave loopback: a network namespace (ip netns, as root) with a veth pair on 10.77.0.1/24
+        /// and a default route for the broadcast. The caller deletes it with <c>Ip("netns delete " + name)</c>.
+        /// </summary>
+        public static string AddBroadcastNetwork()
+        {
+            var ns = "alvario-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Ip("netns add " + ns);
+            try
+            {
+                foreach (var step in new[] { "link set lo up", "link add v0 type veth peer name v1", "addr add 10.77.0.1/24 dev v0", "link set v0 up", "link set v1 up", "route add default dev v0" })
+                    Ip($"-n {ns} {step}");
+                return ns;
+            }
+            catch
+            {
+                Ip("netns delete " + ns);
+                throw;
+            }
+        }
+
         /// <summary>Starts the service; with a network namespace, inside it (the port is then not checked from here).</summary>
         public void Start(int port, string netns = null)
         {
