@@ -18,14 +18,14 @@ namespace ALVARIO.Tests.Devices
     {
         const string Usb = @"SYSTEM\CurrentControlSet\Enum\USB";
         const string Services = @"SYSTEM\CurrentControlSet\Services";
-        const string Rd5 = @"USB\\VID_0483&PID_A33C\\rd5serial1";
-        const string Rd3f = @"USB\\VID_225D&PID_000B\\rd3fserial1";
+        internal const string Rd5 = @"USB\\VID_0483&PID_A33C\\rd5serial1";
+        internal const string Rd3f = @"USB\\VID_225D&PID_000B\\rd3fserial1";
 
         /// <summary>
         /// What Windows leaves in the registry for two USB readers: an RH5MC (RD5 family, REV_0301) on COM5 whose serial
         /// driver runs it, and an RD3F fingerprint reader that is unplugged (its driver lists no device).
         /// </summary>
-        static void WriteUsbFixture()
+        internal static void WriteUsbFixture()
         {
             using (var rd5 = Registry.LocalMachine.CreateSubKey(Usb + @"\VID_0483&PID_A33C\rd5serial1"))
             {

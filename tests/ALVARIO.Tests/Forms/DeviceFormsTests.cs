@@ -5,6 +5,7 @@ using ALVARIO.Devices.Forms;
 using ALVARIO.Reader.Config;
 using ALVARIO.Reader.Shared;
 using ALVARIO.Reader.Shared.Responses;
+using ALVARIO.Tests.Devices;
 using Microsoft.Win32;
 using System;
 using System.Collections.Concurrent;
@@ -24,32 +25,12 @@ namespace ALVARIO.Tests.Forms
     public class DeviceFormsTests : IDisposable
     {
         const string ApiKey = "<API_KEY_DEVICE_SERVER>";
-        const string Usb = @"SYSTEM\CurrentControlSet\Enum\USB";
-        const string Services = @"SYSTEM\CurrentControlSet\Services";
-        const string Rd5 = @"USB\\VID_0483&PID_A33C\\rd5serial1";
-        const string Rd3f = @"USB\\VID_225D&PID_000B\\rd3fserial1";
+        const string Rd5 = DevicesTests.Rd5;
+        const string Rd3f = DevicesTests.Rd3f;
 
         public DeviceFormsTests()
         {
-            using (var rd5 = Registry.LocalMachine.CreateSubKey(Usb + @"\VID_0483&PID_A33C\rd5serial1"))
-            {
-                rd5.SetValue("HardwareID", new[] { @"USB\VID_0483&PID_A33C&REV_0301", @"USB\VID_0483&PID_A33C" }, RegistryValueKind.MultiString);
-                rd5.SetValue("Service", "usbser");
-                using (var parameters = rd5.CreateSubKey("Device Parameters"))
-                    parameters.SetValue("PortName", "COM5");
-            }
-            using (var rd3f = Registry.LocalMachine.CreateSubKey(Usb + @"\VID_225D&PID_000B\rd3fserial1"))
-            {
-                rd3f.SetValue("HardwareID", new[] { @"USB\VID_225D&PID_000B&REV_0100" }, RegistryValueKind.MultiString);
-                rd3f.SetValue("Service", "WUDFRd");
-            }
-            using (var usbser = Registry.LocalMachine.CreateSubKey(Services + @"\usbser\Enum"))
-            {
-                usbser.SetValue("0", @"USB\VID_0483&PID_A33C\rd5serial1");
-                usbser.SetValue("Count", 1, RegistryValueKind.DWord);
-            }
-            using (var wudf = Registry.LocalMachine.CreateSubKey(Services + @"\WUDFRd\Enum"))
-                wudf.SetValue("Count", 0, RegistryValueKind.DWord);
+            DevicesTests.WriteUsbFixture();
         }
 
         public void Dispose()
