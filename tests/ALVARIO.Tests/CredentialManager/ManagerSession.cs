@@ -33,30 +33,10 @@ namespace ALVARIO.Tests.CredentialManager
         /// <summary>Exceptions that reached the UI thread's message loop.</summary>
         public readonly List<string> Errors = new List<string>();
 
-        /// <summary>
-        /// The status bar of the manager's windows names its licence module after the entry assembly, which the test
-        /// host lacks: a program that does nothing, run once in this domain, becomes it.
-        /// </summary>
+        /// <summary>The native stand-ins and the entry assembly the manager's windows need (see TestHost).</summary>
         static ManagerSession()
         {
-            // The stand-ins for Windows calls (dllmap in ALVARIO.dll.config) are looked for beside the library, which
-            // the test runner shadow-copies without them.
-            var library = Path.GetDirectoryName(typeof(ALVARIO.Forms.ALVARIOStatusBar).Assembly.Location);
-            foreach (var native in Directory.GetFiles(ProgramRunner.BinDirectory, "*.so"))
-                if (!File.Exists(Path.Combine(library, Path.GetFileName(native))))
-                    File.Copy(native, Path.Combine(library, Path.GetFileName(native)));
-
-            if (Assembly.GetEntryAssembly() != null)
-                return;
-            var dir = Path.Combine(Path.GetTempPath(), "alvario-host-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            var exe = Path.Combine(dir, "ALVARIO.Tests.Host.exe");
-            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
-                new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll" }, exe) { GenerateExecutable = true },
-                "static class Program { static void Main() { } }");
-            if (compiled.Errors.HasErrors)
-                throw new InvalidOperationException(string.Join("\n", compiled.Errors.Cast<System.CodeDom.Compiler.CompilerError>()));
-            AppDomain.CurrentDomain.ExecuteAssembly(exe);
+            TestHost.Ready();
         }
 
         public ManagerSession(string accountPassword = Password, bool configureReader = true)

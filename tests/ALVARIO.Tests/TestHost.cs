@@ -3,10 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 
-namespace ALVARIO.Tests.PasswordManager
+namespace ALVARIO.Tests
 {
     /// <summary>
-    /// What the Password Manager's window needs from the test process: the native stand-ins (dllmap in
+    /// What the credential and password managers' windows need from the test process: the native stand-ins (dllmap in
     /// ALVARIO.dll.config) beside the shadow-copied library, and an entry assembly, after which its status bar
     /// names its licence module (the test host has none; a program that does nothing, run once, becomes it).
     /// </summary>
