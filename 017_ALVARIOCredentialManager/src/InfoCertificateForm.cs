@@ -1,10 +1,6 @@
 using ALVARIO.CredentialStorage.Entities.Interfaces;
-using ALVARIO.Forms;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Windows.Forms;
 
 namespace ALVARIO.CredentialManager
 {
@@ -12,21 +8,9 @@ namespace ALVARIO.CredentialManager
     /// Form for credentials/certificate details view and editing. The caller names a new
     /// certificate after its subject, issuer and validity; the user may change the name.
     /// </summary>
-    internal class InfoCertificateForm : ALVARIOForm
+    internal class InfoCertificateForm : InfoNameForm
     {
-        /// <summary>
-        /// Fixed at construction: true means every valid Save raises the saved event, even if the
-        /// name is unchanged.
-        /// </summary>
-        private readonly bool create;
         private readonly IRDXCredentialsCertificate alvarioCredentials;
-        private readonly IList<string> existingNames;
-        private IContainer components;
-        private Button buttonSave;
-        private Button buttonCancel;
-        private Label labelName;
-        private TextBox textBoxName;
-        private ErrorProvider errorProviderName;
         private event EventHandler<InfoCertificateEventArgs> savedHandler;
 
         /// <summary>
@@ -37,183 +21,19 @@ namespace ALVARIO.CredentialManager
         /// <param name="existingNames">List of all credentials names, used for uniqueness validation.</param>
         /// <param name="savedHandler">Eventhandler to be called on <c>Save</c> button click</param>
         public InfoCertificateForm(bool create, IRDXCredentialsCertificate alvarioCredentials, IList<string> existingNames, EventHandler<InfoCertificateEventArgs> savedHandler)
+            : base(create, existingNames, Resources.Labels.CertificateName, Resources.Errors.CertificateNameRequired, Resources.Errors.CertificateNameAlreadyExists, 0)
         {
-            this.create = create;
             this.alvarioCredentials = alvarioCredentials;
-            this.existingNames = existingNames;
             this.savedHandler = savedHandler;
-            InitializeComponent();
-            InitializeResources();
-
-            textBoxName.Text = this.alvarioCredentials.Name;
-            textBoxName.TextChanged += TextBoxName_TextChanged;
-            textBoxName.Validated += TextBoxName_Validated;
+            ShowName();
         }
 
-        private void InitializeResources()
+        protected override string CredentialsName => alvarioCredentials.Name;
+
+        protected override void Saved(object sender, string name)
         {
-            Icon = Resources.Assets.ALVARIO;
-            Text = Resources.Global.AppTitleCredential;
-
-            labelName.Text = Resources.Labels.CertificateName;
-            buttonSave.Text = Resources.Buttons.Save;
-            buttonCancel.Text = Resources.Buttons.Cancel;
-        }
-
-        private void ButtonSave_Click(object sender, EventArgs e)
-        {
-            ValidateForm();
-
-            if (IsFormValid())
-            {
-                string name = textBoxName.Text;
-
-                // When editing with the name unchanged, the form just closes without raising the
-                // event. On the event path the form is not closed here.
-                if (create || alvarioCredentials.Name != name)
-                {
-                    alvarioCredentials.Name = name;
-
-                    InfoCertificateEventArgs ea = new InfoCertificateEventArgs(alvarioCredentials);
-                    this.savedHandler?.Invoke(sender, ea);
-                }
-                else
-                {
-                    Close();
-                }
-            }
-        }
-
-        private void ButtonCancel_Click(object sender, EventArgs e)
-        {
-            Close();
-        }
-
-        private void TextBoxName_TextChanged(object sender, EventArgs e)
-        {
-            // Re-validates while typing only once an error is showing.
-            if (!string.IsNullOrEmpty(errorProviderName.GetError(labelName)))
-            {
-                TextBoxName_Validated(sender, e);
-            }
-        }
-
-        private void TextBoxName_Validated(object sender, EventArgs e)
-        {
-            if (!IsValidName())
-            {
-                errorProviderName.SetError(labelName, Resources.Errors.CertificateNameRequired);
-            }
-            else if (!IsUniqueName())
-            {
-                errorProviderName.SetError(labelName, Resources.Errors.CertificateNameAlreadyExists);
-            }
-            else
-            {
-                errorProviderName.SetError(labelName, string.Empty);
-            }
-        }
-
-        private bool IsValidName()
-        {
-            return !string.IsNullOrEmpty(textBoxName.Text);
-        }
-
-        private bool IsUniqueName()
-        {
-            return !existingNames.Contains(textBoxName.Text);
-        }
-
-        private void ValidateForm()
-        {
-            TextBoxName_Validated(null, EventArgs.Empty);
-        }
-
-        private bool IsFormValid()
-        {
-            return IsValidName() && IsUniqueName();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && components != null)
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-
-        private void InitializeComponent()
-        {
-            this.components = new Container();
-            this.buttonSave = new Button();
-            this.buttonCancel = new Button();
-            this.labelName = new Label();
-            this.textBoxName = new TextBox();
-            this.errorProviderName = new ErrorProvider(this.components);
-            ((ISupportInitialize)(this.errorProviderName)).BeginInit();
-            this.SuspendLayout();
-            // 
-            // buttonSave
-            // 
-            this.buttonSave.Location = new Point(23, 81);
-            this.buttonSave.Margin = new Padding(4);
-            this.buttonSave.Name = "buttonSave";
-            this.buttonSave.Size = new Size(160, 37);
-            this.buttonSave.TabIndex = 2;
-            this.buttonSave.UseVisualStyleBackColor = true;
-            this.buttonSave.Click += new EventHandler(this.ButtonSave_Click);
-            // 
-            // buttonCancel
-            // 
-            this.buttonCancel.CausesValidation = false;
-            this.buttonCancel.DialogResult = DialogResult.Cancel;
-            this.buttonCancel.Location = new Point(191, 81);
-            this.buttonCancel.Margin = new Padding(4);
-            this.buttonCancel.Name = "buttonCancel";
-            this.buttonCancel.Size = new Size(160, 37);
-            this.buttonCancel.TabIndex = 3;
-            this.buttonCancel.UseVisualStyleBackColor = true;
-            this.buttonCancel.Click += new EventHandler(this.ButtonCancel_Click);
-            // 
-            // labelName
-            // 
-            this.labelName.AutoSize = true;
-            this.labelName.Location = new Point(23, 17);
-            this.labelName.Name = "labelName";
-            this.labelName.Size = new Size(161, 17);
-            this.labelName.TabIndex = 0;
-            // 
-            // textBoxName
-            // 
-            this.textBoxName.Location = new Point(23, 45);
-            this.textBoxName.MaxLength = 255;
-            this.textBoxName.Name = "textBoxName";
-            this.textBoxName.Size = new Size(328, 22);
-            this.textBoxName.TabIndex = 1;
-            // 
-            // errorProviderName
-            // 
-            this.errorProviderName.BlinkStyle = ErrorBlinkStyle.NeverBlink;
-            this.errorProviderName.ContainerControl = this;
-            // 
-            // InfoCertificateForm
-            // 
-            this.AcceptButton = this.buttonSave;
-            this.AutoScaleDimensions = new SizeF(8F, 16F);
-            this.AutoScaleMode = AutoScaleMode.Font;
-            this.CancelButton = this.buttonCancel;
-            this.ClientSize = new Size(372, 138);
-            this.Controls.Add(this.textBoxName);
-            this.Controls.Add(this.labelName);
-            this.Controls.Add(this.buttonCancel);
-            this.Controls.Add(this.buttonSave);
-            this.FormBorderStyle = FormBorderStyle.FixedSingle;
-            this.MaximizeBox = false;
-            this.Name = "InfoCertificateForm";
-            ((ISupportInitialize)(this.errorProviderName)).EndInit();
-            this.ResumeLayout(false);
-            this.PerformLayout();
+            alvarioCredentials.Name = name;
+            this.savedHandler?.Invoke(sender, new InfoCertificateEventArgs(alvarioCredentials));
         }
     }
 }

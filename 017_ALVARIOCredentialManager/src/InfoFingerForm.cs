@@ -3,7 +3,6 @@ using ALVARIO.CredentialStorage.Entities.Interfaces;
 using ALVARIO.Forms;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
@@ -14,23 +13,11 @@ namespace ALVARIO.CredentialManager
     /// Form for credentials/fingerprint details view and editing: the hand and finger choose the
     /// default name, which the user may change.
     /// </summary>
-    internal class InfoFingerForm : ALVARIOForm
+    internal class InfoFingerForm : InfoNameForm
     {
-        /// <summary>
-        /// Fixed at construction: true means every valid Save raises the saved event, even if the
-        /// name is unchanged.
-        /// </summary>
-        private readonly bool create;
         private readonly IRDXCredentialsFinger alvarioCredentials;
-        private readonly IList<string> existingNames;
         private string originFingerName;
         private string originFullName;
-        private IContainer components;
-        private Button buttonSave;
-        private Button buttonCancel;
-        private Label labelName;
-        private TextBox textBoxName;
-        private ErrorProvider errorProviderName;
         private ComboBox comboBoxFingers;
         private ComboBox comboBoxHands;
         private Label labelFinger;
@@ -44,13 +31,12 @@ namespace ALVARIO.CredentialManager
         /// <param name="existingNames">List of all credentials names, used for uniqueness validation.</param>
         /// <param name="savedHandler">Eventhandler to be called on <c>Save</c> button click</param>
         public InfoFingerForm(bool create, IRDXCredentialsFinger alvarioCredentials, IList<string> existingNames, EventHandler<InfoFingerEventArgs> savedHandler)
+            : base(create, existingNames, Resources.Labels.FingerName, Resources.Errors.FingerNameRequired, Resources.Errors.FingerNameAlreadyExists, 63)
         {
-            this.create = create;
             this.alvarioCredentials = alvarioCredentials;
-            this.existingNames = existingNames;
             this.savedHandler = savedHandler;
             InitializeComponent();
-            InitializeResources();
+            labelFinger.Text = Resources.Fingers.Finger;
             BuildHands();
             BuildFingers();
 
@@ -62,23 +48,10 @@ namespace ALVARIO.CredentialManager
                 this.alvarioCredentials.Name = originFullName;
             }
 
-            textBoxName.Text = this.alvarioCredentials.Name;
-            textBoxName.TextChanged += TextBoxName_TextChanged;
-            textBoxName.Validated += TextBoxName_Validated;
+            ShowName();
             // Attached only after the initial selection, so setting it up does not rewrite the name.
             comboBoxHands.SelectedIndexChanged += ComboBoxes_SelectedIndexChanged;
             comboBoxFingers.SelectedIndexChanged += ComboBoxes_SelectedIndexChanged;
-        }
-
-        private void InitializeResources()
-        {
-            Icon = Resources.Assets.ALVARIO;
-            Text = Resources.Global.AppTitleCredential;
-
-            labelFinger.Text = Resources.Fingers.Finger;
-            labelName.Text = Resources.Labels.FingerName;
-            buttonSave.Text = Resources.Buttons.Save;
-            buttonCancel.Text = Resources.Buttons.Cancel;
         }
 
         private void BuildHands()
@@ -110,62 +83,17 @@ namespace ALVARIO.CredentialManager
             }
         }
 
-        private void ButtonSave_Click(object sender, EventArgs e)
+        protected override string CredentialsName => alvarioCredentials.Name;
+
+        protected override void Saved(object sender, string name)
         {
-            ValidateForm();
-
-            if (IsFormValid())
+            alvarioCredentials.Name = name;
+            if (comboBoxHands.SelectedItem != null && comboBoxFingers.SelectedItem != null)
             {
-                string name = textBoxName.Text;
-
-                // When editing with the name unchanged, the form just closes without raising the
-                // event. On the event path the form is not closed here.
-                if (create || alvarioCredentials.Name != name)
-                {
-                    alvarioCredentials.Name = name;
-                    if (comboBoxHands.SelectedItem != null && comboBoxFingers.SelectedItem != null)
-                    {
-                        alvarioCredentials.FingerType = GetFingerTypeByComboBoxes();
-                    }
-
-                    InfoFingerEventArgs ea = new InfoFingerEventArgs(alvarioCredentials);
-                    this.savedHandler?.Invoke(sender, ea);
-                }
-                else
-                {
-                    Close();
-                }
+                alvarioCredentials.FingerType = GetFingerTypeByComboBoxes();
             }
-        }
 
-        private void ButtonCancel_Click(object sender, EventArgs e)
-        {
-            Close();
-        }
-
-        private void TextBoxName_TextChanged(object sender, EventArgs e)
-        {
-            // Re-validates while typing only once an error is showing.
-            if (!string.IsNullOrEmpty(errorProviderName.GetError(labelName)))
-            {
-                TextBoxName_Validated(sender, e);
-            }
-        }
-
-        private void TextBoxName_Validated(object sender, EventArgs e)
-        {
-            if (!IsValidName())
-            {
-                errorProviderName.SetError(labelName, Resources.Errors.FingerNameRequired);
-            }
-            else if (!IsUniqueName())
-            {
-                errorProviderName.SetError(labelName, Resources.Errors.FingerNameAlreadyExists);
-            }
-            else
-            {
-                errorProviderName.SetError(labelName, string.Empty);
-            }
+            this.savedHandler?.Invoke(sender, new InfoFingerEventArgs(alvarioCredentials));
         }
 
         private void ComboBoxes_SelectedIndexChanged(object sender, EventArgs e)
@@ -193,26 +121,6 @@ namespace ALVARIO.CredentialManager
 
             originFingerName = newFingerName;
             originFullName = newFullName;
-        }
-
-        private bool IsValidName()
-        {
-            return !string.IsNullOrEmpty(textBoxName.Text);
-        }
-
-        private bool IsUniqueName()
-        {
-            return !existingNames.Contains(textBoxName.Text);
-        }
-
-        private void ValidateForm()
-        {
-            TextBoxName_Validated(null, EventArgs.Empty);
-        }
-
-        private bool IsFormValid()
-        {
-            return IsValidName() && IsUniqueName();
         }
 
         private FingerTypes GetFingerTypeByComboBoxes()
@@ -273,73 +181,13 @@ namespace ALVARIO.CredentialManager
             return sb.Append(finger).ToString();
         }
 
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && components != null)
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-
+        /// <summary>The hand and finger choice above the name that InfoNameForm lays out.</summary>
         private void InitializeComponent()
         {
-            this.components = new Container();
-            this.buttonSave = new Button();
-            this.buttonCancel = new Button();
-            this.labelName = new Label();
-            this.textBoxName = new TextBox();
-            this.errorProviderName = new ErrorProvider(this.components);
             this.labelFinger = new Label();
             this.comboBoxHands = new ComboBox();
             this.comboBoxFingers = new ComboBox();
-            ((ISupportInitialize)(this.errorProviderName)).BeginInit();
             this.SuspendLayout();
-            // 
-            // buttonSave
-            // 
-            this.buttonSave.Location = new Point(23, 144);
-            this.buttonSave.Margin = new Padding(4);
-            this.buttonSave.Name = "buttonSave";
-            this.buttonSave.Size = new Size(160, 37);
-            this.buttonSave.TabIndex = 4;
-            this.buttonSave.Text = "Save";
-            this.buttonSave.UseVisualStyleBackColor = true;
-            this.buttonSave.Click += new EventHandler(this.ButtonSave_Click);
-            // 
-            // buttonCancel
-            // 
-            this.buttonCancel.CausesValidation = false;
-            this.buttonCancel.DialogResult = DialogResult.Cancel;
-            this.buttonCancel.Location = new Point(191, 144);
-            this.buttonCancel.Margin = new Padding(4);
-            this.buttonCancel.Name = "buttonCancel";
-            this.buttonCancel.Size = new Size(160, 37);
-            this.buttonCancel.TabIndex = 5;
-            this.buttonCancel.Text = "Cancel";
-            this.buttonCancel.UseVisualStyleBackColor = true;
-            this.buttonCancel.Click += new EventHandler(this.ButtonCancel_Click);
-            // 
-            // labelName
-            // 
-            this.labelName.AutoSize = true;
-            this.labelName.Location = new Point(23, 80);
-            this.labelName.Name = "labelName";
-            this.labelName.Size = new Size(197, 17);
-            this.labelName.TabIndex = 0;
-            // 
-            // textBoxName
-            // 
-            this.textBoxName.Location = new Point(23, 108);
-            this.textBoxName.MaxLength = 255;
-            this.textBoxName.Name = "textBoxName";
-            this.textBoxName.Size = new Size(328, 22);
-            this.textBoxName.TabIndex = 3;
-            // 
-            // errorProviderName
-            // 
-            this.errorProviderName.BlinkStyle = ErrorBlinkStyle.NeverBlink;
-            this.errorProviderName.ContainerControl = this;
             // 
             // labelFinger
             // 
@@ -367,22 +215,9 @@ namespace ALVARIO.CredentialManager
             // 
             // InfoFingerForm
             // 
-            this.AcceptButton = this.buttonSave;
-            this.AutoScaleDimensions = new SizeF(8F, 16F);
-            this.AutoScaleMode = AutoScaleMode.Font;
-            this.CancelButton = this.buttonCancel;
-            this.ClientSize = new Size(372, 200);
             this.Controls.Add(this.comboBoxFingers);
             this.Controls.Add(this.comboBoxHands);
             this.Controls.Add(this.labelFinger);
-            this.Controls.Add(this.textBoxName);
-            this.Controls.Add(this.labelName);
-            this.Controls.Add(this.buttonCancel);
-            this.Controls.Add(this.buttonSave);
-            this.FormBorderStyle = FormBorderStyle.FixedSingle;
-            this.MaximizeBox = false;
-            this.Name = "InfoFingerForm";
-            ((ISupportInitialize)(this.errorProviderName)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
         }
