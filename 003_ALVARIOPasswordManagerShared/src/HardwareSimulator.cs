@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Runtime.InteropServices;
 
 namespace ALVARIO.PasswordManager.Shared
@@ -28,14 +27,7 @@ namespace ALVARIO.PasswordManager.Shared
 				return;
 			}
 
-			try
-			{
-				using (Process process = Process.Start(new ProcessStartInfo("xdotool", $"mousemove {x} {y} click 1") { UseShellExecute = false, CreateNoWindow = true }))
-				{
-					process.WaitForExit();
-				}
-			}
-			catch { }
+			WindowsApi.Xdotool($"mousemove {x} {y} click 1");
 		}
 	}
 }

@@ -128,7 +128,8 @@ namespace ALVARIO.PasswordManager.Shared
 			return windows;
 		}
 
-		private static string Xdotool(string arguments)
+		/// <summary>Runs xdotool and returns what it prints, or null when it cannot be run.</summary>
+		internal static string Xdotool(string arguments)
 		{
 			return Run("xdotool", arguments);
 		}
