@@ -280,7 +280,7 @@ namespace ALVARIO.CredentialStorage
 
         /// <summary>
         /// The password travels inside the serialized request. Whether invalidated entries are
-        /// removed is decided by the server from the DeleteInvalidated flag, which is true by
+        /// removed is decided by the server from the DeleteInvalidated flag, which is false by
         /// default.
         /// </summary>
         public async Task<ResultGetByIdentity> GetByIdentityAsync(IRDXCredentialIdentity credentialIdentity, string password, bool deleteInvalidated = false)
