@@ -6,6 +6,10 @@ namespace ALVARIO.PasswordStorage.Entities
     /// </summary>
     internal class TargetWindowModel
     {
+        public TargetWindowModel()
+        {
+        }
+
         public TargetWindowModel(string title, string processName, string additionalInfo)
         {
             this.Title = title;
