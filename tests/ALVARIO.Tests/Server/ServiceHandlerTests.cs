@@ -1,64 +1,163 @@
 using ALVARIO.CredentialStorage;
 using ALVARIO.CredentialStorage.Entities;
-using ALVARIO.CredentialStorage.Entities.Enums;
+using ALVARIO.License;
+using ALVARIO.PasswordStorage.Entities;
+using ALVARIO.PasswordStorage.Entities.Enums;
 using ALVARIO.Reader.Shared.Extensions;
 using ALVARIO.Reader.Shared.Models;
 using ALVARIO.Server.Db;
 using ALVARIO.Server.Db.Models;
 using ALVARIO.Server.Service;
 using ALVARIO.Server.Shared;
-using ALVARIO.Server.Shared.Requests;
-using ALVARIO.Server.Shared.Responses;
-using ALVARIO.Server.Shared.Results;
+using ALVARIO.Server.Shared.Models;
 using ALVARIO.Server.Utils;
 using ALVARIO.Server.Utils.Models;
 using ALVARIO.Services.Shared;
+using ALVARIO.Utils.Cryptography;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using Xunit;
+using PasswordStorageRemote = ALVARIO.PasswordStorage.StorageRemote;
+using ReaderServiceRemote = ALVARIO.Reader.Service.RemoteMethods;
+using UpdaterRemote = ALVARIO.AutoUpdater.RemoteMethods;
 
 namespace ALVARIO.Tests.Server
 {
     /// <summary>
-    /// Behind the licence gate (which the stand-in always closes): the calls each request case of the service makes, with the
-    /// server's entity type, its mapper and the client's parsing of the reply.
+    /// The service's request handling, behind its licence gate: the service runs in this process from its OnStart, the
+    /// requests come from the clients' own classes over TCP on 127.0.0.1, and the gate reads, in this test process only,
+    /// a licence that answers as a licensed server's would (the program itself keeps the refusing licence client).
     /// </summary>
     [Collection("server-service")]
     public class ServiceHandlerTests
     {
+        /// <summary>What the gate asks of the licence (active, with the "Server" module) and the code ImAlive reads.</summary>
+        sealed class LicensedServer : RealProxy
+        {
+            public const string Code = "SERVER-CODE";
+
+            public LicensedServer() : base(typeof(ILicenseInfo)) { }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var value = call.MethodName == "GetModules" ? new List<string> { "Server" } : call.MethodName == "GetLicenseCode" ? Code : (object)true;
+                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        static void Serve(Action<int> requests)
+        {
+            var port = ServiceHost.FreePort();
+            ServiceHost.SetServerPort(port);
+            var service = new ALVARIOServerService();
+            var licence = typeof(ALVARIOServerService).GetField("licenseInfo", BindingFlags.Instance | BindingFlags.NonPublic);
+            void Call(string method, params object[] args) => typeof(ALVARIOServerService).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, args);
+            Call("OnStart", new object[] { new string[0] });
+            var refusing = licence.GetValue(service);
+            licence.SetValue(service, new LicensedServer().GetTransparentProxy());
+            try
+            {
+                Assert.True(ServiceHost.WaitFor(() => ServiceHost.Accepts(port), 5000));
+                requests(port);
+            }
+            finally
+            {
+                licence.SetValue(service, refusing);
+                Call("OnStop");
+            }
+        }
+
         static ExternalIdentifierModel Id(string user, string id, string name = "", string password = "") =>
             new ExternalIdentifierModel { Domain = "CORP", User = user, ID = id.ConvertMediaId(new MediaIdConvertorModel()), Name = name, Password = password };
 
         [Fact]
-        public void CredentialRequestsServeWhatTheImportWrote()
+        public void CredentialRequestsServeWhatTheImportAndTheClientsWrote()
         {
             var report = new List<string>();
             var dana = Id("dana", "0A0B0C0D", "Dana", "Pw1");
             ImportProvider.ImportExternalIdentifiers(report, new List<ExternalIdentifierModel> { dana, Id("eve", "0E0F1011") }, true, false, false);
             Assert.Contains("Imported: 2", report);
-
-            var storage = new StorageLocal();
-
-            // GetById: storage.GetByIdAsync(id, <server entity type>, false, login, host, type) -> Mapper -> bytes -> client.
-            var bytes = storage.GetByIdAsync(dana.ID, EntityTypes.Remote, false, false, null, null).Result.Map().SerializeAsByteArray();
-            var byId = new ResponseGetById(bytes).Map();
-            Assert.True(byId.Success);
-            Assert.Equal("dana", byId.AlvarioCredentials.User);
-            Assert.Equal("Dana", byId.AlvarioCredentials.Name);
-
-            // Save from a client, then GetByIds.
-            var card = new ALVARIOCredentialsCard("Frank", "1A2B3C4D", "CORP", "frank", "Pw2");
-            var saved = new ResponseSave(storage.SaveAsync(card, EntityTypes.Remote).Result.Map().SerializeAsByteArray()).Map();
-            Assert.True(saved.Success);
-            var byIds = new ResponseGetByIds(storage.GetByIdsAsync(new List<string> { dana.ID, "1A2B3C4D" }, EntityTypes.Remote).Result.Map().SerializeAsByteArray()).Map();
-            Assert.Equal(new[] { "dana", "frank" }, byIds.AlvarioCredentials.Select(x => x?.User));
-
-            // A second run with "new only" skips what exists.
             report.Clear();
             ImportProvider.ImportExternalIdentifiers(report, new List<ExternalIdentifierModel> { dana }, false, false, false);
             Assert.Contains("Skipped: 1", report);
+
+            Serve(port =>
+            {
+                using (var credentials = new StorageRemote("127.0.0.1", port))
+                {
+                    var byId = credentials.GetByIdAsync(dana.ID).Result;
+                    Assert.True(byId.Success);
+                    Assert.Equal("dana", byId.AlvarioCredentials.User);
+                    Assert.Equal("Dana", byId.AlvarioCredentials.Name);
+
+                    var frank = new ALVARIOCredentialsCard("Frank", "1A2B3C4D", "CORP", "frank", "Pw2");
+                    Assert.True(credentials.SaveAsync(frank).Result.Success);
+                    Assert.Equal(new[] { "dana", "frank" }, credentials.GetByIdsAsync(new List<string> { dana.ID, "1A2B3C4D" }).Result.AlvarioCredentials.Select(x => x?.User));
+                    Assert.Equal(new[] { "Frank" }, credentials.GetByIdentityAsync(new ALVARIOCredentialIdentity("CORP", "frank"), "Pw2").Result.Credentials.Select(x => x.Name));
+
+                    Assert.True(credentials.DeleteAsync("1A2B3C4D").Result.Success);
+                    Assert.Null(credentials.GetByIdAsync("1A2B3C4D").Result.AlvarioCredentials);
+                }
+            });
+        }
+
+        [Fact]
+        public void PasswordRequestsSaveGroupsAndEntriesAndFindTheEntryForAWindow()
+        {
+            const string user = @"CORP\pia", password = "Secret1";
+            PasswordEntryModel Entry(string title, string window) => new PasswordEntryModel
+            {
+                Title = title, Username = "pia", Password = title + "-pw", AutoTypeEnable = true, AutoTypeType = AutoTypeTypes.Window,
+                AutoTypeWindow = window, AutoTypeSequence = "{USERNAME}{TAB}{PASSWORD}{ENTER}"
+            };
+            Serve(port =>
+            {
+                using (var passwords = new PasswordStorageRemote("127.0.0.1", port))
+                {
+                    var group = passwords.SaveGroupAsync(user, new PasswordGroupModel { Name = "Web" }, GroupTypes.Remote, password).Result;
+                    Assert.True(group.Success);
+                    Assert.True(passwords.SaveEntryAsync(user, Entry("Webmail", "*Webmail*"), group.Uid, GroupTypes.Remote, password).Result.Success);
+                    Assert.True(passwords.SaveEntryAsync(user, Entry("Bank", "Bank login"), group.Uid, GroupTypes.Remote, password).Result.Success);
+                    Assert.Equal(new[] { "Bank", "Webmail" }, passwords.GetEntriesAsync(user, group.Uid, GroupTypes.Remote, password).Result.PasswordEntries.Select(x => x.Title).OrderBy(x => x));
+
+                    // The auto-type lookup: the entry whose window pattern matches, and no entry (not an error) for another window.
+                    var found = passwords.GetEntryAsync(user, new TargetWindowModel("Webmail - Inbox", "firefox", null), GroupTypes.Remote, password).Result;
+                    Assert.True(found.Success);
+                    Assert.Equal("Webmail-pw", found.PasswordEntry.Password);
+                    var none = passwords.GetEntryAsync(user, new TargetWindowModel("Calculator", "gnome-calculator", null), GroupTypes.Remote, password).Result;
+                    Assert.True(none.Success);
+                    Assert.Null(none.PasswordEntry);
+
+                    Assert.True(passwords.DeleteGroupAsync(user, group.Uid, GroupTypes.Remote).Result.Success);
+                    Assert.Empty(passwords.GetGroupsAsync(user, GroupTypes.Remote, password).Result.PasswordGroups);
+                }
+            });
+        }
+
+        [Fact]
+        public void SettingsRequestsKeepUserAndMachineSettings()
+        {
+            var user = new ALVARIOCredentialIdentity("CORP", "sam");
+            Serve(port =>
+            {
+                using (var settings = new StorageRemote("127.0.0.1", port))
+                {
+                    Assert.True(settings.SaveUserSettingsAsync(user, new SettingsUserModel { PinUse = true, OnLoginCmd = "echo hi" }).Result.Success);
+                    var read = settings.GetUserSettingsAsync(user).Result;
+                    Assert.True(read.Success);
+                    Assert.True(read.PinUse);
+                    Assert.Equal("echo hi", read.OnLoginCmd);
+
+                    Assert.True(settings.SaveMachineSettingsAsync("PC-SAM", new SettingsMachineModel { FutureProperty = true }).Result.Success);
+                    Assert.True(settings.GetMachineSettingsAsync("PC-SAM").Result.FutureProperty);
+                }
+            });
         }
 
         [Fact]
@@ -66,27 +165,24 @@ namespace ALVARIO.Tests.Server
         {
             var file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(LoginHistoryDatabase).Assembly.CodeBase).LocalPath), LoginHistoryDatabase.LOGIN_HISTORY_FILE);
             File.Delete(file);
+            var now = DateTime.UtcNow;
+            LoginHistoryModel R(string user, int daysAgo, LoginHistoryType type, LoginHistoryStatus status) => new LoginHistoryModel
+            {
+                Stamp = now.AddDays(-daysAgo), Domain = "CORP", User = user, Host = "PC-" + user, Identifier = "ID" + user, Type = type, Status = status
+            };
             try
             {
-                var now = DateTime.UtcNow;
-                LoginHistoryModel R(string user, int daysAgo, LoginHistoryType type, LoginHistoryStatus status) => new LoginHistoryModel
+                Serve(port =>
                 {
-                    Stamp = now.AddDays(-daysAgo), Domain = "CORP", User = user, Host = "PC-" + user, Identifier = "ID" + user,
-                    Type = type, Status = status
-                };
-                var items = new List<LoginHistoryModel>
-                {
-                    R("anna", 0, LoginHistoryType.Card, LoginHistoryStatus.Success),
-                    R("bob", 0, LoginHistoryType.Fingerprint, LoginHistoryStatus.InvalidCredentials),
-                    R("carl", 0, LoginHistoryType.LogoutAuto, LoginHistoryStatus.Success),
-                    R("dora", 400, LoginHistoryType.Logout, LoginHistoryStatus.Error),
-                };
-
-                // The service's case: RequestAddLoginHistory from the wire, ServerRemoteMethods, Mapper, the client's parsing.
-                var request = new RequestAddLoginHistory(new RequestAddLoginHistory { Items = items }.SerializeAsByteArray());
-                var reply = new ResponseAddLoginHistory(ServerRemoteMethods.AddLoginHistory(request).Result.Map().SerializeAsByteArray()).Map();
-                Assert.True(reply.Success);
-                Assert.True(File.Exists(file));
+                    using (var reader = new ReaderServiceRemote("127.0.0.1", port))
+                        Assert.True(reader.AddLoginHistory(new List<LoginHistoryModel>
+                        {
+                            R("anna", 0, LoginHistoryType.Card, LoginHistoryStatus.Success),
+                            R("bob", 0, LoginHistoryType.Fingerprint, LoginHistoryStatus.InvalidCredentials),
+                            R("carl", 0, LoginHistoryType.LogoutAuto, LoginHistoryStatus.Success),
+                            R("dora", 400, LoginHistoryType.Logout, LoginHistoryStatus.Error),
+                        }).Result.Success);
+                });
 
                 using (var db = new LoginHistoryDatabase())
                 {
@@ -107,28 +203,50 @@ namespace ALVARIO.Tests.Server
         }
 
         [Fact]
+        public void ImAliveRecordsTheClientAndWhetherItHoldsALicence()
+        {
+            Serve(port =>
+            {
+                using (var reader = new ReaderServiceRemote("127.0.0.1", port))
+                {
+                    Assert.True(reader.ImAlive("stamp-1", "PC-LICENSED", "CLIENT-CODE").Result.Success);
+                    Assert.True(reader.ImAlive("stamp-2", "PC-PLAIN", null).Result.Success);
+                }
+            });
+            var licensed = new ClientLicenses().GetLicense("PC-LICENSED");
+            Assert.Equal("stamp-1", licensed.HardwareStamp);
+            Assert.True(licensed.ActiveLicense);
+            Assert.Equal(new HashProvider().ComputeHash(LicensedServer.Code), licensed.LicenseCodeHash);
+            Assert.True(DateTime.UtcNow - licensed.LastAliveReport < TimeSpan.FromMinutes(1));
+            var plain = new ClientLicenses().GetLicense("PC-PLAIN");
+            Assert.False(plain.ActiveLicense);
+            Assert.Equal(string.Empty, plain.LicenseCodeHash);
+        }
+
+        [Fact]
         public void ClientUpdateSendsBlocksOfTheNewerSetupOnly()
         {
             var setup = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ServerRemoteMethods).Assembly.CodeBase).LocalPath), "setup");
-            var file = Path.Combine(setup, "ALVARIO.v2.5.0.0.x64.msi");
             Directory.CreateDirectory(setup);
-            File.WriteAllBytes(file, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 });
+            File.WriteAllBytes(Path.Combine(setup, "ALVARIO.v2.5.0.0.x64.msi"), new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 });
             using (var key = TestRegistry.Open()) key.SetValue("Version", "2.5.0.0");
             try
             {
-                ResultGetClientUpdate Ask(string version, int block) => new ResponseGetClientUpdate(ServerRemoteMethods.GetClientUpdate(
-                    new RequestGetClientUpdate(new RequestGetClientUpdate { Version = version, X64Bit = true, BlockIndex = block, BlockSize = 4 }.SerializeAsByteArray())
-                    ).Result.Map().SerializeAsByteArray()).Map();
+                Serve(port =>
+                {
+                    using (var updater = new UpdaterRemote("127.0.0.1", port))
+                    {
+                        var second = updater.GetClientUpdate("2.4.0.0", true, 1, 4).Result;
+                        Assert.True(second.Success);
+                        Assert.Equal("ALVARIO.v2.5.0.0.x64.msi", second.FileName);
+                        Assert.Equal(new byte[] { 5, 6, 7, 8 }, Convert.FromBase64String(second.FileData));
+                        Assert.Equal(new byte[] { 9, 10 }, Convert.FromBase64String(updater.GetClientUpdate("2.4.0.0", true, 2, 4).Result.FileData));
 
-                var second = Ask("2.4.0.0", 1);
-                Assert.True(second.Success);
-                Assert.Equal("ALVARIO.v2.5.0.0.x64.msi", second.FileName);
-                Assert.Equal(new byte[] { 5, 6, 7, 8 }, Convert.FromBase64String(second.FileData));
-                Assert.Equal(new byte[] { 9, 10 }, Convert.FromBase64String(Ask("2.4.0.0", 2).FileData));
-
-                var current = Ask("2.5.0.0", 0);
-                Assert.True(current.Success);
-                Assert.Null(current.FileData);
+                        var current = updater.GetClientUpdate("2.5.0.0", true, 0, 4).Result;
+                        Assert.True(current.Success);
+                        Assert.Null(current.FileData);
+                    }
+                });
             }
             finally
             {
