@@ -1324,6 +1324,8 @@ namespace ALVARIO.Reader.Service
             int commandThreadId = (int)threadId;
             DateTime start = DateTime.UtcNow;
 
+            bool timeout = false;
+
             SendDataToReaderRequest sendDataToReaderRequest = null;
 
             commandThreadsLock.EnterReadLock();
@@ -1348,17 +1350,6 @@ namespace ALVARIO.Reader.Service
                     return;
                 }
 
-                SendDataToReader(sendDataToReaderRequest, start);
-            }
-        }
-
-        /// <summary>
-        /// The request of a licensed application: hands the data to the device's reader, or answers why it cannot.
-        /// </summary>
-        internal void SendDataToReader(SendDataToReaderRequest sendDataToReaderRequest, DateTime start)
-        {
-            bool timeout = false;
-            {
                 IDeviceBase device = null;
 
                 devicesLock.EnterReadLock();

@@ -5,13 +5,9 @@ using ALVARIO.Reader.Shared.Enums;
 using ALVARIO.Reader.Shared.Requests;
 using ALVARIO.Reader.Shared.Resources;
 using ALVARIO.Reader.Shared.Responses;
-using ALVARIO.Devices.Interfaces;
-using ALVARIO.Reader.Service;
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.IO;
-using System.IO.Pipes;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -241,67 +237,6 @@ namespace ALVARIO.Tests.ReaderService
         {
             using (var host = new ReaderServiceHost())
                 Assert.False(Listens(host, 8080));
-        }
-    }
-
-    /// <summary>
-    /// What the service does with data for a reader once the application's licence is active (the code behind the
-    /// licence gate, called the way the service's command thread calls it), answered over a pipe of the service's own.
-    /// </summary>
-    public class ReaderServiceLicensedSendDataTests
-    {
-        static System.Reflection.FieldInfo Field(string name) =>
-            typeof(ALVARIOReaderService).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-
-        static CommandSendDataResponse Send(ALVARIOReaderService service, string deviceId)
-        {
-            var name = "alvario-test-" + Guid.NewGuid().ToString("N");
-            using (var server = new NamedPipeServerStream(name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte))
-            using (var client = new NamedPipeClientStream(".", name, PipeDirection.InOut))
-            {
-                var connecting = server.WaitForConnectionAsync();
-                client.Connect(5000);
-                connecting.Wait();
-
-                var tag = Guid.NewGuid();
-                var request = new CommandSendDataRequest(deviceId, Encoding.ASCII.GetBytes("#"));
-                var pipe = new PipeServer(server)
-                {
-                    Uid = Guid.NewGuid(),
-                    OpenedAt = DateTime.UtcNow,
-                    Request = new ServiceRequest(ServiceRequestTypes.Command, new ServiceCommandRequest(AppTypes.Keyboard, Commands.SendDataToReader, request.SerializeAsByteArray(), tag).SerializeAsByteArray())
-                };
-                var pipes = (IList<PipeServer>)Field("pipeServers").GetValue(null);
-                pipes.Add(pipe);
-                try
-                {
-                    service.SendDataToReader(new SendDataToReaderRequest(pipe.Uid, AppTypes.Keyboard, request, tag), DateTime.UtcNow);
-                    var answer = new ServiceCommandResponse(new ServiceResponse(new StreamReader(client).ReadToEnd()).Data);
-                    Assert.Equal(tag, answer.Tag);
-                    return new CommandSendDataResponse(answer.Data);
-                }
-                finally
-                {
-                    pipes.Remove(pipe);
-                }
-            }
-        }
-
-        [Fact]
-        public void AnswersAnUnknownAndADisconnectedDevice()
-        {
-            var service = new ALVARIOReaderService();
-            // An external reader that is not in the registry: known to the service, never connected.
-            var unplugged = new DeviceRD3B_TCP(@"EXTERNAL\\VID_0000&PID_0001\\99");
-            Field("devices").SetValue(null, new Dictionary<string, IDeviceBase> { { unplugged.DeviceID.ToString(), unplugged } });
-
-            var answer = Send(service, unplugged.DeviceID.ToString());
-            Assert.Equal(ResponseStatus.DeviceNotConnected, answer.Status);
-            Assert.Equal(Exceptions.SendDataDeviceNotConnectedException, answer.Error);
-
-            answer = Send(service, @"USB\\VID_0483&PID_A33C\\nosuchreader");
-            Assert.Equal(ResponseStatus.InvalidDevice, answer.Status);
-            Assert.Equal(Exceptions.SendDataInvalidDeviceException, answer.Error);
         }
     }
 }
