@@ -41,7 +41,15 @@ namespace ALVARIO.AutoUpdater
 			}
 
 			Console.WriteLine("Installing " + result.FileName);
-			Process.Start("msiexec", string.Format("/i \"{0}\" /qn", result.FileName));
+			try
+			{
+				Process.Start("msiexec", string.Format("/i \"{0}\" /qn", result.FileName));
+			}
+			catch (System.ComponentModel.Win32Exception exception)
+			{
+				Console.WriteLine("Update failed: " + exception.Message);
+				return 1;
+			}
 			return 0;
 		}
 

@@ -3,6 +3,7 @@ using ALVARIO.Server.Shared;
 using ALVARIO.Server.Shared.Requests;
 using ALVARIO.Server.Shared.Responses;
 using ALVARIO.Tests.Server;
+using ALVARIO.Tests.Storage;
 using System;
 using System.IO;
 using System.Linq;
@@ -60,6 +61,27 @@ namespace ALVARIO.Tests.AutoUpdater
             {
                 service.Start(port);
                 Assert.Contains("Update failed: The server has no active license with the Server module.", RunUpdater());
+            }
+        }
+
+        /// <summary>A finished download where no installer exists (msiexec is Windows'): reported as the other failures are.</summary>
+        [Fact]
+        public void AFinishedDownloadWithoutAnInstallerEndsInUpdateFailed()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "ALVARIO.v3.0.0.0.x64.msi");
+            using (var server = new LoopbackServer(request => new ResponseGetClientUpdate { Success = true, FileName = Path.GetFileName(file), FileData = "AQID" }.SerializeAsByteArray()))
+            {
+                SetValues(("AlvarioServerHost", "127.0.0.1"), ("AlvarioServerPort", server.Port.ToString()));
+                try
+                {
+                    var output = RunUpdater();
+                    Assert.Contains("Installing " + file, output);
+                    Assert.Contains("Update failed: ", output);
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
             }
         }
 
