@@ -7,6 +7,7 @@ using ALVARIO.Reader.Shared;
 using ALVARIO.Server.Shared.Models;
 using ALVARIO.Services.Shared;
 using ALVARIO.Tests.Forms;
+using ALVARIO.Tests.ReaderService;
 using ALVARIO.Utils.Cryptography;
 using CredentialProvider.Interop;
 using Microsoft.Win32;
@@ -181,16 +182,18 @@ namespace ALVARIO.Tests.CredentialProvider
             var tile = (ALVARIOWindowsCredentialProviderTile)credential;
             try
             {
-                using (var service = new FakePipeService())
+                using (new ReaderServiceHost())
                 {
                     // Behind the licence gate: what SetSelected does once InitTile has enabled the logon.
                     var logon = new ALVARIOOnDemandLogon((ALVARIOWindowsCredentialProvider)provider, tile);
                     typeof(ALVARIOWindowsCredentialProviderTile).GetField("alvarioOnDemandLogon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tile, logon);
                     logon.OnLogon += (ALVARIOLogonDelegate)Delegate.CreateDelegate(typeof(ALVARIOLogonDelegate), tile,
                         typeof(ALVARIOWindowsCredentialProviderTile).GetMethod("ALVARIODemandLogon_OnLogon", BindingFlags.Instance | BindingFlags.NonPublic));
+                    // The logon's client registers with the reader service, which hands it no card without a licence.
+                    var client = UiThread.Field<ALVARIO.Reader.Client.IRDXReaderClient>(logon, "ALVARIOReader");
 
                     // The card finds the stored credential, whose owner uses a PIN: the tile turns into the PIN tile.
-                    service.Send(new DataEventArgs(Rd5, Encoding.ASCII.GetBytes(card.Id + "\r\n"), DataEventArgs.DATA_TYPE_CARD));
+                    ReaderServiceHost.Deliver(client, new DataEventArgs(Rd5, Encoding.ASCII.GetBytes(card.Id + "\r\n"), DataEventArgs.DATA_TYPE_CARD));
                     Assert.True(WaitFor(() => Text(tile) == DevicesStatus.PinEnter), Text(tile));
                     Assert.Equal(4, Descriptors(provider).Length);
 
@@ -201,7 +204,7 @@ namespace ALVARIO.Tests.CredentialProvider
                     Assert.Equal(DevicesStatus.PinInvalid, Text(tile));
 
                     // The card again and the right PIN: granted, the tile asks LogonUI to log on and packs the credential.
-                    service.Send(new DataEventArgs(Rd5, Encoding.ASCII.GetBytes(card.Id), DataEventArgs.DATA_TYPE_CARD));
+                    ReaderServiceHost.Deliver(client, new DataEventArgs(Rd5, Encoding.ASCII.GetBytes(card.Id), DataEventArgs.DATA_TYPE_CARD));
                     Assert.True(WaitFor(() => Text(tile) == DevicesStatus.PinEnter), Text(tile));
                     int changed = events.Changed;
                     tile.SetStringValue(ALVARIOWindowsCredentialProviderTile.DWFIELD_PASSWORD_TEXT_ID, "1234");

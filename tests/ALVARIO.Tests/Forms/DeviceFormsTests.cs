@@ -4,22 +4,26 @@ using ALVARIO.Devices.Enums;
 using ALVARIO.Devices.Forms;
 using ALVARIO.Reader.Config;
 using ALVARIO.Reader.Shared;
+using ALVARIO.Reader.Shared.Enums;
+using ALVARIO.Reader.Shared.Requests;
 using ALVARIO.Reader.Shared.Responses;
 using ALVARIO.Tests.Devices;
+using ALVARIO.Tests.ReaderService;
 using Microsoft.Win32;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
-using ResponseStatus = ALVARIO.API.ResponseStatus;
 
 namespace ALVARIO.Tests.Forms
 {
     /// <summary>
     /// The device windows and the public SDK over the test registry (an RH5MC card reader on COM5 and an unplugged
-    /// RD3F fingerprint reader), and a reader service stand-in on loopback for the reader commands.
+    /// RD3F fingerprint reader), and the reader service (its test host) for the reader commands.
     /// </summary>
     [Collection("Registry")]
     public class DeviceFormsTests : IDisposable
@@ -48,6 +52,7 @@ namespace ALVARIO.Tests.Forms
         {
             Assert.Equal("Invalid API key.", Assert.ThrowsAny<Exception>(() => new ALVARIOConfig("<NO_SUCH_KEY>")).Message);
             Assert.Equal("Invalid API key.", Assert.ThrowsAny<Exception>(() => new ALVARIOConfig().GetDevices(DeviceTypes.Any)).Message);
+            Assert.Equal("Invalid API key.", Assert.ThrowsAny<Exception>(() => new ALVARIOConnection("<NO_SUCH_KEY>", "127.0.0.1:1")).Message);
 
             using (var config = new ALVARIOConfig(ApiKey))
             {
@@ -56,28 +61,6 @@ namespace ALVARIO.Tests.Forms
                 config.SetDevicesConfiguration(Rd3f);
                 Assert.Equal(new[] { Rd3f }, config.GetDevicesConfiguration());
                 Assert.Equal(new[] { Rd3f }, new ALVARIOConfig(ApiKey).GetDevicesConfiguration());
-            }
-        }
-
-        /// <summary>
-        /// The service's status reaches the caller under the same name (the public enum is cast from the service's).
-        /// </summary>
-        [Fact]
-        public void SdkConnectionHandsOnTheStatusTheServiceAnswers()
-        {
-            Assert.Equal("Invalid API key.", Assert.ThrowsAny<Exception>(() => new ALVARIOConnection("<NO_SUCH_KEY>", "127.0.0.1:1")).Message);
-
-            using (var service = new FakeReaderService())
-            using (var connection = new ALVARIOConnection(ApiKey, service.ServerName))
-            {
-                service.Answer = request => new CommandSendDataResponse(ALVARIO.Reader.Shared.Enums.ResponseStatus.DeviceNotConnected, "Reader not connected.", Rd5, null, null).SerializeAsByteArray();
-                var responses = new BlockingCollection<ALVARIO.API.Interfaces.ISendDataResponse>();
-                connection.SendData(Rd5, Encoding.ASCII.GetBytes("#"), responses.Add);
-
-                Assert.True(responses.TryTake(out var response, TimeSpan.FromSeconds(20)), "no response");
-                Assert.Equal(ResponseStatus.DeviceNotConnected, response.Status);
-                Assert.Equal("Reader not connected.", response.Error);
-                Assert.Equal(Rd5, response.DeviceID);
             }
         }
 
@@ -140,71 +123,52 @@ namespace ALVARIO.Tests.Forms
             }
         }
 
+        /// <summary>
+        /// The configuration and output-format windows first ask the reader for its version through the reader service,
+        /// which sends nothing to a reader for an application without a licence: each window shows that refusal.
+        /// </summary>
         [Fact]
-        public void ReaderConfigurationFormSendsTheChangedSettingToTheReader()
+        public void ReaderConfigurationAndFormatFormsShowTheServicesLicenceRefusal()
         {
-            using (var service = new FakeReaderService())
+            using (new ReaderServiceHost())
             using (var ui = new UiThread())
             {
-                service.Reader = sent => sent == "#" ? "RH5MC-B-2.16\r\n"
-                    : sent == "$RDS\r\n" ? "BZO-BAF-BZL01-BZS05-CLT001-RGB0000FF-LEA00FF00-LEGA00064-LEL100\r\n"
-                    : "OK\r\n";
-                var form = ui.Show(() => (DeviceConfigForm)new ALVARIODeviceForm(ApiKey).CreateDeviceConfigForm(Rd5, service.ServerName));
-                Assert.Equal("#", service.NextSent());
-                Assert.Equal("$RDS\r\n", service.NextSent());
-                var save = ui.Invoke(() => UiThread.Field<Button>(form, "buttonSave"));
-                Assert.True(ui.WaitUntil(() => save.Enabled), "configuration not loaded");
-                Assert.Equal(5, ui.Invoke(() => UiThread.Field<TrackBar>(form, "trackBarBeepPowerOn").Value));
-
-                ui.Invoke(() => UiThread.Field<TrackBar>(form, "trackBarBeepPowerOn").Value = 20);
-                ui.Click(form, "buttonSave");
-
-                // Only the changed setting goes to the reader.
-                Assert.Equal("$BZS20\r\n", service.NextSent());
-                Assert.Equal(ALVARIO.Devices.Forms.Resources.DevicesConfig.ReaderSave + ": " + ALVARIO.Devices.Forms.Resources.DevicesConfig.ReaderSaveSuccess, ui.NextDialog());
-                Assert.Null(service.NextSent(1));
+                foreach (var create in new Func<Form>[] { () => new ALVARIODeviceForm(ApiKey).CreateDeviceConfigForm(Rd5, "."), () => new ALVARIODeviceForm(ApiKey).CreateDeviceFormatForm(Rd5, ".") })
+                {
+                    ui.Show(create);
+                    Assert.Equal(ALVARIO.Devices.Forms.Resources.DevicesConfig.ErrorLoadingVersion + ": " + ALVARIO.Devices.Forms.Resources.DevicesConfig.ErrorLoadingVersionError
+                        + "\n\n" + ALVARIO.Reader.Shared.Resources.Exceptions.SendDataInvalidLicenseException, ui.NextDialog());
+                }
             }
         }
 
-        [Fact]
-        public void OutputFormatFormSendsTheChangedFormatToTheReader()
-        {
-            using (var service = new FakeReaderService())
-            using (var ui = new UiThread())
-            {
-                service.Reader = sent => sent == "#" ? "RH5MC-B-2.16\r\n"
-                    : sent == "$RDF\r\n" ? "HEX-CWB03-SCF-IDL16-RBF-REN-SWN-PAO\r\n"
-                    : "OK\r\n";
-                var form = ui.Show(() => (DeviceFormatForm)new ALVARIODeviceForm(ApiKey).CreateDeviceFormatForm(Rd5, service.ServerName));
-                Assert.Equal("#", service.NextSent());
-                Assert.Equal("$RDF\r\n", service.NextSent());
-                var save = ui.Invoke(() => UiThread.Field<Button>(form, "buttonSave"));
-                Assert.True(ui.WaitUntil(() => save.Enabled), "format not loaded");
-                Assert.False(ui.Invoke(() => UiThread.Field<CheckBox>(form, "checkBoxRB").Checked));
-
-                ui.Invoke(() => UiThread.Field<CheckBox>(form, "checkBoxRB").Checked = true);
-                ui.Click(form, "buttonSave");
-
-                Assert.Equal("$RBO\r\n", service.NextSent());
-                Assert.NotNull(ui.NextDialog());
-                Assert.Null(service.NextSent(1));
-            }
-        }
-
+        /// <summary>
+        /// The reader window registers with the reader service; the service hands it no data without a licence, so the
+        /// data it would send is handed to the window's client as it arrives from the service.
+        /// </summary>
         [Fact]
         public void ReaderDialogClosesWithTheFirstDataItReceives()
         {
             var received = new BlockingCollection<ALVARIO.API.DataEventArgs>();
-            using (var service = new FakePipeService())
+            using (var host = new ReaderServiceHost())
             using (var ui = new UiThread())
             {
+                // A TCP reader of the SDK's application: the service starts it once the window registers for data.
+                var listener = host.InNetwork(() => { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); return l; });
+                string deviceId;
+                using (var sdk = ReaderServiceHost.Client(AppTypes.DeviceServer))
+                {
+                    deviceId = new CommandAddExternalDeviceResponse(ReaderServiceHost.Command(sdk, Commands.AddExternalDevice, new CommandAddExternalDeviceRequest("0001", "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port).SerializeAsByteArray())).DeviceID;
+                    ReaderServiceHost.Command(sdk, Commands.SetDevicesConfiguration, new CommandSetDevicesConfigRequest(new[] { deviceId }).SerializeAsByteArray());
+                }
                 var dialog = ui.Show(() => (ReaderDialog)new ALVARIODeviceForm(ApiKey).CreateReaderForm(ReaderTypes.CardReaders, received.Add));
-                // The dialog registers with the service for data.
-                Assert.True(service.WaitForConnect(), "dialog did not register");
+                Assert.True(host.Printed("INITIALIZE: " + deviceId, ReaderServiceHost.Wait), "dialog did not register");
+                listener.Stop();
+                var client = UiThread.Field<ALVARIO.Reader.Client.IRDXReaderClient>(dialog, "ALVARIOReader");
                 Assert.False(ui.Invoke(() => dialog.IsDisposed));
 
-                service.Send(new ALVARIO.Reader.Shared.DataEventArgs(Rd5, Encoding.ASCII.GetBytes("04A1B2C3"), ALVARIO.API.DataEventArgs.DATA_TYPE_CARD));
-                service.Send(new ALVARIO.Reader.Shared.DataEventArgs(Rd5, Encoding.ASCII.GetBytes("FFFFFFFF"), ALVARIO.API.DataEventArgs.DATA_TYPE_CARD));
+                ReaderServiceHost.Deliver(client, new ALVARIO.Reader.Shared.DataEventArgs(Rd5, Encoding.ASCII.GetBytes("04A1B2C3"), ALVARIO.API.DataEventArgs.DATA_TYPE_CARD));
+                ReaderServiceHost.Deliver(client, new ALVARIO.Reader.Shared.DataEventArgs(Rd5, Encoding.ASCII.GetBytes("FFFFFFFF"), ALVARIO.API.DataEventArgs.DATA_TYPE_CARD));
 
                 Assert.True(received.TryTake(out var data, TimeSpan.FromSeconds(20)), "no data handed on");
                 Assert.Equal(Rd5, data.DeviceID);

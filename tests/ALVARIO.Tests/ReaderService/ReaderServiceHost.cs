@@ -83,6 +83,14 @@ namespace ALVARIO.Tests.ReaderService
             return answer;
         }
 
+        /// <summary>
+        /// Hands data to a registered client's own receiving code as the service sends it once the application's licence
+        /// is active (here no licence is, so the service itself sends none).
+        /// </summary>
+        public static void Deliver(IRDXReaderClient client, DataEventArgs data) =>
+            typeof(ALVARIOReaderClientBase).GetMethod("ReceivedData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(client, new object[] { new ServiceResponse(ServiceResponseTypes.Data, data.SerializeAsByteArray()).SerializeAsBase64() });
+
         /// <summary>Waits for a line of the service's output that contains text.</summary>
         public bool Printed(string text, TimeSpan wait)
         {
