@@ -63,11 +63,10 @@ namespace ALVARIO.Keyboard
                 s = s.RemoveZeros();
             }
 
-            // ToLength is called without numeric, so a short value gets zeros on the right, e.g.
-            // "123" at length 5 becomes "12300".
+            // A short value gets zeros at the start, e.g. "123" at length 5 becomes "00123".
             if (keyboardOptions.Length != null)
             {
-                s = s.ToLength(keyboardOptions.Length.Value);
+                s = s.ToLength(keyboardOptions.Length.Value, true);
             }
 
             s = $"{keyboardOptions.Prefix}{s}{keyboardOptions.Suffix}";

@@ -20,7 +20,7 @@ namespace ALVARIO.Tests.Core
 
             // Reversed byte order before the decimal conversion, leading zeros removed, fixed length, prefix and CR LF.
             var model = new MediaIdConvertorModel { TurnBytes = true, Format = MediaIdOutputFormats.DEC, RemoveZeros = true, Length = 12, Prefix = "ID", RemoveCrLf = false, AddCr = true };
-            Assert.Equal("ID305441741000\r\n", "CDAB3412\n".ConvertMediaId(model));
+            Assert.Equal("ID000305441741\r\n", "CDAB3412\n".ConvertMediaId(model));
 
             // Bits of each hex digit reversed and cut from the left; the line end read from the reader is kept.
             Assert.Equal("4D\n", "1A2B\n".ConvertMediaId(new MediaIdConvertorModel { ReverseBits = true, RemoveFromLeft = 2, RemoveCrLf = false }));

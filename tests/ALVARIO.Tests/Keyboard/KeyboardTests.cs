@@ -35,6 +35,7 @@ namespace ALVARIO.Tests.Keyboard
             Assert.Equal("<A1234>\r\n", Format("000A1234", new KeyboardOptions { RemoveZeros = true, Prefix = "<", Suffix = ">", RemoveCrLf = false, AddCr = true }));
             Assert.Equal("000A1234\n", Format("000A1234\n", new KeyboardOptions { RemoveCrLf = false }));
             Assert.Equal("000A12", Format("000A1234", new KeyboardOptions { Length = 6 }));
+            Assert.Equal("00123", Format("123", new KeyboardOptions { Length = 5 }));
         }
 
         [Fact]

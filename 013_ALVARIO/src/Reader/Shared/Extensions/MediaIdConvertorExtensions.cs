@@ -78,7 +78,7 @@ namespace ALVARIO.Reader.Shared.Extensions
 
             if (model.Length.HasValue)
             {
-                mediaId = mediaId.ToLength(model.Length.Value);
+                mediaId = mediaId.ToLength(model.Length.Value, true);
             }
 
             // Prefix and suffix are added after ToLength, so they are never truncated or padded.
