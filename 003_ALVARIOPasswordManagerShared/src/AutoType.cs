@@ -2,7 +2,9 @@ using ALVARIO.Forms;
 using ALVARIO.PasswordManager.Shared.Models;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using WshShell = IWshRuntimeLibrary.WshShell;
 
 namespace ALVARIO.PasswordManager.Shared
@@ -42,19 +44,19 @@ namespace ALVARIO.PasswordManager.Shared
 				switch (item)
 				{
 					case "{USERNAME}":
-						text += model.Username;
+						text += Escape(model.Username, model.Keypress);
 						break;
 					case "{PASSWORD}":
-						text += model.Password;
+						text += Escape(model.Password, model.Keypress);
 						break;
 					case "{WINDOWS-DOMAIN}":
-						text += model.WinDomain;
+						text += Escape(model.WinDomain, model.Keypress);
 						break;
 					case "{WINDOWS-USERNAME}":
-						text += model.WinUsername;
+						text += Escape(model.WinUsername, model.Keypress);
 						break;
 					case "{WINDOWS-PASSWORD}":
-						text += model.WinPassword;
+						text += Escape(model.WinPassword, model.Keypress);
 						break;
 					case "{WINDOW-CLICK}":
 						WindowClick(model.WindowHandle);
@@ -106,6 +108,14 @@ namespace ALVARIO.PasswordManager.Shared
 			// Flushes any text left after the last command.
 			SendText(shell, ref text, model.Keypress);
 		}
+		/// <summary>
+		/// In keypress mode the text is SendKeys text: the characters SendKeys reads as commands
+		/// are put in braces, so that a value is typed as it is.
+		/// </summary>
+		private static string Escape(string value, bool keypress)
+		{
+			return keypress && value != null ? Regex.Replace(value, @"[+^%~(){}\[\]]", "{$0}") : value;
+		}
 		private static void SendText(WshShell shell, ref string text, bool keypress)
 		{
 			try
@@ -141,7 +151,7 @@ namespace ALVARIO.PasswordManager.Shared
 		{
 			try
 			{
-				if (hWnd != IntPtr.Zero && GetWindowRect(hWnd, out RECT rect))
+				if (hWnd != IntPtr.Zero && (Environment.OSVersion.Platform == PlatformID.Win32NT ? GetWindowRect(hWnd, out RECT rect) : GetX11WindowRect(hWnd, out rect)))
 				{
 					int width = rect.Right - rect.Left;
 					int height = rect.Bottom - rect.Top;
@@ -158,6 +168,25 @@ namespace ALVARIO.PasswordManager.Shared
 				}
 			}
 			catch { }
+		}
+
+		/// <summary>
+		/// Off Windows the rectangle comes from xdotool, which prints X=, Y=, WIDTH= and HEIGHT=
+		/// lines among others.
+		/// </summary>
+		private static bool GetX11WindowRect(IntPtr hWnd, out RECT rect)
+		{
+			var values = (WindowsApi.Xdotool("getwindowgeometry --shell " + hWnd) ?? string.Empty).Split('\n').Select(x => x.Split('=')).Where(x => x.Length == 2).ToDictionary(x => x[0], x => x[1]);
+			rect = new RECT();
+			if (!values.ContainsKey("HEIGHT"))
+			{
+				return false;
+			}
+			rect.Left = int.Parse(values["X"]);
+			rect.Top = int.Parse(values["Y"]);
+			rect.Right = rect.Left + int.Parse(values["WIDTH"]);
+			rect.Bottom = rect.Top + int.Parse(values["HEIGHT"]);
+			return true;
 		}
 
 		private static List<string> ParseSequence(string sequence)

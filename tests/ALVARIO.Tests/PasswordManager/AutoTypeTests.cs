@@ -84,10 +84,29 @@ namespace ALVARIO.Tests.PasswordManager
             {
                 TargetWindow(ui, "Auto-type target " + Guid.NewGuid().ToString("N"), out var user, out var password);
 
-                AutoType.Perform(new AutoTypeModel { Username = "anna", Password = "s3cret", Sequence = "{USERNAME}{TAB}{PASSWORD}", Keypress = true });
+                // SendKeys' own characters in the values are typed as they are.
+                AutoType.Perform(new AutoTypeModel { Username = "an+na", Password = "p+a^b%c~(d){e}", Sequence = "{USERNAME}{TAB}{PASSWORD}", Keypress = true });
 
-                Assert.True(ui.WaitUntil(() => password.Text == "s3cret"), "typed: '" + ui.Invoke(() => user.Text) + "' / '" + ui.Invoke(() => password.Text) + "'");
-                Assert.Equal("anna", ui.Invoke(() => user.Text));
+                Assert.True(ui.WaitUntil(() => password.Text == "p+a^b%c~(d){e}"), "typed: '" + ui.Invoke(() => user.Text) + "' / '" + ui.Invoke(() => password.Text) + "'");
+                Assert.Equal("an+na", ui.Invoke(() => user.Text));
+            }
+        }
+
+        [Fact]
+        public void WindowClickClicksIntoTheTargetWindowBeforeTyping()
+        {
+            var title = "Click target " + Guid.NewGuid().ToString("N");
+            using (var ui = new UiThread())
+            {
+                TargetWindow(ui, title, out var first, out var second);
+                // The click lands 10 px right of and 100 px below the window's corner: on the second box.
+                ui.Invoke(() => second.SetBounds(0, 90, 300, 30));
+                var window = WindowsApi.GetWindows(true).First(x => x.Title == title);
+
+                AutoType.Perform(new AutoTypeModel { Password = "s3cret", Sequence = "{WINDOW-CLICK}{PASSWORD}", Keypress = true, WindowHandle = window.Handle });
+
+                Assert.True(ui.WaitUntil(() => second.Text == "s3cret"), "typed: '" + ui.Invoke(() => first.Text) + "' / '" + ui.Invoke(() => second.Text) + "'");
+                Assert.Equal("", ui.Invoke(() => first.Text));
             }
         }
 
