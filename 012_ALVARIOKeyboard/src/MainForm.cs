@@ -38,7 +38,7 @@ namespace ALVARIO.Keyboard
             notifyIcon = new NotifyIcon { Icon = Assets.ALVARIO, Text = Global.AppTitle, ContextMenuStrip = menu, Visible = true };
             notifyIcon.MouseDoubleClick += (sender, e) => ShowOptions();
 
-            readerClient = ALVARIOReaderClientFactory.Instance(AppTypes.Keyboard);
+            readerClient = ALVARIOReaderClientFactory.Instance(AppTypes.Keyboard, ClientTypes.Default);
             readerClient.DataReceived += ReaderClient_DataReceived;
         }
 

@@ -85,7 +85,7 @@ namespace ALVARIO.PasswordManager
             logonScreenApi = new LogonScreenApi();
             if (ALVARIOReader == null)
             {
-                ALVARIOReader = ALVARIOReaderClientFactory.Instance(AppTypes.PasswordManager);
+                ALVARIOReader = ALVARIOReaderClientFactory.Instance(AppTypes.PasswordManager, ClientTypes.Default);
                 ALVARIOReader.DataReceived += ALVARIOReader_DataReceived;
                 ALVARIOReader.StatusReceived += ALVARIOReader_StatusReceived;
                 // Events keep arriving on a locked workstation. The load polls check

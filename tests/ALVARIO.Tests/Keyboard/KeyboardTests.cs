@@ -1,7 +1,10 @@
 using ALVARIO.Keyboard;
+using ALVARIO.Reader.Client;
 using ALVARIO.Reader.Shared;
+using ALVARIO.Reader.Shared.Enums;
 using ALVARIO.Tests.Forms;
 using ALVARIO.Tests.PasswordManager;
+using ALVARIO.Tests.ReaderService;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -22,6 +25,9 @@ namespace ALVARIO.Tests.Keyboard
     {
         static string Format(string card, KeyboardOptions options) => Encoding.UTF8.GetBytes(card).ToKeyboardString(options);
 
+        /// <summary>Ends the wedge's reader client (as its Exit does) with the window, so that it registers no more.</summary>
+        static void Close(UiThread ui, MainForm wedge) => ui.Invoke(() => { UiThread.Field<IRDXReaderClient>(wedge, "readerClient").Dispose(); wedge.Dispose(); });
+
         [Fact]
         public void CardNumbersAreFormattedByTheOptions()
         {
@@ -38,15 +44,27 @@ namespace ALVARIO.Tests.Keyboard
             Assert.Equal("00123", Format("123", new KeyboardOptions { Length = 5 }));
         }
 
+        /// <summary>
+        /// The wedge registers with the reader service as it starts: the service starts the TCP reader configured for the
+        /// keyboard. Behind the service's licence gate, a card it sends is formatted and typed into the focused window.
+        /// </summary>
         [Fact]
-        public void CardReadIsFormattedAndTypedIntoTheFocusedWindow()
+        public void CardFromTheReaderServiceIsFormattedAndTypedIntoTheFocusedWindow()
         {
             TestHost.Ready();
             using (var ui = new UiThread())
             {
-                var wedge = ui.Invoke(() => new MainForm());
+                MainForm wedge = null;
                 try
                 {
+                    using (var host = new ReaderServiceHost())
+                    {
+                        var reader = host.TcpReaderFor(AppTypes.Keyboard);
+                        wedge = ui.Invoke(() => new MainForm());
+                        Assert.True(reader.Wait(ReaderServiceHost.Wait), "the service started no reader for the wedge");
+                        reader.Result.Dispose();
+                    }
+
                     var title = "Wedge target " + Guid.NewGuid().ToString("N");
                     TextBox box = null;
                     ui.Show(() =>
@@ -59,15 +77,14 @@ namespace ALVARIO.Tests.Keyboard
                     ui.Invoke(() => box.Focus());
                     AutoTypeTests.Xdotool("search --sync --name \"" + title + "\" windowfocus");
 
-                    // What the reader service hands over for a card (behind its licence gate: raised at the handler).
-                    typeof(MainForm).GetMethod("ReaderClient_DataReceived", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .Invoke(wedge, new object[] { null, new DataEventArgs("1", Encoding.UTF8.GetBytes("000A1234+1\r\n"), DataEventArgs.DATA_TYPE_CARD, 0) });
-
+                    var registration = ReaderServiceHost.SendData(new DataEventArgs("1", Encoding.UTF8.GetBytes("000A1234+1\r\n"), DataEventArgs.DATA_TYPE_CARD, 0));
+                    Assert.Equal(AppTypes.Keyboard, registration.AppType);
                     Assert.True(ui.WaitUntil(() => box.Text == "000A1234+1"), "typed: '" + ui.Invoke(() => box.Text) + "'");
                 }
                 finally
                 {
-                    ui.Invoke(() => wedge.Dispose());
+                    if (wedge != null)
+                        Close(ui, wedge);
                 }
             }
         }
@@ -121,7 +138,7 @@ namespace ALVARIO.Tests.Keyboard
                 }
                 finally
                 {
-                    ui.Invoke(() => wedge.Dispose());
+                    Close(ui, wedge);
                     File.Delete(file);
                 }
             }

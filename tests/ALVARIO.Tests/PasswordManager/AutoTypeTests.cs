@@ -1,5 +1,4 @@
 using ALVARIO.CredentialStorage.Entities;
-using ALVARIO.Devices.Enums;
 using ALVARIO.PasswordManager;
 using ALVARIO.PasswordManager.Shared;
 using ALVARIO.PasswordManager.Shared.Models;
@@ -7,10 +6,14 @@ using ALVARIO.PasswordStorage;
 using ALVARIO.PasswordStorage.Entities;
 using ALVARIO.PasswordStorage.Entities.Enums;
 using ALVARIO.Reader.Shared;
+using ALVARIO.Reader.Shared.Enums;
+using ALVARIO.Tests.Devices;
 using ALVARIO.Tests.Forms;
+using ALVARIO.Tests.ReaderService;
+using Microsoft.Win32;
 using System;
 using System.Linq;
-using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -110,11 +113,19 @@ namespace ALVARIO.Tests.PasswordManager
             }
         }
 
+        /// <summary>
+        /// The password manager's reader registers with the reader service (the service starts the TCP reader configured
+        /// for it); behind the service's licence gate, a card from the RFID reader finds its credential and the typer
+        /// types the entry of the focused window.
+        /// </summary>
         [Fact]
-        public void CardEventAtTheReaderTypesTheEntryOfTheFocusedWindow()
+        public void CardFromTheReaderServiceTypesTheEntryOfTheFocusedWindow()
         {
             const string password = "windows-password";
             var title = "Card target " + Guid.NewGuid().ToString("N");
+            var card = new ALVARIOCredentialsCard("card", "card-" + Guid.NewGuid().ToString("N"), "DOM", "carduser", password);
+            using (var credentials = new ALVARIO.CredentialStorage.StorageLocal())
+                Assert.True(credentials.SaveAsync(card).Result.Success);
             using (var storage = new StorageLocal())
             {
                 var group = storage.SaveGroupAsync(@"DOM\carduser", new PasswordGroupModel { Name = "Web" }, GroupTypes.Local, password).Result;
@@ -132,26 +143,36 @@ namespace ALVARIO.Tests.PasswordManager
                 }, group.Uid, GroupTypes.Local, password).Result;
                 Assert.True(entry.Success, entry.Error);
             }
+            // The RH5MC RFID reader that reads the card.
+            DevicesTests.WriteUsbFixture();
 
             using (var ui = new UiThread())
             {
-                TargetWindow(ui, title, out var user, out var pass);
-
                 // As MainForm joins them: the reader hands what it reads to the typer.
                 var typer = new MainTyper();
-                var reader = new MainReader(typer.CredentialsReceived);
+                MainReader reader = null;
                 try
                 {
-                    var card = new ALVARIOCredentialsCard("card", "0102030405", "DOM", "carduser", password);
-                    typeof(MainReader).GetMethod("ALVARIOReader_DataReceived_Finish", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .Invoke(reader, new object[] { card, new DataEventArgs("1", new byte[] { 1, 2, 3, 4, 5 }, 0, 0), DeviceUsageTypes.FingerprintReader, null });
+                    using (var host = new ReaderServiceHost())
+                    {
+                        var tcpReader = host.TcpReaderFor(AppTypes.PasswordManager);
+                        reader = new MainReader(typer.CredentialsReceived);
+                        Assert.True(tcpReader.Wait(ReaderServiceHost.Wait), "the service started no reader for the password manager");
+                        tcpReader.Result.Dispose();
+                    }
+                    TargetWindow(ui, title, out var user, out var pass);
 
+                    var registration = ReaderServiceHost.SendData(new DataEventArgs(DevicesTests.Rd5, Encoding.ASCII.GetBytes(card.Id + "\r\n"), DataEventArgs.DATA_TYPE_CARD));
+                    Assert.Equal(AppTypes.PasswordManager, registration.AppType);
                     Assert.True(ui.WaitUntil(() => pass.Text == "s3cret"), "typed: '" + ui.Invoke(() => user.Text) + "' / '" + ui.Invoke(() => pass.Text) + "'");
                     Assert.Equal("anna", ui.Invoke(() => user.Text));
                 }
                 finally
                 {
-                    reader.Dispose();
+                    reader?.Dispose();
+                    Registry.LocalMachine.DeleteSubKeyTree("SYSTEM", false);
+                    using (var credentials = new ALVARIO.CredentialStorage.StorageLocal())
+                        credentials.DeleteAsync(card.Id).Wait();
                 }
             }
         }

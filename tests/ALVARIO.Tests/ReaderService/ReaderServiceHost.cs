@@ -1,13 +1,19 @@
 using ALVARIO.Reader.Client;
 using ALVARIO.Reader.Shared;
 using ALVARIO.Reader.Shared.Enums;
+using ALVARIO.Reader.Shared.Requests;
+using ALVARIO.Reader.Shared.Responses;
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Pipes;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace ALVARIO.Tests.ReaderService
@@ -81,6 +87,44 @@ namespace ALVARIO.Tests.ReaderService
             client.SendCommand(command, data, answers.Add);
             Assert.True(answers.TryTake(out var answer, Wait), "no answer to " + command);
             return answer;
+        }
+
+        /// <summary>
+        /// A TCP reader (RD3B-TCP) on 127.0.0.1, configured for the application: the service connects to it once a client
+        /// of that application registers for data.
+        /// </summary>
+        public Task<TcpClient> TcpReaderFor(AppTypes appType)
+        {
+            var listener = InNetwork(() => { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); return l; });
+            using (var client = Client(appType))
+            {
+                var added = new CommandAddExternalDeviceResponse(Command(client, Commands.AddExternalDevice, new CommandAddExternalDeviceRequest("0001", "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port).SerializeAsByteArray()));
+                Command(client, Commands.SetDevicesConfiguration, new CommandSetDevicesConfigRequest(new[] { added.DeviceID }).SerializeAsByteArray());
+            }
+            return listener.AcceptTcpClientAsync().ContinueWith(accept => { listener.Stop(); return accept.Result; });
+        }
+
+        /// <summary>
+        /// Behind the service's licence gate, which the refusing licence stand-in keeps closed (the service sends a
+        /// reader's data only to licensed applications): with the service stopped, the next client that registers on
+        /// its pipe gets the data as the service sends it. Returns that registration.
+        /// </summary>
+        public static ServiceConnectRequest SendData(DataEventArgs data)
+        {
+            while (true)
+            {
+                using (var pipe = new NamedPipeServerStream("ALVARIOPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+                {
+                    Assert.True(pipe.WaitForConnectionAsync().Wait(Wait), "no client registered");
+                    var request = new ServiceRequest(new StreamReader(pipe).ReadLine());
+                    // A command meanwhile is closed unanswered.
+                    if (request.RequestType != ServiceRequestTypes.Connect)
+                        continue;
+                    using (var writer = new StreamWriter(pipe))
+                        writer.Write(new ServiceResponse(ServiceResponseTypes.Data, data.SerializeAsByteArray()).SerializeAsBase64());
+                    return new ServiceConnectRequest(request.Data);
+                }
+            }
         }
 
         /// <summary>Waits for a line of the service's output that contains text.</summary>
