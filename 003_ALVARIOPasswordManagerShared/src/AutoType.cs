@@ -171,21 +171,25 @@ namespace ALVARIO.PasswordManager.Shared
 		}
 
 		/// <summary>
-		/// Off Windows the rectangle comes from xdotool, which prints X=, Y=, WIDTH= and HEIGHT=
-		/// lines among others.
+		/// Off Windows the rectangle comes from xdotool: the window's WIDTH= and HEIGHT=, then X= and Y= of the pointer
+		/// moved to the window's corner (getwindowgeometry's own X= and Y= are off under a reparenting window manager).
 		/// </summary>
 		private static bool GetX11WindowRect(IntPtr hWnd, out RECT rect)
 		{
-			var values = (WindowsApi.Xdotool("getwindowgeometry --shell " + hWnd) ?? string.Empty).Split('\n').Select(x => x.Split('=')).Where(x => x.Length == 2).ToDictionary(x => x[0], x => x[1]);
+			var values = new Dictionary<string, int>();
+			foreach (string[] pair in (WindowsApi.Xdotool($"getwindowgeometry --shell {hWnd} mousemove --window {hWnd} 0 0 getmouselocation --shell") ?? string.Empty).Split('\n').Select(x => x.Split('=')).Where(x => x.Length == 2))
+			{
+				values[pair[0]] = int.Parse(pair[1]);
+			}
 			rect = new RECT();
 			if (!values.ContainsKey("HEIGHT"))
 			{
 				return false;
 			}
-			rect.Left = int.Parse(values["X"]);
-			rect.Top = int.Parse(values["Y"]);
-			rect.Right = rect.Left + int.Parse(values["WIDTH"]);
-			rect.Bottom = rect.Top + int.Parse(values["HEIGHT"]);
+			rect.Left = values["X"];
+			rect.Top = values["Y"];
+			rect.Right = rect.Left + values["WIDTH"];
+			rect.Bottom = rect.Top + values["HEIGHT"];
 			return true;
 		}
 
