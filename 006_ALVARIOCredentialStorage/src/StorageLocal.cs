@@ -65,8 +65,8 @@ namespace ALVARIO.CredentialStorage
 
 			try
 			{
-				// The key is opened read-only. GetIdentifiersRegistryKey then opens the ALVARIO subkey
-				// from it for writing.
+				// The key is opened read-only. GetIdentifiersRegistryKey opens the ALVARIO subkey for
+				// writing.
 				this.baseRegistryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Configuration.REGISTRY_VIEW)
 					.OpenSubKey("SOFTWARE", false)
 					.OpenSubKey("Braribex", false);
@@ -1368,8 +1368,10 @@ namespace ALVARIO.CredentialStorage
 				try
 				{
 					// The parent key is opened for writing so the identifiers subkey can be
-					// created if it is missing.
-					result = baseRegistryKey.OpenSubKey("ALVARIO", true);
+					// created if it is missing. It is opened afresh: on Mono, disposing another
+					// handle of the Braribex key drops the kept one.
+					result = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Configuration.REGISTRY_VIEW)
+						.OpenSubKey("SOFTWARE", false).OpenSubKey("Braribex", false).OpenSubKey("ALVARIO", true);
 					if (result != null)
 					{
 						switch (entityType)

@@ -1009,8 +1009,10 @@ namespace ALVARIO.PasswordStorage
             {
                 try
                 {
-                    //Set the RegistryKey as the ALVARIO subkey of SOFTWARE folder
-                    rkGroups = this.baseRegistryKey.OpenSubKey("ALVARIO", true);
+                    //Set the RegistryKey as the ALVARIO subkey of SOFTWARE folder, opened afresh: on Mono,
+                    //disposing another handle of the Braribex key drops the kept one
+                    rkGroups = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Configuration.REGISTRY_VIEW)
+                        .OpenSubKey("SOFTWARE", false).OpenSubKey("Braribex", false).OpenSubKey("ALVARIO", true);
                     if (rkGroups != null)
                     {
                         switch (groupType)

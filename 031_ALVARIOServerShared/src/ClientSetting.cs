@@ -286,7 +286,9 @@ namespace ALVARIO.Server.Shared
             {
                 try
                 {
-                    alvarioRegistryKey = baseRegistryKey.OpenSubKey(Configuration.REGISTRY_ALVARIO_SUBKEY, writable);
+                    // Opened afresh: on Mono, disposing another handle of the Braribex key drops the kept one.
+                    alvarioRegistryKey = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Configuration.REGISTRY_VIEW)
+                        .OpenSubKey("SOFTWARE", false).OpenSubKey("Braribex", false).OpenSubKey(Configuration.REGISTRY_ALVARIO_SUBKEY, writable);
                     if (alvarioRegistryKey == null)
                         eventLog?.LogEntry("Failed to open ALVARIO registry key.\n", System.Diagnostics.EventLogEntryType.Error);
                 }

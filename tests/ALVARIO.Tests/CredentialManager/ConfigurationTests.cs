@@ -57,12 +57,22 @@ namespace ALVARIO.Tests.CredentialManager
 
                     Assert.True(new ALVARIOReaderConfig().TryToGet(AppTypes.CredentialProvider, out var configs));
                     Assert.Equal(new[] { Rd5 }, configs.Select(x => x.DeviceID));
-                }
-                using (var session = new ManagerSession(configureReader: false))
-                {
-                    // With the configured reader connected, the main window offers to add a card.
+
+                    // In the same run: with the configured reader connected, the main window offers to add a card.
                     var main = session.SignIn();
                     Assert.True(session.Get<Button>(main, "buttonAddCard").Enabled);
+
+                    // Settings, then a PIN, are saved; the settings reopen with what was saved.
+                    session.SaveSettings(main, "logger signed-in");
+                    session.ClickLater(main, "buttonSetPin");
+                    var pin = session.WaitFor<PinForm>();
+                    session.SetText(pin, "textBoxPinNew", "1234");
+                    session.SetText(pin, "textBoxPinConfirm", "1234");
+                    session.ClickLater(pin, "buttonSave");
+                    Assert.True(session.Closed(pin));
+                    var settings = session.OpenSettings(main);
+                    Assert.True(session.Get<CheckBox>(settings, "checkBoxAutoSignout").Checked);
+                    Assert.Equal("logger signed-in", session.Get<TextBox>(settings, "textBoxCmd").Text);
                 }
             }
             finally

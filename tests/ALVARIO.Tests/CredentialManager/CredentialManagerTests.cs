@@ -197,16 +197,7 @@ namespace ALVARIO.Tests.CredentialManager
         {
             using (var session = new ManagerSession())
             {
-                var main = session.SignIn();
-                session.ClickLater(main, "buttonSetting");
-                var settings = session.WaitFor<SettingsForm>();
-                Assert.True(session.Ui.WaitUntil(() => session.Get<Button>(settings, "buttonSave").Enabled), "settings not loaded");
-
-                session.Ui.Invoke(() => session.Get<CheckBox>(settings, "checkBoxAutoSignout").Checked = true);
-                session.SetText(settings, "textBoxCmd", "logger signed-in");
-                session.ClickLater(settings, "buttonSave");
-
-                Assert.True(session.Closed(settings));
+                session.SaveSettings(session.SignIn(), "logger signed-in");
                 var saved = Local.GetUserSettingsAsync(session.Identity).Result;
                 Assert.True(saved.AutoSignout);
                 Assert.Equal("logger signed-in", saved.OnLoginCmd);

@@ -110,6 +110,27 @@ namespace ALVARIO.Tests.CredentialManager
         public void CallLater(Form form, string method, params object[] args) => Ui.Invoke(() => form.BeginInvoke((Action)(() =>
             form.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args))));
 
+        /// <summary>Opens the settings from the main window and waits until they are loaded.</summary>
+        public SettingsForm OpenSettings(MainForm main)
+        {
+            ClickLater(main, "buttonSetting");
+            var settings = WaitFor<SettingsForm>();
+            if (!Ui.WaitUntil(() => Get<Button>(settings, "buttonSave").Enabled))
+                throw new TimeoutException("settings not loaded; message boxes: " + string.Join(" | ", Ui.Dialogs));
+            return settings;
+        }
+
+        /// <summary>Ticks automatic sign-out, types the on-login command and saves the settings.</summary>
+        public void SaveSettings(MainForm main, string command)
+        {
+            var settings = OpenSettings(main);
+            Ui.Invoke(() => Get<CheckBox>(settings, "checkBoxAutoSignout").Checked = true);
+            SetText(settings, "textBoxCmd", command);
+            ClickLater(settings, "buttonSave");
+            if (!Closed(settings))
+                throw new TimeoutException("settings did not close");
+        }
+
         public T WaitFor<T>(int seconds = 20) where T : Form
         {
             T found = null;
