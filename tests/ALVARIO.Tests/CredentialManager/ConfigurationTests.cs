@@ -73,6 +73,14 @@ namespace ALVARIO.Tests.CredentialManager
                     var settings = session.OpenSettings(main);
                     Assert.True(session.Get<CheckBox>(settings, "checkBoxAutoSignout").Checked);
                     Assert.Equal("logger signed-in", session.Get<TextBox>(settings, "textBoxCmd").Text);
+
+                    // After the dialogs, logout clears the post-sign-out flag and a second login loads the reader again.
+                    session.ClickLater(settings, "buttonCancel");
+                    Assert.True(session.Closed(settings));
+                    session.ClickLater(main, "buttonLogout");
+                    Assert.True(session.Closed(main));
+                    Assert.Equal("", new LoginParams().GetPostSignOutInfo());
+                    Assert.True(session.Get<Button>(session.SignIn(), "buttonAddCard").Enabled);
                 }
             }
             finally

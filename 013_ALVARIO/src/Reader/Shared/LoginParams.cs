@@ -145,7 +145,11 @@ namespace ALVARIO.Reader.Shared
 			{
 				try
 				{
-					key = baseRegistryKey.OpenSubKey(Configuration.REGISTRY_ALVARIO_SUBKEY, writable);
+					// Opened afresh: on Mono, disposing another handle of the Braribex key drops the kept one.
+					key = RegistryKey.OpenBaseKey(Configuration.REGISTRY_HIVE, Configuration.REGISTRY_VIEW)
+						.OpenSubKey(Configuration.REGISTRY_ROOT_SUBKEY, false)
+						.OpenSubKey(Configuration.REGISTRY_BRARIBEX_SUBKEY, false)
+						.OpenSubKey(Configuration.REGISTRY_ALVARIO_SUBKEY, writable);
 				}
 				catch
 				{
