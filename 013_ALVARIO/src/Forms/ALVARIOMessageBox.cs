@@ -52,6 +52,13 @@ namespace ALVARIO.Forms
 			this.content = content;
 
 			this.InitializeComponent();
+
+			// Mono's LinkLabel keeps the index of its focused link when its links are cleared and then fails on each
+			// focus change, so there the description starts without a link; InitializeContent adds one where there is.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+			{
+				this.linkLabelDescription.LinkArea = new LinkArea(0, 0);
+			}
 		}
 
 		/// <summary>
