@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -24,6 +25,7 @@ namespace ALVARIO.App
 
         private static Mutex mutex;
         private static FileSystemWatcher signalWatcher;
+        private static readonly List<Form> forms = new List<Form>();
 
         private static string SignalFile => Path.Combine(Path.GetTempPath(), AppName + ".show");
 
@@ -48,6 +50,17 @@ namespace ALVARIO.App
             signalWatcher.Created += (sender, e) => ShowForms();
             signalWatcher.Changed += (sender, e) => ShowForms();
             signalWatcher.EnableRaisingEvents = true;
+
+            // Mono drops a form from Application.OpenForms when its handle is re-created (ShowInTaskbar) until it is
+            // shown again, so the forms are remembered as they open: the signal reaches hidden ones, as the broadcast does.
+            Application.Idle += (sender, e) =>
+            {
+                lock (forms)
+                {
+                    forms.RemoveAll(form => form.IsDisposed);
+                    forms.AddRange(Application.OpenForms.Cast<Form>().Except(forms).ToList());
+                }
+            };
             return true;
         }
 
@@ -63,18 +76,21 @@ namespace ALVARIO.App
         }
 
         /// <summary>
-        /// Hands WM_SHOWFIRSTINSTANCE to the window procedure of each open form, on the UI thread.
+        /// Hands WM_SHOWFIRSTINSTANCE to the window procedure of each open or hidden form, on the UI thread.
         /// </summary>
         private static void ShowForms()
         {
-            Form first = Application.OpenForms.Cast<Form>().FirstOrDefault();
+            List<Form> shown;
+            lock (forms)
+                shown = forms.Where(form => !form.IsDisposed).ToList();
+            Form first = shown.FirstOrDefault();
             if (first == null)
                 return;
 
             MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
             first.BeginInvoke((Action)(() =>
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                foreach (Form form in shown.Where(form => !form.IsDisposed))
                     wndProc.Invoke(form, new object[] { Message.Create(form.Handle, WM_SHOWFIRSTINSTANCE, IntPtr.Zero, IntPtr.Zero) });
             }));
         }
