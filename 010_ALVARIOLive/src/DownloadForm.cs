@@ -87,7 +87,7 @@ namespace ALVARIO.Live
             webClient?.Dispose();
             webClient = null;
 
-            if (e.Error != null)
+            if (e.Error != null && !e.Cancelled)
             {
                 MessageBox.Show(e.Error.Message, Resources.Errors.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Close();
