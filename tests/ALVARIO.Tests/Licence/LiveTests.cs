@@ -305,8 +305,9 @@ namespace ALVARIO.Tests.Licence
                     downloadForm = live.WaitFor("DownloadForm");
                     live.Click(downloadForm, "buttonCancel_Click");
                     LiveWindow.Until(() => !live.Ui(() => downloadForm.Visible) && !File.Exists(Package), "The download was not cancelled.");
-                    // A download cancelled midway ends in the error box that the completion handler shows.
+                    // A download cancelled midway ends without the error box of the completion handler.
                     Thread.Sleep(500);
+                    Assert.DoesNotContain(live.Ui(() => Application.OpenForms.Cast<Form>().Where(f => f.Visible).Select(f => f.Text).ToList()), text => text == Res.Errors.ErrorTitle);
                 }
             }
             finally
@@ -369,38 +370,92 @@ namespace ALVARIO.Tests.Licence
         }
 
         [Fact]
-        public void SecondStartHandsOverToTheFirst()
+        public void SecondStartShowsTheFirstOnesWindowHiddenInTheTray()
         {
-            string temp = Path.Combine(Path.GetTempPath(), "alvario-live-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(temp);
-            Process Start()
+            using (var first = new LiveProcess())
             {
-                var psi = new ProcessStartInfo("mono", $"\"{Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.Live.exe")}\"") { UseShellExecute = false };
-                psi.EnvironmentVariables["TMPDIR"] = temp;
-                psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-                return Process.Start(psi);
+                Assert.True(LiveProcess.Click(Res.Buttons.Minimize), "The main window was not shown.");
+                LiveWindow.Until(() => !LiveProcess.Shown(Res.Buttons.Minimize), "The window was not hidden.");
+                using (var second = first.Start())
+                {
+                    Assert.True(second.WaitForExit(60000), "The second start did not end.");
+                    Assert.Equal(0, second.ExitCode);
+                }
+                LiveWindow.Until(() => LiveProcess.Shown(Res.Buttons.Minimize), "The second start did not show the window.");
+                Assert.False(first.Process.HasExited);
             }
+        }
+    }
 
-            using (var first = Start())
+    /// <summary>
+    /// ALVARIO Live started as the README does, in a process of its own with a temporary folder of its own, seen and clicked
+    /// on the test display with xdotool (Mono names each control's X window by its text).
+    /// </summary>
+    internal sealed class LiveProcess : IDisposable
+    {
+        readonly string temp = Path.Combine(Path.GetTempPath(), "alvario-live-" + Guid.NewGuid().ToString("N"));
+        public readonly Process Process;
+
+        public LiveProcess()
+        {
+            Directory.CreateDirectory(temp);
+            Process = Start();
+        }
+
+        public Process Start()
+        {
+            var psi = new ProcessStartInfo("mono", $"\"{Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.Live.exe")}\"") { UseShellExecute = false, WorkingDirectory = ProgramRunner.BinDirectory };
+            psi.EnvironmentVariables["TMPDIR"] = temp;
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            return Process.Start(psi);
+        }
+
+        /// <summary>True when xdotool found what it looked for within 30 s.</summary>
+        static bool Xdotool(string args)
+        {
+            using (var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true }))
             {
-                try
-                {
-                    LiveWindow.Until(() => File.Exists(Path.Combine(temp, "ALVARIO.Live.pid")), "The first start did not begin.");
-                    using (var second = Start())
-                    {
-                        Assert.True(second.WaitForExit(60000), "The second start did not end.");
-                        Assert.Equal(0, second.ExitCode);
-                    }
-                    Assert.True(File.Exists(Path.Combine(temp, "ALVARIO.Live.show")));
-                    Assert.False(first.HasExited);
-                }
-                finally
-                {
-                    if (!first.HasExited)
-                        first.Kill();
-                    first.WaitForExit();
-                    Directory.Delete(temp, true);
-                }
+                bool ended = p.WaitForExit(30000);
+                if (!ended)
+                    p.Kill();
+                return ended && p.ExitCode == 0;
+            }
+        }
+
+        public static bool Shown(string name) => Xdotool($"search --onlyvisible --name \"^{name}$\"");
+
+        public static bool Click(string name) => Xdotool($"search --sync --onlyvisible --name \"^{name}$\" mousemove --window %1 5 5 click 1");
+
+        public void Dispose()
+        {
+            if (!Process.HasExited)
+                Process.Kill();
+            Process.WaitForExit();
+            Directory.Delete(temp, true);
+        }
+    }
+
+    /// <summary>
+    /// ALVARIO Live in a process of its own, so that Mono's own handler of an exception on the UI thread is in force (not the
+    /// test host's), on the test display with a window manager: a message box fills in its content when it is activated.
+    /// </summary>
+    [Collection("Live")]
+    public class LiveStartTests : IClassFixture<Server.AdminTests.WindowManager>
+    {
+        [Fact]
+        public void AResultBoxWithoutALinkClosesOnItsButtonAndTheProgramGoesOn()
+        {
+            // The installed version is the newest: the update service of the program's config answers "up to date", or,
+            // where none runs, the check ends in its error. Neither box has a link.
+            using (var key = TestRegistry.Open())
+                key.SetValue("Version", "9.9.9");
+            using (var live = new LiveProcess())
+            {
+                Assert.True(LiveProcess.Click(Res.Buttons.CheckForUpdate), "The main window was not shown.");
+                Assert.True(LiveProcess.Click(Res.Buttons.Close), "The result box was not shown.");
+                LiveWindow.Until(() => !LiveProcess.Shown(Res.Buttons.Close), "The result box did not close.");
+                Assert.True(LiveProcess.Shown(Res.Buttons.CheckForUpdate), "The main window closed.");
+                Assert.False(live.Process.HasExited);
             }
         }
     }
