@@ -52,14 +52,16 @@ namespace ALVARIO.App
             signalWatcher.EnableRaisingEvents = true;
 
             // Mono drops a form from Application.OpenForms when its handle is re-created (ShowInTaskbar) until it is
-            // shown again, so the forms are remembered as they open: the signal reaches hidden ones, as the broadcast does.
+            // shown again, so the forms are remembered from when they open until they close: the signal reaches hidden
+            // ones, as the broadcast does.
             Application.Idle += (sender, e) =>
             {
                 lock (forms)
-                {
-                    forms.RemoveAll(form => form.IsDisposed);
-                    forms.AddRange(Application.OpenForms.Cast<Form>().Except(forms).ToList());
-                }
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Except(forms).ToList())
+                    {
+                        forms.Add(form);
+                        form.FormClosed += (closed, args) => { lock (forms) forms.Remove(form); };
+                    }
             };
             return true;
         }
