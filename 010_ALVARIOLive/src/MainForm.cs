@@ -277,11 +277,13 @@ namespace ALVARIO.Live
         }
         void MainFormShow()
         {
+            // The state comes first: ShowInTaskbar re-creates the window, and on Mono a window re-created minimized stays
+            // iconified when it is shown.
+            WindowState = FormWindowState.Normal;
             ShowIcon = true;
             ShowInTaskbar = true;
             notifyIcon.Visible = false;
             Visible = true;
-            WindowState = FormWindowState.Normal;
             Focus();
             alvarioStatusBar1.Start();
 
