@@ -28,7 +28,7 @@ namespace ALVARIO.Tests.Licence
         readonly Thread thread;
         public Form Form;
 
-        public LiveWindow()
+        public LiveWindow(params string[] args)
         {
             Exception error = null;
             thread = new Thread(() =>
@@ -43,7 +43,7 @@ namespace ALVARIO.Tests.Licence
                     previousInvokeControl = InvokeControl?.GetValue(null);
                     InvokeControl?.SetValue(null, invokeControl);
 
-                    AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.Live.exe"));
+                    AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.Live.exe"), args);
                 }
                 catch (Exception ex)
                 {
@@ -55,7 +55,8 @@ namespace ALVARIO.Tests.Licence
             Until(() => error != null || (Form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MainForm")) != null, "The main window was not shown.");
             if (error != null)
                 throw new InvalidOperationException("ALVARIO Live did not start.", error);
-            Until(() => Ui(() => Form.Visible), "The main window was not shown.");
+            // A start with -m hides the window when it is first shown (OnShown).
+            Until(() => Ui(() => args.Length == 0 ? Form.Visible : (bool)Field(Form, "initied")), "The main window was not shown.");
         }
 
         public static object Field(object target, string name)
@@ -436,12 +437,23 @@ namespace ALVARIO.Tests.Licence
     }
 
     /// <summary>
-    /// ALVARIO Live in a process of its own, so that Mono's own handler of an exception on the UI thread is in force (not the
-    /// test host's), on the test display with a window manager: a message box fills in its content when it is activated.
+    /// ALVARIO Live on the test display with a window manager, which a message box needs (it fills in its content when it is
+    /// activated) and which iconifies a window that is shown minimized.
     /// </summary>
     [Collection("Live")]
     public class LiveStartTests : IClassFixture<Server.AdminTests.WindowManager>
     {
+        [Fact]
+        public void TrayOpenAfterAStartInTheTrayShowsTheWindow()
+        {
+            using (var live = new LiveWindow("-m"))
+            {
+                live.Ui(() => LiveWindow.Method(live.Form, "OpenButton_Click", null, EventArgs.Empty));
+                LiveWindow.Until(() => LiveProcess.Shown(Res.Buttons.Minimize), "Open did not show the window.");
+            }
+        }
+
+        /// <summary>In a process of its own, so that Mono's own handler of an exception on the UI thread is in force, not the test host's.</summary>
         [Fact]
         public void AResultBoxWithoutALinkClosesOnItsButtonAndTheProgramGoesOn()
         {
