@@ -3,14 +3,13 @@ using ALVARIO.CredentialProvider.ALVARIOLogon;
 using ALVARIO.CredentialProvider.CredPackProviders;
 using ALVARIO.CredentialStorage;
 using ALVARIO.CredentialStorage.Entities;
+using ALVARIO.Devices;
 using ALVARIO.Reader.Shared;
 using ALVARIO.Server.Shared.Models;
 using ALVARIO.Services.Shared;
-using ALVARIO.Tests.Forms;
 using ALVARIO.Tests.ReaderService;
 using ALVARIO.Utils.Cryptography;
 using CredentialProvider.Interop;
-using Microsoft.Win32;
 using System;
 using System.Linq;
 using System.Reflection;
@@ -162,10 +161,6 @@ namespace ALVARIO.Tests.CredentialProvider
         [Fact]
         public void CardReadAsksForThePinRefusesAWrongOneAndLogsOnWithTheRightOne()
         {
-            const string Rd5 = @"USB\\VID_0483&PID_A33C\\rd5serial1";
-            const string Usb = @"SYSTEM\CurrentControlSet\Enum\USB\VID_0483&PID_A33C\rd5serial1";
-            using (var rd5 = Registry.LocalMachine.CreateSubKey(Usb))
-                rd5.SetValue("HardwareID", new[] { @"USB\VID_0483&PID_A33C&REV_0301" }, RegistryValueKind.MultiString);
             var user = new ALVARIOCredentialIdentity("CORP", "user" + Guid.NewGuid().ToString("N").Substring(0, 8));
             var card = new ALVARIOCredentialsCard("Badge", "card-" + Guid.NewGuid().ToString("N"), user, "Secret1");
             using (var storage = new StorageLocal())
@@ -182,18 +177,25 @@ namespace ALVARIO.Tests.CredentialProvider
             var tile = (ALVARIOWindowsCredentialProviderTile)credential;
             try
             {
-                using (new ReaderServiceHost())
+                using (var host = new ReaderServiceHost(licensed: true))
                 {
+                    // A TCP reader for the logon, in the service's registry and, as one machine has one, in the logon's.
+                    var reader = host.TcpReaderFor(AppTypes.CredentialProvider);
+                    Assert.Equal(@"EXTERNAL\\VID_0000&PID_0001\\1", ExternalDeviceUtils.AddTcpDevice("127.0.0.1", 1));
                     // Behind the licence gate: what SetSelected does once InitTile has enabled the logon.
                     var logon = new ALVARIOOnDemandLogon((ALVARIOWindowsCredentialProvider)provider, tile);
                     typeof(ALVARIOWindowsCredentialProviderTile).GetField("alvarioOnDemandLogon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tile, logon);
                     logon.OnLogon += (ALVARIOLogonDelegate)Delegate.CreateDelegate(typeof(ALVARIOLogonDelegate), tile,
                         typeof(ALVARIOWindowsCredentialProviderTile).GetMethod("ALVARIODemandLogon_OnLogon", BindingFlags.Instance | BindingFlags.NonPublic));
-                    // The logon's client registers with the reader service, which hands it no card without a licence.
-                    var client = UiThread.Field<ALVARIO.Reader.Client.IRDXReaderClient>(logon, "ALVARIOReader");
+                    // The logon's client registers with the reader service, which starts the reader (anew after each read).
+                    void Read(string id)
+                    {
+                        Assert.True(reader.TryTake(out var connection, ReaderServiceHost.Wait), "the service started no reader for the logon");
+                        connection.GetStream().Write(Encoding.ASCII.GetBytes(id + "\r\n"), 0, id.Length + 2);
+                    }
 
                     // The card finds the stored credential, whose owner uses a PIN: the tile turns into the PIN tile.
-                    ReaderServiceHost.Deliver(client, new DataEventArgs(Rd5, Encoding.ASCII.GetBytes(card.Id + "\r\n"), DataEventArgs.DATA_TYPE_CARD));
+                    Read(card.Id);
                     Assert.True(WaitFor(() => Text(tile) == DevicesStatus.PinEnter), Text(tile));
                     Assert.Equal(4, Descriptors(provider).Length);
 
@@ -204,7 +206,7 @@ namespace ALVARIO.Tests.CredentialProvider
                     Assert.Equal(DevicesStatus.PinInvalid, Text(tile));
 
                     // The card again and the right PIN: granted, the tile asks LogonUI to log on and packs the credential.
-                    ReaderServiceHost.Deliver(client, new DataEventArgs(Rd5, Encoding.ASCII.GetBytes(card.Id), DataEventArgs.DATA_TYPE_CARD));
+                    Read(card.Id);
                     Assert.True(WaitFor(() => Text(tile) == DevicesStatus.PinEnter), Text(tile));
                     int changed = events.Changed;
                     tile.SetStringValue(ALVARIOWindowsCredentialProviderTile.DWFIELD_PASSWORD_TEXT_ID, "1234");
@@ -225,7 +227,8 @@ namespace ALVARIO.Tests.CredentialProvider
             finally
             {
                 provider.UnAdvise();
-                Registry.LocalMachine.DeleteSubKeyTree("SYSTEM", false);
+                using (var key = TestRegistry.Open())
+                    key.DeleteSubKeyTree("ExternalDevices", false);
                 using (var storage = new StorageLocal())
                     storage.DeleteAsync(card.Id).Wait();
             }

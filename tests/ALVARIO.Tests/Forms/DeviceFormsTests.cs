@@ -4,17 +4,12 @@ using ALVARIO.Devices.Enums;
 using ALVARIO.Devices.Forms;
 using ALVARIO.Reader.Config;
 using ALVARIO.Reader.Shared;
-using ALVARIO.Reader.Shared.Enums;
-using ALVARIO.Reader.Shared.Requests;
-using ALVARIO.Reader.Shared.Responses;
 using ALVARIO.Tests.Devices;
 using ALVARIO.Tests.ReaderService;
 using Microsoft.Win32;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
@@ -143,36 +138,32 @@ namespace ALVARIO.Tests.Forms
         }
 
         /// <summary>
-        /// The reader window registers with the reader service; the service hands it no data without a licence, so the
-        /// data it would send is handed to the window's client as it arrives from the service.
+        /// The reader window registers with the reader service, which starts the TCP reader of the SDK's application; behind
+        /// the service's licence gate, the first card the reader reads is handed on and closes the window.
         /// </summary>
         [Fact]
         public void ReaderDialogClosesWithTheFirstDataItReceives()
         {
             var received = new BlockingCollection<ALVARIO.API.DataEventArgs>();
-            using (var host = new ReaderServiceHost())
+            using (var host = new ReaderServiceHost(licensed: true))
             using (var ui = new UiThread())
             {
-                // A TCP reader of the SDK's application: the service starts it once the window registers for data.
-                var listener = host.InNetwork(() => { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); return l; });
-                string deviceId;
-                using (var sdk = ReaderServiceHost.Client(AppTypes.DeviceServer))
-                {
-                    deviceId = new CommandAddExternalDeviceResponse(ReaderServiceHost.Command(sdk, Commands.AddExternalDevice, new CommandAddExternalDeviceRequest("0001", "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port).SerializeAsByteArray())).DeviceID;
-                    ReaderServiceHost.Command(sdk, Commands.SetDevicesConfiguration, new CommandSetDevicesConfigRequest(new[] { deviceId }).SerializeAsByteArray());
-                }
+                var reader = host.TcpReaderFor(AppTypes.DeviceServer);
                 var dialog = ui.Show(() => (ReaderDialog)new ALVARIODeviceForm(ApiKey).CreateReaderForm(ReaderTypes.CardReaders, received.Add));
-                Assert.True(host.Printed("INITIALIZE: " + deviceId, ReaderServiceHost.Wait), "dialog did not register");
-                listener.Stop();
-                var client = UiThread.Field<ALVARIO.Reader.Client.IRDXReaderClient>(dialog, "ALVARIOReader");
+                Assert.True(reader.TryTake(out var connection, ReaderServiceHost.Wait), "dialog did not register");
                 Assert.False(ui.Invoke(() => dialog.IsDisposed));
 
-                ReaderServiceHost.Deliver(client, new ALVARIO.Reader.Shared.DataEventArgs(Rd5, Encoding.ASCII.GetBytes("04A1B2C3"), ALVARIO.API.DataEventArgs.DATA_TYPE_CARD));
-                ReaderServiceHost.Deliver(client, new ALVARIO.Reader.Shared.DataEventArgs(Rd5, Encoding.ASCII.GetBytes("FFFFFFFF"), ALVARIO.API.DataEventArgs.DATA_TYPE_CARD));
+                using (var card = connection)
+                    foreach (var id in new[] { "04A1B2C3\r\n", "FFFFFFFF\r\n" })
+                    {
+                        card.GetStream().Write(Encoding.ASCII.GetBytes(id), 0, id.Length);
+                        System.Threading.Thread.Sleep(200);
+                    }
 
                 Assert.True(received.TryTake(out var data, TimeSpan.FromSeconds(20)), "no data handed on");
-                Assert.Equal(Rd5, data.DeviceID);
-                Assert.Equal("04A1B2C3", Encoding.ASCII.GetString(data.Data));
+                // The TCP reader (ReaderServiceHost.TcpReaderFor's "0001") and its line as read.
+                Assert.Equal(@"EXTERNAL\\VID_0000&PID_0001\\1", data.DeviceID);
+                Assert.Equal("04A1B2C3\r\n", Encoding.ASCII.GetString(data.Data));
                 Assert.Equal(ALVARIO.API.DataEventArgs.DATA_TYPE_CARD, data.DataType);
                 Assert.True(ui.WaitUntil(() => dialog.IsDisposed || !dialog.Visible), "dialog stayed open");
                 Assert.False(received.TryTake(out _, TimeSpan.FromSeconds(1)));

@@ -46,7 +46,7 @@ namespace ALVARIO.Tests.Keyboard
 
         /// <summary>
         /// The wedge registers with the reader service as it starts: the service starts the TCP reader configured for the
-        /// keyboard. Behind the service's licence gate, a card it sends is formatted and typed into the focused window.
+        /// keyboard. Behind the service's licence gate, a card the reader reads is formatted and typed into the focused window.
         /// </summary>
         [Fact]
         public void CardFromTheReaderServiceIsFormattedAndTypedIntoTheFocusedWindow()
@@ -57,29 +57,30 @@ namespace ALVARIO.Tests.Keyboard
                 MainForm wedge = null;
                 try
                 {
-                    using (var host = new ReaderServiceHost())
+                    using (var host = new ReaderServiceHost(licensed: true))
                     {
                         var reader = host.TcpReaderFor(AppTypes.Keyboard);
                         wedge = ui.Invoke(() => new MainForm());
-                        Assert.True(reader.Wait(ReaderServiceHost.Wait), "the service started no reader for the wedge");
-                        reader.Result.Dispose();
+                        Assert.True(reader.TryTake(out var connection, ReaderServiceHost.Wait), "the service started no reader for the wedge");
+
+                        var title = "Wedge target " + Guid.NewGuid().ToString("N");
+                        TextBox box = null;
+                        ui.Show(() =>
+                        {
+                            var f = new TargetForm { Text = title };
+                            box = new TextBox { Multiline = true, Width = 200, Height = 60 };
+                            f.Controls.Add(box);
+                            return f;
+                        });
+                        ui.Invoke(() => box.Focus());
+                        AutoTypeTests.Xdotool("search --sync --name \"" + title + "\" windowfocus");
+
+                        using (var card = connection)
+                        {
+                            card.GetStream().Write(Encoding.ASCII.GetBytes("000A1234+1\r\n"), 0, 12);
+                            Assert.True(ui.WaitUntil(() => box.Text == "000A1234+1"), "typed: '" + ui.Invoke(() => box.Text) + "'");
+                        }
                     }
-
-                    var title = "Wedge target " + Guid.NewGuid().ToString("N");
-                    TextBox box = null;
-                    ui.Show(() =>
-                    {
-                        var f = new TargetForm { Text = title };
-                        box = new TextBox { Multiline = true, Width = 200, Height = 60 };
-                        f.Controls.Add(box);
-                        return f;
-                    });
-                    ui.Invoke(() => box.Focus());
-                    AutoTypeTests.Xdotool("search --sync --name \"" + title + "\" windowfocus");
-
-                    var registration = ReaderServiceHost.SendData(new DataEventArgs("1", Encoding.UTF8.GetBytes("000A1234+1\r\n"), DataEventArgs.DATA_TYPE_CARD, 0));
-                    Assert.Equal(AppTypes.Keyboard, registration.AppType);
-                    Assert.True(ui.WaitUntil(() => box.Text == "000A1234+1"), "typed: '" + ui.Invoke(() => box.Text) + "'");
                 }
                 finally
                 {

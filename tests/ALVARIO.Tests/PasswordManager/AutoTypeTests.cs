@@ -7,13 +7,14 @@ using ALVARIO.PasswordStorage.Entities;
 using ALVARIO.PasswordStorage.Entities.Enums;
 using ALVARIO.Reader.Shared;
 using ALVARIO.Reader.Shared.Enums;
+using ALVARIO.Reader.Shared.Requests;
 using ALVARIO.Tests.Devices;
 using ALVARIO.Tests.Forms;
+using ALVARIO.Tests.Readers;
 using ALVARIO.Tests.ReaderService;
 using Microsoft.Win32;
 using System;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -114,9 +115,9 @@ namespace ALVARIO.Tests.PasswordManager
         }
 
         /// <summary>
-        /// The password manager's reader registers with the reader service (the service starts the TCP reader configured
-        /// for it); behind the service's licence gate, a card from the RFID reader finds its credential and the typer
-        /// types the entry of the focused window.
+        /// The password manager's reader registers with the reader service, which opens the RFID reader configured for it
+        /// (the RH5MC stand-in on its pty); behind the service's licence gate, the card it reads finds its credential and
+        /// the typer types the entry of the focused window.
         /// </summary>
         [Fact]
         public void CardFromTheReaderServiceTypesTheEntryOfTheFocusedWindow()
@@ -143,9 +144,9 @@ namespace ALVARIO.Tests.PasswordManager
                 }, group.Uid, GroupTypes.Local, password).Result;
                 Assert.True(entry.Success, entry.Error);
             }
-            // The RH5MC RFID reader that reads the card.
+            // The card lies on the RH5MC RFID reader (its stand-in on a pty) as the password manager starts.
             DevicesTests.WriteUsbFixture();
-
+            using (var standIn = new SerialReaderStandIn { Card = card.Id, CardInField = true })
             using (var ui = new UiThread())
             {
                 // As MainForm joins them: the reader hands what it reads to the typer.
@@ -153,19 +154,22 @@ namespace ALVARIO.Tests.PasswordManager
                 MainReader reader = null;
                 try
                 {
-                    using (var host = new ReaderServiceHost())
+                    // One machine, one registry: the service's gets the machine's USB keys, and its COM5 (opened from its
+                    // folder) is the stand-in's pty.
+                    using (var host = new ReaderServiceHost(folder =>
                     {
-                        var tcpReader = host.TcpReaderFor(AppTypes.PasswordManager);
+                        using (var copy = System.Diagnostics.Process.Start("sh", $"-c \"cp -r '{TestRegistry.Folder}/LocalMachine/system' '{folder}/registry/LocalMachine/' && ln -s '{standIn.Port}' '{folder}/COM5'\""))
+                            copy.WaitForExit();
+                    }, licensed: true))
+                    {
+                        using (var client = ReaderServiceHost.Client(AppTypes.PasswordManager))
+                            ReaderServiceHost.Command(client, Commands.SetDevicesConfiguration, new CommandSetDevicesConfigRequest(new[] { DevicesTests.Rd5 }).SerializeAsByteArray());
+                        TargetWindow(ui, title, out var user, out var pass);
                         reader = new MainReader(typer.CredentialsReceived);
-                        Assert.True(tcpReader.Wait(ReaderServiceHost.Wait), "the service started no reader for the password manager");
-                        tcpReader.Result.Dispose();
-                    }
-                    TargetWindow(ui, title, out var user, out var pass);
 
-                    var registration = ReaderServiceHost.SendData(new DataEventArgs(DevicesTests.Rd5, Encoding.ASCII.GetBytes(card.Id + "\r\n"), DataEventArgs.DATA_TYPE_CARD));
-                    Assert.Equal(AppTypes.PasswordManager, registration.AppType);
-                    Assert.True(ui.WaitUntil(() => pass.Text == "s3cret"), "typed: '" + ui.Invoke(() => user.Text) + "' / '" + ui.Invoke(() => pass.Text) + "'");
-                    Assert.Equal("anna", ui.Invoke(() => user.Text));
+                        Assert.True(ui.WaitUntil(() => pass.Text == "s3cret"), "typed: '" + ui.Invoke(() => user.Text) + "' / '" + ui.Invoke(() => pass.Text) + "'");
+                        Assert.Equal("anna", ui.Invoke(() => user.Text));
+                    }
                 }
                 finally
                 {

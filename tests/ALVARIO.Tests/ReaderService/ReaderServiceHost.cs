@@ -5,9 +5,9 @@ using ALVARIO.Reader.Shared.Requests;
 using ALVARIO.Reader.Shared.Responses;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.IO.Pipes;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -35,9 +35,15 @@ namespace ALVARIO.Tests.ReaderService
 
         private readonly Process process;
         private readonly string network;
+        private readonly List<TcpListener> listeners = new List<TcpListener>();
 
         /// <param name="netns">A network namespace of the test's own (ip netns) to start the service in, instead of a new one.</param>
-        public ReaderServiceHost(Action<string> prepare = null, string netns = null)
+        /// <param name="licensed">
+        /// Behind the service's licence gate: instead of mono-service, a launcher runs the service in its process with a
+        /// licence that answers active for every module (<see cref="Licensed"/>, played in that process only) until its
+        /// standard input closes.
+        /// </param>
+        public ReaderServiceHost(Action<string> prepare = null, string netns = null, bool licensed = false)
         {
             Folder = Path.Combine(Path.GetTempPath(), "alvario-reader-service-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
@@ -48,12 +54,24 @@ namespace ALVARIO.Tests.ReaderService
             prepare?.Invoke(Folder);
 
             var service = $"mono-service --debug -l:{Folder}/service.lock -d:{Folder} ALVARIO.Reader.Service.exe";
+            if (licensed)
+            {
+                // The service's registry is opened first: the tests' library, once loaded, points its own process at another.
+                var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+                    new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll" }, Path.Combine(Folder, "licensed.exe")) { GenerateExecutable = true },
+                    "static class Program { static void Main() { Microsoft.Win32.Registry.LocalMachine.OpenSubKey(\"SOFTWARE\"); System.Reflection.Assembly.LoadFrom(\"ALVARIO.Tests.dll\")"
+                    + ".GetType(\"ALVARIO.Tests.ReaderService.ReaderServiceHost\").GetMethod(\"RunLicensed\", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null); } }");
+                Assert.False(compiled.Errors.HasErrors, string.Join("\n", compiled.Errors.Cast<System.CodeDom.Compiler.CompilerError>()));
+                File.Copy(Path.Combine(Folder, "ALVARIO.Reader.Service.exe.config"), Path.Combine(Folder, "licensed.exe.config"));
+                service = "mono --debug licensed.exe";
+            }
             var psi = new ProcessStartInfo(netns == null ? "unshare" : "ip", netns == null ? $"-n sh -c \"ip link set lo up && exec {service}\"" : $"netns exec {netns} {service}")
             {
                 WorkingDirectory = Folder,
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
+                RedirectStandardInput = licensed,
             };
             psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Registry;
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
@@ -77,6 +95,14 @@ namespace ALVARIO.Tests.ReaderService
             }
         }
 
+        /// <summary>The launcher's call (see the constructor): the service with an active licence until standard input closes.</summary>
+        internal static void RunLicensed()
+        {
+            // The empty registry folder the tests' library made as it loaded here (the service keeps its own).
+            Directory.Delete(TestRegistry.Folder);
+            Licensed.Serve(new ALVARIO.Reader.Service.ALVARIOReaderService(), () => Console.In.ReadToEnd(), "Login", "Keyboard", "Tools", "Passwords", "Server");
+        }
+
         public static IRDXReaderClient Client(AppTypes appType, string server = ".") =>
             ALVARIOReaderClientFactory.Instance(appType, ClientTypes.Default, ReaderTypes.All, server);
 
@@ -90,48 +116,23 @@ namespace ALVARIO.Tests.ReaderService
         }
 
         /// <summary>
-        /// Hands data to a registered client's own receiving code as the service sends it once the application's licence
-        /// is active (here no licence is, so the service itself sends none).
-        /// </summary>
-        public static void Deliver(IRDXReaderClient client, DataEventArgs data) =>
-            typeof(ALVARIOReaderClientBase).GetMethod("ReceivedData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .Invoke(client, new object[] { new ServiceResponse(ServiceResponseTypes.Data, data.SerializeAsByteArray()).SerializeAsBase64() });
-        /// <summary>
         /// A TCP reader (RD3B-TCP) on 127.0.0.1, configured for the application: the service connects to it once a client
-        /// of that application registers for data.
+        /// of that application registers for data, and anew each time the client registers again (after each read the
+        /// service hands on). Its connections, in turn; it listens until the host ends.
         /// </summary>
-        public Task<TcpClient> TcpReaderFor(AppTypes appType)
+        public BlockingCollection<TcpClient> TcpReaderFor(AppTypes appType)
         {
             var listener = InNetwork(() => { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); return l; });
+            listeners.Add(listener);
             using (var client = Client(appType))
             {
                 var added = new CommandAddExternalDeviceResponse(Command(client, Commands.AddExternalDevice, new CommandAddExternalDeviceRequest("0001", "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port).SerializeAsByteArray()));
                 Command(client, Commands.SetDevicesConfiguration, new CommandSetDevicesConfigRequest(new[] { added.DeviceID }).SerializeAsByteArray());
             }
-            return listener.AcceptTcpClientAsync().ContinueWith(accept => { listener.Stop(); return accept.Result; });
-        }
-
-        /// <summary>
-        /// Behind the service's licence gate, which the refusing licence stand-in keeps closed (the service sends a
-        /// reader's data only to licensed applications): with the service stopped, the next client that registers on
-        /// its pipe gets the data as the service sends it. Returns that registration.
-        /// </summary>
-        public static ServiceConnectRequest SendData(DataEventArgs data)
-        {
-            while (true)
-            {
-                using (var pipe = new NamedPipeServerStream("ALVARIOPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
-                {
-                    Assert.True(pipe.WaitForConnectionAsync().Wait(Wait), "no client registered");
-                    var request = new ServiceRequest(new StreamReader(pipe).ReadLine());
-                    // A command meanwhile is closed unanswered.
-                    if (request.RequestType != ServiceRequestTypes.Connect)
-                        continue;
-                    using (var writer = new StreamWriter(pipe))
-                        writer.Write(new ServiceResponse(ServiceResponseTypes.Data, data.SerializeAsByteArray()).SerializeAsBase64());
-                    return new ServiceConnectRequest(request.Data);
-                }
-            }
+            var connections = new BlockingCollection<TcpClient>();
+            // Ends (faulted) when the listener stops.
+            Task.Run(async () => { while (true) connections.Add(await listener.AcceptTcpClientAsync()); });
+            return connections;
         }
 
         /// <summary>Waits for a line of the service's output that contains text.</summary>
@@ -193,18 +194,22 @@ namespace ALVARIO.Tests.ReaderService
             return result;
         }
 
-        /// <summary>Stops the service as the service manager does (SIGTERM → OnStop); true when it ended by itself.</summary>
+        /// <summary>Stops the service as the service manager does (SIGTERM → OnStop; the licensed one: its input closes); true when it ended by itself.</summary>
         public bool Stop()
         {
             if (process.HasExited)
                 return true;
-            using (var kill = Process.Start(new ProcessStartInfo("kill", "-TERM " + process.Id) { UseShellExecute = false }))
-                kill.WaitForExit();
+            if (process.StartInfo.RedirectStandardInput)
+                process.StandardInput.Close();
+            else
+                using (var kill = Process.Start(new ProcessStartInfo("kill", "-TERM " + process.Id) { UseShellExecute = false }))
+                    kill.WaitForExit();
             return process.WaitForExit((int)Wait.TotalMilliseconds);
         }
 
         public void Dispose()
         {
+            listeners.ForEach(x => x.Stop());
             if (!Stop())
                 process.Kill();
             process.WaitForExit();

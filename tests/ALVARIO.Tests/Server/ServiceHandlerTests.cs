@@ -1,6 +1,5 @@
 using ALVARIO.CredentialStorage;
 using ALVARIO.CredentialStorage.Entities;
-using ALVARIO.License;
 using ALVARIO.PasswordStorage.Entities;
 using ALVARIO.PasswordStorage.Entities.Enums;
 using ALVARIO.Reader.Shared.Extensions;
@@ -13,14 +12,12 @@ using ALVARIO.Server.Shared.Models;
 using ALVARIO.Server.Utils;
 using ALVARIO.Server.Utils.Models;
 using ALVARIO.Services.Shared;
+using ALVARIO.Tests.ReaderService;
 using ALVARIO.Utils.Cryptography;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Xunit;
 using PasswordStorageRemote = ALVARIO.PasswordStorage.StorageRemote;
 using ReaderServiceRemote = ALVARIO.Reader.Service.RemoteMethods;
@@ -36,41 +33,15 @@ namespace ALVARIO.Tests.Server
     [Collection("server-service")]
     public class ServiceHandlerTests
     {
-        /// <summary>What the gate asks of the licence (active, with the "Server" module) and the code ImAlive reads.</summary>
-        sealed class LicensedServer : RealProxy
-        {
-            public const string Code = "SERVER-CODE";
-
-            public LicensedServer() : base(typeof(ILicenseInfo)) { }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var value = call.MethodName == "GetModules" ? new List<string> { "Server" } : call.MethodName == "GetLicenseCode" ? Code : (object)true;
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         static void Serve(Action<int> requests)
         {
             var port = ServiceHost.FreePort();
             ServiceHost.SetServerPort(port);
-            var service = new ALVARIOServerService();
-            var licence = typeof(ALVARIOServerService).GetField("licenseInfo", BindingFlags.Instance | BindingFlags.NonPublic);
-            void Call(string method, params object[] args) => typeof(ALVARIOServerService).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, args);
-            Call("OnStart", new object[] { new string[0] });
-            var refusing = licence.GetValue(service);
-            licence.SetValue(service, new LicensedServer().GetTransparentProxy());
-            try
+            Licensed.Serve(new ALVARIOServerService(), () =>
             {
                 Assert.True(ServiceHost.WaitFor(() => ServiceHost.Accepts(port), 5000));
                 requests(port);
-            }
-            finally
-            {
-                licence.SetValue(service, refusing);
-                Call("OnStop");
-            }
+            }, "Server");
         }
 
         static ExternalIdentifierModel Id(string user, string id, string name = "", string password = "") =>
@@ -216,7 +187,7 @@ namespace ALVARIO.Tests.Server
             var licensed = new ClientLicenses().GetLicense("PC-LICENSED");
             Assert.Equal("stamp-1", licensed.HardwareStamp);
             Assert.True(licensed.ActiveLicense);
-            Assert.Equal(new HashProvider().ComputeHash(LicensedServer.Code), licensed.LicenseCodeHash);
+            Assert.Equal(new HashProvider().ComputeHash(Licensed.Code), licensed.LicenseCodeHash);
             Assert.True(DateTime.UtcNow - licensed.LastAliveReport < TimeSpan.FromMinutes(1));
             var plain = new ClientLicenses().GetLicense("PC-PLAIN");
             Assert.False(plain.ActiveLicense);
