@@ -185,6 +185,34 @@ namespace ALVARIO.Tests.ReaderService
         }
     }
 
+    /// <summary>Behind the licence gate: the service with a licence that answers active, played in its own process.</summary>
+    [Collection(ReaderServiceCollection.Name)]
+    public class ReaderServiceLicensedTests
+    {
+        /// <summary>Data for a reader the service does not know, and for a configured reader whose entry is gone since.</summary>
+        [Fact]
+        public void SendingDataAnswersAnUnknownAndADisconnectedReader()
+        {
+            using (var host = new ReaderServiceHost(licensed: true))
+            using (var client = ReaderServiceHost.Client(AppTypes.Keyboard))
+            {
+                CommandSendDataResponse Send(string deviceId) =>
+                    new CommandSendDataResponse(ReaderServiceHost.Command(client, Commands.SendDataToReader, new CommandSendDataRequest(deviceId, Encoding.ASCII.GetBytes("#")).SerializeAsByteArray()));
+                var answer = Send(@"EXTERNAL\\VID_0000&PID_0001\\99");
+                Assert.Equal(ResponseStatus.InvalidDevice, answer.Status);
+                Assert.Equal(Exceptions.SendDataInvalidDeviceException, answer.Error);
+
+                host.TcpReaderFor(AppTypes.Keyboard);
+                const string reader = @"EXTERNAL\\VID_0000&PID_0001\\1";
+                Assert.True(new CommandRemoveExternalDeviceResponse(ReaderServiceHost.Command(client, Commands.RemoveExternalDevice, new CommandRemoveExternalDeviceRequest(new DeviceIdentity(reader)).SerializeAsByteArray())).Success);
+                answer = Send(reader);
+                Assert.Equal(ResponseStatus.DeviceNotConnected, answer.Status);
+                Assert.Equal(Exceptions.SendDataDeviceNotConnectedException, answer.Error);
+                Assert.Equal(reader, answer.DeviceID);
+            }
+        }
+    }
+
     [Collection(ReaderServiceCollection.Name)]
     public class ReaderServiceRemoteAccessTests
     {
