@@ -313,6 +313,9 @@ namespace ALVARIO.Tests.CredentialManager
                 session.SetText(changed, "textboxPassword", "OldSecret");
                 session.ClickLater(changed, "buttonProceed");
                 Assert.True(session.Closed(changed));
+                // The main window lists the converted entry (read once the window has done so: on Mono, two reads of one
+                // key at once in a process can close each other's handles).
+                Assert.True(session.Ui.WaitUntil(() => session.Get<ListView>(main, "listViewCredentials").Items.Cast<ListViewItem>().Any(x => x.Text == "Badge")));
                 Assert.Equal(new[] { "Badge" }, Local.GetByIdentityAsync(session.Identity, ManagerSession.Password).Result.Credentials.Select(x => x.Name));
             }
         }

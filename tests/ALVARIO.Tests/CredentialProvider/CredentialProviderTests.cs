@@ -4,6 +4,7 @@ using ALVARIO.CredentialProvider.CredPackProviders;
 using ALVARIO.CredentialStorage;
 using ALVARIO.CredentialStorage.Entities;
 using ALVARIO.Devices;
+using ALVARIO.Reader.Config;
 using ALVARIO.Reader.Shared;
 using ALVARIO.Server.Shared.Models;
 using ALVARIO.Services.Shared;
@@ -11,6 +12,7 @@ using ALVARIO.Tests.ReaderService;
 using ALVARIO.Utils.Cryptography;
 using CredentialProvider.Interop;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -169,6 +171,9 @@ namespace ALVARIO.Tests.CredentialProvider
                 Assert.True(storage.SaveUserSettingsAsync(user, new SettingsUserModel { PinUse = true, PinHash = new HashProvider().ComputeHash("1234") }).Result.Success);
             }
 
+            // The logon's reader, configured for it, as in the reader service's registry (one machine has one registry).
+            Assert.Equal(@"EXTERNAL\\VID_0000&PID_0001\\1", ExternalDeviceUtils.AddTcpDevice("127.0.0.1", 1));
+            new ALVARIOReaderConfig().Save(AppTypes.CredentialProvider, new List<IDeviceConfig> { new DeviceConfig(@"EXTERNAL\\VID_0000&PID_0001\\1") });
             ICredentialProvider provider = new ALVARIOWindowsCredentialProvider();
             var events = new ProviderEvents();
             provider.SetUsageScenario(_CREDENTIAL_PROVIDER_USAGE_SCENARIO.CPUS_LOGON, 0);
@@ -179,9 +184,8 @@ namespace ALVARIO.Tests.CredentialProvider
             {
                 using (var host = new ReaderServiceHost(licensed: true))
                 {
-                    // A TCP reader for the logon, in the service's registry and, as one machine has one, in the logon's.
+                    // A TCP reader for the logon, in the service's registry (as in the logon's, above).
                     var reader = host.TcpReaderFor(AppTypes.CredentialProvider);
-                    Assert.Equal(@"EXTERNAL\\VID_0000&PID_0001\\1", ExternalDeviceUtils.AddTcpDevice("127.0.0.1", 1));
                     // Behind the licence gate: what SetSelected does once InitTile has enabled the logon.
                     var logon = new ALVARIOOnDemandLogon((ALVARIOWindowsCredentialProvider)provider, tile);
                     typeof(ALVARIOWindowsCredentialProviderTile).GetField("alvarioOnDemandLogon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tile, logon);
@@ -191,6 +195,9 @@ namespace ALVARIO.Tests.CredentialProvider
                     void Read(string id)
                     {
                         Assert.True(reader.TryTake(out var connection, ReaderServiceHost.Wait), "the service started no reader for the logon");
+                        // The logon's configuration refresh can make the service start the reader anew at once: the newest runs.
+                        while (reader.TryTake(out var newer, TimeSpan.FromSeconds(1)))
+                            connection = newer;
                         connection.GetStream().Write(Encoding.ASCII.GetBytes(id + "\r\n"), 0, id.Length + 2);
                     }
 
