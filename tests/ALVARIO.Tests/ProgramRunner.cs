@@ -22,7 +22,8 @@ namespace ALVARIO.Tests
         }
 
         /// <param name="environment">Variables to set for the program besides those it inherits (a registry folder of its own).</param>
-        public static string Run(string exe, string workingDirectory, string args = "", int timeoutMs = 60000, System.Collections.Generic.IDictionary<string, string> environment = null)
+        /// <param name="standardError">Whether what the program writes to standard error (Mono's own warnings too) follows its output.</param>
+        public static string Run(string exe, string workingDirectory, string args = "", int timeoutMs = 60000, System.Collections.Generic.IDictionary<string, string> environment = null, bool standardError = true)
         {
             var psi = new ProcessStartInfo("mono", $"\"{exe}\" {args}")
             {
@@ -47,7 +48,7 @@ namespace ALVARIO.Tests
                     p.Kill();
                     throw new TimeoutException(exe + " did not end: " + output.Result);
                 }
-                return output.Result + error.Result;
+                return output.Result + (standardError ? error.Result : "");
             }
         }
     }

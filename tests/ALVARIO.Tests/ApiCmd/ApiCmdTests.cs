@@ -38,7 +38,8 @@ namespace ALVARIO.Tests.ApiCmd
                 foreach (var variable in environment)
                     env[variable.Key] = variable.Value;
             var line = string.Join(" ", new[] { command }.Concat(args.Select(a => "'" + a + "'")));
-            return ProgramRunner.Run(Path.Combine(host.Folder, Exe), host.Folder, line, 60000, env);
+            // The tool's output alone: Mono may warn on standard error (X locale, GLib).
+            return ProgramRunner.Run(Path.Combine(host.Folder, Exe), host.Folder, line, 60000, env, standardError: false);
         }
 
         /// <summary>The items of an output in any of the four formats, each as its fields by name (a field with no value is absent or empty).</summary>
@@ -60,7 +61,7 @@ namespace ALVARIO.Tests.ApiCmd
                         items.Add(element.Elements().ToDictionary(e => e.Name.LocalName, e => e.Value));
                     break;
                 case "-JSON":
-                    // The JSON value the tool prints; Mono may write a warning after it (standard error follows standard output).
+                    // The JSON value the tool prints.
                     var token = JToken.ReadFrom(new JsonTextReader(new StringReader(output)));
                     foreach (JObject o in token is JArray array ? array.Children<JObject>().ToList() : new List<JObject> { (JObject)token })
                         items.Add(o.Properties().ToDictionary(p => p.Name, p => p.Value.Type == JTokenType.Null ? "" : p.Value.ToString()));

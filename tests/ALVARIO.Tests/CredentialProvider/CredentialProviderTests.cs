@@ -194,10 +194,8 @@ namespace ALVARIO.Tests.CredentialProvider
                     // The logon's client registers with the reader service, which starts the reader (anew after each read).
                     void Read(string id)
                     {
-                        Assert.True(reader.TryTake(out var connection, ReaderServiceHost.Wait), "the service started no reader for the logon");
-                        // The logon's configuration refresh can make the service start the reader anew at once: the newest runs.
-                        while (reader.TryTake(out var newer, TimeSpan.FromSeconds(1)))
-                            connection = newer;
+                        var connection = ReaderServiceHost.Running(reader);
+                        Assert.True(connection != null, "the service started no reader for the logon");
                         connection.GetStream().Write(Encoding.ASCII.GetBytes(id + "\r\n"), 0, id.Length + 2);
                     }
 

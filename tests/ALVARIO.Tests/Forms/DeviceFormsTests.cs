@@ -150,7 +150,8 @@ namespace ALVARIO.Tests.Forms
             {
                 var reader = host.TcpReaderFor(AppTypes.DeviceServer);
                 var dialog = ui.Show(() => (ReaderDialog)new ALVARIODeviceForm(ApiKey).CreateReaderForm(ReaderTypes.CardReaders, received.Add));
-                Assert.True(reader.TryTake(out var connection, ReaderServiceHost.Wait), "dialog did not register");
+                var connection = ReaderServiceHost.Running(reader);
+                Assert.True(connection != null, "dialog did not register");
                 Assert.False(ui.Invoke(() => dialog.IsDisposed));
 
                 using (var card = connection)

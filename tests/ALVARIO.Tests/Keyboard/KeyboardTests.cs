@@ -61,7 +61,8 @@ namespace ALVARIO.Tests.Keyboard
                     {
                         var reader = host.TcpReaderFor(AppTypes.Keyboard);
                         wedge = ui.Invoke(() => new MainForm());
-                        Assert.True(reader.TryTake(out var connection, ReaderServiceHost.Wait), "the service started no reader for the wedge");
+                        var connection = ReaderServiceHost.Running(reader);
+                        Assert.True(connection != null, "the service started no reader for the wedge");
 
                         var title = "Wedge target " + Guid.NewGuid().ToString("N");
                         TextBox box = null;

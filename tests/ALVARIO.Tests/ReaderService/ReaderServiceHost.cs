@@ -135,6 +135,19 @@ namespace ALVARIO.Tests.ReaderService
             return connections;
         }
 
+        /// <summary>
+        /// The reader connection the service runs: the first within <see cref="Wait"/>, or one that follows it within a second
+        /// (a client's configuration refresh makes the service start the reader anew). Null when none came.
+        /// </summary>
+        public static TcpClient Running(BlockingCollection<TcpClient> reader)
+        {
+            if (!reader.TryTake(out var connection, Wait))
+                return null;
+            while (reader.TryTake(out var newer, TimeSpan.FromSeconds(1)))
+                connection = newer;
+            return connection;
+        }
+
         /// <summary>Waits for a line of the service's output that contains text.</summary>
         public bool Printed(string text, TimeSpan wait)
         {
