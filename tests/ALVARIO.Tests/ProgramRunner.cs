@@ -21,6 +21,15 @@ namespace ALVARIO.Tests
             return dir;
         }
 
+        /// <summary>Compiles a small program (its source: one class with Main) into exe.</summary>
+        public static void Compile(string exe, string source)
+        {
+            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+                new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll" }, exe) { GenerateExecutable = true }, source);
+            if (compiled.Errors.HasErrors)
+                throw new InvalidOperationException(string.Join("\n", compiled.Errors.Cast<System.CodeDom.Compiler.CompilerError>()));
+        }
+
         /// <param name="environment">Variables to set for the program besides those it inherits (a registry folder of its own).</param>
         /// <param name="standardError">Whether what the program writes to standard error (Mono's own warnings too) follows its output.</param>
         public static string Run(string exe, string workingDirectory, string args = "", int timeoutMs = 60000, System.Collections.Generic.IDictionary<string, string> environment = null, bool standardError = true)

@@ -22,11 +22,7 @@ namespace ALVARIO.Tests
             if (Assembly.GetEntryAssembly() != null)
                 return;
             var exe = Path.Combine(Path.GetTempPath(), "alvario-host-" + Guid.NewGuid().ToString("N") + ".exe");
-            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
-                new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll" }, exe) { GenerateExecutable = true },
-                "static class Program { static void Main() { } }");
-            if (compiled.Errors.HasErrors)
-                throw new InvalidOperationException(string.Join("\n", compiled.Errors.Cast<System.CodeDom.Compiler.CompilerError>()));
+            ProgramRunner.Compile(exe, "static class Program { static void Main() { } }");
             AppDomain.CurrentDomain.ExecuteAssembly(exe);
         }
 

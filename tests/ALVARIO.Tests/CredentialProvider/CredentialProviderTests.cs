@@ -14,6 +14,7 @@ using CredentialProvider.Interop;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
@@ -191,17 +192,13 @@ namespace ALVARIO.Tests.CredentialProvider
                     typeof(ALVARIOWindowsCredentialProviderTile).GetField("alvarioOnDemandLogon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tile, logon);
                     logon.OnLogon += (ALVARIOLogonDelegate)Delegate.CreateDelegate(typeof(ALVARIOLogonDelegate), tile,
                         typeof(ALVARIOWindowsCredentialProviderTile).GetMethod("ALVARIODemandLogon_OnLogon", BindingFlags.Instance | BindingFlags.NonPublic));
-                    // The logon's client registers with the reader service, which starts the reader (anew after each read).
-                    void Read(string id)
-                    {
-                        var connection = ReaderServiceHost.Running(reader);
-                        Assert.True(connection != null, "the service started no reader for the logon");
-                        connection.GetStream().Write(Encoding.ASCII.GetBytes(id + "\r\n"), 0, id.Length + 2);
-                    }
+                    // The logon's client registers with the reader service, which starts the reader (anew after each read); the
+                    // card is presented on it until the tile asks for the PIN.
+                    TcpClient connection = null;
+                    void Read(string id) => Assert.True(ReaderServiceHost.Present(reader, ref connection, id + "\r\n", () => Text(tile) == DevicesStatus.PinEnter), Text(tile));
 
                     // The card finds the stored credential, whose owner uses a PIN: the tile turns into the PIN tile.
                     Read(card.Id);
-                    Assert.True(WaitFor(() => Text(tile) == DevicesStatus.PinEnter), Text(tile));
                     Assert.Equal(4, Descriptors(provider).Length);
 
                     // A wrong PIN typed and submitted: refused, no credential.
@@ -212,7 +209,6 @@ namespace ALVARIO.Tests.CredentialProvider
 
                     // The card again and the right PIN: granted, the tile asks LogonUI to log on and packs the credential.
                     Read(card.Id);
-                    Assert.True(WaitFor(() => Text(tile) == DevicesStatus.PinEnter), Text(tile));
                     int changed = events.Changed;
                     tile.SetStringValue(ALVARIOWindowsCredentialProviderTile.DWFIELD_PASSWORD_TEXT_ID, "1234");
                     Assert.Equal(Global.LoginAccessGranted, Text(tile));

@@ -29,16 +29,29 @@ namespace ALVARIO.Tests.Forms
 
         public UiThread()
         {
+            Exception failed = null;
             thread = new Thread(() =>
             {
-                // An exception in an event handler is kept instead of opening Mono's modal error dialog.
-                Application.ThreadException += (s, e) => Errors.Add(e.Exception);
-                invoker = new Control();
-                invoker.CreateControl();
-                var timer = new System.Windows.Forms.Timer { Interval = 100 };
-                timer.Tick += (s, e) => AnswerDialogs();
-                timer.Start();
-                ready.Set();
+                System.Windows.Forms.Timer timer;
+                try
+                {
+                    // An exception in an event handler is kept instead of opening Mono's modal error dialog.
+                    Application.ThreadException += (s, e) => Errors.Add(e.Exception);
+                    invoker = new Control();
+                    invoker.CreateControl();
+                    timer = new System.Windows.Forms.Timer { Interval = 100 };
+                    timer.Tick += (s, e) => AnswerDialogs();
+                    timer.Start();
+                }
+                catch (Exception ex)
+                {
+                    failed = ex;
+                    return;
+                }
+                finally
+                {
+                    ready.Set();
+                }
                 // A plain message loop: Mono ends Application.Run of a later UI thread only late.
                 while (!stopping)
                 {
@@ -51,6 +64,8 @@ namespace ALVARIO.Tests.Forms
             thread.IsBackground = true;
             thread.Start();
             ready.Wait();
+            if (failed != null)
+                throw new InvalidOperationException("The UI thread did not start.", failed);
         }
 
         public T Invoke<T>(Func<T> func) => (T)invoker.Invoke(func);

@@ -76,11 +76,7 @@ namespace ALVARIO.Tests.Keyboard
                         ui.Invoke(() => box.Focus());
                         AutoTypeTests.Xdotool("search --sync --name \"" + title + "\" windowfocus");
 
-                        using (var card = connection)
-                        {
-                            card.GetStream().Write(Encoding.ASCII.GetBytes("000A1234+1\r\n"), 0, 12);
-                            Assert.True(ui.WaitUntil(() => box.Text == "000A1234+1"), "typed: '" + ui.Invoke(() => box.Text) + "'");
-                        }
+                        Assert.True(ReaderServiceHost.Present(reader, ref connection, "000A1234+1\r\n", () => ui.Invoke(() => box.Text) == "000A1234+1"), "typed: '" + ui.Invoke(() => box.Text) + "'");
                     }
                 }
                 finally

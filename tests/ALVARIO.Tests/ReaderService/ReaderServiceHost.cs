@@ -12,6 +12,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -57,11 +58,9 @@ namespace ALVARIO.Tests.ReaderService
             if (licensed)
             {
                 // The service's registry is opened first: the tests' library, once loaded, points its own process at another.
-                var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
-                    new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll" }, Path.Combine(Folder, "licensed.exe")) { GenerateExecutable = true },
+                ProgramRunner.Compile(Path.Combine(Folder, "licensed.exe"),
                     "static class Program { static void Main() { Microsoft.Win32.Registry.LocalMachine.OpenSubKey(\"SOFTWARE\"); System.Reflection.Assembly.LoadFrom(\"ALVARIO.Tests.dll\")"
                     + ".GetType(\"ALVARIO.Tests.ReaderService.ReaderServiceHost\").GetMethod(\"RunLicensed\", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null); } }");
-                Assert.False(compiled.Errors.HasErrors, string.Join("\n", compiled.Errors.Cast<System.CodeDom.Compiler.CompilerError>()));
                 File.Copy(Path.Combine(Folder, "ALVARIO.Reader.Service.exe.config"), Path.Combine(Folder, "licensed.exe.config"));
                 service = "mono --debug licensed.exe";
             }
@@ -146,6 +145,41 @@ namespace ALVARIO.Tests.ReaderService
             while (reader.TryTake(out var newer, TimeSpan.FromSeconds(1)))
                 connection = newer;
             return connection;
+        }
+
+        /// <summary>
+        /// Presents a card on a TCP reader: on the connection the service runs (a newer one that comes within a second goes
+        /// first), and again on a new one should the service start the reader anew and the card not arrive within seconds (as
+        /// a user presents a card again). False when it did not arrive in time.
+        /// </summary>
+        public static bool Present(BlockingCollection<TcpClient> reader, ref TcpClient connection, string card, Func<bool> arrived)
+        {
+            var data = Encoding.ASCII.GetBytes(card);
+            var writtenAt = DateTime.MinValue;
+            var fresh = true;
+            var end = DateTime.UtcNow + Wait;
+            while (!arrived())
+            {
+                if (DateTime.UtcNow > end)
+                    return false;
+                if (reader.TryTake(out var newer, writtenAt == DateTime.MinValue ? 1000 : 200))
+                {
+                    connection = newer;
+                    fresh = true;
+                }
+                if (connection != null && fresh && DateTime.UtcNow - writtenAt > TimeSpan.FromSeconds(5))
+                {
+                    try
+                    {
+                        connection.GetStream().Write(data, 0, data.Length);
+                    }
+                    catch (IOException) { }
+                    catch (InvalidOperationException) { }
+                    writtenAt = DateTime.UtcNow;
+                    fresh = false;
+                }
+            }
+            return true;
         }
 
         /// <summary>Waits for a line of the service's output that contains text.</summary>
