@@ -149,7 +149,7 @@ namespace ALVARIO.Tests.Licence
 
     /// <summary>ALVARIO Live's jobs, from its main window, with the refusing licence stand-in and the update-service stand-in.</summary>
     [Collection("Live")]
-    public class LiveTests : IClassFixture<UpdateServiceFixture>
+    public class LiveTests : IClassFixture<UpdateServiceFixture>, IClassFixture<Server.AdminTests.WindowManager>
     {
         readonly UpdateServiceFixture updateService;
         static string Package => Path.Combine(Path.GetTempPath(), "ALVARIO.v9.9.9.msi");
@@ -397,10 +397,22 @@ namespace ALVARIO.Tests.Licence
         readonly string temp = Path.Combine(Path.GetTempPath(), "alvario-live-" + Guid.NewGuid().ToString("N"));
         public readonly Process Process;
 
+        /// <summary>
+        /// Started once its window stands in the taskbar: the program moves it there on its first show by re-creating it, and
+        /// a click on the window shown before lands on one that is going.
+        /// </summary>
         public LiveProcess()
         {
             Directory.CreateDirectory(temp);
             Process = Start();
+            LiveWindow.Until(() => Process.HasExited || InTheTaskbar(), "The main window was not shown in the taskbar.");
+        }
+
+        static bool InTheTaskbar()
+        {
+            var windows = Run("xdotool", $"search --onlyvisible --name \"^{Res.Global.AppTitleServer}$\"")?.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            var state = windows?.Length == 1 ? Run("xprop", $"-id {windows[0]} _NET_WM_STATE") : null;
+            return state != null && state.Contains("=") && !state.Contains("_NET_WM_STATE_SKIP_TASKBAR");
         }
 
         public Process Start()
@@ -411,17 +423,21 @@ namespace ALVARIO.Tests.Licence
             return Process.Start(psi);
         }
 
-        /// <summary>True when xdotool found what it looked for within 30 s.</summary>
-        static bool Xdotool(string args)
+        /// <summary>The output of a tool that succeeded within 30 s, else null.</summary>
+        static string Run(string tool, string args)
         {
-            using (var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true }))
+            using (var p = Process.Start(new ProcessStartInfo(tool, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
             {
+                var output = p.StandardOutput.ReadToEndAsync();
                 bool ended = p.WaitForExit(30000);
                 if (!ended)
                     p.Kill();
-                return ended && p.ExitCode == 0;
+                return ended && p.ExitCode == 0 ? output.Result : null;
             }
         }
+
+        /// <summary>True when xdotool found what it looked for within 30 s.</summary>
+        static bool Xdotool(string args) => Run("xdotool", args) != null;
 
         public static bool Shown(string name) => Xdotool($"search --onlyvisible --name \"^{name}$\"");
 
@@ -448,6 +464,7 @@ namespace ALVARIO.Tests.Licence
         {
             using (var live = new LiveWindow("-m"))
             {
+                LiveWindow.Until(() => !LiveProcess.Shown(Res.Global.AppTitleServer), "A window was left on screen after the start in the tray.");
                 live.Ui(() => LiveWindow.Method(live.Form, "OpenButton_Click", null, EventArgs.Empty));
                 LiveWindow.Until(() => LiveProcess.Shown(Res.Buttons.Minimize), "Open did not show the window.");
             }
