@@ -271,6 +271,8 @@ namespace ALVARIO.Tests.CredentialManager
                     session.ClickLater(dialog, "buttonImport");
                     Assert.NotNull(session.Dialog(CredentialStorage.Resources.Errors.FileInvalidDecrypt));
                     Assert.False(dialog.IsDisposed);
+                    // The box is answered before the form turns its controls on again, and a click on a disabled button is lost.
+                    Assert.True(session.Ui.WaitUntil(() => UiThread.Field<Button>(dialog, "buttonImport").Enabled));
 
                     session.SetText(dialog, "textBoxPasswordImport", "Backup#2026");
                     session.ClickLater(dialog, "buttonImport");
