@@ -31,6 +31,8 @@ namespace ALVARIO.Tests.Licence
         public LiveWindow(params string[] args)
         {
             Exception error = null;
+            // Its own window: not one of the windows (another program's MainForm) the test process already holds.
+            var before = Application.OpenForms.Cast<Form>().ToList();
             thread = new Thread(() =>
             {
                 try
@@ -52,7 +54,7 @@ namespace ALVARIO.Tests.Licence
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            Until(() => error != null || (Form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MainForm")) != null, "The main window was not shown.");
+            Until(() => error != null || (Form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MainForm" && !before.Contains(f))) != null, "The main window was not shown.");
             if (error != null)
                 throw new InvalidOperationException("ALVARIO Live did not start.", error);
             // A start with -m hides the window when it is first shown (OnShown).
@@ -141,7 +143,8 @@ namespace ALVARIO.Tests.Licence
             if (thread.IsAlive)
             {
                 CloseDialogs();
-                Exit(5000);
+                // The program has ended, and its windows are gone, before the next test looks for windows by name.
+                Exit();
             }
             InvokeControl?.SetValue(null, previousInvokeControl);
         }
