@@ -136,7 +136,7 @@ namespace ALVARIO.Live
 
         /// <summary>
         /// InitForm runs once, on the first show. A start in minimized mode hides the form to the
-        /// tray once that show has completed.
+        /// tray at that point.
         /// </summary>
         protected override void OnShown(EventArgs e)
         {
@@ -202,9 +202,7 @@ namespace ALVARIO.Live
         {
             if (minimized)
             {
-                // Posted, so that the hide runs once this first show has completed: on Mono a window hidden while it is
-                // being mapped stays on screen.
-                BeginInvoke((Action)MainFormHide);
+                MainFormHide();
                 return;
             }
 

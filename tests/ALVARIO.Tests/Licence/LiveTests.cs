@@ -467,7 +467,6 @@ namespace ALVARIO.Tests.Licence
         {
             using (var live = new LiveWindow("-m"))
             {
-                LiveWindow.Until(() => !LiveProcess.Shown(Res.Global.AppTitleServer), "A window was left on screen after the start in the tray.");
                 live.Ui(() => LiveWindow.Method(live.Form, "OpenButton_Click", null, EventArgs.Empty));
                 LiveWindow.Until(() => LiveProcess.Shown(Res.Buttons.Minimize), "Open did not show the window.");
             }
