@@ -89,10 +89,13 @@ namespace ALVARIO.Tests.PasswordManager
                     using (var second = Process.Start(Start()))
                         Assert.True(second.WaitForExit(30000), "the second start did not end");
 
+                    // The window is judged by the search that found it: a second search can fall in the moment the program
+                    // re-creates the window it has just shown.
                     var end = DateTime.UtcNow.AddSeconds(20);
-                    while (!VisibleWindow("^ALVARIO Password Manager$") && DateTime.UtcNow < end)
+                    bool shown;
+                    while (!(shown = VisibleWindow("^ALVARIO Password Manager$")) && DateTime.UtcNow < end)
                         System.Threading.Thread.Sleep(250);
-                    Assert.True(VisibleWindow("^ALVARIO Password Manager$"), "the window did not open after sign-in");
+                    Assert.True(shown, "the window did not open after sign-in");
                     Assert.False(first.HasExited);
                 }
                 finally
