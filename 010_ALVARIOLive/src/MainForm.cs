@@ -136,7 +136,7 @@ namespace ALVARIO.Live
 
         /// <summary>
         /// InitForm runs once, on the first show. A start in minimized mode hides the form to the
-        /// tray at that point.
+        /// tray once that show has completed.
         /// </summary>
         protected override void OnShown(EventArgs e)
         {
@@ -202,7 +202,9 @@ namespace ALVARIO.Live
         {
             if (minimized)
             {
-                MainFormHide();
+                // Posted, so that the hide runs once this first show has completed: on Mono a window hidden while it is
+                // being mapped stays on screen.
+                BeginInvoke((Action)MainFormHide);
                 return;
             }
 
@@ -284,6 +286,9 @@ namespace ALVARIO.Live
             ShowInTaskbar = true;
             notifyIcon.Visible = false;
             Visible = true;
+            // Activation restores a window that the window manager still holds iconified: on Mono the state above is read
+            // back from the window being replaced, so the new one can be made minimized.
+            Activate();
             Focus();
             alvarioStatusBar1.Start();
 

@@ -57,7 +57,7 @@ namespace ALVARIO.Tests.Licence
             Until(() => error != null || (Form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MainForm" && !before.Contains(f))) != null, "The main window was not shown.");
             if (error != null)
                 throw new InvalidOperationException("ALVARIO Live did not start.", error);
-            // A start with -m hides the window when it is first shown (OnShown).
+            // A start with -m hides the window once it has first been shown (OnShown).
             Until(() => Ui(() => args.Length == 0 ? Form.Visible : (bool)Field(Form, "initied")), "The main window was not shown.");
         }
 
@@ -462,13 +462,45 @@ namespace ALVARIO.Tests.Licence
     [Collection("Live")]
     public class LiveStartTests : IClassFixture<Server.AdminTests.WindowManager>
     {
+        readonly Server.AdminTests.WindowManager windowManager;
+
+        public LiveStartTests(Server.AdminTests.WindowManager windowManager) => this.windowManager = windowManager;
+
         [Fact]
         public void TrayOpenAfterAStartInTheTrayShowsTheWindow()
         {
             using (var live = new LiveWindow("-m"))
             {
+                LiveWindow.Until(() => !LiveProcess.Shown(Res.Global.AppTitleServer), "A window was left on screen after the start in the tray.");
                 live.Ui(() => LiveWindow.Method(live.Form, "OpenButton_Click", null, EventArgs.Empty));
                 LiveWindow.Until(() => LiveProcess.Shown(Res.Buttons.Minimize), "Open did not show the window.");
+            }
+        }
+
+        /// <summary>
+        /// The window manager takes in the start and the hide only after the program has hidden its window, so it leaves the
+        /// window iconified, as a busy one does.
+        /// </summary>
+        [Fact]
+        public void TrayOpenShowsTheWindowTheWindowManagerIconifiedLate()
+        {
+            windowManager.Signal("STOP");
+            try
+            {
+                using (var live = new LiveWindow("-m"))
+                {
+                    LiveWindow.Until(() => !live.Ui(() => live.Form.Visible), "The window was not hidden.");
+                    windowManager.Signal("CONT");
+                    LiveWindow.Until(() => !LiveProcess.Shown(Res.Global.AppTitleServer), "A window was left on screen after the start in the tray.");
+                    // A user's click comes after the program has taken in what the window manager did.
+                    Thread.Sleep(1000);
+                    live.Ui(() => LiveWindow.Method(live.Form, "OpenButton_Click", null, EventArgs.Empty));
+                    LiveWindow.Until(() => LiveProcess.Shown(Res.Buttons.Minimize), "Open did not show the window.");
+                }
+            }
+            finally
+            {
+                windowManager.Signal("CONT");
             }
         }
 
