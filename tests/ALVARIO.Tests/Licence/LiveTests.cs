@@ -466,23 +466,12 @@ namespace ALVARIO.Tests.Licence
 
         public LiveStartTests(Server.AdminTests.WindowManager windowManager) => this.windowManager = windowManager;
 
-        [Fact]
-        public void TrayOpenAfterAStartInTheTrayShowsTheWindow()
-        {
-            using (var live = new LiveWindow("-m"))
-            {
-                LiveWindow.Until(() => !LiveProcess.Shown(Res.Global.AppTitleServer), "A window was left on screen after the start in the tray.");
-                live.Ui(() => LiveWindow.Method(live.Form, "OpenButton_Click", null, EventArgs.Empty));
-                LiveWindow.Until(() => LiveProcess.Shown(Res.Buttons.Minimize), "Open did not show the window.");
-            }
-        }
-
         /// <summary>
-        /// The window manager takes in the start and the hide only after the program has hidden its window, so it leaves the
-        /// window iconified, as a busy one does.
+        /// The window manager is held while the program starts in the tray and hides its window, as a busy one is: it takes in
+        /// the start and the hide late and still holds the window iconified when Open comes.
         /// </summary>
         [Fact]
-        public void TrayOpenShowsTheWindowTheWindowManagerIconifiedLate()
+        public void TrayOpenAfterAStartInTheTrayShowsTheWindow()
         {
             windowManager.Signal("STOP");
             try
