@@ -426,17 +426,24 @@ namespace ALVARIO.Tests.Licence
             return Process.Start(psi);
         }
 
-        /// <summary>The output of a tool that succeeded within 30 s, else null.</summary>
+        /// <summary>
+        /// The output of a tool that succeeded within 30 s, else null. A run that a window of another program going away under
+        /// it broke (X error BadWindow, as xdotool's search walks all windows) is run again.
+        /// </summary>
         static string Run(string tool, string args)
         {
-            using (var p = Process.Start(new ProcessStartInfo(tool, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
-            {
-                var output = p.StandardOutput.ReadToEndAsync();
-                bool ended = p.WaitForExit(30000);
-                if (!ended)
-                    p.Kill();
-                return ended && p.ExitCode == 0 ? output.Result : null;
-            }
+            for (var until = DateTime.UtcNow.AddSeconds(30); ;)
+                using (var p = Process.Start(new ProcessStartInfo(tool, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+                {
+                    var output = p.StandardOutput.ReadToEndAsync();
+                    var error = p.StandardError.ReadToEndAsync();
+                    bool ended = p.WaitForExit(30000);
+                    if (!ended)
+                        p.Kill();
+                    else if (p.ExitCode != 0 && error.Result.Contains("BadWindow") && DateTime.UtcNow < until)
+                        continue;
+                    return ended && p.ExitCode == 0 ? output.Result : null;
+                }
         }
 
         /// <summary>True when xdotool found what it looked for within 30 s.</summary>
