@@ -81,25 +81,27 @@ namespace ALVARIO.Tests.ReaderService
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
 
-            // Started once the pipe takes a client.
+            // Started once the pipe takes a client (and the licensed one once its licence is in place: the pipe opens before).
             var end = DateTime.UtcNow + Wait;
             using (var client = Client(AppTypes.Keyboard))
             {
-                while (!client.HelloService(out _, 500))
+                while (!client.HelloService(out _, 500) || licensed && !Output.Contains(LicenceInPlace))
                 {
                     Assert.False(process.HasExited, "the service ended: " + string.Join("\n", Output));
-                    Assert.True(DateTime.UtcNow < end, "the service did not open its pipe");
+                    Assert.True(DateTime.UtcNow < end, "the service did not start");
                     Thread.Sleep(200);
                 }
             }
         }
+
+        const string LicenceInPlace = "The test's licence is in place.";
 
         /// <summary>The launcher's call (see the constructor): the service with an active licence until standard input closes.</summary>
         internal static void RunLicensed()
         {
             // The empty registry folder the tests' library made as it loaded here (the service keeps its own).
             Directory.Delete(TestRegistry.Folder);
-            Licensed.Serve(new ALVARIO.Reader.Service.ALVARIOReaderService(), () => Console.In.ReadToEnd(), "Login", "Keyboard", "Tools", "Passwords", "Server");
+            Licensed.Serve(new ALVARIO.Reader.Service.ALVARIOReaderService(), () => { Console.WriteLine(LicenceInPlace); Console.In.ReadToEnd(); }, "Login", "Keyboard", "Tools", "Passwords", "Server");
         }
 
         public static IRDXReaderClient Client(AppTypes appType, string server = ".") =>
