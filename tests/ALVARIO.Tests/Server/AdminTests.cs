@@ -31,7 +31,11 @@ namespace ALVARIO.Tests.Server
             public WindowManager() => Thread.Sleep(1000);
 
             /// <summary>Stops the window manager (STOP) or lets it go on (CONT): a busy one answers late.</summary>
-            public void Signal(string signal) => Process.Start(new ProcessStartInfo("kill", $"-{signal} {openbox.Id}") { UseShellExecute = false }).WaitForExit();
+            public void Signal(string signal)
+            {
+                using (var kill = Process.Start(new ProcessStartInfo("kill", $"-{signal} {openbox.Id}") { UseShellExecute = false }))
+                    kill.WaitForExit();
+            }
 
             public void Dispose()
             {
