@@ -94,8 +94,8 @@ namespace ALVARIO.Forms
         public event System.EventHandler ReaderStatusClick;
 
         /// <summary>
-        /// Setting this starts a fresh licence check with the new module. When set from the
-        /// designer it may run before licenseInfo exists.
+        /// Setting this starts a fresh licence check with the new module once the handle exists.
+        /// When set from the designer it may run before licenseInfo exists.
         /// </summary>
         [Description("License Module"), Category("Appearance"), DefaultValue("")]
         public string LicenseModule
@@ -134,8 +134,9 @@ namespace ALVARIO.Forms
 
         /// <summary>
         /// Outside design mode this maps the entry assembly to a licence module and app type,
-        /// localises the buttons, runs one full update and then starts the one-second refresh
-        /// timer. In the designer none of this runs, so licenseInfo and alvarioConfig stay null.
+        /// localises the buttons, runs one full update (the licence check once the handle exists)
+        /// and then starts the one-second refresh timer. In the designer none of this runs, so
+        /// licenseInfo and alvarioConfig stay null.
         /// </summary>
         public ALVARIOStatusBar()
         {
@@ -430,7 +431,14 @@ namespace ALVARIO.Forms
             // The licence checks run on a pool thread so file and hardware checks do not block the
             // UI; the result is marshalled back through UpdateLicenseToolStrip. Because
             // LicenseModule's setter also calls this, several checks can overlap and the last one
-            // to finish sets the button.
+            // to finish sets the button. Until the handle exists InvokeRequired is false on every
+            // thread, so the pool thread would set the button itself while the UI thread builds and
+            // shows the form; the check waits for the control's creation (OnCreateControl).
+            if (!IsHandleCreated)
+            {
+                return;
+            }
+
             Task.Run(() =>
             {
                 LicenseStatusTypes licStatus = LicenseStatusTypes.NotActive;
@@ -782,6 +790,15 @@ namespace ALVARIO.Forms
             }
         }
         #endregion
+
+        /// <summary>
+        /// Runs the licence check that UpdateLicenseStatus holds back until the handle exists.
+        /// </summary>
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            UpdateLicenseStatus();
+        }
 
         /// <summary>
         /// The timer is stopped when the handle goes away, so ticks never touch items of a

@@ -175,7 +175,8 @@ namespace ALVARIO.Tests.Forms
 
         /// <summary>
         /// The status bar names its licence module after the program that hosts it (the entry assembly), so it runs
-        /// in a small program of its own, here a keyboard-like window that holds only the status bar.
+        /// in a small program of its own, here a keyboard-like window that holds only the status bar. The button is set on
+        /// the UI thread, once the window is there.
         /// </summary>
         [Fact]
         public void StatusBarShowsTheLicenceAsOff()
@@ -190,6 +191,9 @@ static class Program {
         form.Controls.Add(bar);
         var licence = (ToolStripItem)bar.GetType().GetField(""toolStripButtonLicense"", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bar);
         var detect = (string)alvario.GetType(""ALVARIO.Forms.Resources.StatusBar"").GetProperty(""LicenseDetect"", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        // While the window is built, before it is shown, nothing of the UI thread sets the button.
+        System.Threading.Thread.Sleep(500);
+        Console.WriteLine(""set before the window was shown: "" + (licence.Text != detect));
         var start = DateTime.Now;
         var timer = new Timer { Interval = 100 };
         timer.Tick += (s, e) => {
@@ -216,6 +220,8 @@ static class Program {
                 // The program prints the licence button's text and tooltip (Mono may add its own messages).
                 var output = ProgramRunner.Run(exe, dir).Split('\n').Select(x => x.Trim());
                 Assert.Contains(string.Join("|", ALVARIO.Forms.Resources.StatusBar.LicenseOff, ALVARIO.Forms.Resources.StatusBar.LicenseOffTooltip), output);
+                // Set from the licence check's pool thread, the button would lay the form out there while the UI thread shows it.
+                Assert.Contains("set before the window was shown: False", output);
             }
             finally
             {
