@@ -45,7 +45,14 @@ namespace ALVARIO.Keyboard
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
-            Visible = false;
+            // Posted, so that the hide runs once this first show has completed, and minimized again first, as the
+            // password manager's hide does: on Mono a window hidden while it is being mapped stays on screen, and a
+            // window manager that takes the window in late then leaves it minimized.
+            BeginInvoke((Action)(() =>
+            {
+                WindowState = FormWindowState.Minimized;
+                Visible = false;
+            }));
 
             LicenseCheck.Perform(ALVARIO.License.Configuration.MODULE_KEY_KEYBOARD);
         }

@@ -85,12 +85,14 @@ namespace ALVARIO.PasswordManager
         protected override void OnShown(EventArgs e)
         {
             // OnShown can fire again after later shows; the flag makes sure the form is hidden on
-            // the first show only, so startup ends in the tray.
+            // the first show only, so startup ends in the tray. The hide is posted, so that it runs
+            // once this first show has completed: on Mono a window hidden while it is being mapped
+            // stays on screen.
             if (!initied)
             {
                 initied = true;
 
-                MainFormHide();
+                BeginInvoke((Action)MainFormHide);
             }
 
             base.OnShown(e);

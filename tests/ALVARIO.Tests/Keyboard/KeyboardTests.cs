@@ -142,37 +142,54 @@ namespace ALVARIO.Tests.Keyboard
             }
         }
 
+        class TargetForm : Form { }
+    }
+
+    /// <summary>The wedge started as the README does, on the test display with a window manager.</summary>
+    [Collection("password-manager")]
+    public class KeyboardStartTests : IClassFixture<Server.AdminTests.WindowManager>
+    {
+        readonly Server.AdminTests.WindowManager windowManager;
+
+        public KeyboardStartTests(Server.AdminTests.WindowManager windowManager) => this.windowManager = windowManager;
+
+        /// <summary>The window manager is held while the wedge starts, as a busy one is: it takes in the start and the hide late.</summary>
         [Fact]
-        public void StartAsTheReadmeSaysShowsTheLicenceMessage()
+        public void StartLeavesOnlyTheLicenceMessageOnScreenAndASecondStartOpensTheOptions()
         {
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.Keyboard.exe") + "\"")
+            ProcessStartInfo Start() => new ProcessStartInfo("mono", "\"" + Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.Keyboard.exe") + "\"")
             {
                 UseShellExecute = false,
                 WorkingDirectory = ProgramRunner.BinDirectory,
                 EnvironmentVariables = { ["MONO_IOMAP"] = "all" }
             };
-            using (var wedge = Process.Start(start))
+            string licenceOff = ALVARIO.Forms.Resources.StatusBar.LicenseOff;
+            windowManager.Signal("STOP");
+            using (var wedge = Process.Start(Start()))
             {
                 try
                 {
-                    // The refusing licence stand-in: the check's message box, titled by the status bar's "off" text.
-                    using (var search = Process.Start(new ProcessStartInfo("xdotool", "search --sync --onlyvisible --name \"^" + ALVARIO.Forms.Resources.StatusBar.LicenseOff + "$\"") { UseShellExecute = false, RedirectStandardOutput = true }))
-                    {
-                        var found = search.WaitForExit(30000) && search.ExitCode == 0;
-                        if (!search.HasExited)
-                            search.Kill();
-                        Assert.True(found, "no licence message");
-                    }
+                    // The refusing licence stand-in: the check's message box, titled by the status bar's "off" text; the
+                    // start checks the licence once it has hidden its window.
+                    Assert.True(Licence.LiveProcess.Xdotool($"search --sync --name \"^{licenceOff}$\""), "no licence message");
+                    System.Threading.Thread.Sleep(1000);
+                    windowManager.Signal("CONT");
+                    Assert.True(Licence.LiveProcess.Xdotool($"search --sync --onlyvisible --name \"^{licenceOff}$\""), "no licence message");
+                    System.Threading.Thread.Sleep(2000);
+                    Assert.False(Licence.LiveProcess.Shown(ALVARIO.Keyboard.Resources.Global.AppTitle), "a window was left on screen after the start");
+
+                    using (var second = Process.Start(Start()))
+                        Assert.True(second.WaitForExit(30000), "the second start did not end");
+                    Assert.True(Licence.LiveProcess.Xdotool($"search --sync --onlyvisible --name \"^{ALVARIO.Keyboard.Resources.Buttons.Save}$\""), "the options did not open");
                     Assert.False(wedge.HasExited);
                 }
                 finally
                 {
+                    windowManager.Signal("CONT");
                     if (!wedge.HasExited)
                         wedge.Kill();
                 }
             }
         }
-
-        class TargetForm : Form { }
     }
 }

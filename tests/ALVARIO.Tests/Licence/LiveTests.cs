@@ -447,7 +447,7 @@ namespace ALVARIO.Tests.Licence
         }
 
         /// <summary>True when xdotool found what it looked for within 30 s.</summary>
-        static bool Xdotool(string args) => Run("xdotool", args) != null;
+        public static bool Xdotool(string args) => Run("xdotool", args) != null;
 
         public static bool Shown(string name) => Xdotool($"search --onlyvisible --name \"^{name}$\"");
 

@@ -68,56 +68,6 @@ namespace ALVARIO.Tests.PasswordManager
         }
 
         [Fact]
-        public void SecondStartSignsInAndOpensTheWindow()
-        {
-            var accounts = Path.GetTempFileName();
-            File.WriteAllText(accounts, "DOM\\starter:" + Password + "\n");
-            var exe = Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.PasswordManager.exe");
-            ProcessStartInfo Start() => new ProcessStartInfo("mono", "\"" + exe + "\"")
-            {
-                UseShellExecute = false,
-                WorkingDirectory = ProgramRunner.BinDirectory,
-                EnvironmentVariables = { ["MONO_IOMAP"] = "all", ["ALVARIO_LOGON"] = "DOM\\starter:" + Password, ["ALVARIO_LOGON_ACCOUNTS"] = accounts }
-            };
-            using (var first = Process.Start(Start()))
-            {
-                try
-                {
-                    // Started in the tray: no window is shown until the second start hands over.
-                    System.Threading.Thread.Sleep(5000);
-                    Assert.False(VisibleWindow("^ALVARIO Password Manager$"), "shown before sign-in");
-                    using (var second = Process.Start(Start()))
-                        Assert.True(second.WaitForExit(30000), "the second start did not end");
-
-                    // The window is judged by the search that found it: a second search can fall in the moment the program
-                    // re-creates the window it has just shown.
-                    var end = DateTime.UtcNow.AddSeconds(20);
-                    bool shown;
-                    while (!(shown = VisibleWindow("^ALVARIO Password Manager$")) && DateTime.UtcNow < end)
-                        System.Threading.Thread.Sleep(250);
-                    Assert.True(shown, "the window did not open after sign-in");
-                    Assert.False(first.HasExited);
-                }
-                finally
-                {
-                    if (!first.HasExited)
-                        first.Kill();
-                    File.Delete(accounts);
-                }
-            }
-        }
-
-        static bool VisibleWindow(string name)
-        {
-            using (var p = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name \"" + name + "\"") { UseShellExecute = false, RedirectStandardOutput = true }))
-            {
-                var output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return output.Trim().Length > 0;
-            }
-        }
-
-        [Fact]
         public void WrongPasswordIsRefusedWithTheLogonError()
         {
             var accounts = Path.GetTempFileName();
@@ -350,6 +300,72 @@ namespace ALVARIO.Tests.PasswordManager
             finally
             {
                 File.Delete(file);
+            }
+        }
+    }
+
+    /// <summary>The Password Manager started as the README does, on the test display with a window manager.</summary>
+    [Collection("password-manager")]
+    public class PasswordManagerStartTests : IClassFixture<Server.AdminTests.WindowManager>
+    {
+        const string Password = "windows-password";
+        readonly Server.AdminTests.WindowManager windowManager;
+
+        public PasswordManagerStartTests(Server.AdminTests.WindowManager windowManager) => this.windowManager = windowManager;
+
+        [Fact]
+        public void SecondStartSignsInAndOpensTheWindow()
+        {
+            var accounts = Path.GetTempFileName();
+            File.WriteAllText(accounts, "DOM\\starter:" + Password + "\n");
+            var exe = Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.PasswordManager.exe");
+            ProcessStartInfo Start() => new ProcessStartInfo("mono", "\"" + exe + "\"")
+            {
+                UseShellExecute = false,
+                WorkingDirectory = ProgramRunner.BinDirectory,
+                EnvironmentVariables = { ["MONO_IOMAP"] = "all", ["ALVARIO_LOGON"] = "DOM\\starter:" + Password, ["ALVARIO_LOGON_ACCOUNTS"] = accounts }
+            };
+            // The window manager is held while the program starts in the tray, as a busy one is: it takes in the start and
+            // the hide late.
+            windowManager.Signal("STOP");
+            using (var first = Process.Start(Start()))
+            {
+                try
+                {
+                    // Started in the tray: no window is shown until the second start hands over.
+                    System.Threading.Thread.Sleep(5000);
+                    windowManager.Signal("CONT");
+                    System.Threading.Thread.Sleep(3000);
+                    Assert.False(VisibleWindow("^ALVARIO Password Manager$"), "shown before sign-in");
+                    using (var second = Process.Start(Start()))
+                        Assert.True(second.WaitForExit(30000), "the second start did not end");
+
+                    // The window is judged by the search that found it: a second search can fall in the moment the program
+                    // re-creates the window it has just shown.
+                    var end = DateTime.UtcNow.AddSeconds(20);
+                    bool shown;
+                    while (!(shown = VisibleWindow("^ALVARIO Password Manager$")) && DateTime.UtcNow < end)
+                        System.Threading.Thread.Sleep(250);
+                    Assert.True(shown, "the window did not open after sign-in");
+                    Assert.False(first.HasExited);
+                }
+                finally
+                {
+                    windowManager.Signal("CONT");
+                    if (!first.HasExited)
+                        first.Kill();
+                    File.Delete(accounts);
+                }
+            }
+        }
+
+        static bool VisibleWindow(string name)
+        {
+            using (var p = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name \"" + name + "\"") { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                var output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return output.Trim().Length > 0;
             }
         }
     }
