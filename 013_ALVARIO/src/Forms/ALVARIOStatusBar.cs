@@ -802,13 +802,18 @@ namespace ALVARIO.Forms
 
         /// <summary>
         /// The timer is stopped when the handle goes away, so ticks never touch items of a
-        /// destroyed control. It is not part of components, so Dispose does not release it.
+        /// destroyed control. It is not part of components, so Dispose does not release it. A
+        /// handle that is only re-created (on Mono with its form's, when ShowInTaskbar changes)
+        /// keeps the timer running.
         /// </summary>
         protected override void OnHandleDestroyed(System.EventArgs e)
         {
             // Stop the timer
-            timer?.Stop();
-            timer?.Dispose();
+            if (!RecreatingHandle)
+            {
+                timer?.Stop();
+                timer?.Dispose();
+            }
             base.OnHandleDestroyed(e);
         }
 

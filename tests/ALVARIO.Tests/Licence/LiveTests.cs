@@ -500,6 +500,17 @@ namespace ALVARIO.Tests.Licence
             }
         }
 
+        /// <summary>A normal start re-creates the window (ShowInTaskbar), and the status bar goes on refreshing after it.</summary>
+        [Fact]
+        public void StatusBarShowsTheServerStatusAfterANormalStart()
+        {
+            using (var live = new LiveWindow())
+            {
+                var server = live.Get<ToolStripButton>(live.Get<ALVARIOStatusBar>("alvarioStatusBar1"), "toolStripButtonServer");
+                LiveWindow.Until(() => live.Ui(() => server.Text) != ALVARIO.Forms.Resources.StatusBar.ServerDetect, "The server status was not shown.");
+            }
+        }
+
         /// <summary>In a process of its own, so that Mono's own handler of an exception on the UI thread is in force, not the test host's.</summary>
         [Fact]
         public void AResultBoxWithoutALinkClosesOnItsButtonAndTheProgramGoesOn()
