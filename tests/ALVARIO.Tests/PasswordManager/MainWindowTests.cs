@@ -336,7 +336,7 @@ namespace ALVARIO.Tests.PasswordManager
                     System.Threading.Thread.Sleep(5000);
                     windowManager.Signal("CONT");
                     System.Threading.Thread.Sleep(3000);
-                    Assert.False(VisibleWindow("^ALVARIO Password Manager$"), "shown before sign-in");
+                    Assert.False(Licence.LiveProcess.Shown("ALVARIO Password Manager"), "shown before sign-in");
                     using (var second = Process.Start(Start()))
                         Assert.True(second.WaitForExit(30000), "the second start did not end");
 
@@ -344,7 +344,7 @@ namespace ALVARIO.Tests.PasswordManager
                     // re-creates the window it has just shown.
                     var end = DateTime.UtcNow.AddSeconds(20);
                     bool shown;
-                    while (!(shown = VisibleWindow("^ALVARIO Password Manager$")) && DateTime.UtcNow < end)
+                    while (!(shown = Licence.LiveProcess.Shown("ALVARIO Password Manager")) && DateTime.UtcNow < end)
                         System.Threading.Thread.Sleep(250);
                     Assert.True(shown, "the window did not open after sign-in");
                     Assert.False(first.HasExited);
@@ -356,16 +356,6 @@ namespace ALVARIO.Tests.PasswordManager
                         first.Kill();
                     File.Delete(accounts);
                 }
-            }
-        }
-
-        static bool VisibleWindow(string name)
-        {
-            using (var p = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name \"" + name + "\"") { UseShellExecute = false, RedirectStandardOutput = true }))
-            {
-                var output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return output.Trim().Length > 0;
             }
         }
     }
