@@ -58,6 +58,17 @@ namespace ALVARIO.Keyboard
         }
 
         /// <summary>
+        /// The hidden wedge stays minimized when it is activated: Mono's message box (the licence message) belongs to
+        /// the program's main window and, once closed, activates it, which makes the window manager show it again.
+        /// </summary>
+        protected override void OnActivated(EventArgs e)
+        {
+            base.OnActivated(e);
+            if (!Visible)
+                WindowState = FormWindowState.Minimized;
+        }
+
+        /// <summary>
         /// A card read is formatted and typed; other data (fingerprints, certificates) is not a
         /// card number.
         /// </summary>

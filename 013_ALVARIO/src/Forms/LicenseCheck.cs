@@ -1,6 +1,7 @@
 using ALVARIO.Forms.Resources;
 using System;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using StatusBar = ALVARIO.Forms.Resources.StatusBar;
@@ -14,10 +15,14 @@ namespace ALVARIO.Forms
     {
         /// <summary>
         /// Runs on a worker thread, so the callback fires off the UI thread and the caller returns
-        /// before the check ends. The callback's sender is the module name.
+        /// before the check ends. The callback's sender is the module name. An error box is shown on
+        /// the caller's thread (its synchronization context, the UI thread of a WinForms caller).
         /// </summary>
         public static void Perform(string module, EventHandler<bool> valid = null)
         {
+            SynchronizationContext caller = SynchronizationContext.Current ?? new SynchronizationContext();
+            void Show(string text, string caption) => caller.Send(_ => MessageBox.Show(text, caption, MessageBoxButtons.OK, MessageBoxIcon.Error), null);
+
             Task.Run(() =>
             {
                 using (ALVARIO.License.LicenseInfo licenseInfo = new License.LicenseInfo(false, null))
@@ -28,31 +33,31 @@ namespace ALVARIO.Forms
                         {
                             // Each failure shows its own error box and then reports false; the box
                             // blocks the worker until it is closed.
-                            MessageBox.Show(StatusBar.LicenseInvalidFromTooltip, StatusBar.LicenseInvalid, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            Show(StatusBar.LicenseInvalidFromTooltip, StatusBar.LicenseInvalid);
 
                             valid?.Invoke(module, false);
                         }
                         else if (!licenseInfo.IsLicenseActiveValidTo())
                         {
-                            MessageBox.Show(StatusBar.LicenseInvalidToTooltip, StatusBar.LicenseInvalid, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            Show(StatusBar.LicenseInvalidToTooltip, StatusBar.LicenseInvalid);
 
                             valid?.Invoke(module, false);
                         }
                         else if (!licenseInfo.IsLicenseActiveMaxVer() || !licenseInfo.IsLicenseActiveMaxVerDate())
                         {
-                            MessageBox.Show(StatusBar.LicenseInvalidMaxVerTooltip, StatusBar.LicenseInvalid, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            Show(StatusBar.LicenseInvalidMaxVerTooltip, StatusBar.LicenseInvalid);
 
                             valid?.Invoke(module, false);
                         }
                         else if (!licenseInfo.IsLicenseActiveHardwareStamp())
                         {
-                            MessageBox.Show(StatusBar.LicenseInvalidHwStampTooltip, StatusBar.LicenseInvalid, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            Show(StatusBar.LicenseInvalidHwStampTooltip, StatusBar.LicenseInvalid);
 
                             valid?.Invoke(module, false);
                         }
                         else if (!string.IsNullOrEmpty(module) && !licenseInfo.GetModules().Contains(module))
                         {
-                            MessageBox.Show(StatusBar.LicenseInvalidModuleTooltip, StatusBar.LicenseInvalid, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            Show(StatusBar.LicenseInvalidModuleTooltip, StatusBar.LicenseInvalid);
 
                             valid?.Invoke(module, false);
                         }
@@ -63,7 +68,7 @@ namespace ALVARIO.Forms
                     }
                     else
                     {
-                        MessageBox.Show(StatusBar.LicenseOffTooltip, StatusBar.LicenseOff, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        Show(StatusBar.LicenseOffTooltip, StatusBar.LicenseOff);
 
                         valid?.Invoke(module, false);
                     }

@@ -45,40 +45,12 @@ namespace ALVARIO.Tests.CredentialManager
             if (configureReader)
                 new ALVARIOReaderConfig().Save(AppTypes.CredentialProvider, new List<IDeviceConfig> { new DeviceConfig(@"USB\\VID_0483&PID_A33C\\rd5serial1") });
             Ui.Invoke(() => Application.ThreadException += (sender, e) => Errors.Add(e.Exception.ToString()));
-            // Mono's WinForms takes one thread at a time: the login window is shown only once the refusal, which its
-            // constructor shows from another thread, is closed.
+            // The login window's licence check reports the refusal in a message box on this UI thread, which holds every
+            // other window disabled until it is closed: the window is shown once the UI thread has answered it (OK).
             var login = Ui.Invoke(() => new LoginForm());
-            CloseLicenceRefusal();
-            Login = Ui.Show(() => login);
-        }
-
-        /// <summary>
-        /// The login window's licence check reports the refusal in a message box of its own thread, which holds every
-        /// other window disabled until it is closed: it is closed with OK as a user would (xdotool, real pointer events).
-        /// </summary>
-        void CloseLicenceRefusal()
-        {
-            var refusal = "search --onlyvisible --name \"^" + ALVARIO.Forms.Resources.StatusBar.LicenseOff + "$\"";
-            if (!Server.ServiceHost.WaitFor(() => Xdotool(refusal).Length > 0, 20000))
+            if (Ui.NextDialog()?.StartsWith(ALVARIO.Forms.Resources.StatusBar.LicenseOff + ": ") != true)
                 throw new TimeoutException("no licence refusal");
-            var closed = Server.ServiceHost.WaitFor(() =>
-            {
-                foreach (var button in Xdotool("search --onlyvisible --name \"^OK$\""))
-                    Xdotool("mousemove --window " + button + " 5 5 click 1");
-                return Xdotool(refusal).Length == 0;
-            }, 20000);
-            if (!closed)
-                throw new TimeoutException("the licence refusal did not close");
-        }
-
-        static string[] Xdotool(string args)
-        {
-            using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
-            {
-                var output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return output.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            }
+            Login = Ui.Show(() => login);
         }
 
         /// <summary>The prompt is answered with these credentials; Login is pressed.</summary>

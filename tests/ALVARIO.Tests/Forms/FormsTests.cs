@@ -229,6 +229,25 @@ static class Program {
             }
         }
 
+        /// <summary>
+        /// Without a licence file the check refuses with its box, on the thread that started it (the programs' UI thread:
+        /// Mono's drawing is not safe from a second thread), and reports the refusal once the box is closed.
+        /// </summary>
+        [Fact]
+        public void LicenceCheckShowsItsRefusalOnTheCallersThreadAndThenReportsIt()
+        {
+            using (var ui = new UiThread())
+            {
+                var reported = new System.Collections.Concurrent.BlockingCollection<bool>();
+                ui.Invoke(() => LicenseCheck.Perform("Login", (sender, valid) => reported.Add(valid)));
+                // The UI thread answers only the boxes of its own thread.
+                var box = ui.NextDialog();
+                Assert.StartsWith(ALVARIO.Forms.Resources.StatusBar.LicenseOff + ": ", box);
+                Assert.Contains(ALVARIO.Forms.Resources.StatusBar.LicenseOffTooltip, box);
+                Assert.True(reported.TryTake(out var valid, 10000) && !valid);
+            }
+        }
+
         [Fact]
         public void AboutFormShowsTheVersion()
         {

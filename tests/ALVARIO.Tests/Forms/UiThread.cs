@@ -16,6 +16,8 @@ namespace ALVARIO.Tests.Forms
         readonly Thread thread;
         readonly ManualResetEventSlim ready = new ManualResetEventSlim();
         Control invoker;
+        static readonly FieldInfo InvokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
+        object previousInvokeControl;
         volatile bool stopping;
 
         /// <summary>"caption: text" of each message box answered, in order.</summary>
@@ -39,6 +41,10 @@ namespace ALVARIO.Tests.Forms
                     Application.ThreadException += (s, e) => Errors.Add(e.Exception);
                     invoker = new Control();
                     invoker.CreateControl();
+                    // Mono sends every WinForms synchronization-context callback to one control, made on the first UI
+                    // thread of the process: a program has one, the test process one for each test (see LiveWindow).
+                    previousInvokeControl = InvokeControl?.GetValue(null);
+                    InvokeControl?.SetValue(null, invoker);
                     timer = new System.Windows.Forms.Timer { Interval = 100 };
                     timer.Tick += (s, e) => AnswerDialogs();
                     timer.Start();
@@ -144,6 +150,7 @@ namespace ALVARIO.Tests.Forms
             catch (InvalidOperationException) { }
             stopping = true;
             thread.Join(5000);
+            InvokeControl?.SetValue(null, previousInvokeControl);
         }
     }
 }

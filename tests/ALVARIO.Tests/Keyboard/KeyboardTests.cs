@@ -177,6 +177,10 @@ namespace ALVARIO.Tests.Keyboard
                     Assert.True(Licence.LiveProcess.Xdotool($"search --sync --onlyvisible --name \"^{licenceOff}$\""), "no licence message");
                     System.Threading.Thread.Sleep(2000);
                     Assert.False(Licence.LiveProcess.Shown(ALVARIO.Keyboard.Resources.Global.AppTitle), "a window was left on screen after the start");
+                    // Closed with OK, the message hands the activation back to the wedge's window, which stays hidden.
+                    Assert.True(Licence.LiveProcess.Click("OK"), "no OK button");
+                    System.Threading.Thread.Sleep(2000);
+                    Assert.False(Licence.LiveProcess.Shown(ALVARIO.Keyboard.Resources.Global.AppTitle), "the window was shown when the licence message closed");
 
                     using (var second = Process.Start(Start()))
                         Assert.True(second.WaitForExit(30000), "the second start did not end");
