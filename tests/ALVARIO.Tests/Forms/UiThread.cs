@@ -16,7 +16,8 @@ namespace ALVARIO.Tests.Forms
         readonly Thread thread;
         readonly ManualResetEventSlim ready = new ManualResetEventSlim();
         Control invoker;
-        static readonly FieldInfo InvokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
+        /// <summary>The one control to which Mono sends every WinForms synchronization-context callback of the process.</summary>
+        internal static readonly FieldInfo InvokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
         object previousInvokeControl;
         volatile bool stopping;
 

@@ -23,7 +23,6 @@ namespace ALVARIO.Tests.Licence
     internal sealed class LiveWindow : IDisposable
     {
         const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-        static readonly FieldInfo InvokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
         object previousInvokeControl;
         readonly Thread thread;
         public Form Form;
@@ -42,8 +41,8 @@ namespace ALVARIO.Tests.Licence
                     // The control that was there is put back when the program ends.
                     var invokeControl = new Control();
                     invokeControl.CreateControl();
-                    previousInvokeControl = InvokeControl?.GetValue(null);
-                    InvokeControl?.SetValue(null, invokeControl);
+                    previousInvokeControl = Forms.UiThread.InvokeControl?.GetValue(null);
+                    Forms.UiThread.InvokeControl?.SetValue(null, invokeControl);
 
                     AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(ProgramRunner.BinDirectory, "ALVARIO.Live.exe"), args);
                 }
@@ -146,7 +145,7 @@ namespace ALVARIO.Tests.Licence
                 // The program has ended, and its windows are gone, before the next test looks for windows by name.
                 Exit();
             }
-            InvokeControl?.SetValue(null, previousInvokeControl);
+            Forms.UiThread.InvokeControl?.SetValue(null, previousInvokeControl);
         }
     }
 
