@@ -1049,8 +1049,8 @@ namespace ALVARIO.PasswordManager.Shared
 		}
 
 		/// <summary>
-		/// The entry is always saved into the group selected in the list. Nothing happens when no
-		/// group is selected.
+		/// A new entry is saved into the group selected in the list, and an edited entry stays in
+		/// the group it belongs to. Nothing happens when no group is selected.
 		/// </summary>
 		private void EntrySave(object sender, EntryFormEventArgs e)
 		{
@@ -1060,6 +1060,14 @@ namespace ALVARIO.PasswordManager.Shared
 			GroupItemTag groupTag = (GroupItemTag)listViewGroups.SelectedItems[0].Tag;
 			IStorage storage = GetStorageInstanceByType(groupType);
 			bool isInsert = e.Entry.Uid == Guid.Empty;
+			if (!isInsert)
+			{
+				Guid ownerGroupUid = entries.Where(x => x.Value.Any(z => z.Uid == e.Entry.Uid)).Select(x => x.Key).FirstOrDefault();
+				if (ownerGroupUid != Guid.Empty)
+				{
+					groupTag = new GroupItemTag(groupType, ownerGroupUid);
+				}
+			}
 
 			Cursor.Current = Cursors.WaitCursor;
 			var user = credentials.Domain + "\\" + credentials.UserName;
@@ -1111,9 +1119,10 @@ namespace ALVARIO.PasswordManager.Shared
 		{
 			if (MessageBox.Show(string.Format(Labels.EntryDeleteText, model.Title), Labels.EntryDelete, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
 			{
-				if (listViewGroups.SelectedItems.Count == 0) return;
+				Guid ownerGroupUid = entries.Where(x => x.Value.Any(z => z.Uid == model.Uid)).Select(x => x.Key).FirstOrDefault();
+				if (ownerGroupUid == Guid.Empty) return;
 
-				GroupItemTag groupTag = (GroupItemTag)listViewGroups.SelectedItems[0].Tag;
+				GroupItemTag groupTag = new GroupItemTag(mainMenu.GetGroupType(), ownerGroupUid);
 				GroupTypes groupType = mainMenu.GetGroupType();
 				IStorage storage = GetStorageInstanceByType(groupType);
 
