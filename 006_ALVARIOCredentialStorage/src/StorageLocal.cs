@@ -944,9 +944,9 @@ namespace ALVARIO.CredentialStorage
 		{
 			var result = new List<IRDXCredentialsSimple>();
 
-			// entityTypes must not be null here, because the loop would throw. Some overloads pass
-			// null when no type is given.
-			foreach (var entityType in entityTypes)
+			// Some overloads pass null when no type is given; then both identifiers keys are read
+			// without filtering by stored type.
+			foreach (var entityType in entityTypes ?? new[] { EntityTypes.Local, EntityTypes.Remote })
 			{
 				var registryKey = GetIdentifiersRegistryKey(entityType);
 				if (registryKey != null)
@@ -1176,9 +1176,15 @@ namespace ALVARIO.CredentialStorage
 					return result;
 				}
 			}
+			else
+			{
+				// When the identifiers key cannot be opened, nothing is written and a write
+				// error is returned.
+				result.Error = Errors.ErrorRegistryWrite;
+				result.Success = false;
+				return result;
+			}
 
-			// When the identifiers key cannot be opened, nothing is written and the result is
-			// still reported as success.
 			result.Success = true;
 			return result;
 		}
