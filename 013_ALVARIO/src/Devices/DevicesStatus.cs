@@ -46,12 +46,16 @@ namespace ALVARIO.Devices
         }
 
         /// <summary>
-        /// Equality is hash equality; the cast throws if obj is not a DevicesStatus, and a null obj
-        /// throws as well.
+        /// Equal when obj is a DevicesStatus whose three slots equal these slot by slot; a null obj
+        /// or another type gives false.
         /// </summary>
         public override bool Equals(object obj)
         {
-            return this.GetHashCode() == ((DevicesStatus)obj).GetHashCode();
+            DevicesStatus other = obj as DevicesStatus;
+            return other != null
+                && object.Equals(this.CardDevice, other.CardDevice)
+                && object.Equals(this.FingerDevice, other.FingerDevice)
+                && object.Equals(this.CertificateDevice, other.CertificateDevice);
         }
     }
 }
