@@ -174,6 +174,11 @@ namespace ALVARIO.Devices.Forms
         /// <param name="enabled">true/false</param>
         private void FormEnabled(bool enabled)
         {
+            if (this.InvokeRequired == true)
+            {
+                Invoke(new Action<bool>(FormEnabled), new object[] { enabled });
+                return;
+            }
             comboBoxReaders.Enabled = enabled;
             textBoxHost.Enabled = enabled;
             textBoxPort.Enabled = enabled;
