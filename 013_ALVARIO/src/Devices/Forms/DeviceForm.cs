@@ -582,6 +582,10 @@ namespace ALVARIO.Devices.Forms
         /// </summary>
         private void ButtonRefresh_Click(object sender, EventArgs e)
         {
+            if (InvokeRequired) {
+                Invoke(new EventHandler(ButtonRefresh_Click), sender, e);
+                return;
+            }
             buttonRefresh.Enabled = false;
             refreshTimer?.Stop();
             // Keeps the user's unsaved checks so the rebuilt list shows them again.
