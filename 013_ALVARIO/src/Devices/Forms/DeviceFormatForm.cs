@@ -435,6 +435,14 @@ namespace ALVARIO.Devices.Forms
                         this.comboBoxFormat.SelectedIndex = 2 + (isVersion216orHigher ? 2 : 0);
                         this.comboBoxFormat.Enabled = true;
                         break;
+                    case "66":
+                        if (isVersion216orHigher)
+                        {
+                            InitializeFormatComboBox();
+                            this.comboBoxFormat.SelectedIndex = 5;
+                            this.comboBoxFormat.Enabled = true;
+                        }
+                        break;
                 }
             }
 
@@ -813,6 +821,7 @@ namespace ALVARIO.Devices.Forms
                 // Clearing config makes every control show the model's default list without
                 // reading the reader again.
                 this.config = new List<String>();
+                this.originConfig = new List<String>();
                 this.PopulateForm();
                 this.ShowMessageBox(Resources.DevicesConfig.ReaderReset, Resources.DevicesConfig.ReaderResetSuccess, MessageBoxIcon.Asterisk);
             }
@@ -837,6 +846,7 @@ namespace ALVARIO.Devices.Forms
                     MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes)
                 {
                     continueSave = false;
+                    this.buttonTest.Enabled = true;
                 }
 
                 if (continueSave)
@@ -1045,6 +1055,7 @@ namespace ALVARIO.Devices.Forms
                 this.buttonSave.Enabled = false;
                 this.buttonReset.Enabled = false;
                 this.buttonTest.Text = Resources.FormFormat.ButtonCancel;
+                this.buttonTest.Enabled = true;
             }
         }
 
