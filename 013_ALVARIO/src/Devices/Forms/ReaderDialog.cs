@@ -1157,12 +1157,14 @@ namespace ALVARIO.Devices.Forms
                         }
                         break;
                     case StatusEventTypes.OutFieldSmartcard:
+                        bool cardRemoved = false;
                         smartCardDeviceIDsInFieldLock.EnterWriteLock();
                         try
                         {
                             if (smartCardDeviceIDsInField.Contains(e.DeviceID))
                             {
                                 smartCardDeviceIDsInField.Remove(e.DeviceID);
+                                cardRemoved = true;
                             }
                         }
                         finally
@@ -1170,7 +1172,9 @@ namespace ALVARIO.Devices.Forms
                             smartCardDeviceIDsInFieldLock.ExitWriteLock();
                         }
 
-                        if (CloseOnOutFieldSmartcard)
+                        // Only a card seen in the field can leave it; the startup query's "no
+                        // card" reply closes nothing.
+                        if (CloseOnOutFieldSmartcard && cardRemoved)
                         {
                             closeForm = true;
                         }
@@ -1312,15 +1316,17 @@ namespace ALVARIO.Devices.Forms
 
                     bool isValidCert = false;
                     X509Chain chain = new X509Chain();
-                    // Revocation is not checked. The rest of the chain policy stays at its
-                    // defaults.
-                    chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                    // Revocation is checked online; a status that cannot be had (no revocation list
+                    // reachable) does not refuse the certificate, a revoked one does. The rest of
+                    // the chain policy stays at its defaults.
+                    chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
                     var certificate = CertificateHelpers.GetCertificate(certificateItem.Thumbprint);
                     try
                     {
                         // Any exception from Build leaves isValidCert false and is handled as an
                         // invalid chain.
-                        isValidCert = chain.Build(certificate);
+                        isValidCert = chain.Build(certificate) || (chain.ChainStatus.Length > 0 && chain.ChainStatus.All(x =>
+                            (x.Status & ~(X509ChainStatusFlags.RevocationStatusUnknown | X509ChainStatusFlags.OfflineRevocation)) == 0));
                     }
                     catch
                     {
@@ -1391,7 +1397,7 @@ namespace ALVARIO.Devices.Forms
             ALVARIOReader.StatusReceived -= ALVARIOReader_StatusReceived;
             ALVARIOReader.Dispose();
 
-            base.OnClosing(e);
+            base.OnFormClosing(e);
         }
 
         protected override void Dispose(bool disposing)
