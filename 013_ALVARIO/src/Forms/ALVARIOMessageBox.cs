@@ -151,6 +151,10 @@ namespace ALVARIO.Forms
 						this.linkLabelDescription.LinkArea = new LinkArea(0, 0);
 					}
 				}
+				else
+				{
+					this.linkLabelDescription.Visible = false;
+				}
 
 				if (string.IsNullOrEmpty(this.content.Checkbox))
 				{
@@ -158,7 +162,7 @@ namespace ALVARIO.Forms
 				}
 				else
 				{
-					this.checkBox1.Top = checkboxTop;
+					this.checkBox1.Top = checkboxTop + this.linkLabelDescription.Height - DEFAULT_DESCRIPTION_HEIGHT;
 					this.checkBox1.Text = this.content.Checkbox;
 					this.checkBox1.Visible = true;
 
