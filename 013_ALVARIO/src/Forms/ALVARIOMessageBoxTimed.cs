@@ -23,6 +23,8 @@ namespace ALVARIO.Forms
 
 		private DateTime start;
 		private System.Threading.Timer timer;
+		private readonly object timerLock = new object();
+		private bool closing;
 		private int time;
 		private bool activated;
 		private string captionText;
@@ -103,7 +105,13 @@ namespace ALVARIO.Forms
 			}
 			else
 			{
-				this.timer = new System.Threading.Timer(Timer_Ended, null, 1000, Timeout.Infinite);
+				lock (this.timerLock)
+				{
+					if (!this.closing)
+					{
+						this.timer = new System.Threading.Timer(Timer_Ended, null, 1000, Timeout.Infinite);
+					}
+				}
 			}
 		}
 
@@ -201,8 +209,12 @@ namespace ALVARIO.Forms
 			base.OnClosing(e);
 
 			// Disposing the timer here stops further ticks once the form starts closing.
-			this.timer?.Dispose();
-			this.timer = null;
+			lock (this.timerLock)
+			{
+				this.closing = true;
+				this.timer?.Dispose();
+				this.timer = null;
+			}
 		}
 
 		/// <summary>
