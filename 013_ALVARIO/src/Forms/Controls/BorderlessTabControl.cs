@@ -28,10 +28,10 @@ namespace ALVARIO.Forms.Controls
             if (m.Msg == (int)WindowMessages.TCM_ADJUSTRECT)
             {
                 RECT rc = (RECT)m.GetLParam(typeof(RECT));
-                rc.Left = this.Left - (this.Margin.Left + BORDER_SIZE);
-                rc.Right = this.Right + (this.Margin.Right + BORDER_SIZE);
-                rc.Top = this.Top - (this.Margin.Top + BORDER_SIZE);
-                rc.Bottom = this.Bottom + (this.Margin.Bottom + BORDER_SIZE);
+                rc.Left = rc.Left - (this.Margin.Left + BORDER_SIZE);
+                rc.Right = rc.Right + (this.Margin.Right + BORDER_SIZE);
+                rc.Top = rc.Top - (this.Margin.Top + BORDER_SIZE);
+                rc.Bottom = rc.Bottom + (this.Margin.Bottom + BORDER_SIZE);
                 Marshal.StructureToPtr(rc, m.LParam, true);
             }
             base.WndProc(ref m);
