@@ -118,7 +118,8 @@ namespace ALVARIO.Reader.Shared.Communication
                     }
 
                     while ((socket.State != WebSocketState.None
-                           && socket.State != WebSocketState.Closed)
+                           && socket.State != WebSocketState.Closed
+                           && socket.State != WebSocketState.Aborted)
                           && !cancellationToken.IsCancellationRequested)
                     {
                         await Task.Delay(100, cancellationToken);
@@ -126,6 +127,14 @@ namespace ALVARIO.Reader.Shared.Communication
 
                     if (!cancellationToken.IsCancellationRequested)
                     {
+                        if (socket.State != WebSocketState.None)
+                        {
+                            socket.Dispose();
+                            socket = new ClientWebSocket();
+                            // The lost connection's broadcast loop ends; the new socket loop starts one.
+                            BroadcastLoopTokenSource.Cancel();
+                            BroadcastLoopTokenSource = new CancellationTokenSource();
+                        }
                         await socket.ConnectAsync(new Uri(url), cancellationToken);
                         if (socket.State == WebSocketState.Open)
                         {
@@ -145,8 +154,10 @@ namespace ALVARIO.Reader.Shared.Communication
                     OnClientDisconnect?.Invoke(null, EventArgs.Empty);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Debugger.Log(1, "ALVARIO", $"Client Error:{ex.Message}{Environment.NewLine}");
+                OnClientDisconnect?.Invoke(null, EventArgs.Empty);
             }
         }
 
