@@ -93,10 +93,10 @@ namespace ALVARIO.Reader.Shared.Helpers
 
                     if (thumbprints.Contains(pubkeyHash))
                     {
-                        if (cert.HasPrivateKey)
+                        if (cert.HasPrivateKey && !certs.ContainsKey(pubkeyHash))
                         {
-                            // Dictionary.Add throws ArgumentException when two certificates share
-                            // a public key.
+                            // Keeps the first certificate when two certificates share a public
+                            // key.
                             certs.Add(pubkeyHash, cert);
                         }
                     }
