@@ -97,7 +97,7 @@ namespace ALVARIO.Reader.Shared
             var arg = (ReaderData)obj;
             var result = (this.DeviceID.Equals(arg.DeviceID)) &&
                           (this.Data.SequenceEqual(arg.Data)) &&
-                          (this.Tag.Equals(arg.Tag)) &&
+                          (string.Equals(this.Tag, arg.Tag)) &&
                           (this.WaitForResponse.Equals(arg.WaitForResponse));
 
             return result;
