@@ -82,10 +82,10 @@ namespace ALVARIO.Reader.Shared
             StringBuilder sb = new StringBuilder();
 
             sb.AppendLine(this.Status.ToString());
-            sb.AppendLine(this.DeviceID.ToString());
-            sb.AppendLine(Encoding.UTF8.GetString(this.OriginData));
-            sb.AppendLine(Encoding.UTF8.GetString(this.Data));
-            sb.AppendLine(this.Tag.ToString());
+            sb.AppendLine(this.DeviceID);
+            sb.AppendLine(this.OriginData == null ? null : Encoding.UTF8.GetString(this.OriginData));
+            sb.AppendLine(this.Data == null ? null : Encoding.UTF8.GetString(this.Data));
+            sb.AppendLine(this.Tag);
 
             var result = sb.ToString().GetHashCode();
 
