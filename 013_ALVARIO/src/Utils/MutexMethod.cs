@@ -31,6 +31,7 @@ namespace ALVARIO.Utils
                 catch (AbandonedMutexException)
                 {
                     // Another process close without releasing the mutex.
+                    acquiredMutex = true;
                     return func();
                 }
                 catch (Exception)
@@ -40,7 +41,7 @@ namespace ALVARIO.Utils
                 finally
                 {
                     // Release only when this thread holds the mutex; when abandonment was caught,
-                    // acquiredMutex stays false, so release is skipped.
+                    // the mutex is owned and acquiredMutex is set, so it is released as well.
                     if (acquiredMutex)
                     {
                         try
