@@ -77,6 +77,7 @@ namespace ALVARIO.CredentialManager
         private Timer inactivityTimer;
 
         private bool activated;
+        private bool closing;
 
         public MainForm(LoginForm loginForm, NetworkCredential credentials)
         {
@@ -126,6 +127,8 @@ namespace ALVARIO.CredentialManager
 
                 //Load identifiers:
                 InitializeCredentialsList();
+                if (closing || IsDisposed)
+                    return;
                 // Called directly with a null sender to apply the empty-selection state, which
                 // hides Edit and Remove.
                 ListViewCredentials_SelectedIndexChanged(null, EventArgs.Empty);
@@ -1529,6 +1532,7 @@ namespace ALVARIO.CredentialManager
         protected override void OnClosing(CancelEventArgs e)
         {
             base.OnClosing(e);
+            closing = true;
 
             // stop timer...
             inactivityTimer?.Dispose();
