@@ -790,6 +790,7 @@ namespace ALVARIO.Devices.Forms
                 // With config emptied, every value on the next PopulateForm comes from the model's
                 // default list.
                 this.config = new List<string>();
+                this.originConfig = new List<string>();
                 this.PopulateForm();
 
                 this.ShowMessageBox(Resources.DevicesConfig.ReaderReset, Resources.DevicesConfig.ReaderResetSuccess, MessageBoxIcon.Information);
@@ -824,6 +825,7 @@ namespace ALVARIO.Devices.Forms
                     if (MessageBox.Show(Resources.FormConfig.ConfirmTestText, Resources.FormConfig.ConfirmTestTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes)
                     {
                         doTest = false;
+                        this.buttonTest.Enabled = true;
                     }
                 }
 
@@ -856,7 +858,7 @@ namespace ALVARIO.Devices.Forms
             {
                 // Test cancel
 
-                var isVersion3 = this.version.IndexOf("RD3") == 0;
+                var isVersion3 = this.version?.IndexOf("RD3") == 0;
                 // Stop reading: "$G00" + ("1" for RD3, "0" otherwise)
                 byte[] data = Encoding.ASCII.GetBytes("$G00" + (isVersion3 ? "1" : "0") + ConstCR);
 
@@ -865,8 +867,8 @@ namespace ALVARIO.Devices.Forms
                 this.reader.SendCommand(Commands.CommandConfig, request.SerializeAsByteArray(), response =>
                 {
                     this.reader.DataReceived -= Reader_DataReceived;
-                    timer.Stop();
-                    timer.Dispose();
+                    timer?.Stop();
+                    timer?.Dispose();
                     timer = null;
                     this.testing = false;
 
