@@ -140,6 +140,11 @@ namespace ALVARIO.Devices.Forms
 
         private void FormEnabled(bool enabled)
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action<bool>(FormEnabled), enabled);
+                return;
+            }
             comboBoxReaders.Enabled = enabled;
             textBoxHost.Enabled = enabled;
             textBoxPort.Enabled = enabled;
