@@ -384,8 +384,6 @@ namespace ALVARIO.Devices.Forms
         {
             // The title set to the in-progress text by SaveDevicesConfig is restored on both
             // outcomes.
-            this.labelTitle.Text = Resources.Form.Title;
-            this.labelTitle.ForeColor = System.Drawing.Color.Black;
             if (this.InvokeRequired)
             {
                 var d = new SaveDevicesConfigDoneCallback(SaveDevicesConfigDone);
@@ -393,6 +391,8 @@ namespace ALVARIO.Devices.Forms
             }
             else
             {
+                this.labelTitle.Text = Resources.Form.Title;
+                this.labelTitle.ForeColor = System.Drawing.Color.Black;
                 if (success)
                 {
                     // The IDs passed to onSave are read again from the checkboxes, before the form
@@ -701,6 +701,11 @@ namespace ALVARIO.Devices.Forms
         /// </summary>
         private void ButtonRefresh_Click(object sender, EventArgs e)
         {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new EventHandler(ButtonRefresh_Click), sender, e);
+                return;
+            }
             this.buttonRefresh.Enabled = false;
             this.refreshTimer?.Stop();
             // The current ticks are captured before the devices are fetched again, so the rebuilt
