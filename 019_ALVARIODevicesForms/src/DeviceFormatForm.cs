@@ -471,6 +471,14 @@ namespace ALVARIO.Devices.Forms
                         this.comboBoxFormat.SelectedIndex = 2 + (isVersion216orHigher ? 2 : 0);
                         this.comboBoxFormat.Enabled = true;
                         break;
+                    case "66":
+                        if (isVersion216orHigher)
+                        {
+                            this.InitializeFormatComboBox();
+                            this.comboBoxFormat.SelectedIndex = 5;
+                            this.comboBoxFormat.Enabled = true;
+                        }
+                        break;
                 }
             }
             else if (this.GetConfigParam("DEC", out suffix))
@@ -853,8 +861,9 @@ namespace ALVARIO.Devices.Forms
             if (data.Status == Reader.Shared.Enums.ResponseStatus.OK || data.Status == Reader.Shared.Enums.ResponseStatus.DATA_NOT_CHANGED)
             {
                 // After a reset the form shows only the defaults for this version. originConfig is
-                // kept as it was.
+                // cleared, so the next save sends every token.
                 this.config = new List<string>();
+                this.originConfig = new List<string>();
                 this.PopulateForm();
                 this.ShowMessageBox(Resources.DevicesConfig.ReaderReset, Resources.DevicesConfig.ReaderResetSuccess, MessageBoxIcon.Information);
             }
@@ -881,6 +890,7 @@ namespace ALVARIO.Devices.Forms
                     if (MessageBox.Show(Resources.FormFormat.ConfirmTestText, Resources.FormFormat.ConfirmTestTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes)
                     {
                         confirmSave = false;
+                        this.buttonTest.Enabled = true;
                     }
                 }
 
@@ -1078,6 +1088,7 @@ namespace ALVARIO.Devices.Forms
                 this.buttonSave.Enabled = false;
                 this.buttonReset.Enabled = false;
                 this.buttonTest.Text = Resources.FormFormat.ButtonCancel;
+                this.buttonTest.Enabled = true;
             }
         }
 
@@ -1098,6 +1109,7 @@ namespace ALVARIO.Devices.Forms
                     this.buttonReset.Enabled = true;
                 }
                 this.buttonTest.Text = Resources.FormFormat.ButtonTest;
+                this.buttonTest.Enabled = true;
             }
         }
 
