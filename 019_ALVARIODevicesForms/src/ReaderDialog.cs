@@ -766,7 +766,7 @@ namespace ALVARIO.Devices.Forms
             var deviceConfigs = GetDevicesConfigurations();
             var allDevices = GetDevices();
 
-            foreach (var deviceConfig in deviceConfigs)
+            foreach (var deviceConfig in deviceConfigs ?? new List<DeviceConfig>())
             {
                 // Only configured devices that are also among the detected devices of this reader
                 // type's models count toward the status.
@@ -1331,12 +1331,14 @@ namespace ALVARIO.Devices.Forms
         {
             // Timers and blinking must stop before the client is disposed, because
             // TurnOffReaderNotification still sends commands through it.
+            loadCertificateTimer?.Dispose();
+            loadCertificateTimer = null;
             StopDevicesTimer();
             TurnOffReaderNotification();
             ALVARIOReader.DataReceived -= new EventHandler<DataEventArgs>(ALVARIOReader_DataReceived);
             ALVARIOReader.StatusReceived -= ALVARIOReader_StatusReceived;
             ALVARIOReader.Dispose();
-            base.OnClosing(e);
+            base.OnFormClosing(e);
         }
 
         protected override void Dispose(bool disposing)
