@@ -117,6 +117,29 @@ namespace ALVARIO.PasswordManager
 			{
 				persistentLock.ExitUpgradeableReadLock();
 			}
+
+			persistentLock.EnterUpgradeableReadLock();
+			try
+			{
+				IList<IPasswordEntryModel> entries;
+				if ((persistentRfidCredentials != null) && (persistentRfidEntries != null) && ((persistentRfidCredentials.Domain + @"\" + persistentRfidCredentials.User) == user) && passwordEntryModel.AutoTypeEnable && !string.IsNullOrEmpty(passwordEntryModel.AutoTypeSequence) && persistentRfidEntries.TryGetValue(groupType, out entries))
+				{
+					persistentLock.EnterWriteLock();
+					try
+					{
+						entries.Add(passwordEntryModel);
+						persistentRfidEntries[groupType] = entries;
+					}
+					finally
+					{
+						persistentLock.ExitWriteLock();
+					}
+				}
+			}
+			finally
+			{
+				persistentLock.ExitUpgradeableReadLock();
+			}
 		}
 
 		public void DeletePersistentEntry(
@@ -162,6 +185,29 @@ namespace ALVARIO.PasswordManager
 					{
 						entries = entries.Where(x => (x.Uid != entryUid)).ToList();
 						persistentSmartcardEntries[groupType] = entries;
+					}
+					finally
+					{
+						persistentLock.ExitWriteLock();
+					}
+				}
+			}
+			finally
+			{
+				persistentLock.ExitUpgradeableReadLock();
+			}
+
+			persistentLock.EnterUpgradeableReadLock();
+			try
+			{
+				IList<IPasswordEntryModel> entries;
+				if ((persistentRfidCredentials != null) && (persistentRfidEntries != null) && ((persistentRfidCredentials.Domain + @"\" + persistentRfidCredentials.User) == user) && persistentRfidEntries.TryGetValue(groupType, out entries) && entries.Where(x => (x.Uid == entryUid)).Any())
+				{
+					persistentLock.EnterWriteLock();
+					try
+					{
+						entries = entries.Where(x => (x.Uid != entryUid)).ToList();
+						persistentRfidEntries[groupType] = entries;
 					}
 					finally
 					{
