@@ -113,6 +113,7 @@ namespace ALVARIO.Reader
 
                         // The handler is attached on each successful open, including reopens after
                         // a disconnect.
+                        this.serialPort.DataReceived -= SerialPort_DataReceived;
                         this.serialPort.DataReceived += SerialPort_DataReceived;
                         statusFlag = true;
                         statusTimer = new Timer(StatusTimer_Callback, null, 100, Timeout.Infinite);
@@ -137,8 +138,17 @@ namespace ALVARIO.Reader
                 }
                 catch (Exception ex)
                 {
-                    eventLog?.LogEntry($"Failed to open serial port ({serialPortConfiguration.PortName}).\n{ex}",
-                        EventLogEntryType.Error);
+                    if (statusFlag)
+                    {
+                        eventLog?.LogEntry($"Failed to open serial port ({serialPortConfiguration.PortName}).\n{ex}",
+                            EventLogEntryType.Error);
+                        statusFlag = false;
+                    }
+
+                    IsPortOccupied = true;
+
+                    // restart reader
+                    statusTimer = new Timer(StatusTimer_Callback, null, 1000, Timeout.Infinite);
                 }
             }
         }
@@ -221,7 +231,9 @@ namespace ALVARIO.Reader
                     {
                         // The timer is armed before writing so a reply that arrives during Write
                         // still finds a timer to cancel.
-                        this.timeoutTimer = new Timer(TimeoutTimer_Callback, null, 500, Timeout.Infinite);
+                        var timer = new Timer(TimeoutTimer_Callback);
+                        this.timeoutTimer = timer;
+                        timer.Change(500, Timeout.Infinite);
                     }
 
                     serialPort.Write(item.Data, 0, item.Data.Length);
@@ -254,6 +266,13 @@ namespace ALVARIO.Reader
         /// </summary>
         private void TimeoutTimer_Callback(object state)
         {
+            // A reply that already completed this command has cleared or replaced the timer.
+            var timer = (Timer)state;
+            if (Interlocked.CompareExchange(ref timeoutTimer, null, timer) != timer)
+            {
+                return;
+            }
+
             SendResponse(ResponseStatus.Timeout, Exceptions.SendDataNoResponseException);
         }
 
@@ -278,8 +297,7 @@ namespace ALVARIO.Reader
         /// </summary>
         private void SendResponse(ResponseStatus status, string error, byte[] data = null)
         {
-            timeoutTimer?.Dispose();
-            timeoutTimer = null;
+            Interlocked.Exchange(ref timeoutTimer, null)?.Dispose();
 
             // Dequeue happens only after a reply, timeout, error or unacknowledged write, so the
             // queue head is always the command currently in flight.
@@ -337,7 +355,7 @@ namespace ALVARIO.Reader
                 // An empty queue means no command is awaiting a reply, so the bytes are treated as
                 // a scanned card rather than a command response.
                 var item = PeekSendDataItem();
-                if (item == null)
+                if (item == null || !writeDataInProgress)
                 {
                     // command was not sent; probably unsolicited response from the reader - card scanned!
 
