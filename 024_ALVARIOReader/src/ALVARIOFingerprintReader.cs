@@ -67,6 +67,8 @@ namespace ALVARIO.Reader
             // format active at that moment.
             while (deviceThreadRunning)
             {
+                try { morphoSmartDevice?.Dispose(); }
+                catch (Exception) { }
                 morphoSmartDevice = new MorphoSmartDevice();
 
                 // The scanner is picked by the serial number of the parent device; the type string
