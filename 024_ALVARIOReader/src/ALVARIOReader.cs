@@ -166,7 +166,14 @@ namespace ALVARIO.Reader
 				}
 				catch (Exception e)
 				{
-					eventLog?.LogEntry("Failed to open serial port (" + serialPortConfiguration.PortName + ").\n" + e, EventLogEntryType.Error);
+					if (statusFlag)
+					{
+						eventLog?.LogEntry("Failed to open serial port (" + serialPortConfiguration.PortName + ").\n" + e, EventLogEntryType.Error);
+						statusFlag = false;
+					}
+					IsPortOccupied = true;
+					statusTimer?.Dispose();
+					statusTimer = new Timer(StatusTimer_Callback, null, 1000, Timeout.Infinite);
 				}
 			}
 		}
@@ -786,6 +793,12 @@ namespace ALVARIO.Reader
 			}
 			catch { }
 
+			try
+			{
+				ReleaseContext();
+			}
+			catch { }
+
 			started = false;
 			isConnected = false;
 		}
@@ -853,6 +866,7 @@ namespace ALVARIO.Reader
 						else
 						{
 							eventLog?.WriteEntry("MIFARE Reader failed to detect devices.");
+							ReleaseContext();
 						}
 					}
 					else
@@ -864,6 +878,7 @@ namespace ALVARIO.Reader
 				{
 					eventLog?.WriteEntry("MIFARE Reader disconnected.");
 					isConnected = false;
+					ReleaseContext();
 				}
 			}
 
@@ -943,6 +958,7 @@ namespace ALVARIO.Reader
 				}
 				else if (cardConnected)
 				{
+					SCardLib.SCardDisconnect(hCard, 0);
 					cardConnected = false;
 					cardConnectedMifareCode = null;
 					OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldMifare));
@@ -1007,6 +1023,15 @@ namespace ALVARIO.Reader
 			// 16 characters. For example, bytes 01 02 03 04 give "04030201" followed by eight
 			// zeros. Status bytes that follow are ignored.
 			return BitConverter.ToString(receive.Take(4).Reverse().ToArray()).Replace("-", string.Empty).ToLower().PadRight(16, '0');
+		}
+
+		private void ReleaseContext()
+		{
+			if (hContext != IntPtr.Zero)
+			{
+				SCardLib.SCardReleaseContext(hContext);
+				hContext = IntPtr.Zero;
+			}
 		}
 
 		private void ClearBuffers()

@@ -144,6 +144,14 @@ namespace ALVARIO.Reader
             return ToInt(Unix.SCardDisconnect(hCard, (IntPtr)dwDisposition));
         }
 
+        public static int SCardReleaseContext(IntPtr hContext)
+        {
+            if (isWindows)
+                return Windows.SCardReleaseContext(hContext);
+
+            return ToInt(Unix.SCardReleaseContext(hContext));
+        }
+
         /// <summary>
         /// "Name 00 00", "Name 01 00" → "Name 0", "Name 1": readers of one name are numbered in list
         /// order, as Windows numbers them.
@@ -192,6 +200,9 @@ namespace ALVARIO.Reader
 
             [DllImport("winscard.dll")]
             public static extern int SCardDisconnect(IntPtr hCard, int dwDisposition);
+
+            [DllImport("winscard.dll")]
+            public static extern int SCardReleaseContext(IntPtr hContext);
         }
 
         [StructLayout(LayoutKind.Sequential)]
@@ -222,6 +233,9 @@ namespace ALVARIO.Reader
 
             [DllImport(Lib)]
             public static extern IntPtr SCardDisconnect(IntPtr hCard, IntPtr dwDisposition);
+
+            [DllImport(Lib)]
+            public static extern IntPtr SCardReleaseContext(IntPtr hContext);
         }
     }
 }
