@@ -117,6 +117,13 @@ namespace ALVARIO.Reader
             {
                 if (!isConnected & devicePresent) // A device has been connected
                 {
+                    if (hContext != IntPtr.Zero)
+                    {
+                        try { SCardLib.SCardReleaseContext(hContext); }
+                        catch { }
+                        hContext = IntPtr.Zero;
+                    }
+
                     // Establish context
                     int res = SCardLib.SCardEstablishContext(SCardLib.SCARD_SCOPE_SYSTEM,
                         0,
@@ -301,7 +308,7 @@ namespace ALVARIO.Reader
         }
 
         /// <summary>
-        /// The card is reset on disconnect; the PC/SC context is not released here.
+        /// The card is reset on disconnect and the PC/SC context is released.
         /// </summary>
         public void Stop()
         {
@@ -320,6 +327,13 @@ namespace ALVARIO.Reader
                     );
             }
             catch { }
+
+            if (hContext != IntPtr.Zero)
+            {
+                try { SCardLib.SCardReleaseContext(hContext); }
+                catch { }
+                hContext = IntPtr.Zero;
+            }
             
             started = false;
             isConnected = false;
