@@ -93,8 +93,8 @@ namespace ALVARIO.Reader
                     bool hasKey2 = false;
 
                     CspParameters cspParameters = new CspParameters((int)NativeMethods.PROV_RSA_FULL, providerName, cont);
-                    // Opens the container from the machine key store rather than the user's store.
-                    cspParameters.Flags = CspProviderFlags.UseMachineKeyStore;
+                    // Opens only an existing key in the user's store; no new key pair is created.
+                    cspParameters.Flags = CspProviderFlags.UseExistingKey;
 
                     String pkKeySign = null;
                     cspParameters.KeyNumber = (int)KeyNumber.Exchange;
@@ -308,6 +308,7 @@ namespace ALVARIO.Reader
 
                 // Initialize StringBuilder with byte buffer
                 StringBuilder pszData = new StringBuilder((int)pcbDataSize + 1);
+                uint bufferSize = pcbDataSize;
 
                 // Enumerate keyset names
                 while (NativeMethods.CryptGetProvParam(hProv, NativeMethods.PP_ENUMCONTAINERS, pszData, ref pcbDataSize, dwFlags))
@@ -316,6 +317,7 @@ namespace ALVARIO.Reader
                     // the first name would be returned forever.
                     dwFlags = NativeMethods.CRYPT_NEXT;
                     certificates.Add(pszData.ToString());
+                    pcbDataSize = bufferSize;
                 }
                 // Check errors
                 int error = Marshal.GetLastWin32Error();
