@@ -124,10 +124,9 @@ namespace ALVARIO.Reader.Client
 		#region Background thread
 		private void StartReadingThread()
 		{
-			readerThreadRunning = true;
-
 			readerThread = new Thread(new ThreadStart(ReadingThread));
 			readerThread.Priority = ThreadPriority.Normal;
+			readerThreadRunning = true;
 			readerThread.Start();
 		}
 
@@ -137,7 +136,7 @@ namespace ALVARIO.Reader.Client
 		/// </summary>
 		private void ReadingThread()
 		{
-			while (readerThreadRunning)
+			while (readerThreadRunning && readerThread == Thread.CurrentThread)
 			{
 				try
 				{
