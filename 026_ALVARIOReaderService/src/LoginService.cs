@@ -30,6 +30,7 @@ namespace ALVARIO.Reader.Service
         private string identity;
         private readonly StorageClientConfig storageClientConfig;
         private ResultGetUserSettings remoteUserSetting;
+        private string remoteUserSettingIdentity;
         private System.Threading.Timer timer;
         private const int TIMER_DELAY = 2000;
         private object statusLock = new object();
@@ -151,10 +152,14 @@ namespace ALVARIO.Reader.Service
                         {
                             userSettings = getUserSettingsRemoteResult;
                             remoteUserSetting = getUserSettingsRemoteResult;
+                            remoteUserSettingIdentity = identity;
                         }
 
                         // Not found in remote storage, fall back to the last remote settings
-                        userSettings ??= remoteUserSetting;
+                        if (string.Equals(remoteUserSettingIdentity, identity, StringComparison.OrdinalIgnoreCase))
+                        {
+                            userSettings ??= remoteUserSetting;
+                        }
                     }
 
                     if (userSettings == null)
