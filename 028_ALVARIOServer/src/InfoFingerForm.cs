@@ -191,8 +191,8 @@ namespace ALVARIO.Server {
 		}
 
 		private FingerTypes GetFingerTypeByComboBoxes() {
-			FingerTypes handType = (FingerTypes)((ComboBoxItem)comboBoxHands.SelectedItem).Value;
-			FingerTypes type = (FingerTypes)((ComboBoxItem)comboBoxFingers.SelectedItem).Value;
+			FingerTypes handType = comboBoxHands.SelectedItem != null ? (FingerTypes)((ComboBoxItem)comboBoxHands.SelectedItem).Value : 0;
+			FingerTypes type = comboBoxFingers.SelectedItem != null ? (FingerTypes)((ComboBoxItem)comboBoxFingers.SelectedItem).Value : 0;
 			// The hand bit and the finger bit are combined into one value, for example LeftHand |
 			// Thumb.
 			return handType | type;
