@@ -112,9 +112,9 @@ namespace ALVARIO.Server.Db
                             break;
                         case LoginHistoryFilterTimeRange.AllTime:
                         default:
-                            // AllTime copies the list at this point, so entries added later are
-                            // not seen until the range changes or the object is disposed.
-                            currentRecords = records.ToList().AsEnumerable();
+                            // AllTime reads the cached list directly, so entries added later are
+                            // seen like in the other ranges.
+                            currentRecords = records.AsEnumerable();
                             break;
                     }
 
