@@ -595,9 +595,9 @@ namespace ALVARIO.Server.Service
                     wsServer.Send(clientUid, base64);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Console.WriteLine($"Error processing client message: {ex}");
             }
         }
 
