@@ -21,6 +21,7 @@ namespace ALVARIO.Server.Service
 		private Timer configTimer;
 		private static FileSystemWatcher watcher;
 		private static ImportConfigModel config;
+		private static readonly object importLock = new object();
 
 		private const int CONFIG_TIMER_DELAY = 10000;
 		private const int IMPORT_TIMER_DELAY = 60000;
@@ -44,7 +45,10 @@ namespace ALVARIO.Server.Service
 
 			// First scheduled check runs one minute after start; each check re-arms this one-shot
 			// timer itself, so runs never overlap through this timer.
-			importTimer = new Timer(ImportTimer_Ended, this, IMPORT_TIMER_DELAY, Timeout.Infinite);
+			lock (importLock) {
+				importTimer?.Dispose();
+				importTimer = new Timer(ImportTimer_Ended, this, IMPORT_TIMER_DELAY, Timeout.Infinite);
+			}
 		}
 
 		/// <summary>
@@ -54,6 +58,7 @@ namespace ALVARIO.Server.Service
 		/// </summary>
 		private void OnImportConfigFileChanged(object source, FileSystemEventArgs e)
 		{
+			lock (importLock) {
 			// Reset timer
 			configTimer?.Dispose();
 			importTimer?.Dispose();
@@ -61,14 +66,19 @@ namespace ALVARIO.Server.Service
 			importTimer = new Timer(ImportTimer_Ended, this, IMPORT_TIMER_DELAY, Timeout.Infinite);
 
 			LoadImportConfig();
+			}
 		}
 
 		private void ConfigTimer_Ended(Object state)
 		{
+			lock (importLock) {
+			// A tick that was already queued when the provider was disposed does nothing.
+			if (config == null) return;
 			configTimer?.Dispose();
 			configTimer = null;
 
 			LoadImportConfig();
+			}
 		}
 
 		/// <summary>
@@ -87,6 +97,8 @@ namespace ALVARIO.Server.Service
 		/// </summary>
 		private void ImportTimer_Ended(Object state)
 		{
+			lock (importLock) {
+			if (config == null) return;
 			importTimer?.Dispose();
 
 			#region CSV Import
@@ -166,6 +178,7 @@ namespace ALVARIO.Server.Service
 			#endregion  CSV Import
 
 			importTimer = new Timer(ImportTimer_Ended, this, IMPORT_TIMER_DELAY, Timeout.Infinite);
+			}
 		}
 
 		private void ImportExternalIdentifiers(List<string> report, List<ALVARIO.Server.Utils.Models.ExternalIdentifierModel> externalIdentifiers, bool importNewOnly, bool removeNotPresented, bool overrideActivated)
@@ -202,10 +215,12 @@ namespace ALVARIO.Server.Service
 		/// </summary>
 		public void Dispose()
 		{
+			lock (importLock) {
 			watcher?.Dispose();
 			configTimer?.Dispose();
 			importTimer?.Dispose();
 			config = null;
+			}
 		}
 
 		#endregion Public members
