@@ -74,9 +74,6 @@ namespace ALVARIO.Server.Shared
             {
                 try
                 {
-                    timerTimeout.Dispose();
-                    timerTimeout = null;
-
                     var ip = (IPEndPoint)result.AsyncState;
                     var responseDatagram = client.EndReceive(result, ref ip);
 
@@ -85,6 +82,9 @@ namespace ALVARIO.Server.Shared
                     {
                         // replace 'Any ip address' with one from response
                         responseString = responseString.Replace(IPAddress.Any.MapToIPv4().ToString(), ip.Address.MapToIPv4().ToString());
+
+                        timerTimeout?.Dispose();
+                        timerTimeout = null;
 
                         this.discoveryServiceCallback?.Invoke(responseString);
                     }
