@@ -58,7 +58,16 @@ namespace ALVARIO.Server.Shared
                 try
                 {
                     var ip = (IPEndPoint)result.AsyncState;
-                    var clientDatagram = server.EndReceive(result, ref ip);
+                    byte[] clientDatagram;
+                    try
+                    {
+                        clientDatagram = server.EndReceive(result, ref ip);
+                    }
+                    catch(SocketException)
+                    {
+                        this.WaitForClient(); // keep listening after a failed receive
+                        return;
+                    }
 
                     this.WaitForClient(); // wait for new comer responses
 
