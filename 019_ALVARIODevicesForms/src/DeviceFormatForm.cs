@@ -916,7 +916,7 @@ namespace ALVARIO.Devices.Forms
             else
             {
                 // Versions starting with "RD3" end the command with 1, all others with 0.
-                var forceFormatNotChange = this.version.IndexOf("RD3") == 0;
+                var forceFormatNotChange = this.version?.IndexOf("RD3") == 0;
                 var b = Encoding.ASCII.GetBytes("$G00" + (forceFormatNotChange ? "1" : "0") + "\r\n");
                 var request = new CommandSendDataRequest(deviceID, b, true);
                 this.reader.SendCommand(Reader.Shared.Enums.Commands.SEND_DATA, request.SerializeAsByteArray(), (response) => {
@@ -924,8 +924,8 @@ namespace ALVARIO.Devices.Forms
                     // timer, and restore the buttons.
                     this.reader.DataReceived -= new EventHandler<Reader.Shared.DataEventArgs>(Reader_DataReceived);
 
-                    this.timer.Stop();
-                    this.timer.Dispose();
+                    this.timer?.Stop();
+                    this.timer?.Dispose();
                     this.timer = null;
 
                     this.testing = false;

@@ -940,10 +940,11 @@ namespace ALVARIO.Devices.Forms
             if (resultData.Status == ResponseStatus.Success || resultData.Status == ResponseStatus.NoResponse)
             {
                 // After a reset the controls are filled from the model defaults alone.
-                // originConfig keeps the pre-reset values, so the next save is compared against
-                // those. If the version is null or shorter than three characters, the defaults are
-                // empty and every control stays disabled.
+                // originConfig is cleared, so the next save sends every value. If the version is
+                // null or shorter than three characters, the defaults are empty and every control
+                // stays disabled.
                 this.config = new List<string>();
+                this.originConfig = new List<string>();
                 this.PopulateForm();
                 ShowMessageBox(Resources.DevicesConfig.ReaderReset, Resources.DevicesConfig.ReaderResetSuccess, MessageBoxIcon.Information);
             }
@@ -1021,8 +1022,8 @@ namespace ALVARIO.Devices.Forms
                     // The same teardown as Timer_Tick and Reader_DataReceived, run once the stop
                     // command is answered.
                     this.reader.DataReceived -= Reader_DataReceived;
-                    this.timer.Stop();
-                    this.timer.Dispose();
+                    this.timer?.Stop();
+                    this.timer?.Dispose();
                     this.timer = null;
                     this.testing = false;
                     this.HideStatus();

@@ -880,8 +880,8 @@ namespace ALVARIO.Devices.Forms
                 reader.SendCommand(Commands.SendDataToReader, request.SerializeAsByteArray(), (byte[] response) =>
                 {
                     this.reader.DataReceived -= Reader_DataReceived;
-                    this.timer.Stop();
-                    this.timer.Dispose();
+                    this.timer?.Stop();
+                    this.timer?.Dispose();
                     this.timer = null;
                     this.testing = false;
                     this.HideStatus();
