@@ -1065,12 +1065,14 @@ namespace ALVARIO.Devices.Forms
                             }
                             break;
                         case StatusEventTypes.OutFieldSmartcard:
+                            bool cardRemoved = false;
                             smartCardDeviceIDsInFieldLock.EnterWriteLock();
                             try
                             {
                                 if (smartCardDeviceIDsInField.Contains(e.DeviceID))
                                 {
                                     smartCardDeviceIDsInField.Remove(e.DeviceID);
+                                    cardRemoved = true;
                                 }
                             }
                             finally
@@ -1079,8 +1081,10 @@ namespace ALVARIO.Devices.Forms
                             }
 
                             // The card is removed from the list before closing, so the list is
-                            // consistent if anything still reads it during the close.
-                            if (CloseOnOutFieldSmartcard)
+                            // consistent if anything still reads it during the close. Only a card
+                            // seen in the field can leave it; the startup query's "no card" reply
+                            // closes nothing.
+                            if (CloseOnOutFieldSmartcard && cardRemoved)
                             {
                                 closeForm = true;
                             }
@@ -1257,13 +1261,15 @@ namespace ALVARIO.Devices.Forms
 
                     bool chainValid = false;
                     X509Chain chain = new X509Chain();
-                    // Revocation status is not part of this check. An exception from Build counts
-                    // the same as an invalid chain.
-                    chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                    // Revocation is checked online; a status that cannot be had (no revocation list
+                    // reachable) does not refuse the certificate, a revoked one does. An exception
+                    // from Build counts the same as an invalid chain.
+                    chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
                     var certificate = CertificateHelpers.GetCertificate(certificateItem.Thumbprint);
                     try
                     {
-                        chainValid = chain.Build(certificate);
+                        chainValid = chain.Build(certificate) || (chain.ChainStatus.Length > 0 && chain.ChainStatus.All(x =>
+                            (x.Status & ~(X509ChainStatusFlags.RevocationStatusUnknown | X509ChainStatusFlags.OfflineRevocation)) == 0));
                     }
                     catch
                     {

@@ -883,7 +883,7 @@ namespace ALVARIO.Reader.Client
             this.ALVARIOReader.Dispose();
 
             // Base
-            base.OnClosing(e);
+            base.OnFormClosing(e);
         }
 
         /// <summary>
