@@ -21,6 +21,7 @@ namespace ALVARIO.Forms.Controls
             }
             set
             {
+                if (!this.Focused) GotFocusPlaceholder();
                 this.placeholder = value;
                 // While focused the hint is left alone; it appears on the next focus loss.
                 if (!this.Focused) LostFocusPlaceholder();
