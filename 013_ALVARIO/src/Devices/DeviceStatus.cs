@@ -39,9 +39,9 @@ namespace ALVARIO.Devices
 
         public override bool Equals(object obj)
         {
-            // Exact equality, because the hash is unique per flag pair; the cast throws if obj is
-            // not a DeviceStatus.
-            return this.GetHashCode() == ((DeviceStatus)obj).GetHashCode();
+            // Exact equality, because the hash is unique per flag pair; a null obj or another type
+            // gives false.
+            return obj is DeviceStatus && this.GetHashCode() == ((DeviceStatus)obj).GetHashCode();
         }
     }
 }

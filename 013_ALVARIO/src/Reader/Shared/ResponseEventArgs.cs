@@ -103,7 +103,7 @@ namespace ALVARIO.Reader.Shared
                          (this.DeviceID.Equals(arg.DeviceID)) &&
                          (this.OriginData.SequenceEqual(arg.OriginData)) &&
                          (this.Data.SequenceEqual(arg.Data)) &&
-                         (this.Tag.Equals(arg.Tag));
+                         (string.Equals(this.Tag, arg.Tag));
 
             return result;
         }
