@@ -135,6 +135,7 @@ namespace ALVARIO.Reader
 					{
 						serialPort.DiscardInBuffer();
 						serialPort.DiscardOutBuffer();
+						serialPort.DataReceived -= SerialPort_DataReceived;
 						serialPort.DataReceived += SerialPort_DataReceived;
 
 						statusFlag = true;
@@ -299,7 +300,11 @@ namespace ALVARIO.Reader
 				try
 				{
 					if (queueItem.WaitForResponse)
-						timeoutTimer = new Timer(TimeoutTimer_Callback, null, 500, Timeout.Infinite);
+					{
+						var timer = new Timer(TimeoutTimer_Callback);
+						timeoutTimer = timer;
+						timer.Change(500, Timeout.Infinite);
+					}
 
 					serialPort.Write(queueItem.Data, 0, queueItem.Data.Length);
 
@@ -322,6 +327,9 @@ namespace ALVARIO.Reader
 
 		private void TimeoutTimer_Callback(object state)
 		{
+			// A reply that already completed this command has cleared or replaced the timer.
+			if (Interlocked.CompareExchange(ref timeoutTimer, null, (Timer)state) != state)
+				return;
 			SendResponse(ResponseStatus.NoResponse, Exceptions.SendDataNoResponseException, null);
 		}
 
@@ -342,8 +350,7 @@ namespace ALVARIO.Reader
 		/// </summary>
 		private void SendResponse(ResponseStatus status, string error, byte[] data = null)
 		{
-			timeoutTimer?.Dispose();
-			timeoutTimer = null;
+			Interlocked.Exchange(ref timeoutTimer, null)?.Dispose();
 
 			SendDataQueueItem queueItem = DequeueSendDataItem();
 			if (status != ResponseStatus.None && queueItem != null)
@@ -395,11 +402,11 @@ namespace ALVARIO.Reader
 				Buffer.BlockCopy(buffer, 0, data, data.Length - bytesRead, bytesRead);
 
 				SendDataQueueItem queueItem = PeekSendDataItem();
-				if (queueItem == null)
+				if (queueItem == null || !writeDataInProgress)
 				{
-					// With no queued command, a frame is taken as complete once a line feed
-					// arrives. Omnikey devices send no line feed, so whatever has arrived is
-					// processed straight away.
+					// With no command waiting for its reply (none queued, or one left from while the
+					// port was closed), a frame is taken as complete once a line feed arrives. Omnikey
+					// devices send no line feed, so whatever has arrived is processed straight away.
 					if (ByteUtils.IndexOfLF(data) != -1 || device.DeviceType == DeviceTypes.OMNIKEY_5x21)
 					{
 						data = ByteUtils.TrimAfterLF(data);

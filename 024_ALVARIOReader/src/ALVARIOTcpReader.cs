@@ -327,7 +327,11 @@ namespace ALVARIO.Reader
                     // Start timeout timer if a response is going to be expected,
                     // otherwise send response with no error
                     if (qItem.WaitForResponse)
-                        timeoutTimer = new System.Threading.Timer(TimeoutTimer_Callback, null, 500, -1);
+                    {
+                        var timer = new System.Threading.Timer(TimeoutTimer_Callback);
+                        timeoutTimer = timer;
+                        timer.Change(500, -1);
+                    }
 
                     NetworkStream stream = client.GetStream();
                     stream.WriteTimeout = WRITE_TIMEOUT;
@@ -358,6 +362,9 @@ namespace ALVARIO.Reader
 
         private void TimeoutTimer_Callback(object state)
         {
+            // A reply that already completed this command has cleared or replaced the timer.
+            if (Interlocked.CompareExchange(ref timeoutTimer, null, (System.Threading.Timer)state) != state)
+                return;
             SendResponse(ResponseStatus.NoResponse, Exceptions.SendDataNoResponseException, null);
         }
 
@@ -378,8 +385,7 @@ namespace ALVARIO.Reader
         private void SendResponse(ResponseStatus status, string error,
             byte[] data = null)
         {
-            timeoutTimer?.Dispose();
-            timeoutTimer = null;
+            Interlocked.Exchange(ref timeoutTimer, null)?.Dispose();
 
             SendDataQueueItem qItem = DequeueSendDataItem();
             // Status None dequeues without raising an event.
