@@ -117,6 +117,8 @@ namespace ALVARIO.Reader {
             // initialize MIFARE reader
             lock (readerMifareLock) {
                 if (!isConnectedMifare && isConnected) {
+                    // The context of an earlier pass is released before a new one is made.
+                    if (hContextMifare != IntPtr.Zero) SCardLib.SCardReleaseContext(hContextMifare);
                     var returnCode = SCardLib.SCardEstablishContext(SCardLib.SCARD_SCOPE_SYSTEM, 0, 0, ref hContextMifare);
                     if (returnCode == SCardLib.SCARD_S_SUCCESS) {
                          // DeviceName holds both reader names separated by ';', contactless first;
@@ -145,6 +147,7 @@ namespace ALVARIO.Reader {
             // initialize Smartcard reader
             lock (readerSmartcardLock) {
                 if (!isConnectedSmartcard && isConnected) {
+                    if (hContextSmartcard != IntPtr.Zero) SCardLib.SCardReleaseContext(hContextSmartcard);
                     var returnCode = SCardLib.SCardEstablishContext(SCardLib.SCARD_SCOPE_SYSTEM, 0, 0, ref hContextSmartcard);
                     if (returnCode == SCardLib.SCARD_S_SUCCESS) {
                         readersSmartcard = getReaders(hContextSmartcard, device.DeviceName.Split(';')[1]);
@@ -270,6 +273,7 @@ namespace ALVARIO.Reader {
                 else {
                     // if card wasn't connected before, don't callback anything
                     if (cardConnectedMifare) {
+                        SCardLib.SCardDisconnect(hCardMifare, 0);
                         cardConnectedMifare = false;
                         cardConnectedMifareCode = null;
                         OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldMifare));
@@ -298,6 +302,7 @@ namespace ALVARIO.Reader {
                 else {
                     // if card wasn't connected before, don't callback anything
                     if (cardConnectedSmartcard) {
+                        SCardLib.SCardDisconnect(hCardSmartcard, 0);
                         cardConnectedSmartcard =  false;
                         OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldSmartcard));
 
@@ -461,6 +466,13 @@ namespace ALVARIO.Reader {
                 SCardLib.SCardDisconnect(hCardSmartcard, SCARD_RESET_CARD);
             } catch {
             }
+            try {
+                SCardLib.SCardReleaseContext(hContextMifare);
+                SCardLib.SCardReleaseContext(hContextSmartcard);
+            } catch {
+            }
+            hContextMifare = IntPtr.Zero;
+            hContextSmartcard = IntPtr.Zero;
             started = false;
 
             isConnectedMifare = false;

@@ -241,6 +241,7 @@ namespace ALVARIO.Reader
                 {
                     if (cardConnected)
                     {
+                        SCardLib.SCardDisconnect(hCard, 0);
                         cardConnected = false;
                         OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldSmartcard));
                         this.inFieldSmartcardInitied = false;
