@@ -114,9 +114,9 @@ namespace ALVARIO.Reader.Client
 
         private void StartReadingThread()
         {
-            this.readerThreadRunning = true;
             this.readerThread = new Thread(ReadingThread);
             this.readerThread.Priority = ThreadPriority.Normal;
+            this.readerThreadRunning = true;
             this.readerThread.Start();
         }
 
@@ -126,7 +126,7 @@ namespace ALVARIO.Reader.Client
         /// </summary>
         private void ReadingThread()
         {
-            while (this.readerThreadRunning)
+            while (this.readerThreadRunning && this.readerThread == Thread.CurrentThread)
             {
                 try
                 {
