@@ -138,6 +138,31 @@ namespace ALVARIO.Tests.Forms
         }
 
         /// <summary>
+        /// Behind the service's licence the format window shows the output format the reader reports: Wiegand 66 on a
+        /// reader of version 2.16 or later; an older reader has no such item, and the box stays empty and disabled.
+        /// </summary>
+        [Fact]
+        public void FormatFormShowsTheReadersWiegand66FormatFromVersion216()
+        {
+            using (var ui = new UiThread())
+            {
+                (bool, string) Shown(string version) => ui.Invoke(() =>
+                {
+                    var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                    using var form = new DeviceFormatForm(AppTypes.DeviceServer, Rd5);
+                    var format = UiThread.Field<ComboBox>(form, "comboBoxFormat");
+                    typeof(DeviceFormatForm).GetField("version", flags).SetValue(form, version);
+                    typeof(DeviceFormatForm).GetField("config", flags).SetValue(form, new System.Collections.Generic.List<string> { "W66" });
+                    typeof(DeviceFormatForm).GetMethod("PopulateFormatForm", flags).Invoke(form, null);
+                    return (format.Enabled, (string)((ComboBoxItem)format.SelectedItem)?.Value);
+                });
+
+                Assert.Equal((true, "W66"), Shown("RD5-2.16"));
+                Assert.Equal((false, null), Shown("RD5-2.9"));
+            }
+        }
+
+        /// <summary>
         /// The reader window registers with the reader service, which starts the TCP reader of the SDK's application; behind
         /// the service's licence gate, the first card the reader reads is handed on and closes the window.
         /// </summary>

@@ -51,6 +51,28 @@ namespace ALVARIO.Tests.Forms
         }
 
         [Fact]
+        public void MessageBoxKeepsItsCheckboxBelowADescriptionOfSeveralLines()
+        {
+            using (var ui = new UiThread())
+            {
+                var box = ui.Show(() => new ALVARIOMessageBox(new ALVARIOMessageBoxContent
+                {
+                    Icon = ALVARIO.Forms.Resources.Assets.ALVARIO,
+                    Caption = "Restore",
+                    Title = "Restore",
+                    Description = string.Join(" ", Enumerable.Repeat("The credential of this name is stored already and would be overwritten.", 6)),
+                    Checkbox = "For all",
+                    RightButton = "Skip"
+                }));
+                Assert.True(ui.WaitUntil(() => UiThread.Field<Button>(box, "buttonRight").Text == "Skip"), "content not applied");
+                var description = ui.Invoke(() => UiThread.Field<Control>(box, "linkLabelDescription").Bounds);
+                Assert.True(description.Height > 40, "the description did not wrap");
+                Assert.True(ui.Invoke(() => UiThread.Field<CheckBox>(box, "checkBox1").Top) >= description.Bottom, "the checkbox lies over the description");
+                ui.Invoke(() => box.Dispose());
+            }
+        }
+
+        [Fact]
         public void TimedMessageBoxCountsDownAndClosesWhenItsCallbackSaysSo()
         {
             using (var ui = new UiThread())

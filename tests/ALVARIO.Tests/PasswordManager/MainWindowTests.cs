@@ -256,9 +256,27 @@ namespace ALVARIO.Tests.PasswordManager
                 Assert.Equal(new[] { "Home", "Work" }, ui.Invoke(() => Rows(Field<ListView>(form, "listViewGroups"))));
 
                 // Typing into the search box raises the search, which needs no licence.
+                ui.Invoke(() => Field<ListView>(form, "listViewGroups").Items.Cast<ListViewItem>().Single(x => x.Text == "Work").Selected = true);
                 ui.Invoke(() => form.mainMenu.SearchText = "MAIL");
                 ui.Invoke(() => Call(form, "MenuClick", null, MenuTypes.Search));
                 Assert.Equal(new[] { "Home", "Home mail", "Work", "Work mail" }, ui.Invoke(() => Rows(Field<ListView>(form, "listViewEntries"))));
+
+                // Behind the licence, an entry of another group than the selected one is saved and deleted in its own group.
+                var homeMail = Field<System.Collections.Generic.Dictionary<Guid, System.Collections.Generic.List<IPasswordEntryModel>>>(form, "entries")
+                    .Values.SelectMany(x => x).Single(x => x.Title == "Home mail");
+                homeMail.Password = "new";
+                ui.Invoke(() => Call(form, "EntrySave", new Form(), new EntryFormEventArgs(homeMail)));
+                using (var storage = new StorageLocal())
+                {
+                    var stored = storage.GetGroupsAndEntriesAsync(user, GroupTypes.Local, Password).Result;
+                    var byName = stored.PasswordGroups.ToDictionary(x => x.Name, x => stored.PasswordEntriesByGroups[x.Uid.ToString()]);
+                    Assert.Equal(new[] { "Work bank", "Work mail" }, byName["Work"].Select(x => x.Title).OrderBy(x => x));
+                    Assert.Equal("new", byName["Home"].Single(x => x.Title == "Home mail").Password);
+                }
+                ui.Answer = "Yes";
+                ui.Invoke(() => Call(form, "EntryDelete", homeMail));
+                Assert.StartsWith(SharedResources.Labels.EntryDelete + ":", ui.NextDialog());
+                Assert.Equal(new[] { "Work", "Work mail" }, ui.Invoke(() => Rows(Field<ListView>(form, "listViewEntries"))));
                 Assert.Null(ui.NextDialog(1));
                 Exit(ui, form);
             }

@@ -179,5 +179,32 @@ namespace ALVARIO.Tests.Readers
                 }
             }
         }
+
+        [Fact]
+        public void AReaderWhosePortCannotBeSetYetConnectsOnceItIsKnown()
+        {
+            using (var standIn = new SerialReaderStandIn())
+            {
+                var device = new RemoteDevice
+                {
+                    DeviceID = new DeviceIdentity(@"USB\\VID_0483&PID_A33C\\rh5mc2"), DeviceType = DeviceTypes.RD5, DeviceName = DeviceRD5.DEVICE_NAME_RH5MC,
+                    UsageType = DeviceUsageTypes.RfidReader, PortName = null, Connected = true
+                };
+                using (var reader = ALVARIOReader.InitializeReader(device, new ServiceLayer()))
+                {
+                    reader.Start();
+                    Assert.False(reader.IsConnected);
+                    Assert.True(reader.IsPortOccupied);
+
+                    // Just attached, the device has no port name yet, and the port cannot be set; once it has one, the reader's
+                    // retry opens it.
+                    device.PortName = standIn.Port;
+                    var until = DateTime.UtcNow + Wait;
+                    while (!reader.IsConnected && DateTime.UtcNow < until)
+                        System.Threading.Thread.Sleep(100);
+                    Assert.True(reader.IsConnected, "the reader did not retry its port");
+                }
+            }
+        }
     }
 }

@@ -43,5 +43,20 @@ namespace ALVARIO.Tests.Server
                 ServiceHost.Ip("netns delete " + ns);
             }
         }
+
+        [Fact]
+        public void AClientThatHearsAnotherDatagramFirstStillEndsWithNoServer()
+        {
+            var done = new ManualResetEventSlim();
+            string datagram = "none";
+            using (new DiscoveryClient(x => { datagram = x; done.Set(); }))
+            using (var other = new System.Net.Sockets.UdpClient())
+            {
+                var stray = System.Text.Encoding.UTF8.GetBytes("not a server");
+                other.Send(stray, stray.Length, "127.0.0.1", Configuration.DISCOVERY_SERVICE_PORT_CLIENT);
+                Assert.True(done.Wait(Configuration.DISCOVERY_SERVICE_TIMEOUT + 5000), "the caller was never answered");
+            }
+            Assert.Null(datagram);
+        }
     }
 }
