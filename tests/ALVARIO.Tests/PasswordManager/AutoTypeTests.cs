@@ -127,6 +127,7 @@ namespace ALVARIO.Tests.PasswordManager
             var card = new ALVARIOCredentialsCard("card", "card-" + Guid.NewGuid().ToString("N"), "DOM", "carduser", password);
             using (var credentials = new ALVARIO.CredentialStorage.StorageLocal())
                 Assert.True(credentials.SaveAsync(card).Result.Success);
+            Guid entryUid;
             using (var storage = new StorageLocal())
             {
                 var group = storage.SaveGroupAsync(@"DOM\carduser", new PasswordGroupModel { Name = "Web" }, GroupTypes.Local, password).Result;
@@ -143,6 +144,7 @@ namespace ALVARIO.Tests.PasswordManager
                     AutoTypeKeypress = true
                 }, group.Uid, GroupTypes.Local, password).Result;
                 Assert.True(entry.Success, entry.Error);
+                entryUid = entry.Uid;
             }
             // The card lies on the RH5MC RFID reader (its stand-in on a pty) as the password manager starts.
             DevicesTests.WriteUsbFixture();
@@ -169,6 +171,12 @@ namespace ALVARIO.Tests.PasswordManager
 
                         Assert.True(ui.WaitUntil(() => pass.Text == "s3cret"), "typed: '" + ui.Invoke(() => user.Text) + "' / '" + ui.Invoke(() => pass.Text) + "'");
                         Assert.Equal("anna", ui.Invoke(() => user.Text));
+
+                        // The entry is deleted while the card still lies on the reader: another such window gets nothing.
+                        typer.DeletePersistentEntry(@"DOM\carduser", entryUid, GroupTypes.Local);
+                        TargetWindow(ui, title + " 2", out user, out pass);
+                        System.Threading.Thread.Sleep(3000);
+                        Assert.Equal("", ui.Invoke(() => pass.Text));
                     }
                 }
                 finally
