@@ -1,5 +1,5 @@
 // Stand-in: plain C# declarations of the Windows SDK's credential-provider interface (credentialprovider.h), the part
-// that the logon plug-in (018) and its host use. Interfaces keep the header's method order (the COM vtable); enums keep
+// that the logon plug-in (ALVARIO.CredentialProvider) and its host use. Interfaces keep the header's method order (the COM vtable); enums keep
 // the header's values; only the members used are declared.
 using System;
 using System.Runtime.InteropServices;

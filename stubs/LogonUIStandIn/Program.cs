@@ -1,4 +1,4 @@
-// Stand-in for Windows LogonUI, the host that loads the logon plug-in (018). It makes the host's calls in the host's
+// Stand-in for Windows LogonUI, the host that loads the logon plug-in (ALVARIO.CredentialProvider). It makes the host's calls in the host's
 // order and prints what the plug-in answers: the provider, the logon scenario, the events sinks, the field
 // descriptors, the tile's fields, selection and the serialization.
 using System;

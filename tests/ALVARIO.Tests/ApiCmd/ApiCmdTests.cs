@@ -18,7 +18,7 @@ using Xunit;
 namespace ALVARIO.Tests.ApiCmd
 {
     /// <summary>
-    /// The command-line tool (014) run as the README runs it, mono ALVARIO.API.Cmd.exe COMMAND[-FORMAT] args, from the
+    /// The command-line tool (ALVARIO.API.Cmd) run as the README runs it, mono ALVARIO.API.Cmd.exe COMMAND[-FORMAT] args, from the
     /// reader service's folder and with the service's registry, against the service started as the reader tests start it.
     /// </summary>
     internal static class ApiCmd

@@ -27,7 +27,7 @@ using DevicesStatus = ALVARIO.CredentialProvider.Resources.DevicesStatus;
 namespace ALVARIO.Tests.CredentialProvider
 {
     /// <summary>
-    /// The logon plug-in (018) as LogonUI drives it: the provider, its tile, the packed credential and, behind the
+    /// The logon plug-in (ALVARIO.CredentialProvider) as LogonUI drives it: the provider, its tile, the packed credential and, behind the
     /// licence gate, the on-demand logon fed by the reader pipe. It writes the test registry, so it runs alone.
     /// </summary>
     [Collection("storage-registry")]

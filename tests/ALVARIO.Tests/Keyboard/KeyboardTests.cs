@@ -18,7 +18,7 @@ using KeyboardLabels = ALVARIO.Keyboard.Resources.Labels;
 namespace ALVARIO.Tests.Keyboard
 {
     /// <summary>
-    /// The keyboard wedge (012): card numbers formatted by the saved options and typed into the focused window.
+    /// The keyboard wedge (ALVARIO.Keyboard): card numbers formatted by the saved options and typed into the focused window.
     /// </summary>
     [Collection("password-manager")]
     public class KeyboardTests

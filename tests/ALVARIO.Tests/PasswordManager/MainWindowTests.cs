@@ -24,7 +24,7 @@ namespace ALVARIO.Tests.PasswordManager
     public class PasswordManagerCollection { }
 
     /// <summary>
-    /// The Password Manager's window (022 MainForm on the shared 003 screens) under Xvfb, on local storage in the
+    /// The Password Manager's window (ALVARIO.PasswordManager MainForm on the shared ALVARIO.PasswordManager.Shared screens) under Xvfb, on local storage in the
     /// tests' registry. The licence stand-in refuses, so the licensed jobs stop at the licence message; behind it
     /// they are called the way MenuClick calls them.
     /// </summary>

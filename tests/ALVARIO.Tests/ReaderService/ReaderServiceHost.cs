@@ -20,7 +20,7 @@ using Xunit;
 namespace ALVARIO.Tests.ReaderService
 {
     /// <summary>
-    /// The reader service (026) started the way the README starts it, with mono-service, from a copy of bin/ in a
+    /// The reader service (ALVARIO.Reader.Service) started the way the README starts it, with mono-service, from a copy of bin/ in a
     /// temporary folder, with a registry of its own. It runs in a network namespace of its own (unshare -n): its
     /// discovery broadcast at start never leaves the namespace; the named pipe is a Unix socket in /tmp, which every
     /// namespace shares. Sockets that must meet the service's (TCP readers, the remote client) are made inside its

@@ -21,7 +21,7 @@ namespace ALVARIO.Tests.Readers
     }
 
     /// <summary>
-    /// The reader drivers (024), made the way the reader service makes them (ALVARIOReader.InitializeReader) for a device
+    /// The reader drivers (ALVARIO.Reader), made the way the reader service makes them (ALVARIOReader.InitializeReader) for a device
     /// as the device layer describes it, against device stand-ins: a TCP reader on 127.0.0.1 and the fingerprint SDK's
     /// stand-in (stubs/Morpho).
     /// </summary>

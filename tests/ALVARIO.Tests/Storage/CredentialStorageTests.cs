@@ -17,7 +17,7 @@ using Xunit;
 
 namespace ALVARIO.Tests.Storage
 {
-    /// <summary>The credential store (006 on 004's entities) in the tests' own registry, called through IStorage as the programs do.</summary>
+    /// <summary>The credential store (ALVARIO.CredentialStorage on ALVARIO.CredentialStorage.Entities's entities) in the tests' own registry, called through IStorage as the programs do.</summary>
     [Collection("storage-registry")]
     public class CredentialStorageTests
     {

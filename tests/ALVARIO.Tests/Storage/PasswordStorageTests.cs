@@ -12,7 +12,7 @@ using Xunit;
 
 namespace ALVARIO.Tests.Storage
 {
-    /// <summary>The password store (023 on 005's entities) in the tests' own registry, called through IStorage as the password manager does.</summary>
+    /// <summary>The password store (ALVARIO.PasswordStorage on ALVARIO.PasswordStorage.Entities's entities) in the tests' own registry, called through IStorage as the password manager does.</summary>
     [Collection("storage-registry")]
     public class PasswordStorageTests
     {

@@ -14,7 +14,7 @@ using StorageErrors = ALVARIO.CredentialStorage.Resources.Errors;
 namespace ALVARIO.Tests.Storage
 {
     /// <summary>
-    /// The client side of the ALVARIO server (031 ServerComm, 006 StorageRemote, StorageSync) against the suite's own
+    /// The client side of the ALVARIO server (ALVARIO.Server.Shared ServerComm, ALVARIO.CredentialStorage StorageRemote, StorageSync) against the suite's own
     /// encrypted TCP server on 127.0.0.1, whose answers the tests give.
     /// </summary>
     [Collection("storage-registry")]

@@ -12,7 +12,7 @@ namespace ALVARIO.Devices.Enums
         TcpReader = 4,
         CombinedMifareSmartcardReader = 5,
         /// <summary>
-        /// Not a reader the caller knows (022 MainReader's start value).
+        /// Not a reader the caller knows (ALVARIO.PasswordManager MainReader's start value).
         /// </summary>
         Undefined = -1
     }
