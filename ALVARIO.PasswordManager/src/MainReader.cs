@@ -545,21 +545,21 @@ namespace ALVARIO.PasswordManager
                             // again.
                             loadRfidTimer?.Dispose();
                             loadRfidTimer = null;
-                            bool flag = false;
+                            bool cardInField = false;
                             deviceIDsInFieldLock.EnterReadLock();
                             try
                             {
-                                // UserRfid and UserFingerprint share this case, and the type
+                                // RfidReader and FingerprintReader share this case, and the type
                                 // reported depends only on whether the sending reader is in the
-                                // RFID in-field list. A UserRfid read from a reader not in that
+                                // RFID in-field list. An RfidReader read from a reader not in that
                                 // list is reported as Fingerprint.
-                                flag = rfidDeviceIDsInField.Where(x => x == args.DeviceID).Any();
+                                cardInField = rfidDeviceIDsInField.Where(x => x == args.DeviceID).Any();
                             }
                             finally
                             {
                                 deviceIDsInFieldLock.ExitReadLock();
                             }
-                            if (!flag)
+                            if (!cardInField)
                             {
                                 OnCredentialsReceived?.Invoke(null, new MainReaderEventArgs(args.DeviceID, ReaderCredentialsTypes.Fingerprint, credentials));
                             }
