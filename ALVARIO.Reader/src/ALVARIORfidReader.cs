@@ -796,7 +796,7 @@ namespace ALVARIO.Reader
 
 			try
 			{
-				SCardLib.SCardDisconnect(hCard, 1);
+				SCardLib.SCardDisconnect(hCard, SCardLib.SCARD_RESET_CARD);
 			}
 			catch { }
 
