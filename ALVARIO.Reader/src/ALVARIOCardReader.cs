@@ -68,7 +68,7 @@ namespace ALVARIO.Reader
         /// <summary>
         /// Limits the open-failure log to one entry until the port opens successfully again.
         /// </summary>
-        private bool statusFlag = true;
+        private bool logOpenFailure = true;
         public void Start()
         {
             if (serialPort == null)
@@ -115,17 +115,17 @@ namespace ALVARIO.Reader
                         // a disconnect.
                         this.serialPort.DataReceived -= SerialPort_DataReceived;
                         this.serialPort.DataReceived += SerialPort_DataReceived;
-                        statusFlag = true;
+                        logOpenFailure = true;
                         statusTimer = new Timer(StatusTimer_Callback, null, 100, Timeout.Infinite);
                     }
                     else
                     {
                         // logging
-                        if (statusFlag)
+                        if (logOpenFailure)
                         {
                             eventLog?.LogEntry($"Failed to open serial port ({serialPortConfiguration.PortName}).",
                                 EventLogEntryType.Error);
-                            statusFlag = false;
+                            logOpenFailure = false;
                         }
 
                         // Open returned without the port being open, treated as the port being
@@ -138,11 +138,11 @@ namespace ALVARIO.Reader
                 }
                 catch (Exception ex)
                 {
-                    if (statusFlag)
+                    if (logOpenFailure)
                     {
                         eventLog?.LogEntry($"Failed to open serial port ({serialPortConfiguration.PortName}).\n{ex}",
                             EventLogEntryType.Error);
-                        statusFlag = false;
+                        logOpenFailure = false;
                     }
 
                     IsPortOccupied = true;

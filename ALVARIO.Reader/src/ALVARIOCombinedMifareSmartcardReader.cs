@@ -31,9 +31,6 @@ namespace ALVARIO.Reader {
         private const int WAIT_FOR_CERTIFICATE_INSERT_DELAY = 1000;
         private Timer insertTimer;
 
-        private const int SCARD_RESET_CARD = 1;
-        private const int SCARD_E_UNKNOWN_READER = unchecked((int)0x80100009);
-
         private bool started;
 
         // variables for Mifare reader
@@ -253,7 +250,7 @@ namespace ALVARIO.Reader {
                             cardConnectedMifareCode = UID.ToUpper();
                             byte[] data = Encoding.ASCII.GetBytes(cardConnectedMifareCode);
 
-                            ReaderDataEventArgs args = new ReaderDataEventArgs(DeviceID.ToString(), data, 0, 0);
+                            ReaderDataEventArgs args = new ReaderDataEventArgs(DeviceID.ToString(), data, ReaderDataEventArgs.DATA_TYPE_CARD, 0);
 
                             // If a chip card is already inserted, the UID is not passed on;
                             // otherwise DataReceived fires after the delay unless a chip card
@@ -332,14 +329,14 @@ namespace ALVARIO.Reader {
                 deviceMifareName = readersMifare[deviceMifareIndex];
             }
 
-            int state = 0, atr = 0;
-            byte recv = 0;
-            int reclen = 0;
+            int readerLength = 0, state = 0;
+            byte atr = 0;
+            int atrLength = 0;
 
             // if reader is already connected, get current status
             int ret;
             if (cardConnectedMifare) {
-                ret = SCardLib.SCardStatus(hCardMifare, deviceMifareName, ref state, ref atr, ref protocolMifare, ref recv, ref reclen);
+                ret = SCardLib.SCardStatus(hCardMifare, deviceMifareName, ref readerLength, ref state, ref protocolMifare, ref atr, ref atrLength);
             }
             else {
                 ret = SCardLib.SCardConnect(hContextMifare, deviceMifareName, SCardLib.SCARD_SHARE_SHARED, SCardLib.SCARD_PROTOCOL_T0 | SCardLib.SCARD_PROTOCOL_T1, ref hCardMifare, ref protocolMifare);
@@ -347,7 +344,7 @@ namespace ALVARIO.Reader {
           
             if (ret != SCardLib.SCARD_S_SUCCESS) {
                 // if reader is unknown - try the next one
-                while (!cardConnectedMifare && ret == SCARD_E_UNKNOWN_READER) {
+                while (!cardConnectedMifare && ret == (int)SCardRetValue.SCARD_E_UNKNOWN_READER) {
                     deviceMifareIndex++;
                     if (deviceMifareIndex >= readersMifare.Count) {
                         break;
@@ -377,14 +374,14 @@ namespace ALVARIO.Reader {
                 deviceSmartcardName = readersSmartcard[deviceSmartcardIndex];
             }
 
-            int state = 0, atr = 0;
-            byte recv = 0;
-            int reclen = 0;
+            int readerLength = 0, state = 0;
+            byte atr = 0;
+            int atrLength = 0;
 
             // if reader is already connected, get current status
             int ret;
             if (cardConnectedSmartcard) {
-                ret = SCardLib.SCardStatus(hCardSmartcard, deviceSmartcardName, ref state, ref atr, ref protocolSmartcard, ref recv, ref reclen);
+                ret = SCardLib.SCardStatus(hCardSmartcard, deviceSmartcardName, ref readerLength, ref state, ref protocolSmartcard, ref atr, ref atrLength);
             }
             else {
                 ret = SCardLib.SCardConnect(hContextSmartcard, deviceSmartcardName, SCardLib.SCARD_SHARE_SHARED, SCardLib.SCARD_PROTOCOL_T0 | SCardLib.SCARD_PROTOCOL_T1, ref hCardSmartcard, ref protocolSmartcard);
@@ -393,7 +390,7 @@ namespace ALVARIO.Reader {
 
             if (ret != SCardLib.SCARD_S_SUCCESS) {
                 // if reader is unknown - try the next one
-                while (!cardConnectedSmartcard && ret == SCARD_E_UNKNOWN_READER) {
+                while (!cardConnectedSmartcard && ret == (int)SCardRetValue.SCARD_E_UNKNOWN_READER) {
                     deviceSmartcardIndex++;
                     if (deviceSmartcardIndex >= readersSmartcard.Count) {
                         break;
@@ -458,12 +455,12 @@ namespace ALVARIO.Reader {
 
             }
             try {
-                SCardLib.SCardDisconnect(hCardMifare, SCARD_RESET_CARD);
+                SCardLib.SCardDisconnect(hCardMifare, SCardLib.SCARD_RESET_CARD);
             }
             catch {
             }
             try {
-                SCardLib.SCardDisconnect(hCardSmartcard, SCARD_RESET_CARD);
+                SCardLib.SCardDisconnect(hCardSmartcard, SCardLib.SCARD_RESET_CARD);
             } catch {
             }
             try {

@@ -122,7 +122,7 @@ namespace ALVARIO.Reader
                             }
                         // After any real result, wait before the next capture so one finger touch
                         // is not reported several times.
-                        Thread.Sleep(1500);
+                        Thread.Sleep(Configuration.REPEAT_ENROLL);
                     }
                 }
                 catch (CommunicationException dcEx)

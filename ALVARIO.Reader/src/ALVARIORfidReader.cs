@@ -36,14 +36,14 @@ namespace ALVARIO.Reader
 		private Timer readTimer;
 		private Timer checkTimer;
 		private Timer checkTimerConfirm;
-		private bool checkInitied;
+		private bool fieldCheckStarted;
 		private readonly SerialPortConfiguration serialPortConfiguration;
 		private byte[] data;
 		private bool writeDataInProgress;
 		private bool cardConnected;
-		private bool inFieldInitied;
+		private bool fieldStateReported;
 
-		private bool statusFlag = true;
+		private bool logOpenFailure = true;
 		private Queue<SendDataQueueItem> writeDataQueue = new Queue<SendDataQueueItem>();
 		private ReaderWriterLockSlim writeDataQueueLock = new ReaderWriterLockSlim();
 
@@ -113,7 +113,7 @@ namespace ALVARIO.Reader
 			// StatusTimer_Callback.
 			if (!device.IsConnected())
 			{
-				statusTimer = new Timer(StatusTimer_Callback, null, 1000, Timeout.Infinite);
+				statusTimer = new Timer(StatusTimer_Callback, null, Configuration.STATUS_TIME_RECONNECT, Timeout.Infinite);
 				return;
 			}
 
@@ -138,43 +138,43 @@ namespace ALVARIO.Reader
 						serialPort.DataReceived -= SerialPort_DataReceived;
 						serialPort.DataReceived += SerialPort_DataReceived;
 
-						statusFlag = true;
+						logOpenFailure = true;
 						statusTimer?.Dispose();
 						// The status timer is one-shot. Its callback re-arms it every 100 ms while
 						// the port is open and calls Start again once the port is closed, which
 						// reopens it.
-						statusTimer = new Timer(StatusTimer_Callback, null, 100, Timeout.Infinite);
+						statusTimer = new Timer(StatusTimer_Callback, null, Configuration.STATUS_TIME_CHECK, Timeout.Infinite);
 
 						if (InFieldSupported())
 						{
-							checkInitied = true;
+							fieldCheckStarted = true;
 							CheckIsInField(true);
 						}
 					}
 					else
 					{
 						// Logs the open failure only once until a later successful open sets
-						// statusFlag again.
-						if (statusFlag)
+						// logOpenFailure again.
+						if (logOpenFailure)
 						{
 							eventLog?.LogEntry("Failed to open serial port (" + serialPortConfiguration.PortName + ").", EventLogEntryType.Error);
-							statusFlag = false;
+							logOpenFailure = false;
 						}
 
 						IsPortOccupied = true;
-						statusTimer = new Timer(StatusTimer_Callback, null, 1000, Timeout.Infinite);
+						statusTimer = new Timer(StatusTimer_Callback, null, Configuration.STATUS_TIME_RECONNECT, Timeout.Infinite);
 					}
 				}
 				catch (Exception e)
 				{
-					if (statusFlag)
+					if (logOpenFailure)
 					{
 						eventLog?.LogEntry("Failed to open serial port (" + serialPortConfiguration.PortName + ").\n" + e, EventLogEntryType.Error);
-						statusFlag = false;
+						logOpenFailure = false;
 					}
 					IsPortOccupied = true;
 					statusTimer?.Dispose();
-					statusTimer = new Timer(StatusTimer_Callback, null, 1000, Timeout.Infinite);
+					statusTimer = new Timer(StatusTimer_Callback, null, Configuration.STATUS_TIME_RECONNECT, Timeout.Infinite);
 				}
 			}
 		}
@@ -270,7 +270,7 @@ namespace ALVARIO.Reader
 			{
 				if (serialPort.IsOpen)
 				{
-					statusTimer = new Timer(StatusTimer_Callback, null, 100, Timeout.Infinite);
+					statusTimer = new Timer(StatusTimer_Callback, null, Configuration.STATUS_TIME_CHECK, Timeout.Infinite);
 					return;
 				}
 
@@ -303,7 +303,7 @@ namespace ALVARIO.Reader
 					{
 						var timer = new Timer(TimeoutTimer_Callback);
 						timeoutTimer = timer;
-						timer.Change(500, Timeout.Infinite);
+						timer.Change(Configuration.WAIT_FOR_RESPONSE, Timeout.Infinite);
 					}
 
 					serialPort.Write(queueItem.Data, 0, queueItem.Data.Length);
@@ -379,7 +379,7 @@ namespace ALVARIO.Reader
 			// Each DataReceived event restarts a 200 ms timer, so the port is read only after the
 			// line has been quiet for 200 ms. Fragments arriving in bursts are then handled as one
 			// read, which is added to the bytes already collected in data.
-			readTimer = new Timer(ReadTimer_Callback, e, 200, Timeout.Infinite);
+			readTimer = new Timer(ReadTimer_Callback, e, Configuration.WAIT_BEFORE_READ, Timeout.Infinite);
 		}
 
 		private void ReadTimer_Callback(object state)
@@ -434,7 +434,7 @@ namespace ALVARIO.Reader
 									checkInField = false;
 
 									OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldRfid));
-									inFieldInitied = true;
+									fieldStateReported = true;
 								}
 								else
 								{
@@ -444,10 +444,10 @@ namespace ALVARIO.Reader
 									// NotInField is raised only once at start-up, before any
 									// in-field state has been reported. After that, repeated T00
 									// replies while no card is present stay silent.
-									if (!inFieldInitied)
+									if (!fieldStateReported)
 									{
 										OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.OutFieldRfid));
-										inFieldInitied = true;
+										fieldStateReported = true;
 									}
 								}
 							}
@@ -470,7 +470,7 @@ namespace ALVARIO.Reader
 								SetCardConnectedRfidCode(DeviceID.ToString(), text);
 								cardConnected = true;
 								OnStatus?.Invoke(null, new ReaderStatusEventArgs(DeviceID, StatusEventTypes.InFieldRfid));
-								inFieldInitied = true;
+								fieldStateReported = true;
 							}
 
 							// Codes of four characters or fewer, and codes made only of '0', are
@@ -478,7 +478,7 @@ namespace ALVARIO.Reader
 							// dropped.
 							if (text.Length > 4 && text.Any(x => x != '0'))
 							{
-								var args = new ReaderDataEventArgs(DeviceID.ToString(), data, 0, 0);
+								var args = new ReaderDataEventArgs(DeviceID.ToString(), data, ReaderDataEventArgs.DATA_TYPE_CARD, 0);
 								DataReceived?.Invoke(null, args);
 							}
 						}
@@ -503,8 +503,8 @@ namespace ALVARIO.Reader
 			if (data == null && InFieldSupported() && checkInField)
 			{
 				// Only the very first check runs after 100 ms; later checks run after 2000 ms.
-				bool checkImmediately = !cardConnected && !checkInitied;
-				checkInitied = true;
+				bool checkImmediately = !cardConnected && !fieldCheckStarted;
+				fieldCheckStarted = true;
 				CheckIsInField(checkImmediately);
 			}
 		}
@@ -525,8 +525,8 @@ namespace ALVARIO.Reader
 			// For example, with an immediate check the query goes out at 100 ms and the confirm
 			// query at 3100 ms; otherwise at 2000 ms and 5000 ms. The confirm query repeats the
 			// first one in case its reply was lost. The T00 handler cancels the confirm query.
-			int dueTime = checkImmediately ? 100 : 2000;
-			int confirmDueTime = dueTime + 3000;
+			int dueTime = checkImmediately ? 100 : Configuration.CHECK_IN_FIELD_TIMER;
+			int confirmDueTime = dueTime + Configuration.CHECK_IN_FIELD_TIMER_CONFIRM;
 
 			checkTimer?.Dispose();
 			checkTimer = new Timer(CheckIsInField_Callback, null, dueTime, Timeout.Infinite);
@@ -860,8 +860,8 @@ namespace ALVARIO.Reader
 			{
 				if (!isConnected && deviceConnected)
 				{
-					int retCode = SCardLib.SCardEstablishContext(2, 0, 0, ref hContext);
-					if (retCode == 0)
+					int retCode = SCardLib.SCardEstablishContext(SCardLib.SCARD_SCOPE_SYSTEM, 0, 0, ref hContext);
+					if (retCode == SCardLib.SCARD_S_SUCCESS)
 					{
 						readers = getReaders(hContext, device.DeviceName);
 						if (readers != null && readers.Count > 0)
@@ -954,7 +954,7 @@ namespace ALVARIO.Reader
 						{
 							cardConnectedMifareCode = uid.ToUpper();
 							byte[] codeData = Encoding.ASCII.GetBytes(cardConnectedMifareCode);
-							var args = new ReaderDataEventArgs(DeviceID.ToString(), codeData, 0, 0);
+							var args = new ReaderDataEventArgs(DeviceID.ToString(), codeData, ReaderDataEventArgs.DATA_TYPE_CARD, 0);
 							DataReceived?.Invoke(null, args);
 						}
 						else
@@ -974,7 +974,7 @@ namespace ALVARIO.Reader
 			}
 
 			// Card presence is polled every 50 ms. The poll stops once isConnected turns false.
-			readTimer = new Timer(ReadTimer_Callback, null, 50, Timeout.Infinite);
+			readTimer = new Timer(ReadTimer_Callback, null, Configuration.READ_TIME, Timeout.Infinite);
 		}
 
 		private bool connectCard()
@@ -994,18 +994,18 @@ namespace ALVARIO.Reader
 			// SCardConnect tries to attach to one.
 			int retCode = cardConnected
 				? SCardLib.SCardStatus(hCard, deviceName, ref readerLength, ref state, ref protocol, ref atr, ref atrLength)
-				: SCardLib.SCardConnect(hContext, deviceName, 2, 3, ref hCard, ref protocol);
+				: SCardLib.SCardConnect(hContext, deviceName, SCardLib.SCARD_SHARE_SHARED, SCardLib.SCARD_PROTOCOL_T0 | SCardLib.SCARD_PROTOCOL_T1, ref hCard, ref protocol);
 
-			if (retCode != 0)
+			if (retCode != SCardLib.SCARD_S_SUCCESS)
 			{
 				// try the next matching reader while the current one is unknown
-				while (!cardConnected && retCode == -2146435063 && ++deviceIndex < readers.Count)
+				while (!cardConnected && retCode == (int)SCardRetValue.SCARD_E_UNKNOWN_READER && ++deviceIndex < readers.Count)
 				{
 					deviceName = readers[deviceIndex];
-					retCode = SCardLib.SCardConnect(hContext, deviceName, 2, 3, ref hCard, ref protocol);
+					retCode = SCardLib.SCardConnect(hContext, deviceName, SCardLib.SCARD_SHARE_SHARED, SCardLib.SCARD_PROTOCOL_T0 | SCardLib.SCARD_PROTOCOL_T1, ref hCard, ref protocol);
 				}
 
-				if (retCode != 0)
+				if (retCode != SCardLib.SCARD_S_SUCCESS)
 					return false;
 			}
 
@@ -1017,7 +1017,7 @@ namespace ALVARIO.Reader
 			byte[] receive = new byte[256];
 
 			SCardLib.SCARD_IO_REQUEST ioRequest = default(SCardLib.SCARD_IO_REQUEST);
-			ioRequest.dwProtocol = 2;
+			ioRequest.dwProtocol = SCardLib.SCARD_PROTOCOL_T1;
 			ioRequest.cbPciLength = Marshal.SizeOf(typeof(SCardLib.SCARD_IO_REQUEST));
 
 			byte[] command = new byte[] { 0xFF, 0xCA, 0x00, 0x00, 0x00 };

@@ -249,7 +249,7 @@ namespace ALVARIO.Reader
                 }
             }
             // Start polling timer
-            readTimer = new System.Threading.Timer(ReadTimer_Callback, null, 50, -1);
+            readTimer = new System.Threading.Timer(ReadTimer_Callback, null, Configuration.READ_TIME, -1);
         }
 
         private bool connectCard()
@@ -261,14 +261,14 @@ namespace ALVARIO.Reader
                 if (deviceName == null)
                     deviceName = readers[deviceIndex];
 
-                int activeProtocol = 0;
-                int atrLen = 0;
+                int state = 0;
+                int readerLength = 0;
                 byte atr = 0;
-                int outLen = 0;
+                int atrLength = 0;
                 // While a card is held its status is queried; otherwise a new shared connection is
                 // tried.
                 int res = cardConnected ?
-                    SCardLib.SCardStatus(hCard, deviceName, ref atrLen, ref activeProtocol, ref protocol, ref atr, ref outLen) :
+                    SCardLib.SCardStatus(hCard, deviceName, ref readerLength, ref state, ref protocol, ref atr, ref atrLength) :
                     SCardLib.SCardConnect(
                     hContext,
                     deviceName,

@@ -195,7 +195,7 @@ namespace ALVARIO.Reader
                                 {
                                     // Raise received data event
                                     ReaderDataEventArgs readerDataEventArgs =
-                                        new ReaderDataEventArgs(DeviceID.ToString(), data, 0);
+                                        new ReaderDataEventArgs(DeviceID.ToString(), data, ReaderDataEventArgs.DATA_TYPE_CARD);
                                     DataReceived?.Invoke(null, readerDataEventArgs);
 
                                     // Reset response carry
@@ -330,7 +330,7 @@ namespace ALVARIO.Reader
                     {
                         var timer = new System.Threading.Timer(TimeoutTimer_Callback);
                         timeoutTimer = timer;
-                        timer.Change(500, -1);
+                        timer.Change(Configuration.WAIT_FOR_RESPONSE, -1);
                     }
 
                     NetworkStream stream = client.GetStream();

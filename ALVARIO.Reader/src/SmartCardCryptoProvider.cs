@@ -56,17 +56,17 @@ namespace ALVARIO.Reader
             List<String> providers = new List<String>();
 
             // Receives the provider type on each call; its value is not used afterwards.
-            int pcbName = 1;
-            uint dwIndex = 0;
+            int providerType = 1;
+            int providerIndex = 0;
 
             int pcbNameSize = 0;
             // First call asks only for the name length in pcbNameSize, second fills the buffer;
             // the index is advanced only when the second call succeeds, and the loop ends when the
             // first call reports no more providers.
-            while (NativeMethods.CryptEnumProviders((int)dwIndex, IntPtr.Zero, 0, ref pcbName, null, ref pcbNameSize))
+            while (NativeMethods.CryptEnumProviders(providerIndex, IntPtr.Zero, 0, ref providerType, null, ref pcbNameSize))
             {
                 StringBuilder sb = new StringBuilder(pcbNameSize);
-                if (NativeMethods.CryptEnumProviders((int)dwIndex++, IntPtr.Zero, 0, ref pcbName, sb, ref pcbNameSize))
+                if (NativeMethods.CryptEnumProviders(providerIndex++, IntPtr.Zero, 0, ref providerType, sb, ref pcbNameSize))
                 {
                     providers.Add(sb.ToString());
                 }
@@ -89,8 +89,8 @@ namespace ALVARIO.Reader
                 List<String> containers = GetKeyContainers(providerName);
                 foreach (String cont in containers)
                 {
-                    bool hasKey1 = false;
-                    bool hasKey2 = false;
+                    bool hasExchangeKey = false;
+                    bool hasSignatureKey = false;
 
                     CspParameters cspParameters = new CspParameters((int)NativeMethods.PROV_RSA_FULL, providerName, cont);
                     // Opens only an existing key in the user's store; no new key pair is created.
@@ -106,11 +106,11 @@ namespace ALVARIO.Reader
                             // Exports only the public key, so no PIN is needed to read it.
                             pkKeySign = rsaCsp.ToXmlString(false);
                         }
-                        hasKey1 = true;
+                        hasExchangeKey = true;
                     }
                     catch { }
 
-                    if (!hasKey1)
+                    if (!hasExchangeKey)
                     {
                         cspParameters.KeyNumber = (int)KeyNumber.Signature;
 
@@ -120,14 +120,14 @@ namespace ALVARIO.Reader
                             {
                                 pkKeySign = rsaCsp.ToXmlString(false);
                             }
-                            hasKey2 = true;
+                            hasSignatureKey = true;
                         }
                         catch { }
                     }
 
-                    if (hasKey1 || hasKey2)
+                    if (hasExchangeKey || hasSignatureKey)
                     {
-                        KeyNumber keyNumber = hasKey1 ? KeyNumber.Exchange : KeyNumber.Signature;
+                        KeyNumber keyNumber = hasExchangeKey ? KeyNumber.Exchange : KeyNumber.Signature;
 
                         SmartCardCertificateItem newCert = new SmartCardCertificateItem(providerName, cont, keyNumber, pkKeySign);
 
@@ -156,18 +156,18 @@ namespace ALVARIO.Reader
 
             try
             {
-                bool m_result = NativeMethods.CryptAcquireContext(ref intPtrProv, null, providerName, NativeMethods.PROV_RSA_FULL, NativeMethods.CRYPT_SILENT);
-                if (!m_result)
+                bool succeeded = NativeMethods.CryptAcquireContext(ref intPtrProv, null, providerName, NativeMethods.PROV_RSA_FULL, NativeMethods.CRYPT_SILENT);
+                if (!succeeded)
                     throw new Win32Exception(Marshal.GetLastWin32Error());
 
                 // The PIN parameter is chosen by key slot: signature key uses the signature PIN,
                 // any other value the exchange PIN.
-                m_result = NativeMethods.CryptSetProvParam(intPtrProv, keyNumber == KeyNumber.Signature ? NativeMethods.CryptParameter.KeySignaturePin : NativeMethods.CryptParameter.KeyExchangePin, bytesPin, 0);
-                if (!m_result)
+                succeeded = NativeMethods.CryptSetProvParam(intPtrProv, keyNumber == KeyNumber.Signature ? NativeMethods.CryptParameter.KeySignaturePin : NativeMethods.CryptParameter.KeyExchangePin, bytesPin, 0);
+                if (!succeeded)
                     throw new Win32Exception(Marshal.GetLastWin32Error());
 
-                m_result = NativeMethods.CertSetCertificateContextProperty(certificate.Handle, NativeMethods.CertificateProperty.CryptoProviderHandle, 0, intPtrProv);
-                if (!m_result)
+                succeeded = NativeMethods.CertSetCertificateContextProperty(certificate.Handle, NativeMethods.CertificateProperty.CryptoProviderHandle, 0, intPtrProv);
+                if (!succeeded)
                     throw new Win32Exception(Marshal.GetLastWin32Error());
 
                 return true;
@@ -259,11 +259,10 @@ namespace ALVARIO.Reader
 
             SecureString pinSecureString = new SecureString();
 
-            String m_pin = pin;
             // Copies the PIN one character at a time because SecureString takes no whole string.
-            for (int i = 0; i < m_pin.Length; i++)
+            for (int i = 0; i < pin.Length; i++)
             {
-                char c = m_pin[i];
+                char c = pin[i];
                 pinSecureString.AppendChar(c);
             }
 
@@ -288,22 +287,22 @@ namespace ALVARIO.Reader
         /// </summary>
         private static List<String> GetKeyContainers(String providerName)
         {
-            List<String> certificates = new List<String>();
+            List<String> containers = new List<String>();
             IntPtr hProv = IntPtr.Zero; 
 
             try
             {
                 // Acquire context
-                bool m_result = NativeMethods.CryptAcquireContext(ref hProv, null, providerName, NativeMethods.PROV_RSA_FULL, NativeMethods.CRYPT_VERIFYCONTEXT);
-                if (!m_result)
+                bool succeeded = NativeMethods.CryptAcquireContext(ref hProv, null, providerName, NativeMethods.PROV_RSA_FULL, NativeMethods.CRYPT_VERIFYCONTEXT);
+                if (!succeeded)
                     throw new Win32Exception(Marshal.GetLastWin32Error());
 
                 uint pcbDataSize = 0;
                 uint dwFlags = NativeMethods.CRYPT_FIRST;
 
                 // Check buffer size required
-                m_result = NativeMethods.CryptGetProvParam(hProv, NativeMethods.PP_ENUMCONTAINERS, null, ref pcbDataSize, dwFlags);
-                if (!m_result)
+                succeeded = NativeMethods.CryptGetProvParam(hProv, NativeMethods.PP_ENUMCONTAINERS, null, ref pcbDataSize, dwFlags);
+                if (!succeeded)
                     throw new Win32Exception(Marshal.GetLastWin32Error());
 
                 // Initialize StringBuilder with byte buffer
@@ -316,7 +315,7 @@ namespace ALVARIO.Reader
                     // After the first success later calls must ask for the next item, otherwise
                     // the first name would be returned forever.
                     dwFlags = NativeMethods.CRYPT_NEXT;
-                    certificates.Add(pszData.ToString());
+                    containers.Add(pszData.ToString());
                     pcbDataSize = bufferSize;
                 }
                 // Check errors
@@ -328,8 +327,8 @@ namespace ALVARIO.Reader
 
                 if (hProv != IntPtr.Zero)
                 {
-                    m_result = NativeMethods.CryptReleaseContext(hProv, 0);
-                    if (!m_result)
+                    succeeded = NativeMethods.CryptReleaseContext(hProv, 0);
+                    if (!succeeded)
                         throw new Win32Exception(Marshal.GetLastWin32Error());
 
                     hProv = IntPtr.Zero;
@@ -341,15 +340,15 @@ namespace ALVARIO.Reader
                 {
                     // Releases the context on the error path too; a failing release here throws
                     // out of the method.
-                    bool m_result = NativeMethods.CryptReleaseContext(hProv, 0);
-                    if (!m_result)
+                    bool succeeded = NativeMethods.CryptReleaseContext(hProv, 0);
+                    if (!succeeded)
                         throw new Win32Exception(Marshal.GetLastWin32Error());
 
                     hProv = IntPtr.Zero;
                 }
             }
 
-            return certificates;
+            return containers;
         }
 
 
