@@ -502,7 +502,7 @@ namespace ALVARIO.Reader.Service
         {
             while (readersThreadRunning)
             {
-                List<string> uids = new List<string>();
+                List<string> runningDeviceIds = new List<string>();
                 List<(AppTypes, ReaderTypes)> apps = new List<(AppTypes, ReaderTypes)>();
                 List<string> alvarioReaderDeviceIdsToCreate = new List<string>();
 
@@ -511,7 +511,7 @@ namespace ALVARIO.Reader.Service
                 {
                     foreach (IRDXReader reader in readers)
                     {
-                        uids.Add(reader.DeviceID.ToString());
+                        runningDeviceIds.Add(reader.DeviceID.ToString());
                     }
                 }
                 finally
@@ -588,7 +588,7 @@ namespace ALVARIO.Reader.Service
                             foreach (AppTypes type in keyValuePair.Value)
                             {
                                 bool isDeviceUsedByApp = false;
-                                if (devices.TryGetValue(keyValuePair.Key.DeviceID, out IDeviceBase devise))
+                                if (devices.TryGetValue(keyValuePair.Key.DeviceID, out IDeviceBase device))
                                 {
                                     switch (readerType)
                                     {
@@ -596,13 +596,13 @@ namespace ALVARIO.Reader.Service
                                             isDeviceUsedByApp = true;
                                             break;
                                         case ReaderTypes.FingerprintReaders:
-                                            isDeviceUsedByApp = devise.UsageType == DeviceUsageTypes.FingerprintReader;
+                                            isDeviceUsedByApp = device.UsageType == DeviceUsageTypes.FingerprintReader;
                                             break;
                                         case ReaderTypes.CardReaders:
-                                            isDeviceUsedByApp = devise.UsageType == DeviceUsageTypes.RfidReader || devise.UsageType == DeviceUsageTypes.MifareReader || devise.UsageType == DeviceUsageTypes.TcpReader || devise.UsageType == DeviceUsageTypes.CombinedMifareSmartcardReader;
+                                            isDeviceUsedByApp = device.UsageType == DeviceUsageTypes.RfidReader || device.UsageType == DeviceUsageTypes.MifareReader || device.UsageType == DeviceUsageTypes.TcpReader || device.UsageType == DeviceUsageTypes.CombinedMifareSmartcardReader;
                                             break;
                                         case ReaderTypes.CertificateReaders:
-                                            isDeviceUsedByApp = devise.UsageType == DeviceUsageTypes.SmartcardReader || devise.UsageType == DeviceUsageTypes.CombinedMifareSmartcardReader;
+                                            isDeviceUsedByApp = device.UsageType == DeviceUsageTypes.SmartcardReader || device.UsageType == DeviceUsageTypes.CombinedMifareSmartcardReader;
                                             break;
                                     }
                                 }
@@ -693,7 +693,7 @@ namespace ALVARIO.Reader.Service
                 // инициализуриуем ридеры для новых устройств
                 foreach (string deviceId in alvarioReaderDeviceIdsToCreate)
                 {
-                    if (!uids.Contains(deviceId))
+                    if (!runningDeviceIds.Contains(deviceId))
                     {
                         IDeviceBase device = null;
 
@@ -734,28 +734,28 @@ namespace ALVARIO.Reader.Service
                 List<string> deviceIdsToDeinit = new List<string>();
 
                 // деинициализуриуем ридеры для устаревших устройств
-                foreach (string udi in uids)
+                foreach (string runningDeviceId in runningDeviceIds)
                 {
-                    if (!alvarioReaderDeviceIdsToCreate.Contains(udi))
+                    if (!alvarioReaderDeviceIdsToCreate.Contains(runningDeviceId))
                     {
                         readersLock.EnterWriteLock();
                         try
                         {
                             for (int i = readers.Count - 1; i >= 0; i--)
                             {
-                                string uid = readers[i].DeviceID.ToString();
-                                if (uid == udi)
+                                string readerDeviceId = readers[i].DeviceID.ToString();
+                                if (readerDeviceId == runningDeviceId)
                                 {
                                     if (!readers[i].IsConnected)
                                     {
-                                        deviceIdsToDeinit.Add(uid);
+                                        deviceIdsToDeinit.Add(readerDeviceId);
                                     }
                                     readers[i].DataReceived -= ALVARIOReader_DataReceived;
                                     readers[i].ResponseReceived -= ALVARIOReader_ResponseReceived;
                                     readers[i].Dispose();
                                     readers[i].OnStatus -= ALVARIOReader_OnStatus;
                                     readers.RemoveAt(i);
-                                    Console.WriteLine($"DEINITIALIZE: {udi}");
+                                    Console.WriteLine($"DEINITIALIZE: {runningDeviceId}");
                                     break;
                                 }
                             }
@@ -1242,9 +1242,7 @@ namespace ALVARIO.Reader.Service
                 {
                     if (ps.Uid == pipeUid && ps.IsOpened && ps.Request.RequestType == ServiceRequestTypes.Command && ((ps.Type == PipeServerType.NAMED_PIPE_SERVER && ps.Stream.IsConnected) || ps.Type == PipeServerType.WEB_SOCKET_SERVER))
                     {
-                        byte[] ss = serviceCommandResponse.SerializeAsByteArray();
-
-                        ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.Response, ss);
+                        ServiceResponse serviceResponse = new ServiceResponse(ServiceResponseTypes.Response, serviceCommandResponse.SerializeAsByteArray());
                         string message = serviceResponse.SerializeAsBase64();
 
                         switch (ps.Type)
@@ -1331,9 +1329,9 @@ namespace ALVARIO.Reader.Service
             commandThreadsLock.EnterReadLock();
             try
             {
-                if (commandThreads.TryGetValue(commandThreadId, out SendDataToReaderRequest ttsdtrr))
+                if (commandThreads.TryGetValue(commandThreadId, out SendDataToReaderRequest queuedRequest))
                 {
-                    sendDataToReaderRequest = ttsdtrr.Clone();
+                    sendDataToReaderRequest = queuedRequest.Clone();
                 }
             }
             finally
@@ -1664,7 +1662,7 @@ namespace ALVARIO.Reader.Service
             var port = commandAddExternalDeviceRequest.Port;
 
             var commandAddExternalDeviceResponse = new CommandAddExternalDeviceResponse();
-            if (productId == "0001")
+            if (productId == DeviceRD3B_TCP.DEVICE_PRODUCT_ID)
             {
                 var deviceId = ExternalDeviceUtils.AddTcpDevice(host, port);
                 commandAddExternalDeviceResponse.DeviceID = deviceId;
@@ -1738,9 +1736,9 @@ namespace ALVARIO.Reader.Service
         {
             switch (args.DataType)
             {
-                case 0:
+                case ReaderDataEventArgs.DATA_TYPE_CARD:
                     return true;
-                case 1:
+                case ReaderDataEventArgs.DATA_TYPE_FINGERPRINT:
                     fingerprintsLock.EnterReadLock();
                     try
                     {

@@ -65,7 +65,7 @@ namespace ALVARIO.Reader.Service
         {
             identity = Workstation.GetIdentity();
 
-            string currentSingInDeviceID = loginParams.GetSignInDevice();
+            string currentSignInDeviceID = loginParams.GetSignInDevice();
 
             loginParams.ClearSignInDevice();
             loginParams.ClearSignOutDevice();
@@ -73,12 +73,12 @@ namespace ALVARIO.Reader.Service
             loginParams.ClearPostSignOutInfo();
 
             signOutDeviceID = null;
-            if (!string.IsNullOrEmpty(currentSingInDeviceID))
+            if (!string.IsNullOrEmpty(currentSignInDeviceID))
             {
-                if (AutoSignOutAllowed(out _) && DeviceUtils.GetDevice(currentSingInDeviceID).IsSignOutSupportingDevice())
+                if (AutoSignOutAllowed(out _) && DeviceUtils.GetDevice(currentSignInDeviceID).IsSignOutSupportingDevice())
                 {
-                    loginParams.SetSignOutDevice(currentSingInDeviceID);
-                    signOutDeviceID = currentSingInDeviceID;
+                    loginParams.SetSignOutDevice(currentSignInDeviceID);
+                    signOutDeviceID = currentSignInDeviceID;
                 }
             }
             else if (this.storageClientConfig.GetStorageType() == ALVARIO.Server.Shared.Enums.StorageTypes.Network)

@@ -91,9 +91,9 @@ namespace ALVARIO.Reader.Service
         public async Task<ResultAddLoginHistory> AddLoginHistory(IList<LoginHistoryModel> items)
         {
             if (!await PingServer())
-                return new ResultAddLoginHistory { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultAddLoginHistory { Error = Errors.ServerError, ErrorCode = (int)ResultError.SERVER_ERROR };
 
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 // Items are sent as given; a null or empty list is not filtered here.
                 var request = new RequestAddLoginHistory { Items = items };
@@ -105,14 +105,12 @@ namespace ALVARIO.Reader.Service
                 });
 
                 if (response == null)
-                    return new ResultAddLoginHistory { Error = Errors.ServerError, ErrorCode = 2 };
+                    return new ResultAddLoginHistory { Error = Errors.ServerError, ErrorCode = (int)ResultError.CLIENT_ERROR };
 
                 var responseModel = new ResponseAddLoginHistory(response);
 
                 return Mapper.Map(responseModel);
             });
-
-            return result;
         }
     }
 }
