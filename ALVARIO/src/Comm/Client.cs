@@ -144,14 +144,14 @@ namespace ALVARIO.Comm
 
                 // The handshake is the first packet this side sends. Every packet is UTF-8 text
                 // ended by a newline.
-                byte[] messsage = Encoding.UTF8.GetBytes(new PacketHandshake().ToPacket() + Consts.END_OF_PACKET);
+                byte[] handshake = Encoding.UTF8.GetBytes(new PacketHandshake().ToPacket() + Consts.END_OF_PACKET);
                 Task.Run(async () =>
                 {
                     try
                     {
                         // Exceptions on this task can't reach the surrounding catch, so they are
                         // handled here.
-                        await client.GetStream().WriteAsync(messsage, 0, messsage.Length);
+                        await client.GetStream().WriteAsync(handshake, 0, handshake.Length);
                     }
                     catch (Exception ex)
                     {

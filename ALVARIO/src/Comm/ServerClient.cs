@@ -97,14 +97,14 @@ namespace ALVARIO.Comm
                 {
                     if (Client.Connected == true)
                     {
-                        var bytes = new byte[2048];
+                        var bytes = new byte[Consts.BUFFER_SIZE];
                         await Client.GetStream().ReadAsync(bytes, 0, bytes.Length);
-                        receivedMessage += Encoding.UTF8.GetString(bytes).Trim('\0');
+                        receivedMessage += Encoding.UTF8.GetString(bytes).Trim(Consts.NULL_CHAR);
 
-                        while (receivedMessage.IndexOf('\n') > -1)
+                        while (receivedMessage.IndexOf(Consts.END_OF_PACKET) > -1)
                         {
                             // Get message
-                            int length = receivedMessage.IndexOf('\n');
+                            int length = receivedMessage.IndexOf(Consts.END_OF_PACKET);
                             string message = receivedMessage.Substring(0, length);
 
                             // Process remaining message
@@ -137,12 +137,12 @@ namespace ALVARIO.Comm
                                             HandShakeReceived = true;
 
                                             // Send handshake
-                                            var packetHandShake = new PacketHandshake().ToPacket() + "\n";
+                                            var packetHandShake = new PacketHandshake().ToPacket() + Consts.END_OF_PACKET;
                                             var packetHandShakeBytes = Encoding.UTF8.GetBytes(packetHandShake);
                                             await Client.GetStream().WriteAsync(packetHandShakeBytes, 0, packetHandShakeBytes.Length);
 
                                             // Send RSA
-                                            var packetRsa = new PacketRSA(RsaKey).ToPacket() + "\n";
+                                            var packetRsa = new PacketRSA(RsaKey).ToPacket() + Consts.END_OF_PACKET;
                                             var packetRsaBytes = Encoding.UTF8.GetBytes(packetRsa);
                                             await Client.GetStream().WriteAsync(packetRsaBytes, 0, packetRsaBytes.Length);
                                         }
@@ -394,7 +394,7 @@ namespace ALVARIO.Comm
             {
                 try
                 {
-                    await Task.Delay(1, cancellationToken);
+                    await Task.Delay(Consts.BROADCAST_TRANSMIT_INTERVAL_MS, cancellationToken);
 
                     // Time now
                     var now = DateTime.UtcNow;
@@ -406,20 +406,20 @@ namespace ALVARIO.Comm
                         string broadcastData;
                         if (IsConnected == true && BroadcastQueue.TryTake(out broadcastData) == true)
                         {
-                            var bytes = Encoding.UTF8.GetBytes(broadcastData + "\n");
+                            var bytes = Encoding.UTF8.GetBytes(broadcastData + Consts.END_OF_PACKET);
                             await Client.GetStream().WriteAsync(bytes, 0, bytes.Length);
                             PingSent = now;
                         }
                         // Sent ping
-                        else if (PingSent.AddMilliseconds(1000) <= now)
+                        else if (PingSent.AddMilliseconds(Consts.PING_INTERVAL) <= now)
                         {
-                            var bytes = Encoding.UTF8.GetBytes(new PacketPing().ToPacket() + "\n");
+                            var bytes = Encoding.UTF8.GetBytes(new PacketPing().ToPacket() + Consts.END_OF_PACKET);
                             await Client.GetStream().WriteAsync(bytes, 0, bytes.Length);
                             PingSent = now;
                         }
 
                         // Reading timeout
-                        if (PingReceived.AddMilliseconds(2000) < now)
+                        if (PingReceived.AddMilliseconds(Consts.PING_TIMEOUT) < now)
                         {
                             // Client invalid
                             ReadingLoopTokenSource.Cancel();
@@ -458,13 +458,13 @@ namespace ALVARIO.Comm
 
                     // Messages bigger than 32kB
                     // Send partial messages
-                    while (encryptedMessage.Length > 0x8000)
+                    while (encryptedMessage.Length > Consts.MESSAGE_BLOCK_SIZE)
                     {
-                        var packetMessagePartial = new PacketMessagePartial(uid, index++, encryptedMessage.Substring(0, 0x8000));
+                        var packetMessagePartial = new PacketMessagePartial(uid, index++, encryptedMessage.Substring(0, Consts.MESSAGE_BLOCK_SIZE));
                         BroadcastQueue.Add(packetMessagePartial.ToPacket());
 
                         // Remove first 32kB, as it is sent
-                        encryptedMessage = encryptedMessage.Substring(0x8000, encryptedMessage.Length - 0x8000);
+                        encryptedMessage = encryptedMessage.Substring(Consts.MESSAGE_BLOCK_SIZE, encryptedMessage.Length - Consts.MESSAGE_BLOCK_SIZE);
                     }
 
                     // Remaining

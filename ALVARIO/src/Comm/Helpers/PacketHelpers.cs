@@ -109,13 +109,13 @@ namespace ALVARIO.Comm.Helpers
             sb.Append(NumberAsHex(crc));
         }
 
-        public static string Shuffle(string s)
+        public static string ToBase64(string s)
         {
             byte[] data = Encoding.UTF8.GetBytes(s);
             return Convert.ToBase64String(data);
         }
 
-        public static string Unshuffle(string s)
+        public static string FromBase64(string s)
         {
             // Throws FormatException on text that is not valid Base64.
             var data = Convert.FromBase64String(s);

@@ -70,12 +70,12 @@ namespace ALVARIO.Comm.Packets
             var packet = new StringBuilder();
             packet.Append(PacketHelpers.PacketTypeAsHex(PacketTypes.AES));
 
-            // 5. Key
+            // Key
             string key = Convert.ToBase64String(Key);
             packet.Append(PacketHelpers.NumberAsHex((ushort)key.Length));
             packet.Append(key);
 
-            // 6. IV
+            // IV
             string iv = Convert.ToBase64String(IV);
             packet.Append(PacketHelpers.NumberAsHex((ushort)iv.Length));
             packet.Append(iv);

@@ -65,7 +65,7 @@ namespace ALVARIO.Comm.Packets
 
                         // Handshake string
                         var handshakeString = packet.Substring(i, len); i += len;
-                        handshakeString = PacketHelpers.Unshuffle(handshakeString);
+                        handshakeString = PacketHelpers.FromBase64(handshakeString);
 
                         // Check if is right handshake
                         if (handshakeString.Equals(HANDSHAKE_STRING) == true)
@@ -93,7 +93,7 @@ namespace ALVARIO.Comm.Packets
             packet.Append(PacketHelpers.PacketTypeAsHex(PacketTypes.Handshake));
 
             // Handshake string
-            string handshakeString = PacketHelpers.Shuffle(HANDSHAKE_STRING);
+            string handshakeString = PacketHelpers.ToBase64(HANDSHAKE_STRING);
             packet.Append(PacketHelpers.NumberAsHex((ushort)handshakeString.Length));
             packet.Append(handshakeString);
 

@@ -50,7 +50,7 @@ namespace ALVARIO.Comm.Packets
 
                         // Data
                         var valueString = packet.Substring(i, size); i += size;
-                        var value = PacketHelpers.Unshuffle(valueString);
+                        var value = PacketHelpers.FromBase64(valueString);
 
                         return new PacketMessage(uid, index, value);
                     }
@@ -77,7 +77,7 @@ namespace ALVARIO.Comm.Packets
 
             // Message
             {
-                string message = PacketHelpers.Shuffle(Message);
+                string message = PacketHelpers.ToBase64(Message);
                 packet.Append(PacketHelpers.NumberAsHex((ushort)message.Length));
                 packet.Append(message);
 

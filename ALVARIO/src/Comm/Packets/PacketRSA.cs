@@ -35,7 +35,7 @@ namespace ALVARIO.Comm.Packets
                         var sizeString = packet.Substring(i, 4);
                         var size = ushort.Parse(sizeString, System.Globalization.NumberStyles.HexNumber); i += 4;
                         var keyString = packet.Substring(i, size);
-                        var key = PacketHelpers.Unshuffle(keyString); i += size;
+                        var key = PacketHelpers.FromBase64(keyString); i += size;
 
                         if (string.IsNullOrEmpty(key) == false)
                         {
@@ -58,7 +58,7 @@ namespace ALVARIO.Comm.Packets
             packet.Append(PacketHelpers.PacketTypeAsHex(PacketTypes.RSA));
 
             // RSA Key
-            string rsaKey = PacketHelpers.Shuffle(RsaPublicKey);
+            string rsaKey = PacketHelpers.ToBase64(RsaPublicKey);
             packet.Append(PacketHelpers.NumberAsHex((ushort)rsaKey.Length));
             packet.Append(rsaKey);
 

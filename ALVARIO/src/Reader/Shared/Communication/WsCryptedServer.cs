@@ -133,11 +133,11 @@ namespace ALVARIO.Reader.Shared.Communication
             byte[] encrypted = Convert.FromBase64String(Encoding.UTF8.GetString(data));
             byte[] decrypted = Keys.Provider.Decrypt(encrypted, false);
 
-            byte[] key = new byte[32];
-            byte[] iv = new byte[16];
+            byte[] key = new byte[Consts.AesKeySize];
+            byte[] iv = new byte[Consts.AesIVSize];
 
-            Array.Copy(decrypted, key, 32);
-            Array.Copy(decrypted, 32, iv, 0, 16);
+            Array.Copy(decrypted, key, Consts.AesKeySize);
+            Array.Copy(decrypted, Consts.AesKeySize, iv, 0, Consts.AesIVSize);
 
             client.Key = key;
             client.IV = iv;
