@@ -45,9 +45,9 @@ namespace ALVARIO.Reader.Service
                     {
                         using (RegistryKey deviceKey = devicesKey.OpenSubKey(instance, true))
                         {
-                            bool? reachable = IsReachable(deviceKey?.GetValue(DevicesConfiguration.REGISTRY_EXTERNAL_DEVICE_TPC_HOST) as string);
+                            bool? reachable = IsReachable(deviceKey?.GetValue(DevicesConfiguration.REGISTRY_EXTERNAL_DEVICE_TCP_HOST) as string);
                             if (reachable.HasValue)
-                                deviceKey.SetValue(DevicesConfiguration.REGISTRY_EXTERNAL_DEVICE_TPC_CONNECTED, reachable.Value ? 1 : 0, RegistryValueKind.DWord);
+                                deviceKey.SetValue(DevicesConfiguration.REGISTRY_EXTERNAL_DEVICE_TCP_CONNECTED, reachable.Value ? 1 : 0, RegistryValueKind.DWord);
                         }
                     }
                 }

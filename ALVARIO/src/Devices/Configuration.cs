@@ -49,11 +49,11 @@ namespace ALVARIO.Devices
         /// </summary>
         public const string REGISTRY_EXTERNAL_DEVICES = @"ExternalDevices";
 
-        public const string REGISTRY_EXTERNAL_DEVICE_TPC_HOST = @"Host";
+        public const string REGISTRY_EXTERNAL_DEVICE_TCP_HOST = @"Host";
 
-        public const string REGISTRY_EXTERNAL_DEVICE_TPC_PORT = @"Port";
+        public const string REGISTRY_EXTERNAL_DEVICE_TCP_PORT = @"Port";
 
-        public const string REGISTRY_EXTERNAL_DEVICE_TPC_CONNECTED = @"Connected";
+        public const string REGISTRY_EXTERNAL_DEVICE_TCP_CONNECTED = @"Connected";
 
         /// <summary>
         /// Readers that support the SignOut functionality.

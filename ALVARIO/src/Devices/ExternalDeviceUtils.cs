@@ -67,9 +67,9 @@ namespace ALVARIO.Devices
 
                     using (var deviceKey = devicesKey.CreateSubKey(number.ToString()))
                     {
-                        deviceKey.SetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TPC_HOST, host, RegistryValueKind.String);
-                        deviceKey.SetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TPC_PORT, port, RegistryValueKind.DWord);
-                        deviceKey.SetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TPC_CONNECTED, 1, RegistryValueKind.DWord);
+                        deviceKey.SetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TCP_HOST, host, RegistryValueKind.String);
+                        deviceKey.SetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TCP_PORT, port, RegistryValueKind.DWord);
+                        deviceKey.SetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TCP_CONNECTED, 1, RegistryValueKind.DWord);
                     }
                     return GetDeviceID(number.ToString());
                 }
@@ -123,8 +123,8 @@ namespace ALVARIO.Devices
                     if (deviceKey != null)
                     {
                         return string.Format("{0}:{1}",
-                            deviceKey.GetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TPC_HOST),
-                            deviceKey.GetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TPC_PORT));
+                            deviceKey.GetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TCP_HOST),
+                            deviceKey.GetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TCP_PORT));
                     }
                 }
             }
@@ -143,7 +143,7 @@ namespace ALVARIO.Devices
             {
                 using (var deviceKey = OpenDeviceKey(deviceID))
                 {
-                    return deviceKey != null && Convert.ToInt32(deviceKey.GetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TPC_CONNECTED, 0)) != 0;
+                    return deviceKey != null && Convert.ToInt32(deviceKey.GetValue(Configuration.REGISTRY_EXTERNAL_DEVICE_TCP_CONNECTED, 0)) != 0;
                 }
             }
             catch

@@ -676,17 +676,17 @@ namespace ALVARIO.Forms
             var configuredAndConnected = 0;
 
             // Try to get configured readers
-            if (appType != AppTypes.None && alvarioConfig.TryToGet(appType, out var reader))
+            if (appType != AppTypes.None && alvarioConfig.TryToGet(appType, out var deviceConfigs))
             {
                 // A config entry with no readers returns 0, so the button shows "off" rather than
                 // keeping its previous state.
-                if (reader.Count > 0)
+                if (deviceConfigs.Count > 0)
                 {
                     // Collect IDs
                     var ids = new List<string>();
-                    foreach (var id in reader)
+                    foreach (var deviceConfig in deviceConfigs)
                     {
-                        ids.Add(id.DeviceID);
+                        ids.Add(deviceConfig.DeviceID);
                     }
 
                     // Check if connected

@@ -19,7 +19,7 @@ namespace ALVARIO.Log
                 // Example: "import-report-{Y}-{M}.log" in March 2024 becomes
                 // "import-report-2024-03.log", so each month gets its own file.
                 string file = logFile.Replace("{Y}", "" + now.Year).Replace("{M}", ("" + now.Month).PadLeft(2, '0'));
-                string dir = AssemblyDirectory + "\\logs";
+                string dir = AssemblyDirectory + "\\" + LOG_DIRECTORY;
                 Directory.CreateDirectory(dir);
                 string path = dir + "\\" + file;
                 // One static lock serialises writers within this process only; other processes

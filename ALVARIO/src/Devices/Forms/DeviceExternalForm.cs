@@ -315,16 +315,16 @@ namespace ALVARIO.Devices.Forms
             // scenario 1: when the server is local ... create the device dynmamically.
             if (isLocalServer == true)
             {
-                // The same "0001" value and host and port are passed in both the local and the
-                // remote branch.
-                string deviceID = alvarioConfig.AddExternalDevice("0001", host, port);
+                // The same DeviceRD3B_TCP.DEVICE_PRODUCT_ID value and host and port are passed in both
+                // the local and the remote branch.
+                string deviceID = alvarioConfig.AddExternalDevice(DeviceRD3B_TCP.DEVICE_PRODUCT_ID, host, port);
                 AddedExternalDevice(host, port, deviceID);
             }
             // scenario 2: when the server is remote ... let the server create the device dynamically.
             else
             {
                 // the remote server creates the device and returns the device identifier
-                CommandAddExternalDeviceRequest request = new CommandAddExternalDeviceRequest("0001", host, port);
+                CommandAddExternalDeviceRequest request = new CommandAddExternalDeviceRequest(DeviceRD3B_TCP.DEVICE_PRODUCT_ID, host, port);
                 // The remote server returns the new identifier in the response.
                 // AddedExternalDevice treats a missing identifier as failure.
                 alvarioClient.SendCommand(Commands.AddExternalDevice, request.SerializeAsByteArray(), (response) =>

@@ -1105,26 +1105,26 @@ namespace ALVARIO.Devices.Forms
         }
 
         /// <summary>
-        /// The bar shows the remaining time in percent. milisecondsTotal / 100 = 100 ms per
-        /// percent, so after 2500 ms tsp is 25 and the bar shows 75. The result is clamped to the
-        /// bar's range, so after 10 s the bar stays at its minimum.
+        /// The bar shows the remaining time in percent. millisecondsTotal / 100 = 100 ms per
+        /// percent, so after 2500 ms elapsedPercent is 25 and the bar shows 75. The result is
+        /// clamped to the bar's range, so after 10 s the bar stays at its minimum.
         /// </summary>
         private void ProgressBarTimer_Tick(Object sender, EventArgs e)
         {
-            Int32 milisecondsTotal = TEST_DELAY_IN_SECONDS * 1000;
+            Int32 millisecondsTotal = TEST_DELAY_IN_SECONDS * 1000;
             TimeSpan progressBarElapsed = DateTime.Now - this.progressBarStart;
-            double tsp = Math.Round(progressBarElapsed.TotalMilliseconds / (milisecondsTotal / 100));
+            double elapsedPercent = Math.Round(progressBarElapsed.TotalMilliseconds / (millisecondsTotal / 100));
 
-            int tspInverse = 100 - (Int32)tsp;
-            if (tspInverse < this.progressBarTest.Minimum)
+            int remainingPercent = 100 - (Int32)elapsedPercent;
+            if (remainingPercent < this.progressBarTest.Minimum)
             {
-                tspInverse = this.progressBarTest.Minimum;
+                remainingPercent = this.progressBarTest.Minimum;
             }
-            else if (tspInverse > this.progressBarTest.Maximum)
+            else if (remainingPercent > this.progressBarTest.Maximum)
             {
-                tspInverse = this.progressBarTest.Maximum;
+                remainingPercent = this.progressBarTest.Maximum;
             }
-            this.progressBarTest.Value = tspInverse;
+            this.progressBarTest.Value = remainingPercent;
         }
 
         private delegate void HideProgressBarCallback();

@@ -171,10 +171,9 @@ namespace ALVARIO.Services.Shared
 
                                 // A final 100 is always reported if it has not been sent yet, so
                                 // listeners see completion even on small files.
-                                int newPercent2 = 100;
-                                if (percent != newPercent2)
+                                if (percent != 100)
                                 {
-                                    percent = newPercent2;
+                                    percent = 100;
                                     progressEventHandler?.Invoke(null, new ProgressEventArgs(percent));
                                 }
                             }
