@@ -265,12 +265,10 @@ namespace ALVARIO.Keyboard
         {
             try
             {
-                var dec1 = System.Convert.ToInt64(s.Substring(2, 2), 16);
-                var dec2 = System.Convert.ToInt64(s.Substring(4, 4), 16);
-                var dec = dec1.ToString().PadLeft(3, '0');
-                string dec_ = dec2.ToString();
-                var dec__ = dec_.PadLeft(5, '0');
-                var newValue = dec + dec__;
+                var site = System.Convert.ToInt64(s.Substring(2, 2), 16);
+                var number = System.Convert.ToInt64(s.Substring(4, 4), 16);
+                var siteDigits = site.ToString().PadLeft(3, '0');
+                var newValue = siteDigits + number.ToString().PadLeft(5, '0');
                 return newValue.PadRight(16, '0');
             }
             catch

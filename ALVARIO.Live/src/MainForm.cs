@@ -329,8 +329,7 @@ namespace ALVARIO.Live
             // UI thread and waits for it to finish.
             if (InvokeRequired)
             {
-                RenderLicenseCallback RenderCallback = new RenderLicenseCallback(RenderLicense);
-                Invoke(RenderCallback, new object[] { });
+                Invoke(new RenderLicenseCallback(RenderLicense));
                 return;
             }
 
@@ -814,8 +813,7 @@ namespace ALVARIO.Live
         {
             if (InvokeRequired)
             {
-                RenderVersionCallback RenderVersionCallback = new RenderVersionCallback(RenderVersion);
-                Invoke(RenderVersionCallback, new object[] { });
+                Invoke(new RenderVersionCallback(RenderVersion));
                 return;
             }
 
@@ -831,9 +829,9 @@ namespace ALVARIO.Live
             // the notes several times.
             labelProductVersion.Click -= ReleaseNotesClick;
 
-            // "0.0.0" stands for an unknown version. An empty LinkArea leaves nothing clickable,
-            // and no click handler is attached.
-            if (versionInfo.CurrentVersion == "0.0.0")
+            // VersionInfo.UNKNOWN_VERSION stands for an unknown version. An empty LinkArea leaves
+            // nothing clickable, and no click handler is attached.
+            if (versionInfo.CurrentVersion == VersionInfo.UNKNOWN_VERSION)
             {
                 string productVersion = Version.ProductVersion + ": " + Version.VersionUnknown;
 
@@ -1227,7 +1225,7 @@ namespace ALVARIO.Live
         protected override void WndProc(ref Message message)
         {
             //Don't forget to handle for the message from other instance and bring the window on top
-            if (message.Msg == (long)ALVARIO.App.SingleInstance.WM_SHOWFIRSTINSTANCE)
+            if (message.Msg == ALVARIO.App.SingleInstance.WM_SHOWFIRSTINSTANCE)
                 ShowWindow();
 
             base.WndProc(ref message);

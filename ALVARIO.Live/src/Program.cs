@@ -19,11 +19,11 @@ namespace ALVARIO.Live
 				return;
 			}
 
-			bool debugMode = args != null && args.Length > 0 && args.Contains("-m");
+			bool minimize = args != null && args.Length > 0 && args.Contains("-m");
 
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
-			Application.Run(new MainForm(debugMode));
+			Application.Run(new MainForm(minimize));
 		}
 	}
 }

@@ -54,8 +54,7 @@ namespace ALVARIO.Version
 
 						// TimeDateStamp is seconds since 1970-01-01 UTC; e.g. 86400 gives
 						// 1970-01-02. Any value the linker stored is returned as is.
-						DateTime builtUtc = new DateTime( 1970, 1, 1 ) + new TimeSpan( header.TimeDateStamp * TimeSpan.TicksPerSecond );
-						return builtUtc;
+						return new DateTime( 1970, 1, 1 ) + new TimeSpan( header.TimeDateStamp * TimeSpan.TicksPerSecond );
 					}
 					finally
 					{
@@ -75,8 +74,7 @@ namespace ALVARIO.Version
 			if ( File.Exists( assemblyPath ) )
 			{
 				// ProductVersion comes from the file's version resource and may itself be null.
-				var version = FileVersionInfo.GetVersionInfo( assemblyPath ).ProductVersion;
-				return version;
+				return FileVersionInfo.GetVersionInfo( assemblyPath ).ProductVersion;
 			}
 
 			return null;

@@ -59,7 +59,7 @@ namespace ALVARIO.Version
 		{
 			get
 			{
-				// E.g. "RDXx64" on a 64-bit OS, "RDXx86" otherwise.
+				// E.g. "ALVARIOx64" on a 64-bit OS, "ALVARIOx86" otherwise.
 				return PRODUCT_KEY_PREFIX + ( Environment.Is64BitOperatingSystem ? "x64" : "x86" );
 			}
 		}
