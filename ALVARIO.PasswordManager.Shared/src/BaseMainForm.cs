@@ -462,15 +462,15 @@ namespace ALVARIO.PasswordManager.Shared
 
 			if (groups.ContainsKey(currentType) && entries.ContainsKey(groupUid))
 			{
-				foreach (var gp in entries[groupUid].OrderBy(x => x.Title))
+				foreach (var entry in entries[groupUid].OrderBy(x => x.Title))
 				{
-					ListViewItem itemEntry = new ListViewItem(gp.Title);
-					itemEntry.Tag = new EntryItemTag(currentType, groupUid, gp.Uid);
+					ListViewItem itemEntry = new ListViewItem(entry.Title);
+					itemEntry.Tag = new EntryItemTag(currentType, groupUid, entry.Uid);
 					// AutoTypeEnable being null counts as enabled. Index 1 is EntryActive and 0 is
 					// Entry, matching the order the images are added in PrepareLists.
-					itemEntry.ImageIndex = gp.AutoTypeEnable != false ? 1 : 0;
-					itemEntry.Selected = selectedEntryUid != null && selectedEntryUid == gp.Uid;
-					ListViewItem.ListViewSubItem itemName = new ListViewItem.ListViewSubItem(itemEntry, gp.Username);
+					itemEntry.ImageIndex = entry.AutoTypeEnable != false ? 1 : 0;
+					itemEntry.Selected = selectedEntryUid != null && selectedEntryUid == entry.Uid;
+					ListViewItem.ListViewSubItem itemName = new ListViewItem.ListViewSubItem(itemEntry, entry.Username);
 					// The password column is always masked. The real password is only read when
 					// copying to the clipboard.
 					ListViewItem.ListViewSubItem itemPassword = new ListViewItem.ListViewSubItem(itemEntry, "******");
@@ -854,7 +854,7 @@ namespace ALVARIO.PasswordManager.Shared
 				ButtonExport = Buttons.Export,
 				ButtonImport = Buttons.Import,
 				FileFilter = $"{Labels.FileDialogAlvarioBackup} (*.rpb)|*.rpb|{Labels.FileDialogAllFiles} (*.*)|*.*",
-				FileExtension = "rpb",
+				FileExtension = ALVARIO.PasswordStorage.Configuration.EXPORT_EXTENSION,
 				ExportMethod = (file, password) =>
 				{
 					return ExportMethod(groupType, user, userPassword, file, password);
@@ -928,12 +928,12 @@ namespace ALVARIO.PasswordManager.Shared
 					{
 						foreach (var item in result.PasswordEntriesByGroups)
 						{
-							var pEntry = default(List<IPasswordEntryModel>);
-							if (!containsConflict && passwordEntriesByGroups.TryGetValue(item.Key, out pEntry))
+							var importedEntries = default(List<IPasswordEntryModel>);
+							if (!containsConflict && passwordEntriesByGroups.TryGetValue(item.Key, out importedEntries))
 							{
 								// Entries are compared only under the same group key. The same
 								// entry Uid under a different group does not count as a clash.
-								containsConflict = item.Value.Where(x => x != null && pEntry.Where(z => z != null && z.Uid == x.Uid).Any()).Any();
+								containsConflict = item.Value.Where(x => x != null && importedEntries.Where(z => z != null && z.Uid == x.Uid).Any()).Any();
 							}
 							if (containsConflict)
 							{

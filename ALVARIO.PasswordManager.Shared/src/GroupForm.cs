@@ -287,8 +287,8 @@ namespace ALVARIO.PasswordManager.Shared
                 if (!sharingUsers.Where(x => x.ToLowerInvariant() == user.Key.ToLowerInvariant()).Any())
                 {
                     Color itemColor = user.Value ? Consts.COLOR_USER_ENABLED : Consts.COLOR_USER_DISABLED;
-                    DropDownItem listViewItem = new DropDownItem(user.Key, user.Key, Assets.User, itemColor);
-                    comboBoxUsers.Items.Add(listViewItem);
+                    DropDownItem userItem = new DropDownItem(user.Key, user.Key, Assets.User, itemColor);
+                    comboBoxUsers.Items.Add(userItem);
                 }
             }
         }

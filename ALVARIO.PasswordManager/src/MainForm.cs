@@ -37,7 +37,7 @@ namespace ALVARIO.PasswordManager
         private const int AUTO_ADD_DEVICE_DELAY = 10000;
         private bool autoAddDeviceEnabled;
 
-        private bool initied;
+        private bool hiddenOnFirstShow;
         private MainTyper mainTyper;
         private MainReader mainReader;
        
@@ -88,9 +88,9 @@ namespace ALVARIO.PasswordManager
             // the first show only, so startup ends in the tray. The hide is posted, so that it runs
             // once this first show has completed: on Mono a window hidden while it is being mapped
             // stays on screen.
-            if (!initied)
+            if (!hiddenOnFirstShow)
             {
-                initied = true;
+                hiddenOnFirstShow = true;
 
                 BeginInvoke((Action)MainFormHide);
             }

@@ -108,7 +108,7 @@ namespace ALVARIO.PasswordManager
             devicesTimer?.Dispose();
             // A one-shot timer (period -1) re-armed at the end of each pass, so passes never
             // overlap.
-            devicesTimer = new Timer(DevicesTimer_Ended, this, 1000, -1);
+            devicesTimer = new Timer(DevicesTimer_Ended, this, DEVICES_TIMER_DELAY, -1);
         }
 
         public void StopDeviceTimer()
@@ -161,7 +161,7 @@ namespace ALVARIO.PasswordManager
                 if (commandSendDataResponse.Status == ResponseStatus.Success)
                 {
                     List<CertificateItem> list = new List<CertificateItem>();
-                    CertificateItem certificateItem = null;
+                    CertificateItem verifiedCertificate = null;
                     SendDataGetCertificatesResponse sendDataGetCertificatesResponse = new SendDataGetCertificatesResponse(commandSendDataResponse.Data);
                     List<string> certThumbprints = sendDataGetCertificatesResponse.Certificates.Select((CertificateItem x) => x.Thumbprint).ToList();
                     using (CredentialStorage.Interfaces.IStorage storage = Storage.GetInstance())
@@ -172,36 +172,36 @@ namespace ALVARIO.PasswordManager
                         CredentialStorage.Results.ResultGetByIds result = Task.Run(async () => await storage.GetByIdsAsync(certThumbprints)).Result;
                         if (result.Success)
                         {
-                            List<CredentialStorage.Entities.Interfaces.IRDXCredentialsCertificate> list2 = (from x in result.AlvarioCredentials
+                            List<CredentialStorage.Entities.Interfaces.IRDXCredentialsCertificate> storedCertificates = (from x in result.AlvarioCredentials
                                                                                                             select (CredentialStorage.Entities.Interfaces.IRDXCredentialsCertificate)x).ToList();
                             foreach (CertificateItem cert in sendDataGetCertificatesResponse.Certificates)
                             {
-                                CredentialStorage.Entities.Interfaces.IRDXCredentialsCertificate cert2 = (from x in list2
+                                CredentialStorage.Entities.Interfaces.IRDXCredentialsCertificate storedCertificate = (from x in storedCertificates
                                                                                                           where x != null && x.Id == cert.Thumbprint
                                                                                                           select x).FirstOrDefault();
                                 // Both bounds are inclusive and compared with DateTime.Today,
                                 // which is midnight. A ValidTo at 15:00 today still passes, while
                                 // a ValidFrom at 09:00 today fails until tomorrow.
-                                if (cert2 != null && cert2.CertificateValidFrom <= DateTime.Today && DateTime.Today <= cert2.CertificateValidTo)
+                                if (storedCertificate != null && storedCertificate.CertificateValidFrom <= DateTime.Today && DateTime.Today <= storedCertificate.CertificateValidTo)
                                 {
-                                    CertificateItem certificateItem2 = new CertificateItem(cert2.Name, cert.KeyNumber, cert.PublicKey, cert.Thumbprint, cert.SignedThumbprint);
-                                    list.Add(certificateItem2);
+                                    CertificateItem certificate = new CertificateItem(storedCertificate.Name, cert.KeyNumber, cert.PublicKey, cert.Thumbprint, cert.SignedThumbprint);
+                                    list.Add(certificate);
                                     // Only a verified thumbprint that survived the storage and
                                     // date filter skips the dialog. Any other case, including a
                                     // failed lookup, opens ReadForm.
-                                    if (sendDataGetCertificatesResponse.VerifiedThumbprint != null && sendDataGetCertificatesResponse.VerifiedThumbprint == certificateItem2.Thumbprint)
+                                    if (sendDataGetCertificatesResponse.VerifiedThumbprint != null && sendDataGetCertificatesResponse.VerifiedThumbprint == certificate.Thumbprint)
                                     {
-                                        certificateItem = certificateItem2;
+                                        verifiedCertificate = certificate;
                                     }
                                 }
                             }
                         }
                     }
-                    if (certificateItem != null)
+                    if (verifiedCertificate != null)
                     {
-                        byte[] data = certificateItem.SerializeAsByteArray();
+                        byte[] data = verifiedCertificate.SerializeAsByteArray();
                         // Data type 2 is the only type VerifyCertificate accepts.
-                        DataEventArgs args = new DataEventArgs(deviceID, data, 2, 0);
+                        DataEventArgs args = new DataEventArgs(deviceID, data, DataEventArgs.DATA_TYPE_CERTIFICATE, 0);
                         VerifyCertificate(null, new ReadFormEventArgs(deviceID, args));
                     }
                     else
@@ -226,32 +226,32 @@ namespace ALVARIO.PasswordManager
             // card.
             if (logonScreenApi.IsWorkstationLocked())
             {
-                loadCertificateTimer = new Timer(LoadCertificateTimer_Ended, this, 2000, -1);
+                loadCertificateTimer = new Timer(LoadCertificateTimer_Ended, this, RETRY_LOAD_CERTIFICATE_DELAY, -1);
                 return;
             }
-            string text = null;
+            string deviceID = null;
             deviceIDsInFieldLock.EnterReadLock();
             try
             {
                 if (smartCardDeviceIDsInField.Count > 0)
                 {
                     // Only the first reader with a smart card is handled per poll.
-                    text = smartCardDeviceIDsInField.First();
+                    deviceID = smartCardDeviceIDsInField.First();
                 }
             }
             finally
             {
                 deviceIDsInFieldLock.ExitReadLock();
             }
-            if (!string.IsNullOrEmpty(text))
+            if (!string.IsNullOrEmpty(deviceID))
             {
-                LoadCertificates(text);
+                LoadCertificates(deviceID);
             }
         }
 
         private void VerifyCertificate(object sender, ReadFormEventArgs args)
         {
-            if (args.DataEventArgs.DataType != 2)
+            if (args.DataEventArgs.DataType != DataEventArgs.DATA_TYPE_CERTIFICATE)
             {
                 return;
             }
@@ -309,24 +309,24 @@ namespace ALVARIO.PasswordManager
             loadMifareTimer = null;
             if (logonScreenApi.IsWorkstationLocked())
             {
-                loadMifareTimer = new Timer(LoadMifareTimer_Ended, this, 2000, -1);
+                loadMifareTimer = new Timer(LoadMifareTimer_Ended, this, RETRY_LOAD_MIFARE_DELAY, -1);
                 return;
             }
-            string text = null;
+            string deviceID = null;
             deviceIDsInFieldLock.EnterReadLock();
             try
             {
                 // Both lists are read under one read lock, so a reader that also holds a smart
                 // card is skipped consistently and left to the certificate poll.
-                text = mifareDeviceIDsInField.Where(x => !smartCardDeviceIDsInField.Contains(x)).FirstOrDefault();
+                deviceID = mifareDeviceIDsInField.Where(x => !smartCardDeviceIDsInField.Contains(x)).FirstOrDefault();
             }
             finally
             {
                 deviceIDsInFieldLock.ExitReadLock();
             }
-            if (!string.IsNullOrEmpty(text))
+            if (!string.IsNullOrEmpty(deviceID))
             {
-                LoadMifare(text);
+                LoadMifare(deviceID);
             }
         }
 
@@ -346,7 +346,7 @@ namespace ALVARIO.PasswordManager
                     {
                         // Encoding.ASCII turns any non-ASCII character into '?'.
                         byte[] data = Encoding.ASCII.GetBytes(sendDataIsInFieldResponse.MifareCodeInField);
-                        DataEventArgs dataEventArgs = new DataEventArgs(deviceID, data, 0, 0);
+                        DataEventArgs dataEventArgs = new DataEventArgs(deviceID, data, DataEventArgs.DATA_TYPE_CARD, 0);
                         ALVARIOReader_DataReceived_Card(dataEventArgs, DeviceUsageTypes.MifareReader);
                     }
                 }
@@ -359,22 +359,22 @@ namespace ALVARIO.PasswordManager
             loadRfidTimer = null;
             if (logonScreenApi.IsWorkstationLocked())
             {
-                loadRfidTimer = new Timer(LoadRfidTimer_Ended, this, 2000, -1);
+                loadRfidTimer = new Timer(LoadRfidTimer_Ended, this, RETRY_LOAD_RFID_DELAY, -1);
                 return;
             }
-            string text = null;
+            string deviceID = null;
             deviceIDsInFieldLock.EnterReadLock();
             try
             {
-                text = rfidDeviceIDsInField.FirstOrDefault();
+                deviceID = rfidDeviceIDsInField.FirstOrDefault();
             }
             finally
             {
                 deviceIDsInFieldLock.ExitReadLock();
             }
-            if (!string.IsNullOrEmpty(text))
+            if (!string.IsNullOrEmpty(deviceID))
             {
-                LoadRfid(text);
+                LoadRfid(deviceID);
             }
         }
 
@@ -391,7 +391,7 @@ namespace ALVARIO.PasswordManager
                     if (sendDataIsInFieldResponse.IsInFieldRfid && !string.IsNullOrEmpty(sendDataIsInFieldResponse.RfidCodeInField))
                     {
                         byte[] data = Encoding.ASCII.GetBytes(sendDataIsInFieldResponse.RfidCodeInField);
-                        DataEventArgs dataEventArgs = new DataEventArgs(deviceID, data, 0, 0);
+                        DataEventArgs dataEventArgs = new DataEventArgs(deviceID, data, DataEventArgs.DATA_TYPE_CARD, 0);
                         ALVARIOReader_DataReceived_Card(dataEventArgs, DeviceUsageTypes.RfidReader);
                     }
                 }
@@ -699,15 +699,15 @@ namespace ALVARIO.PasswordManager
                     OnCredentialsReceived?.Invoke(null, new MainReaderEventArgs(e.DeviceID, ReaderCredentialsTypes.RfidDeviceOutOfField));
                     break;
             }
-            int value = 0;
-            int value2 = 0;
-            int value3 = 0;
+            int smartCardCount = 0;
+            int mifareCount = 0;
+            int rfidCount = 0;
             deviceIDsInFieldLock.EnterReadLock();
             try
             {
-                value = smartCardDeviceIDsInField.Count;
-                value2 = mifareDeviceIDsInField.Count;
-                value3 = rfidDeviceIDsInField.Count;
+                smartCardCount = smartCardDeviceIDsInField.Count;
+                mifareCount = mifareDeviceIDsInField.Count;
+                rfidCount = rfidDeviceIDsInField.Count;
             }
             finally
             {
@@ -716,17 +716,17 @@ namespace ALVARIO.PasswordManager
             // Only one poll is armed: smart cards first, then Mifare, then RFID. A smart card in
             // any reader holds off Mifare and RFID reads until it leaves. The certificate poll
             // waits 2000 ms, the others 1000 ms.
-            if (value > 0)
+            if (smartCardCount > 0)
             {
-                loadCertificateTimer = new Timer(LoadCertificateTimer_Ended, this, 2000, -1);
+                loadCertificateTimer = new Timer(LoadCertificateTimer_Ended, this, LOAD_CERTIFICATE_DELAY, -1);
             }
-            else if (value2 > 0)
+            else if (mifareCount > 0)
             {
-                loadMifareTimer = new Timer(LoadMifareTimer_Ended, this, 1000, -1);
+                loadMifareTimer = new Timer(LoadMifareTimer_Ended, this, LOAD_MIFARE_DELAY, -1);
             }
-            else if (value3 > 0)
+            else if (rfidCount > 0)
             {
-                loadRfidTimer = new Timer(LoadRfidTimer_Ended, this, 1000, -1);
+                loadRfidTimer = new Timer(LoadRfidTimer_Ended, this, LOAD_RFID_DELAY, -1);
             }
         }
 

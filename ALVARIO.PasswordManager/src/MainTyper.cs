@@ -457,21 +457,21 @@ namespace ALVARIO.PasswordManager
 					ResultGetGroupsAndEntries result = await storage.GetGroupsAndEntriesAsync(user, GroupTypes.Local, credentials.Password);
 					if (result.Success)
 					{
-						List<IPasswordEntryModel> sorted = new List<IPasswordEntryModel>();
+						List<IPasswordEntryModel> autoTypeEntries = new List<IPasswordEntryModel>();
 						foreach (List<IPasswordEntryModel> entries in result.PasswordEntriesByGroups.Values)
 						{
 							foreach (IPasswordEntryModel entry in entries)
 							{
 								if (entry.AutoTypeEnable && !string.IsNullOrEmpty(entry.AutoTypeSequence))
 								{
-									sorted.Add(entry);
+									autoTypeEntries.Add(entry);
 								}
 							}
 						}
 						// A group gets a key only when its fetch succeeds. The tick stops at the
 						// first missing group, so a failed Private fetch also hides Group and
 						// Shared entries.
-						entriesPersistent.Add(GroupTypes.Local, sorted);
+						entriesPersistent.Add(GroupTypes.Local, autoTypeEntries);
 					}
 				}
 
@@ -484,35 +484,35 @@ namespace ALVARIO.PasswordManager
 						ResultGetGroupsAndEntries result = await storage.GetGroupsAndEntriesAsync(user, GroupTypes.Remote, credentials.Password);
 						if (result.Success)
 						{
-							List<IPasswordEntryModel> sorted = new List<IPasswordEntryModel>();
+							List<IPasswordEntryModel> autoTypeEntries = new List<IPasswordEntryModel>();
 							foreach (List<IPasswordEntryModel> entries in result.PasswordEntriesByGroups.Values)
 							{
 								foreach (IPasswordEntryModel entry in entries)
 								{
 									if (entry.AutoTypeEnable && !string.IsNullOrEmpty(entry.AutoTypeSequence))
 									{
-										sorted.Add(entry);
+										autoTypeEntries.Add(entry);
 									}
 								}
 							}
-							entriesPersistent.Add(GroupTypes.Remote, sorted);
+							entriesPersistent.Add(GroupTypes.Remote, autoTypeEntries);
 						}
 
 						result = await storage.GetGroupsAndEntriesAsync(user, GroupTypes.Server, credentials.Password);
 						if (result.Success)
 						{
-							List<IPasswordEntryModel> sorted = new List<IPasswordEntryModel>();
+							List<IPasswordEntryModel> autoTypeEntries = new List<IPasswordEntryModel>();
 							foreach (List<IPasswordEntryModel> entries in result.PasswordEntriesByGroups.Values)
 							{
 								foreach (IPasswordEntryModel entry in entries)
 								{
 									if (entry.AutoTypeEnable && !string.IsNullOrEmpty(entry.AutoTypeSequence))
 									{
-										sorted.Add(entry);
+										autoTypeEntries.Add(entry);
 									}
 								}
 							}
-							entriesPersistent.Add(GroupTypes.Server, sorted);
+							entriesPersistent.Add(GroupTypes.Server, autoTypeEntries);
 						}
 					}
 				}

@@ -222,15 +222,15 @@ namespace ALVARIO.PasswordStorage
                 {
                     string passwordHash = this.hashProvider.ComputeHash(password);
 
-                    foreach (string option in rkGroups.GetSubKeyNames())
+                    foreach (string subKeyName in rkGroups.GetSubKeyNames())
                     {
                         Guid groupUid;
                         // Only subkeys written in the 36-character hyphenated GUID form are
                         // treated as groups. Other names are skipped, including names
                         // Guid.TryParse would accept, such as 32 plain digits or the braced form.
-                        if (option.Length == 36 && Guid.TryParse(option, out groupUid))
+                        if (subKeyName.Length == 36 && Guid.TryParse(subKeyName, out groupUid))
                         {
-                            RegistryKey rkGroup = rkGroups.OpenSubKey(option, false);
+                            RegistryKey rkGroup = rkGroups.OpenSubKey(subKeyName, false);
                             // Groups whose stored GT value differs from the requested type are
                             // ignored, even when they sit under this storage.
                             if (Entities.Mapper.ParseGroupType(rkGroup.GetValue("GT")) == groupType)
@@ -253,7 +253,7 @@ namespace ALVARIO.PasswordStorage
                                         try
                                         {
                                             //Delete the key tree if not match secure hash
-                                            rkGroups.DeleteSubKeyTree(option);
+                                            rkGroups.DeleteSubKeyTree(subKeyName);
                                         }
                                         catch { continue; }
                                     }
@@ -370,12 +370,12 @@ namespace ALVARIO.PasswordStorage
                         // below.
                         if (groupSecureObject != null && this.hashProvider.CompareHash((string)groupSecureObject, passwordHash))
                         {
-                            foreach (string option in rkGroup.GetSubKeyNames())
+                            foreach (string subKeyName in rkGroup.GetSubKeyNames())
                             {
                                 Guid entryUid;
-                                if (option.Length == 36 && Guid.TryParse(option, out entryUid))
+                                if (subKeyName.Length == 36 && Guid.TryParse(subKeyName, out entryUid))
                                 {
-                                    RegistryKey rkEntry = rkGroup.OpenSubKey(option, false);
+                                    RegistryKey rkEntry = rkGroup.OpenSubKey(subKeyName, false);
                                     if (Entities.Mapper.ParseGroupType(rkGroup.GetValue("GT")) == groupType)
                                     {
                                         // Each entry carries its own password hash (EPH). Entries
@@ -421,15 +421,15 @@ namespace ALVARIO.PasswordStorage
                                                     // ["alice", "ops*"], so "opsjoe" still sees the
                                                     // entry. A missing or empty GPH leaves the entry
                                                     // hidden.
-                                                    object groupPasswordObject = rkGroup.GetValue("GPH");
-                                                    if (groupPasswordObject != null)
+                                                    object groupSharedObject = rkGroup.GetValue("GPH");
+                                                    if (groupSharedObject != null)
                                                     {
-                                                        string strGroupPassword = (string)groupPasswordObject;
-                                                        if (!string.IsNullOrEmpty(strGroupPassword))
+                                                        string encryptedGroupShared = (string)groupSharedObject;
+                                                        if (!string.IsNullOrEmpty(encryptedGroupShared))
                                                         {
-                                                            string decGroupPassword = this.cryptoProvider.Decrypt(password, strGroupPassword);
-                                                            List<string> passwordGroupShared = string.IsNullOrEmpty(decGroupPassword) ?
-                                                                new List<string>() : decGroupPassword.Split('|').ToList();
+                                                            string groupShared = this.cryptoProvider.Decrypt(password, encryptedGroupShared);
+                                                            List<string> passwordGroupShared = string.IsNullOrEmpty(groupShared) ?
+                                                                new List<string>() : groupShared.Split(Entities.Configuration.SHARED_SEPARATOR).ToList();
                                                             if (ValidItemToAdd(originUser, groupType, passwordGroupShared))
                                                             {
                                                                 result.PasswordEntries.Add(entryModel);
@@ -1188,19 +1188,19 @@ namespace ALVARIO.PasswordStorage
         /// does. The comparison is case sensitive, so callers that want case-insensitive matching
         /// lower-case both sides first.
         /// </summary>
-        public static bool CompareWildcardString(string wildcardString, string wildcardStringToCompare)
+        public static bool CompareWildcardString(string text, string pattern)
         {
-            if (wildcardString == null || wildcardStringToCompare == null)
-                return wildcardString == wildcardStringToCompare;
-            else if (wildcardStringToCompare.StartsWith("*") && wildcardStringToCompare.EndsWith("*"))
-                return wildcardString.Contains(wildcardStringToCompare.Trim('*'));
-            else if (wildcardStringToCompare.StartsWith("*"))
-                return wildcardString.EndsWith(wildcardStringToCompare.Substring(1));
-            else if (wildcardStringToCompare.EndsWith("*"))
-                return wildcardString.StartsWith(wildcardStringToCompare.Substring(0,
-                    wildcardStringToCompare.Length - 1));
+            if (text == null || pattern == null)
+                return text == pattern;
+            else if (pattern.StartsWith("*") && pattern.EndsWith("*"))
+                return text.Contains(pattern.Trim('*'));
+            else if (pattern.StartsWith("*"))
+                return text.EndsWith(pattern.Substring(1));
+            else if (pattern.EndsWith("*"))
+                return text.StartsWith(pattern.Substring(0,
+                    pattern.Length - 1));
             else
-                return wildcardString.Equals(wildcardStringToCompare);
+                return text.Equals(pattern);
         }
 
         #endregion Private
