@@ -255,10 +255,9 @@ namespace ALVARIO.CredentialManager
         }
         private string GetCurrentInactivityString(int milliseconds)
         {
-            // INACTIVITY_TIMER_DELAY (1000) is also the divisor for whole seconds, so changing the
-            // tick length changes this display too. Integer division truncates: 238,500 becomes
+            // Dividing by 1000 gives whole seconds. Integer division truncates: 238,500 becomes
             // 238 s, which is 3 min 58 s. Anything under 1000 ms shows "0:00".
-            int seconds = milliseconds / INACTIVITY_TIMER_DELAY;
+            int seconds = milliseconds / 1000;
             int mm = seconds / 60;
             int ss = seconds % 60;
 
@@ -333,8 +332,8 @@ namespace ALVARIO.CredentialManager
                 else
                     BuildCredentialsList(result.Credentials);
             }
-            else if (result.ErrorCode == 1
-                || result.ErrorCode == 2)
+            else if (result.ErrorCode == ServerErrorCodes.SERVER_ERROR_PING
+                || result.ErrorCode == ServerErrorCodes.SERVER_ERROR_TIMEOUT)
             {
                 StorageConfig config = new StorageConfig();
 
@@ -1142,7 +1141,7 @@ namespace ALVARIO.CredentialManager
                 ButtonExport = Buttons.Backup,
                 ButtonImport = Buttons.Restore,
                 FileFilter = Labels.FileDialogAlvarioBackup + " (*.rib)|*.rib|" + Labels.FileDialogAllFiles + " (*.*)|*.*",
-                FileExtension = "rib",
+                FileExtension = ALVARIO.CredentialStorage.Configuration.BACKUP_CLIENT_EXTENSION,
                 ExportMethod = (file, password) => BackupMethod(file, password),
                 ImportMethod = (file, password) => RestoreMethod(file, password)
             }))
@@ -1203,13 +1202,13 @@ namespace ALVARIO.CredentialManager
             {
                 if (backup.Identifiers != null)
                 {
-                    // Despite its name, overwrite means "ask about identifiers owned by another
-                    // user". Once it is false, those items are skipped without a prompt. Either
-                    // way they are never saved over the other user's entry.
-                    bool overwrite = true;
-                    // skip means "ask when a lookup or save fails". Once it is false, failures are
-                    // passed over silently.
-                    bool skip = true;
+                    // askAboutOtherUsers means "ask about identifiers owned by another user". Once
+                    // it is false, those items are skipped without a prompt. Either way they are
+                    // never saved over the other user's entry.
+                    bool askAboutOtherUsers = true;
+                    // askOnError means "ask when a lookup or save fails". Once it is false, failures
+                    // are passed over silently.
+                    bool askOnError = true;
                     // null means ask for every conflicting identifier of the current user. Ticking
                     // the checkbox fixes the answer for all remaining ones.
                     bool? overwriteAll = null;
@@ -1259,7 +1258,7 @@ namespace ALVARIO.CredentialManager
                                 }
                                 else
                                 {
-                                    if (overwrite)
+                                    if (askAboutOtherUsers)
                                     {
                                         ALVARIOMessageBox dialog = new ALVARIOMessageBox(new ALVARIOMessageBoxContent()
                                         {
@@ -1276,7 +1275,7 @@ namespace ALVARIO.CredentialManager
                                         if (dialog.MessageBoxResult == ALVARIOMessageBoxResults.MiddleButton)
                                         {
                                             if (dialog.MessageCheckboxChecked)
-                                                overwrite = false;
+                                                askAboutOtherUsers = false;
 
                                             dialog.Dispose();
 
@@ -1304,7 +1303,7 @@ namespace ALVARIO.CredentialManager
                                 {
                                     restored++;
                                 }
-                                else if (skip)
+                                else if (askOnError)
                                 {
                                     ALVARIOMessageBox dialog = new ALVARIOMessageBox(new ALVARIOMessageBoxContent()
                                     {
@@ -1321,7 +1320,7 @@ namespace ALVARIO.CredentialManager
                                     if (dialog.MessageBoxResult == ALVARIOMessageBoxResults.MiddleButton)
                                     {
                                         if (dialog.MessageCheckboxChecked)
-                                            skip = false;
+                                            askOnError = false;
 
                                         dialog.Dispose();
 
@@ -1336,7 +1335,7 @@ namespace ALVARIO.CredentialManager
                                 }
                             }
                         }
-                        else if (skip)
+                        else if (askOnError)
                         {
                             ALVARIOMessageBox dialog = new ALVARIOMessageBox(new ALVARIOMessageBoxContent()
                             {
@@ -1353,7 +1352,7 @@ namespace ALVARIO.CredentialManager
                             if (dialog.MessageBoxResult == ALVARIOMessageBoxResults.MiddleButton)
                             {
                                 if (dialog.MessageCheckboxChecked)
-                                    skip = false;
+                                    askOnError = false;
 
                                 dialog.Dispose();
 

@@ -215,9 +215,9 @@ namespace ALVARIO.CredentialManager
 
                 // The minimum is four digits. The upper bound of 50 comes from MaxLength on both
                 // text boxes.
-                if (pinNew.Length < 4)
+                if (pinNew.Length < ALVARIO.Server.Shared.Configuration.PIN_MIN_LEN)
                 {
-                    MessageBox.Show(String.Format(Settings.ErrorPinShort, 4), Errors.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(String.Format(Settings.ErrorPinShort, ALVARIO.Server.Shared.Configuration.PIN_MIN_LEN), Errors.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                     textBoxPinNew.Focus();
                     return;
@@ -269,31 +269,31 @@ namespace ALVARIO.CredentialManager
             {
                 // Set update time and save in local storage
                 model.Updated = 0;
-                var success1 = false;
-                var success2 = false;
+                var remoteSaved = false;
+                var localSaved = false;
 
                 // Only HTTP storage gets a server save. Other storage types count as success, so
                 // the local save alone decides the outcome.
                 if (this.storage.StorageType == StorageTypes.Network)
                 {
-                    success1 = Task.Run(async () =>
+                    remoteSaved = Task.Run(async () =>
                     {
                         return await this.storage.SaveUserSettingsAsync(this.identity, model);
                     }).Result.Success;
                 }
                 else
                 {
-                    success1 = true;
+                    remoteSaved = true;
                 }
                 // The local save runs whatever the server result was.
-                success2 = Task.Run(async () =>
+                localSaved = Task.Run(async () =>
                 {
                     return await this.storageLocal.SaveUserSettingsAsync(this.identity, model);
                 }).Result.Success;
 
                 // The form closes either way. The error message only tells the user that one of
                 // the saves failed.
-                if (success1 && success2)
+                if (remoteSaved && localSaved)
                 {
                     Close();
                 }

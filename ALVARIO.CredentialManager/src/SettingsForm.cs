@@ -52,7 +52,7 @@ namespace ALVARIO.CredentialManager {
             // continuations therefore do not need the UI thread, which is blocked waiting on
             // Result.
             var settingsResult = Task.Run(async () => await this.storage
-                .GetUserSettingsAsync((IRDXCredentialIdentity)this.identity)
+                .GetUserSettingsAsync(this.identity)
             ).Result;
             if (settingsResult.Success) {
                 this.currentSettings = settingsResult;
@@ -122,7 +122,7 @@ namespace ALVARIO.CredentialManager {
                 bool successLocal = false;
                 if (this.storage.StorageType == StorageTypes.Network) {
                     success = Task.Run(async () => await this.storage
-                        .SaveUserSettingsAsync((IRDXCredentialIdentity)this.identity, model)
+                        .SaveUserSettingsAsync(this.identity, model)
                     ).Result.Success;
                 }
                 else {
@@ -132,7 +132,7 @@ namespace ALVARIO.CredentialManager {
                 // The local save runs even when the server save failed, so local storage always
                 // receives the changes.
                 successLocal = Task.Run(async () => await this.storageLocal
-                    .SaveUserSettingsAsync((IRDXCredentialIdentity)this.identity, model)
+                    .SaveUserSettingsAsync(this.identity, model)
                 ).Result.Success;
                 if (success && successLocal) {
                     this.Close();

@@ -149,7 +149,7 @@ namespace ALVARIO.CredentialManager
             if (storageHost == null) storageHost = string.Empty;
             // Defaults to port 8090 when none is stored. Keeping it as a string makes it
             // comparable with the textbox text in ButtonSave_Click.
-            if (storagePort == null) storagePort = 8090.ToString();
+            if (storagePort == null) storagePort = ALVARIO.Server.Shared.Configuration.DEFAULT_SERVER_PORT.ToString();
 
             // Check license
 

@@ -60,29 +60,29 @@ namespace ALVARIO.CredentialProvider
                             new _CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR()
                             {
                                 cpft = _CREDENTIAL_PROVIDER_FIELD_TYPE.CPFT_TILE_IMAGE,
-                                dwFieldID = 1U
+                                dwFieldID = DWFIELD_TILE_IMAGE_ID
                             },
                             new _CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR()
                             {
                                 cpft = _CREDENTIAL_PROVIDER_FIELD_TYPE.CPFT_SMALL_TEXT,
-                                dwFieldID = 2U,
+                                dwFieldID = DWFIELD_SMALL_TEXT_ID,
                                 pszLabel = this.tileSmallText
                             },
                             new _CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR()
                             {
                                 cpft = _CREDENTIAL_PROVIDER_FIELD_TYPE.CPFT_COMBOBOX,
-                                dwFieldID = 3U
+                                dwFieldID = DWFIELD_COMBOBOX_ID
                             },
                             new _CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR()
                             {
                                 cpft = _CREDENTIAL_PROVIDER_FIELD_TYPE.CPFT_PASSWORD_TEXT,
-                                dwFieldID = 4U,
+                                dwFieldID = DWFIELD_PASSWORD_TEXT_ID,
                                 pszLabel = Resources.Tile.FieldPassword
                             },
                             new _CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR()
                             {
                                 cpft = _CREDENTIAL_PROVIDER_FIELD_TYPE.CPFT_SUBMIT_BUTTON,
-                                dwFieldID = 5U,
+                                dwFieldID = DWFIELD_SUBMIT_BUTTON_ID,
                                 pszLabel = Resources.Tile.FieldSubmit
                             }
                         };
@@ -92,24 +92,24 @@ namespace ALVARIO.CredentialProvider
                             new _CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR()
                             {
                                 cpft = _CREDENTIAL_PROVIDER_FIELD_TYPE.CPFT_TILE_IMAGE,
-                                dwFieldID = 1U
+                                dwFieldID = DWFIELD_TILE_IMAGE_ID
                             },
                             new _CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR()
                             {
                                 cpft = _CREDENTIAL_PROVIDER_FIELD_TYPE.CPFT_SMALL_TEXT,
-                                dwFieldID = 2U,
+                                dwFieldID = DWFIELD_SMALL_TEXT_ID,
                                 pszLabel = this.tileSmallText
                             },
                             new _CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR()
                             {
                                 cpft = _CREDENTIAL_PROVIDER_FIELD_TYPE.CPFT_PASSWORD_TEXT,
-                                dwFieldID = 4U,
+                                dwFieldID = DWFIELD_PASSWORD_TEXT_ID,
                                 pszLabel = Resources.Tile.FieldPassword
                             },
                             new _CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR()
                             {
                                 cpft = _CREDENTIAL_PROVIDER_FIELD_TYPE.CPFT_SUBMIT_BUTTON,
-                                dwFieldID = 5U,
+                                dwFieldID = DWFIELD_SUBMIT_BUTTON_ID,
                                 pszLabel = Resources.Tile.FieldSubmit
                             }
                         };
@@ -119,12 +119,12 @@ namespace ALVARIO.CredentialProvider
                             new _CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR()
                             {
                                 cpft = _CREDENTIAL_PROVIDER_FIELD_TYPE.CPFT_TILE_IMAGE,
-                                dwFieldID = 1U
+                                dwFieldID = DWFIELD_TILE_IMAGE_ID
                             },
                             new _CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR()
                             {
                                 cpft = _CREDENTIAL_PROVIDER_FIELD_TYPE.CPFT_SMALL_TEXT,
-                                dwFieldID = 2U,
+                                dwFieldID = DWFIELD_SMALL_TEXT_ID,
                                 pszLabel = this.tileSmallText
                             }
                         };
@@ -177,11 +177,11 @@ namespace ALVARIO.CredentialProvider
             // Any earlier events sink is released before a new one is stored. Each AddRef here is
             // matched by the Release in UnAdvise or UnAdviseProvider.
             if (this.credentialProviderCredentialEvents != null)
-                Marshal.Release(Marshal.GetIUnknownForObject((object)this.credentialProviderCredentialEvents));
+                Marshal.Release(Marshal.GetIUnknownForObject(this.credentialProviderCredentialEvents));
             if (pcpce != null)
             {
                 this.credentialProviderCredentialEvents = pcpce;
-                Marshal.AddRef(Marshal.GetIUnknownForObject((object)pcpce));
+                Marshal.AddRef(Marshal.GetIUnknownForObject(pcpce));
             }
             return 0;
         }
@@ -190,8 +190,8 @@ namespace ALVARIO.CredentialProvider
             Log.LogMethodCall(null);
             if (this.credentialProviderCredentialEvents != null)
             {
-                Marshal.Release(Marshal.GetIUnknownForObject((object)this.credentialProviderCredentialEvents));
-                this.credentialProviderCredentialEvents = (ICredentialProviderCredentialEvents)null;
+                Marshal.Release(Marshal.GetIUnknownForObject(this.credentialProviderCredentialEvents));
+                this.credentialProviderCredentialEvents = null;
             }
             return 0;
         }
@@ -200,14 +200,12 @@ namespace ALVARIO.CredentialProvider
             Log.LogMethodCall(null);
             if (this.credentialProviderCredentialEvents != null)
             {
-                Marshal.Release(Marshal.GetIUnknownForObject((object)this.credentialProviderCredentialEvents));
-                this.credentialProviderCredentialEvents = (ICredentialProviderCredentialEvents)null;
+                Marshal.Release(Marshal.GetIUnknownForObject(this.credentialProviderCredentialEvents));
+                this.credentialProviderCredentialEvents = null;
             }
             // Unlike UnAdvise, this also disposes the on-demand logon.
-            ALVARIOOnDemandLogon alvarioOnDemandLogon = this.alvarioOnDemandLogon;
-            if (alvarioOnDemandLogon != null)
-                alvarioOnDemandLogon.Dispose();
-            this.alvarioOnDemandLogon = (ALVARIOOnDemandLogon)null;
+            this.alvarioOnDemandLogon?.Dispose();
+            this.alvarioOnDemandLogon = null;
             return 0;
         }
         public int SetSelected(out int pbAutoLogon)
@@ -245,10 +243,8 @@ namespace ALVARIO.CredentialProvider
             Log.LogMethodCall(null);
             // The on-demand logon lives only while the tile is selected. After this, the PIN and
             // smart-card helpers report false and GetCertificates returns null.
-            ALVARIOOnDemandLogon alvarioOnDemandLogon = this.alvarioOnDemandLogon;
-            if (alvarioOnDemandLogon != null)
-                alvarioOnDemandLogon.Dispose();
-            this.alvarioOnDemandLogon = (ALVARIOOnDemandLogon)null;
+            this.alvarioOnDemandLogon?.Dispose();
+            this.alvarioOnDemandLogon = null;
             return -2147467263;
         }
         public int GetFieldState(
@@ -259,7 +255,7 @@ namespace ALVARIO.CredentialProvider
             Log.LogMethodCall(null);
             // Field 4, the password box, takes focus so a PIN or password can be typed at once.
             // All fields are shown both when the tile is selected and when it is not.
-            if (dwFieldID == 4U)
+            if (dwFieldID == DWFIELD_PASSWORD_TEXT_ID)
             {
                 pcpfis = _CREDENTIAL_PROVIDER_FIELD_INTERACTIVE_STATE.CPFIS_FOCUSED;
                 pcpfs = _CREDENTIAL_PROVIDER_FIELD_STATE.CPFS_DISPLAY_IN_BOTH;
@@ -356,7 +352,7 @@ namespace ALVARIO.CredentialProvider
             Log.LogMethodCall(null);
             CertificateItem certificateItem = GetCertificates()[(int)dwItem];
             // The item text is the resource format filled with the certificate container name.
-            ppszItem = string.Format(Resources.Tile.CertItem, (object)certificateItem.Container);
+            ppszItem = string.Format(Resources.Tile.CertItem, certificateItem.Container);
             return 0;
         }
         public int SetStringValue(uint dwFieldID, string psz)
@@ -433,8 +429,8 @@ namespace ALVARIO.CredentialProvider
                     pcpcs = new _CREDENTIAL_PROVIDER_CREDENTIAL_SERIALIZATION();
                     // CredPack returns 0 on success, and only that case yields a finished
                     // credential.
-                    int num = (int)new KerbPackUnlockLogonBufferProvider().CredPack(this.credentials.Domain, this.credentials.User, this.credentials.Password, this.usageScenario, ref pcpcs.rgbSerialization, ref pcpcs.cbSerialization, ref pcpcs.ulAuthenticationPackage);
-                    if (num == 0)
+                    uint packStatus = new KerbPackUnlockLogonBufferProvider().CredPack(this.credentials.Domain, this.credentials.User, this.credentials.Password, this.usageScenario, ref pcpcs.rgbSerialization, ref pcpcs.cbSerialization, ref pcpcs.ulAuthenticationPackage);
+                    if (packStatus == 0)
                     {
                         // The sign-in device is recorded only after packing succeeds.
                         this.loginParams.SetSignInDevice(this.deviceID);
@@ -516,12 +512,12 @@ namespace ALVARIO.CredentialProvider
           uint dwFieldID,
           params _CREDENTIAL_PROVIDER_FIELD_TYPE[] allowedFieldTypes)
         {
-            return (Func<_CREDENTIAL_PROVIDER_FIELD_DESCRIPTOR, bool>)(x =>
+            return x =>
             {
                 if (x.dwFieldID == dwFieldID)
-                    return ((IEnumerable<_CREDENTIAL_PROVIDER_FIELD_TYPE>)allowedFieldTypes).Contains<_CREDENTIAL_PROVIDER_FIELD_TYPE>(x.cpft);
+                    return allowedFieldTypes.Contains(x.cpft);
                 return false;
-            });
+            };
         }
         /// <summary>
         /// This returns S_FALSE and a null SID when the current identity is unauthenticated or
@@ -532,7 +528,7 @@ namespace ALVARIO.CredentialProvider
             WindowsIdentity current = WindowsIdentity.GetCurrent();
             if (!current.IsAuthenticated || current.IsSystem)
             {
-                sid = (string)null;
+                sid = null;
                 return 1;
             }
             sid = current.User.ToString();
@@ -542,7 +538,7 @@ namespace ALVARIO.CredentialProvider
         {
             // Devices are keyed by the string form of DeviceID. ToDictionary throws if two devices
             // share an ID.
-            this.devices = DeviceUtils.GetDevices(DeviceTypes.Any).ToDictionary<IDeviceBase, string, IDeviceBase>((Func<IDeviceBase, string>)(k => k.DeviceID.ToString()), (Func<IDeviceBase, IDeviceBase>)(v => v));
+            this.devices = DeviceUtils.GetDevices(DeviceTypes.Any).ToDictionary(k => k.DeviceID.ToString(), v => v);
             IList<DeviceConfig> deviceConfigs;
             // If no configuration is found, deviceConfigurations stays null, and InitTile treats
             // that as no device configured.
@@ -698,7 +694,7 @@ namespace ALVARIO.CredentialProvider
             DevicesStatus deviceStatus = this.GetDevicesStatus();
             // If the device status and every cached smart-card and PIN flag match the live values,
             // nothing is redrawn. This avoids refreshing LogonUI on every status poll.
-            if (this.devicesStatus.Equals((object)deviceStatus) && this.isSmartCardInField == this.IsSmartCardInField() && (this.isSmartCardLoading == this.IsSmartCardLoading() && this.isSmartCardVerifying == this.IsSmartCardVerifying()) && (this.certificateError == this.GetCertificateError() && this.isPinRequired == this.IsPinRequired()))
+            if (this.devicesStatus.Equals(deviceStatus) && this.isSmartCardInField == this.IsSmartCardInField() && (this.isSmartCardLoading == this.IsSmartCardLoading() && this.isSmartCardVerifying == this.IsSmartCardVerifying()) && (this.certificateError == this.GetCertificateError() && this.isPinRequired == this.IsPinRequired()))
                 return;
             this.devicesStatus = deviceStatus;
             ALVARIOWindowsCredentialProviderTile.TileTypes tileType = ALVARIOWindowsCredentialProviderTile.TileTypes.DEFAULT_TILE;
@@ -774,7 +770,7 @@ namespace ALVARIO.CredentialProvider
             if (repopulateTile)
                 this.credentialProvider.CredentialProviderEvents.CredentialsChanged(this.credentialProvider.CredentialProviderEventsAdviseContext);
             else if (Environment.OSVersion.Version.Major == 10)
-                this.credentialProviderCredentialEvents.SetFieldString((ICredentialProviderCredential)this, 2U, this.tileSmallText);
+                this.credentialProviderCredentialEvents.SetFieldString(this, DWFIELD_SMALL_TEXT_ID, this.tileSmallText);
             else if (!win10only)
                 this.credentialProvider.CredentialProviderEvents.CredentialsChanged(this.credentialProvider.CredentialProviderEventsAdviseContext);
         }
@@ -826,14 +822,14 @@ namespace ALVARIO.CredentialProvider
         {
             if (this.alvarioOnDemandLogon != null)
                 return this.alvarioOnDemandLogon.certificates;
-            return (List<CertificateItem>)null;
+            return null;
         }
 
         private string GetCertificateError()
         {
             if (this.alvarioOnDemandLogon != null)
                 return this.alvarioOnDemandLogon.certificateError;
-            return (string)null;
+            return null;
         }
 
         /// <summary>

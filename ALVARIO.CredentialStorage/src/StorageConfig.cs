@@ -41,10 +41,10 @@ namespace ALVARIO.CredentialStorage
         /// </summary>
         public bool GetStorageAutoSwitch()
         {
-            RegistryKey registry1 = GetRegistryKey();
-            if (registry1 != null)
+            RegistryKey alvarioKey = GetRegistryKey();
+            if (alvarioKey != null)
             {
-                object switchValue = registry1.GetValue(Configuration.REGISTRY_STORAGE_AUTO_SWITCH_KEY);
+                object switchValue = alvarioKey.GetValue(Configuration.REGISTRY_STORAGE_AUTO_SWITCH_KEY);
                 if (switchValue != null)
                 {
                     try
@@ -68,12 +68,12 @@ namespace ALVARIO.CredentialStorage
         /// </summary>
         public bool SetStorageAutoSwitch(bool autoSwitch)
         {
-            RegistryKey registry1 = GetRegistryKey(true);
-            if (registry1 != null)
+            RegistryKey alvarioKey = GetRegistryKey(true);
+            if (alvarioKey != null)
             {
                 try
                 {
-                    registry1.SetValue(Configuration.REGISTRY_STORAGE_AUTO_SWITCH_KEY, autoSwitch ? 1 : 0);
+                    alvarioKey.SetValue(Configuration.REGISTRY_STORAGE_AUTO_SWITCH_KEY, autoSwitch ? 1 : 0);
                     return true;
                 }
                 catch (Exception ex)
@@ -94,10 +94,10 @@ namespace ALVARIO.CredentialStorage
         /// </summary>
         public bool GetStorageAutoSave()
         {
-            RegistryKey registry1 = GetRegistryKey();
-            if (registry1 != null)
+            RegistryKey alvarioKey = GetRegistryKey();
+            if (alvarioKey != null)
             {
-                object saveValue = registry1.GetValue(Configuration.REGISTRY_STORAGE_AUTO_SAVE_KEY);
+                object saveValue = alvarioKey.GetValue(Configuration.REGISTRY_STORAGE_AUTO_SAVE_KEY);
                 if (saveValue != null)
                 {
                     try
@@ -121,12 +121,12 @@ namespace ALVARIO.CredentialStorage
         /// </summary>
         public bool SetStorageAutoSave(bool autoSave)
         {
-            RegistryKey registry1 = GetRegistryKey(true);
-            if (registry1 != null)
+            RegistryKey alvarioKey = GetRegistryKey(true);
+            if (alvarioKey != null)
             {
                 try
                 {
-                    registry1.SetValue(Configuration.REGISTRY_STORAGE_AUTO_SAVE_KEY, autoSave ? 1 : 0);
+                    alvarioKey.SetValue(Configuration.REGISTRY_STORAGE_AUTO_SAVE_KEY, autoSave ? 1 : 0);
                     return true;
                 }
                 catch (Exception ex)
@@ -147,15 +147,15 @@ namespace ALVARIO.CredentialStorage
         /// <returns><see cref="RegistryKey"/> if successful; <see langword="null"/> otherwise.</returns>
         private RegistryKey GetRegistryKey(bool writable = false)
         {
-            RegistryKey registry1 = null;
+            RegistryKey alvarioKey = null;
             if (baseRegistryKey != null)
             {
                 try
                 {
                     // Opened for writing only when requested, so readers do not need write rights.
                     // A missing ALVARIO key returns null and logs the event.
-                    registry1 = baseRegistryKey.OpenSubKey(Configuration.REGISTRY_ALVARIO_SUBKEY, writable);
-                    if (registry1 == null)
+                    alvarioKey = baseRegistryKey.OpenSubKey(Configuration.REGISTRY_ALVARIO_SUBKEY, writable);
+                    if (alvarioKey == null)
                     {
                         eventLog?.LogEntry(Errors.ErrorRegistryRead, EventLogEntryType.Error);
                     }
@@ -165,7 +165,7 @@ namespace ALVARIO.CredentialStorage
                     eventLog?.LogEntry(Errors.ErrorRegistryRead + "\n" + ex.ToString(), EventLogEntryType.Error);
                 }
             }
-            return registry1;
+            return alvarioKey;
         }
     }
 }

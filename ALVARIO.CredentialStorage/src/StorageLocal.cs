@@ -259,8 +259,8 @@ namespace ALVARIO.CredentialStorage
 									var ciFingerprintTemplate = currentRegKey.GetValue("C_F_T");
 									if (ciFingerprintTemplate == null) return;
 
-									var id = ciFingerprintTemplate.ToString();
-									if (!FingerprintComparerEngine.Verify(TemplateTypes.ISO_19794_2_FMR, id, template)) return;
+									var storedTemplate = ciFingerprintTemplate.ToString();
+									if (!FingerprintComparerEngine.Verify(TemplateTypes.ISO_19794_2_FMR, storedTemplate, template)) return;
 									break;
 
 								default:
@@ -615,11 +615,11 @@ namespace ALVARIO.CredentialStorage
 			{
 				var result = new ResultGetByIdentity();
 
-				var identity = this.hashProvider.ComputeHash(credentialIdentity.ToStringLowered());
-				var identityWithPassword = this.hashProvider.ComputeHash(credentialIdentity.ToStringLoweredWithPassword(password));
+				var identityHash = this.hashProvider.ComputeHash(credentialIdentity.ToStringLowered());
+				var identityWithPasswordHash = this.hashProvider.ComputeHash(credentialIdentity.ToStringLoweredWithPassword(password));
 				// The hash of the identity with the import password is what identifies imported
 				// entries that are still pending conversion.
-				var identityWithImportedPassword = this.hashProvider.ComputeHash(
+				var identityWithImportedPasswordHash = this.hashProvider.ComputeHash(
 					credentialIdentity.ToStringLoweredWithPassword(IMPORT_PASS));
 
 				using (var registryKey = this.GetIdentifiersRegistryKey(entityType))
@@ -628,9 +628,9 @@ namespace ALVARIO.CredentialStorage
 					{
 						var credentials = this.GetIdentifiers(
 							registryKey,
-							identity,
-							identityWithPassword,
-							identityWithImportedPassword,
+							identityHash,
+							identityWithPasswordHash,
+							identityWithImportedPasswordHash,
 							password,
 							entityType,
 							-1,
@@ -667,9 +667,9 @@ namespace ALVARIO.CredentialStorage
 			{
 				var result = new ResultGetByStamp();
 
-				var identity = this.hashProvider.ComputeHash(credentialIdentity.ToStringLowered());
-				var identityWithPassword = this.hashProvider.ComputeHash(credentialIdentity.ToStringLoweredWithPassword(password));
-				var identityWithImportedPassword = this.hashProvider.ComputeHash(
+				var identityHash = this.hashProvider.ComputeHash(credentialIdentity.ToStringLowered());
+				var identityWithPasswordHash = this.hashProvider.ComputeHash(credentialIdentity.ToStringLoweredWithPassword(password));
+				var identityWithImportedPasswordHash = this.hashProvider.ComputeHash(
 					credentialIdentity.ToStringLoweredWithPassword(IMPORT_PASS));
 
 				using (var registryKey = this.GetIdentifiersRegistryKey(entityType, false))
@@ -678,9 +678,9 @@ namespace ALVARIO.CredentialStorage
 					{
 						var credentials = this.GetIdentifiers(
 							registryKey,
-							identity,
-							identityWithPassword,
-							identityWithImportedPassword,
+							identityHash,
+							identityWithPasswordHash,
+							identityWithImportedPasswordHash,
 							password,
 							entityType,
 							timestamp,
@@ -886,7 +886,7 @@ namespace ALVARIO.CredentialStorage
 
 		#endregion
 
-		#region TEST ALVARIO2 Methods
+		#region Credential and entity methods
 
 		public IList<IRDXCredentialsSimple> GetCredentialsByType(EntityTypes? entityType, OriginTypes? originType)
 		{
@@ -1190,7 +1190,7 @@ namespace ALVARIO.CredentialStorage
 		}
 		#endregion
 
-		#region TEST ALVARIO2 Private methods
+		#region Identity lookup
 
 		private List<IRDXCredentialsBase> GetIdentifiers(RegistryKey registryKey,
 			string identityHash,
@@ -1237,24 +1237,24 @@ namespace ALVARIO.CredentialStorage
 						if (currentCiHash == null || !this.hashProvider.CompareHash(identityHash, currentCiHash.ToString())) return;
 
 						var currentCpHash = currentRegKey.GetValue("CP_H");
-						var IdEncrypted = currentRegKey.GetValue("ID_E");
+						var storedEncryptedId = currentRegKey.GetValue("ID_E");
 
 						// Compute info
-						if (currentCpHash != null && IdEncrypted != null && this.hashProvider.CompareHash(identityWithImportedPasswordHash, currentCpHash.ToString()))
+						if (currentCpHash != null && storedEncryptedId != null && this.hashProvider.CompareHash(identityWithImportedPasswordHash, currentCpHash.ToString()))
 						{
 							// The stored id was encrypted with the import password. It is
 							// decrypted with that password and then encrypted again with the
 							// password the caller supplied.
-							var IdDecrypted = this.cryptoProvider.Decrypt(IMPORT_PASS, (string)IdEncrypted);
-							var IdEncryptedUpdated = this.cryptoProvider.Encrypt(password, IdDecrypted);
-							var IdDecryptedUpdated = this.cryptoProvider.Encrypt(IdDecrypted, password);
+							var id = this.cryptoProvider.Decrypt(IMPORT_PASS, (string)storedEncryptedId);
+							var encryptedId = this.cryptoProvider.Encrypt(password, id);
+							var encryptedPassword = this.cryptoProvider.Encrypt(id, password);
 
-							currentRegKey.SetValue("ID_E", IdEncryptedUpdated);
-							// The entity type is written back as a hex string, so 2 is stored as
-							// "0x2". The comment marks this value as local.
-							currentRegKey.SetValue("ET", $"0x{Convert.ToString(2, 16)}"); // Declaring as local
+							currentRegKey.SetValue("ID_E", encryptedId);
+							// The entity type is written back as a hex string, so Remote (2) is
+							// stored as "0x2".
+							currentRegKey.SetValue("ET", $"0x{Convert.ToString((int)EntityTypes.Remote, 16)}");
 							currentRegKey.SetValue("CP_H", identityWithPasswordHash);
-							currentRegKey.SetValue("PW_E", IdDecryptedUpdated);
+							currentRegKey.SetValue("PW_E", encryptedPassword);
 						}
 						else
 						{
@@ -1347,8 +1347,8 @@ namespace ALVARIO.CredentialStorage
 
 					// Results arrive in whatever order the parallel tasks finish, not in registry
 					// order.
-					var identity = this.mapper.MapUsingPassword(entity, subKey, password);
-					resultBag.Add(identity);
+					var credential = this.mapper.MapUsingPassword(entity, subKey, password);
+					resultBag.Add(credential);
 				}
 			});
 

@@ -47,9 +47,9 @@ namespace ALVARIO.CredentialStorage
         public StorageRemote()
         {
             storageLocal = new StorageLocal();
-            var s = new StorageConfig();
-            serverAutoSwitch = s.GetStorageAutoSwitch();
-            serverAutoSave = s.GetStorageAutoSave();
+            var storageConfig = new StorageConfig();
+            serverAutoSwitch = storageConfig.GetStorageAutoSwitch();
+            serverAutoSave = storageConfig.GetStorageAutoSave();
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultGetById { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultGetById { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             // The broadcast is a blocking call, so it runs on the thread pool to keep the caller's
@@ -111,7 +111,7 @@ namespace ALVARIO.CredentialStorage
                 var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                 if (responseRaw == null)
                 {
-                    return new ResultGetById { Error = Errors.ServerError, ErrorCode = 2 };
+                    return new ResultGetById { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                 }
 
                 var response = new ResponseGetById(responseRaw);
@@ -127,7 +127,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultGetByIds { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultGetByIds { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             return await Task.Run(() =>
@@ -143,7 +143,7 @@ namespace ALVARIO.CredentialStorage
                 var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                 if (responseRaw == null)
                 {
-                    return new ResultGetByIds { Error = Errors.ServerError, ErrorCode = 2 };
+                    return new ResultGetByIds { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                 }
 
                 var response = new ResponseGetByIds(responseRaw);
@@ -159,7 +159,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultGetIdByTemplate { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultGetIdByTemplate { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             return await Task.Run(() =>
@@ -174,7 +174,7 @@ namespace ALVARIO.CredentialStorage
                 var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                 if (responseRaw == null)
                 {
-                    return new ResultGetIdByTemplate { Error = Errors.ServerError, ErrorCode = 2 };
+                    return new ResultGetIdByTemplate { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                 }
 
                 var response = new ResponseGetIdByTemplate(responseRaw);
@@ -189,7 +189,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultSave { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultSave { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             return await Task.Run(async () =>
@@ -204,7 +204,7 @@ namespace ALVARIO.CredentialStorage
                 var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                 if (responseRaw == null)
                 {
-                    return new ResultSave { Error = Errors.ServerError, ErrorCode = 2 };
+                    return new ResultSave { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                 }
 
                 return Mapper.Map(new ResponseSave(responseRaw));
@@ -215,7 +215,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultSaveCredentials { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultSaveCredentials { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             return await Task.Run(async () =>
@@ -232,7 +232,7 @@ namespace ALVARIO.CredentialStorage
                 var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                 if (responseRaw == null)
                 {
-                    return new ResultSaveCredentials { Error = Errors.ServerError, ErrorCode = 2 };
+                    return new ResultSaveCredentials { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                 }
 
                 // The local copy is written only after the server has returned a non-null
@@ -256,7 +256,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultDelete { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultDelete { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             return await Task.Run(async () =>
@@ -271,7 +271,7 @@ namespace ALVARIO.CredentialStorage
                 var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                 if (responseRaw == null)
                 {
-                    return new ResultDelete { Error = Errors.ServerError, ErrorCode = 2 };
+                    return new ResultDelete { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                 }
 
                 return Mapper.Map(new ResponseDelete(responseRaw));
@@ -287,7 +287,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultGetByIdentity { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultGetByIdentity { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             return await Task.Run(() =>
@@ -304,7 +304,7 @@ namespace ALVARIO.CredentialStorage
                var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                if (responseRaw == null)
                {
-                   return new ResultGetByIdentity { Error = Errors.ServerError, ErrorCode = 2 };
+                   return new ResultGetByIdentity { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                }
 
                var response = new ResponseGetByIdentity(responseRaw);
@@ -320,7 +320,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultGetByStamp { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultGetByStamp { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             return await Task.Run(() =>
@@ -337,7 +337,7 @@ namespace ALVARIO.CredentialStorage
                     var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                     if (responseRaw == null)
                     {
-                        return new ResultGetByStamp { Error = Errors.ServerError, ErrorCode = 2 };
+                        return new ResultGetByStamp { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                     }
 
                     var response = new ResponseGetByStamp(responseRaw);
@@ -352,7 +352,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultGetUserSettings { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultGetUserSettings { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             return await Task.Run(() =>
@@ -367,7 +367,7 @@ namespace ALVARIO.CredentialStorage
                 var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                 if (responseRaw == null)
                 {
-                    return new ResultGetUserSettings { Error = Errors.ServerError, ErrorCode = 2 };
+                    return new ResultGetUserSettings { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                 }
 
                 var response = new ResponseGetUserSettings(responseRaw);
@@ -383,7 +383,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultGetMachineSettings { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultGetMachineSettings { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             return await Task.Run(() =>
@@ -398,7 +398,7 @@ namespace ALVARIO.CredentialStorage
                 var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                 if (responseRaw == null)
                 {
-                    return new ResultGetMachineSettings { Error = Errors.ServerError, ErrorCode = 2 };
+                    return new ResultGetMachineSettings { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                 }
 
                 var response = new ResponseGetMachineSettings(responseRaw);
@@ -410,7 +410,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultSaveUserSettings { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultSaveUserSettings { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             return await Task.Run(() =>
@@ -426,7 +426,7 @@ namespace ALVARIO.CredentialStorage
                 var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                 if (responseRaw == null)
                 {
-                    return new ResultSaveUserSettings { Error = Errors.ServerError, ErrorCode = 2 };
+                    return new ResultSaveUserSettings { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                 }
 
                 var response = new ResponseSaveUserSettings(responseRaw);
@@ -438,7 +438,7 @@ namespace ALVARIO.CredentialStorage
         {
             if (!await PingServer())
             {
-                return new ResultSaveMachineSettings { Error = Errors.ServerError, ErrorCode = 1 };
+                return new ResultSaveMachineSettings { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
             }
 
             return await Task.Run(() =>
@@ -454,7 +454,7 @@ namespace ALVARIO.CredentialStorage
                 var responseRaw = BroadcastServerRequest(requestSrv, 5000);
                 if (responseRaw == null)
                 {
-                    return new ResultSaveMachineSettings { Error = Errors.ServerError, ErrorCode = 2 };
+                    return new ResultSaveMachineSettings { Error = Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
                 }
 
                 var response = new ResponseSaveMachineSettings(responseRaw);

@@ -121,7 +121,7 @@ namespace ALVARIO.Devices.Forms
                 return;
             }
             // check the device config
-            if ((device.Config & 4) == 0)
+            if ((device.Config & (int)ALVARIO.Devices.Enums.DeviceConfigFlags.Device3) == 0)
             {
                 SetInfo(Forms.Resources.DevicesConfig.ReaderUnsupported, Color.Red);
                 ShowMessageBox(Forms.Resources.DevicesConfig.ErrorLoadingVersion, Forms.Resources.DevicesConfig.ReaderUnsupported, MessageBoxIcon.Error, true);
@@ -440,8 +440,8 @@ namespace ALVARIO.Devices.Forms
             }
             else
             {
-                var rb = new CommandSendDataResponse(response);
-                if (rb.Status == ResponseStatus.Success)
+                var dfuResponse = new CommandSendDataResponse(response);
+                if (dfuResponse.Status == ResponseStatus.Success)
                 {
                     progressBarOnline.Value = 75;
                     String temp = Path.Combine(Path.GetTempPath(), Path.GetFileName(latestFirmware.File));
@@ -551,8 +551,8 @@ namespace ALVARIO.Devices.Forms
             }
             else
             {
-                var rb = new CommandSendDataResponse(response);
-                if (rb.Status == ResponseStatus.Success)
+                var dfuResponse = new CommandSendDataResponse(response);
+                if (dfuResponse.Status == ResponseStatus.Success)
                 {
                     progressBarFile.Value = 75;
                     String temp = textBoxFilePath.Text;

@@ -193,24 +193,24 @@ namespace ALVARIO.Forms
                 // been copied out.
                 CredentialsDialog.CoTaskMemFree(outCredBuffer);
 
-                var u = username.ToString();
-                var p = password.ToString();
-                var d = domain.ToString();
+                var userName = username.ToString();
+                var passwordText = password.ToString();
+                var domainName = domain.ToString();
 
-                if (string.IsNullOrEmpty(d))
-                    ParseUserName(ref u, ref d);
+                if (string.IsNullOrEmpty(domainName))
+                    ParseUserName(ref userName, ref domainName);
 
-                if (string.IsNullOrEmpty(d))
+                if (string.IsNullOrEmpty(domainName))
                 {
                     var currentUser = WindowsIdentity.GetCurrent().Name;
                     if (currentUser.Contains("\\"))
-                        d = currentUser.Split('\\')[0];
+                        domainName = currentUser.Split('\\')[0];
                 }
 
                 var networkCredential = new NetworkCredential(
-                   u,
-                   p,
-                   d);
+                   userName,
+                   passwordText,
+                   domainName);
 
                 getCredentialsTimer?.Dispose();
 

@@ -47,7 +47,7 @@ namespace ALVARIO.PasswordStorage
 			// waiting on a request that cannot be answered.
 			if (!await this.PingServer())
 			{
-				return new ResultGetEntry() { Error = Resources.Errors.ServerError, ErrorCode = 1 };
+				return new ResultGetEntry() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
 			}
 
 			// The send blocks, so it runs on a pool thread to keep the caller's thread free.
@@ -69,7 +69,7 @@ namespace ALVARIO.PasswordStorage
 
 				if (resp == null)
 				{
-					return new ResultGetEntry() { Error = Resources.Errors.ServerError, ErrorCode = 2 };
+					return new ResultGetEntry() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
 				}
 
 				// The raw response is parsed into a typed reply, and the mapper copies its data
@@ -87,7 +87,7 @@ namespace ALVARIO.PasswordStorage
 		{
 			if (!await this.PingServer())
 			{
-				return new ResultGetGroups() { Error = Resources.Errors.ServerError, ErrorCode = 1 };
+				return new ResultGetGroups() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
 			}
 
 			return await Task<ResultGetGroups>.Run(async () =>
@@ -108,7 +108,7 @@ namespace ALVARIO.PasswordStorage
 
 				if (resp == null)
 				{
-					return new ResultGetGroups() { Error = Resources.Errors.ServerError, ErrorCode = 2 };
+					return new ResultGetGroups() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
 				}
 
 				var getResponse = new ResponseGetGroups(resp);
@@ -120,7 +120,7 @@ namespace ALVARIO.PasswordStorage
 		{
 			if (!await this.PingServer())
 			{
-				return new ResultGetEntries() { Error = Resources.Errors.ServerError, ErrorCode = 1 };
+				return new ResultGetEntries() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
 			}
 
 			return await Task<ResultGetEntries>.Run(async () =>
@@ -139,7 +139,7 @@ namespace ALVARIO.PasswordStorage
 
 				if (resp == null)
 				{
-					return new ResultGetEntries() { Error = Resources.Errors.ServerError, ErrorCode = 2 };
+					return new ResultGetEntries() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
 				}
 
 				var getResponse = new ResponseGetEntries(resp);
@@ -154,7 +154,7 @@ namespace ALVARIO.PasswordStorage
 		{
 			if (!await this.PingServer())
 			{
-				return new ResultGetEntriesByGroups() { Error = Resources.Errors.ServerError, ErrorCode = 1 };
+				return new ResultGetEntriesByGroups() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
 			}
 
 			return await Task<ResultGetEntriesByGroups>.Run(async () =>
@@ -173,7 +173,7 @@ namespace ALVARIO.PasswordStorage
 
 				if (resp == null)
 				{
-					return new ResultGetEntriesByGroups() { Error = Resources.Errors.ServerError, ErrorCode = 2 };
+					return new ResultGetEntriesByGroups() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
 				}
 
 				var getResponse = new ResponseGetEntriesByGroups(resp);
@@ -185,7 +185,7 @@ namespace ALVARIO.PasswordStorage
 		{
 			if (!await this.PingServer())
 			{
-				return new ResultGetGroupsAndEntries() { Error = Resources.Errors.ServerError, ErrorCode = 1 };
+				return new ResultGetGroupsAndEntries() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
 			}
 
 			return await Task<ResultGetGroupsAndEntries>.Run(async () =>
@@ -203,7 +203,7 @@ namespace ALVARIO.PasswordStorage
 
 				if (resp == null)
 				{
-					return new ResultGetGroupsAndEntries() { Error = Resources.Errors.ServerError, ErrorCode = 2 };
+					return new ResultGetGroupsAndEntries() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
 				}
 
 				var getResponse = new ResponseGetGroupsAndEntries(resp);
@@ -222,7 +222,7 @@ namespace ALVARIO.PasswordStorage
 		{
 			if (!await this.PingServer())
 			{
-				return new ResultSaveGroup() { Error = Resources.Errors.ServerError, ErrorCode = 1 };
+				return new ResultSaveGroup() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
 			}
 
 			return await Task<ResultSaveGroup>.Run(async () =>
@@ -241,7 +241,7 @@ namespace ALVARIO.PasswordStorage
 
 				if (resp == null)
 				{
-					return new ResultSaveGroup() { Error = Resources.Errors.ServerError, ErrorCode = 2 };
+					return new ResultSaveGroup() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
 				}
 
 				var saveResponse = new ResponseSaveGroup(resp);
@@ -257,7 +257,7 @@ namespace ALVARIO.PasswordStorage
 		{
 			if (!await this.PingServer())
 			{
-				return new ResultSaveEntry() { Error = Resources.Errors.ServerError, ErrorCode = 1 };
+				return new ResultSaveEntry() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
 			}
 
 			return await Task<ResultSaveEntry>.Run(async () =>
@@ -277,7 +277,7 @@ namespace ALVARIO.PasswordStorage
 
 				if (resp == null)
 				{
-					return new ResultSaveEntry() { Error = Resources.Errors.ServerError, ErrorCode = 2 };
+					return new ResultSaveEntry() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
 				}
 
 				var saveResponse = new ResponseSaveEntry(resp);
@@ -292,7 +292,7 @@ namespace ALVARIO.PasswordStorage
 		{
 			if (!await this.PingServer())
 			{
-				return new ResultSaveGroupsAndEntries() { Error = Resources.Errors.ServerError, ErrorCode = 1 };
+				return new ResultSaveGroupsAndEntries() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
 			}
 
 			return await Task<ResultSaveGroupsAndEntries>.Run(async () =>
@@ -316,7 +316,7 @@ namespace ALVARIO.PasswordStorage
 
 				if (resp == null)
 				{
-					return new ResultSaveGroupsAndEntries() { Error = Resources.Errors.ServerError, ErrorCode = 2 };
+					return new ResultSaveGroupsAndEntries() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
 				}
 
 				var saveResponse = new ResponseSaveGroupsAndEntries(resp);
@@ -331,7 +331,7 @@ namespace ALVARIO.PasswordStorage
 		{
 			if (!await this.PingServer())
 			{
-				return new ResultDeleteGroup() { Error = Resources.Errors.ServerError, ErrorCode = 1 };
+				return new ResultDeleteGroup() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
 			}
 
 			return await Task<ResultDeleteGroup>.Run(async () =>
@@ -349,7 +349,7 @@ namespace ALVARIO.PasswordStorage
 
 				if (resp == null)
 				{
-					return new ResultDeleteGroup() { Error = Resources.Errors.ServerError, ErrorCode = 2 };
+					return new ResultDeleteGroup() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
 				}
 
 				var deleteResponse = new ResponseDeleteGroup(resp);
@@ -365,7 +365,7 @@ namespace ALVARIO.PasswordStorage
 		{
 			if (!await this.PingServer())
 			{
-				return new ResultDeleteEntry() { Error = Resources.Errors.ServerError, ErrorCode = 1 };
+				return new ResultDeleteEntry() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_PING };
 			}
 
 			return await Task<ResultDeleteEntry>.Run(async () =>
@@ -384,7 +384,7 @@ namespace ALVARIO.PasswordStorage
 
 				if (resp == null)
 				{
-					return new ResultDeleteEntry() { Error = Resources.Errors.ServerError, ErrorCode = 2 };
+					return new ResultDeleteEntry() { Error = Resources.Errors.ServerError, ErrorCode = ServerErrorCodes.SERVER_ERROR_TIMEOUT };
 				}
 
 				var deleteResponse = new ResponseDeleteEntry(resp);

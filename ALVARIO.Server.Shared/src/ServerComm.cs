@@ -37,7 +37,7 @@ namespace ALVARIO.Server.Shared
             string portStr = serverConfig.GetStoragePort();
 
             // Fallback port used when the stored port is missing or not a number.
-            int serverPort = 8090;
+            int serverPort = Configuration.DEFAULT_SERVER_PORT;
             int parsedPort;
             if(int.TryParse(portStr, out parsedPort))
             {
@@ -170,7 +170,7 @@ namespace ALVARIO.Server.Shared
                 using (var tcpClient = new System.Net.Sockets.TcpClient())
                 {
                     var connectTask = tcpClient.ConnectAsync(this.serverHost, this.serverPort);
-                    var delayTask = Task.Delay(2000); // Timeout after 2 seconds
+                    var delayTask = Task.Delay(Configuration.SERVER_PING_TIMEOUT); // Timeout after 2 seconds
 
                     var firstCompleted = await Task.WhenAny(connectTask, delayTask);
                     // Connected is also checked because a connect task that fails still counts as
@@ -274,7 +274,7 @@ namespace ALVARIO.Server.Shared
                 return new ResultHello
                 {
                     Error = Errors.ServerError,
-                    ErrorCode = 1,
+                    ErrorCode = Enums.ServerErrorCodes.SERVER_ERROR_PING,
                 };
             }
 
@@ -344,7 +344,7 @@ namespace ALVARIO.Server.Shared
                     return new ResultHello
                     {
                         Error = Errors.ServerError,
-                        ErrorCode = 2,
+                        ErrorCode = Enums.ServerErrorCodes.SERVER_ERROR_TIMEOUT,
                     };
                 }
 

@@ -200,13 +200,13 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                             // list rather than null, and sets no certificateError.
                             foreach (var cert in getCertResponse.Certificates)
                             {
-                                var isValid = fromStorage.Where(x => x != null && x.Id == cert.Thumbprint).FirstOrDefault();
+                                var storedCertificate = fromStorage.Where(x => x != null && x.Id == cert.Thumbprint).FirstOrDefault();
                                 // DateTime.Today has no time part. A certificate whose
                                 // CertificateValidTo is midnight of a day therefore stays listed
                                 // for that whole day.
-                                if (isValid != null && DateTime.Today <= isValid.CertificateValidTo)
+                                if (storedCertificate != null && DateTime.Today <= storedCertificate.CertificateValidTo)
                                 {
-                                    var certificateItem = new CertificateItem(isValid.Name, cert.KeyNumber, cert.PublicKey, cert.Thumbprint, cert.SignedThumbprint);
+                                    var certificateItem = new CertificateItem(storedCertificate.Name, cert.KeyNumber, cert.PublicKey, cert.Thumbprint, cert.SignedThumbprint);
                                     certs.Add(certificateItem);
                                 }
                             }
@@ -490,13 +490,13 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                     {
                         try
                         {
-                            var jsonResponse = args.Data.ToCredentialId();
+                            var cardId = args.Data.ToCredentialId();
                             using (var storage = ALVARIO.CredentialStorage.Storage.GetInstance())
                             {
                                 // Task.Run runs the async call on the thread pool without the
                                 // caller's synchronization context, so blocking on Result waits
                                 // only for that work.
-                                var result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
+                                var result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(cardId, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
 
                                 // In hybrid mode, when the remote lookup returns no credential and
                                 // auto-switch is enabled, the local store is asked instead.
@@ -504,7 +504,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                 {
                                     using (var storageLocal = new ALVARIO.CredentialStorage.StorageLocal())
                                     {
-                                        result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
+                                        result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(cardId, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
                                     }
                                 }
 
@@ -515,13 +515,13 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                     _ = Task.Run(async () => await this.SettingsSynchronization(storage, result.AlvarioCredentials)).Result;
                                     _ = Task.Run(async () => await this.IdentifiersSynchronization(storage, result.AlvarioCredentials.ToNetworkCredential())).Result;
 
-                                    result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
+                                    result = Task<ResultGetById>.Run(async () => await storage.GetByIdAsync(cardId, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
 
                                     if (storage.StorageType == StorageTypes.Network && result.AlvarioCredentials == null && storageConfig.GetStorageAutoSwitch())
                                     {
                                         using (var storageLocal = new ALVARIO.CredentialStorage.StorageLocal())
                                         {
-                                            result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(jsonResponse, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
+                                            result = Task<ResultGetById>.Run(async () => await storageLocal.GetByIdAsync(cardId, true, System.Environment.MachineName, CredentialTypes.Card)).Result;
                                         }
                                     }
                                 }
@@ -734,17 +734,17 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                             // which shows the generic denial.
                                             if (!verifyResponse.ChainValid)
                                             {
-                                                //c1 chain invalid
+                                                //chain invalid
                                                 error = DevicesStatus.CertErrorCannotVerifyCertChain;
                                             }
                                             else if (!verifyResponse.PinValid)
                                             {
-                                                //c1 pin invalid
+                                                //pin invalid
                                                 error = DevicesStatus.CertErrorCannotVerifyCertPassword;
                                             }
                                             else if (!verifyResponse.SignedThumbprintValid)
                                             {
-                                                //c1 sign invalid
+                                                //sign invalid
                                                 error = DevicesStatus.CertErrorCannotVerifyPrivateKey;
                                             }
                                             else
@@ -1260,7 +1260,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                 // (300 - 30) * 1000 = 270,000 ms, so the renewal runs 4.5 minutes after the blink
                 // starts. That treats the cycle length as seconds and fires 30 seconds before the
                 // cycle ends.
-                this.notificationTimer = new System.Threading.Timer(this.NotificationTimer_Ended, this, period * DEVICES_TIMER_DELAY, Timeout.Infinite);
+                this.notificationTimer = new System.Threading.Timer(this.NotificationTimer_Ended, this, period * 1000, Timeout.Infinite);
             }
         }
 
