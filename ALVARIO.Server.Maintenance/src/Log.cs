@@ -34,14 +34,14 @@ namespace ALVARIO.Server.Maintenance
                 // the last day of a month go to the next month's file.
                 string logFile = LogFilePath + "\\" + LogFileName;
                 var time = DateTime.Now;
-                string messag = time.ToShortDateString() + " " + time.ToLongTimeString();
+                string timestamp = time.ToShortDateString() + " " + time.ToLongTimeString();
                 // The lock serialises appends from concurrent callers so their lines do not
                 // interleave or collide on the open file.
                 lock (locker)
                 {
                     using (StreamWriter sw = File.AppendText(logFile))
                     {
-                        sw.WriteLine(messag + " -> " + message);
+                        sw.WriteLine(timestamp + " -> " + message);
                     }
                 }
             }

@@ -19,7 +19,7 @@ namespace ALVARIO.Server.Maintenance
 
             // The data file is looked up relative to the working directory, not the program
             // folder, so the tool must be started from the folder that holds it.
-            if (File.Exists("ALVARIO.LoginHistory.dat"))
+            if (File.Exists(LoginHistoryDatabase.LOGIN_HISTORY_FILE))
             {
                 using (LoginHistoryDatabase database = new LoginHistoryDatabase())
                 {
@@ -32,7 +32,7 @@ namespace ALVARIO.Server.Maintenance
 
                     // Blocking on .Result keeps Main synchronous; a failure surfaces as an
                     // AggregateException and ends the program before the file is renamed.
-                    var loginHsitory = Task
+                    var storedRecords = Task
                         .Run(async () =>
                     {
                         return await database.GetRecordsAsync(filter, null);
@@ -42,13 +42,13 @@ namespace ALVARIO.Server.Maintenance
                     Log.ReportInfo("Login history has been successfully retrieved.");
                     Log.ReportInfo("Processing the data. Please wait, this may take a moment.");
 
-                    var loginHistory = ProcessLoginHistory(loginHsitory).ToList();
+                    var loginHistory = ProcessLoginHistory(storedRecords).ToList();
 
                     Log.ReportInfo("Saving the updated login history. Hang tight, this won’t take long!");
 
                     // The old file is moved aside before writing, so the records added afterwards
                     // land in a new file instead of being appended to the duplicates.
-                    if (RenameFileToBak("ALVARIO.LoginHistory.dat"))
+                    if (RenameFileToBak(LoginHistoryDatabase.LOGIN_HISTORY_FILE))
                     {
                         // If this write fails after the rename, the original data survives only in
                         // the backup file.

@@ -110,7 +110,7 @@ namespace ALVARIO.Server.Service
             {
                 return res;
             }
-            return 8090;
+            return ALVARIO.Server.Shared.Configuration.DEFAULT_SERVER_PORT;
         }
 
         private void UpdateIgnoredDomain(IRDXCredentialIdentity identity)

@@ -33,7 +33,7 @@ namespace ALVARIO.Server.Service
 			importConfig = new ImportConfig();
 			LoadImportConfig();
 
-			watcher = new FileSystemWatcher(AssemblyDirectory, "ImportConfig.xml");
+			watcher = new FileSystemWatcher(AssemblyDirectory, ImportConfig.IMPORT_CONFIG_FILENAME);
 			watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite;
 
 			watcher.Created += OnImportConfigFileChanged;
@@ -87,7 +87,7 @@ namespace ALVARIO.Server.Service
 		/// </summary>
 		private void LoadImportConfig()
 		{
-			config = ImportConfigModel.LoadFromXml("ImportConfig.xml");
+			config = ImportConfigModel.LoadFromXml(ImportConfig.IMPORT_CONFIG_FILENAME);
 			ImportTimer_Ended(null);
 		}
 
@@ -101,7 +101,7 @@ namespace ALVARIO.Server.Service
 			if (config == null) return;
 			importTimer?.Dispose();
 
-			#region CSV Import
+			#region Scheduled imports
 			DateTime now = DateTime.Now.ToLocalTime();
 			int hour = now.Hour;
 			DayOfWeek dayOfWeek = now.DayOfWeek;
@@ -118,7 +118,7 @@ namespace ALVARIO.Server.Service
 
 					// Conversion options are read fresh for each run, so edits to
 					// ImportOptions.xml apply without a restart.
-					MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+					MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
 
 					List<string> report = new List<string>();
 					List<ALVARIO.Server.Utils.Models.ExternalIdentifierModel> externalIdentifiers = new List<ALVARIO.Server.Utils.Models.ExternalIdentifierModel>();
@@ -130,11 +130,11 @@ namespace ALVARIO.Server.Service
  
 			// Check Ad Schedule
 			if (DayHelpers.IsDayOfWeekInMask(config.Ad.ScheduleDays, dayOfWeek) && hour == config.Ad.ScheduleHour) {
-				DateTime? csvLastRun = importConfig.GetLastRunAd();
-				if (!csvLastRun.HasValue || csvLastRun.Value < now.AddHours(-1).ToUniversalTime()) {
+				DateTime? adLastRun = importConfig.GetLastRunAd();
+				if (!adLastRun.HasValue || adLastRun.Value < now.AddHours(-1).ToUniversalTime()) {
 					importConfig.SetLastRunAd(now);
 
-					MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+					MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
 
 					List<string> report = new List<string>();
 					List<ALVARIO.Server.Utils.Models.ExternalIdentifierModel> externalIdentifiers = new List<ALVARIO.Server.Utils.Models.ExternalIdentifierModel>();
@@ -146,11 +146,11 @@ namespace ALVARIO.Server.Service
 
 			// Check Ads Schedule
 			if (DayHelpers.IsDayOfWeekInMask(config.Ads.ScheduleDays, dayOfWeek) && hour == config.Ads.ScheduleHour) {
-				DateTime? csvLastRun = importConfig.GetLastRunAds();
-				if (!csvLastRun.HasValue || csvLastRun.Value < now.AddHours(-1).ToUniversalTime()) {
+				DateTime? adsLastRun = importConfig.GetLastRunAds();
+				if (!adsLastRun.HasValue || adsLastRun.Value < now.AddHours(-1).ToUniversalTime()) {
 					importConfig.SetLastRunAds(now);
 
-					MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+					MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
 
 					List<string> report = new List<string>();
 					List<ALVARIO.Server.Utils.Models.ExternalIdentifierModel> externalIdentifiers = new List<ALVARIO.Server.Utils.Models.ExternalIdentifierModel>();
@@ -162,11 +162,11 @@ namespace ALVARIO.Server.Service
 
 			// Check DB Schedule
 			if (DayHelpers.IsDayOfWeekInMask(config.Db.ScheduleDays, dayOfWeek) && hour == config.Db.ScheduleHour) {
-				DateTime? csvLastRun = importConfig.GetLastRunDb();
-				if (!csvLastRun.HasValue || csvLastRun.Value < now.AddHours(-1).ToUniversalTime()) {
+				DateTime? dbLastRun = importConfig.GetLastRunDb();
+				if (!dbLastRun.HasValue || dbLastRun.Value < now.AddHours(-1).ToUniversalTime()) {
 					importConfig.SetLastRunDb(now);
 
-					MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+					MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
 
 					List<string> report = new List<string>();
 					List<ALVARIO.Server.Utils.Models.ExternalIdentifierModel> externalIdentifiers = new List<ALVARIO.Server.Utils.Models.ExternalIdentifierModel>();
@@ -175,7 +175,7 @@ namespace ALVARIO.Server.Service
 					ImportExternalIdentifiers(report, externalIdentifiers, config.Db.ImportNewOnly, config.Db.RemoveNotPresented, config.Db.OverwriteActivated);
 				}
 			}
-			#endregion  CSV Import
+			#endregion  Scheduled imports
 
 			importTimer = new Timer(ImportTimer_Ended, this, IMPORT_TIMER_DELAY, Timeout.Infinite);
 			}
@@ -190,9 +190,9 @@ namespace ALVARIO.Server.Service
 			DateTime now = DateTime.Now;
 			// The {Y} and {M} tokens in the file name give one report log per month; each run
 			// writes a header line, the report lines, then a blank separator.
-			Logs.LogToFile("import-report-{Y}-{M}.log", "--- " + string.Format(Resources.Import.ReportAutoImport, now.ToShortDateString(), now.ToShortTimeString()) + " -------------------------");
-			Logs.LogToFile("import-report-{Y}-{M}.log", report);
-			Logs.LogToFile("import-report-{Y}-{M}.log", string.Empty);
+			Logs.LogToFile(Logs.LOG_FILE_IMPORT_REPORT, "--- " + string.Format(Resources.Import.ReportAutoImport, now.ToShortDateString(), now.ToShortTimeString()) + " -------------------------");
+			Logs.LogToFile(Logs.LOG_FILE_IMPORT_REPORT, report);
+			Logs.LogToFile(Logs.LOG_FILE_IMPORT_REPORT, string.Empty);
 		}
 
 		/// <summary>

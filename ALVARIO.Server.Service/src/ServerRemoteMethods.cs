@@ -112,13 +112,13 @@ namespace ALVARIO.Server.Service
 
         private static string GetUpdateFileName(string version, bool x64bit)
         {
-            return string.Format(x64bit ? "ALVARIO.v{0}.x64.msi" : "ALVARIO.v{0}.x86.msi", version);
+            return string.Format(x64bit ? ALVARIO.Server.Service.Configuration.X64_SETUP_FILE : ALVARIO.Server.Service.Configuration.X86_SETUP_FILE, version);
         }
 
         private static string GetUpdateFilePath(string version, bool x64bit)
         {
             string file = GetUpdateFileName(version, x64bit);
-            return AssemblyDirectory + @"\setup\" + file;
+            return AssemblyDirectory + "\\" + ALVARIO.Server.Service.Configuration.SETUP_PATH + "\\" + file;
         }
 
         private static string AssemblyDirectory

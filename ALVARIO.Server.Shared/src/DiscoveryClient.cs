@@ -47,15 +47,13 @@ namespace ALVARIO.Server.Shared
             {
                 try
                 {
-                    var RemoteIpEndPoint = new IPEndPoint(IPAddress.Any, 0);
+                    var anyEndPoint = new IPEndPoint(IPAddress.Any, 0);
 
-                    client.BeginReceive(this.AcceptResponse, RemoteIpEndPoint);
+                    client.BeginReceive(this.AcceptResponse, anyEndPoint);
 
-                    var datagramStr = String.Format($"{Configuration.DISCOVERY_SERVICE_DATAGRAM_CLIENT}");
-
-                    var datagram = Encoding.UTF8.GetBytes(datagramStr);
-                    var RemoteIpEndPoint2 = new IPEndPoint(IPAddress.Broadcast, Configuration.DISCOVERY_SERVICE_PORT_SERVER);
-                    client.BeginSend(datagram, datagram.Length, RemoteIpEndPoint2, null, null);
+                    var datagram = Encoding.UTF8.GetBytes(Configuration.DISCOVERY_SERVICE_DATAGRAM_CLIENT);
+                    var broadcastEndPoint = new IPEndPoint(IPAddress.Broadcast, Configuration.DISCOVERY_SERVICE_PORT_SERVER);
+                    client.BeginSend(datagram, datagram.Length, broadcastEndPoint, null, null);
                 }
                 catch(Exception) {}
             }

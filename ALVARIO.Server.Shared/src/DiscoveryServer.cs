@@ -76,7 +76,7 @@ namespace ALVARIO.Server.Shared
                     {
                         var port = GetAlvarioServerPort();
 
-                        var serverString = String.Format($"{Configuration.DISCOVERY_SERVICE_DATAGRAM_SERVER}|{IPAddress.Any.MapToIPv4()}:{port}");
+                        var serverString = $"{Configuration.DISCOVERY_SERVICE_DATAGRAM_SERVER}|{IPAddress.Any.MapToIPv4()}:{port}";
                         var response = Encoding.UTF8.GetBytes(serverString);
                         server.BeginSend(response, response.Length, ip, null, null);
                     }

@@ -36,10 +36,10 @@ namespace ALVARIO.Server.Utils
             // Keeps the first quarter of the ID, rounded down, and pads the rest to the original
             // length. For example, a 12-character ID keeps 3 characters followed by 9 'x'. An ID
             // shorter than 4 characters is masked completely, and an empty ID stays empty.
-            int t = id.Length;
-            int x = (int)Math.Floor(t / 4.0);
+            int length = id.Length;
+            int visibleLength = (int)Math.Floor(length / 4.0);
 
-            return id.Substring(0, x).PadRight(t, HIDDEN_CHAR);
+            return id.Substring(0, visibleLength).PadRight(length, HIDDEN_CHAR);
         }
 
         /// <summary>
@@ -552,30 +552,30 @@ namespace ALVARIO.Server.Utils
                 }
 
                 // Load cearch results
-                SearchResultCollection src = ds.FindAll();
+                SearchResultCollection searchResults = ds.FindAll();
 
-                if (src.Count > 0)
+                if (searchResults.Count > 0)
                 {
-                    foreach (SearchResult value in src)
+                    foreach (SearchResult searchResult in searchResults)
                     {
                         // An entry lacking any required attribute, or a configured optional one,
                         // is skipped without a report line.
-                        if (value.Properties[propDomain]?.Count > 0 &&
-                             value.Properties[propUsername]?.Count > 0 &&
-                             value.Properties[propId]?.Count > 0)
+                        if (searchResult.Properties[propDomain]?.Count > 0 &&
+                             searchResult.Properties[propUsername]?.Count > 0 &&
+                             searchResult.Properties[propId]?.Count > 0)
                         {
                             if (string.IsNullOrEmpty(propName) ||
-                                value.Properties[propName]?.Count > 0)
+                                searchResult.Properties[propName]?.Count > 0)
                             {
                                 if (string.IsNullOrEmpty(propPassword) ||
-                                    value.Properties[propPassword]?.Count > 0)
+                                    searchResult.Properties[propPassword]?.Count > 0)
                                 {
                                     // Only the first value of a multi-valued attribute is used.
-                                    string domainOrig = value.Properties[propDomain][0].ToString();
-                                    string usernameOrig = value.Properties[propUsername][0].ToString();
-                                    string idOrig = value.Properties[propId][0].ToString();
-                                    string nameOrig = !string.IsNullOrEmpty(propName) ? value.Properties[propName][0].ToString() : string.Empty;
-                                    string passwordOrig = !string.IsNullOrEmpty(propPassword) ? value.Properties[propPassword][0].ToString() : string.Empty;
+                                    string domainOrig = searchResult.Properties[propDomain][0].ToString();
+                                    string usernameOrig = searchResult.Properties[propUsername][0].ToString();
+                                    string idOrig = searchResult.Properties[propId][0].ToString();
+                                    string nameOrig = !string.IsNullOrEmpty(propName) ? searchResult.Properties[propName][0].ToString() : string.Empty;
+                                    string passwordOrig = !string.IsNullOrEmpty(propPassword) ? searchResult.Properties[propPassword][0].ToString() : string.Empty;
 
                                     if (!string.IsNullOrEmpty(regexDomain))
                                     {
@@ -630,21 +630,17 @@ namespace ALVARIO.Server.Utils
                                         }
                                     }
 
-                                    string domain = domainOrig;
-                                    string user = usernameOrig;
                                     // Unlike the CSV path, converted values are not validated or
                                     // de-duplicated here.
                                     string id = funcConvertId.Invoke(idOrig.ToUpper());
-                                    string name = nameOrig;
-                                    string password = passwordOrig;
 
                                     ExternalIdentifierModel identifier = new ExternalIdentifierModel
                                     {
-                                        Domain = domain,
-                                        User = user,
+                                        Domain = domainOrig,
+                                        User = usernameOrig,
                                         ID = id,
-                                        Name = name,
-                                        Password = password
+                                        Name = nameOrig,
+                                        Password = passwordOrig
                                     };
 
                                     externalIdentifiers.Add(identifier);
@@ -879,10 +875,10 @@ namespace ALVARIO.Server.Utils
             // list empty, which disables this filter.
             foreach (string item in config.DivisionTypes.Split(new char[] { ',', ';' }))
             {
-                short t;
-                if (short.TryParse(item.Trim(), out t))
+                short divisionType;
+                if (short.TryParse(item.Trim(), out divisionType))
                 {
-                    filterTypyRozdeleni.Add(t);
+                    filterTypyRozdeleni.Add(divisionType);
                 }
             }
 
@@ -962,13 +958,13 @@ namespace ALVARIO.Server.Utils
                             // Gets the cards indentificators
                             List<Models.ImportAdsModels.Karta> identifikatory = karty.Where(x => prirazeneKartyKody.Contains(x.Key)).Select(x => x.Value).ToList();
 
-                            foreach (Models.ImportAdsModels.Karta we in identifikatory)
+                            foreach (Models.ImportAdsModels.Karta card in identifikatory)
                             {
                                 // If domain was not specified in database query, use the specified domain from the configuration
                                 string domainFinal = !string.IsNullOrEmpty(domain) ? domain : config.Domain;
                                 string usernameFinal = intrawebUsername;
-                                string idOrig = we.Kod;
-                                string nameFinal = we.OznaceniMedia ?? string.Empty;
+                                string idOrig = card.Kod;
+                                string nameFinal = card.OznaceniMedia ?? string.Empty;
                                 string passwordFinal = config.UseIntrawebPassword ? intrawebPassword ?? string.Empty : string.Empty;
                                 string idFinal = funcConvertId.Invoke(idOrig.ToUpper());
 
@@ -984,11 +980,11 @@ namespace ALVARIO.Server.Utils
                                 externalIdentifiers.Add(identifier);
 
                                 // Add the Code2, when the is different than Code
-                                if (config.UseCode2 && !string.IsNullOrWhiteSpace(we.Kod2) && we.Kod.ToUpper() != we.Kod2.ToUpper())
+                                if (config.UseCode2 && !string.IsNullOrWhiteSpace(card.Kod2) && card.Kod.ToUpper() != card.Kod2.ToUpper())
                                 {
-                                    string id2Orig = we.Kod2;
+                                    string id2Orig = card.Kod2;
                                     // A null media label gives a name of just " #2".
-                                    string name2Final = we.OznaceniMedia + " #2";
+                                    string name2Final = card.OznaceniMedia + " #2";
                                     string id2Final = funcConvertId.Invoke(id2Orig.ToUpper());
 
                                     ExternalIdentifierModel identifier2 = new ExternalIdentifierModel

@@ -158,41 +158,41 @@ namespace ALVARIO.Server
         {
             // Checked days are collected Monday to Sunday and packed into one mask by
             // DayHelpers.DaysToMask. No day checked gives an empty list, which is passed on as is.
-            var csvShd = new List<Day>();
-            if (this.checkBoxCsvSchedulerMonday.Checked) csvShd.Add(Day.Monday);
-            if (this.checkBoxCsvSchedulerTuesday.Checked) csvShd.Add(Day.Tuesday);
-            if (this.checkBoxCsvSchedulerWednesday.Checked) csvShd.Add(Day.Wednesday);
-            if (this.checkBoxCsvSchedulerThursday.Checked) csvShd.Add(Day.Thursday);
-            if (this.checkBoxCsvSchedulerFriday.Checked) csvShd.Add(Day.Friday);
-            if (this.checkBoxCsvSchedulerSaturday.Checked) csvShd.Add(Day.Saturday);
-            if (this.checkBoxCsvSchedulerSunday.Checked) csvShd.Add(Day.Sunday);
+            var csvScheduleDays = new List<Day>();
+            if (this.checkBoxCsvSchedulerMonday.Checked) csvScheduleDays.Add(Day.Monday);
+            if (this.checkBoxCsvSchedulerTuesday.Checked) csvScheduleDays.Add(Day.Tuesday);
+            if (this.checkBoxCsvSchedulerWednesday.Checked) csvScheduleDays.Add(Day.Wednesday);
+            if (this.checkBoxCsvSchedulerThursday.Checked) csvScheduleDays.Add(Day.Thursday);
+            if (this.checkBoxCsvSchedulerFriday.Checked) csvScheduleDays.Add(Day.Friday);
+            if (this.checkBoxCsvSchedulerSaturday.Checked) csvScheduleDays.Add(Day.Saturday);
+            if (this.checkBoxCsvSchedulerSunday.Checked) csvScheduleDays.Add(Day.Sunday);
 
-            var adShd = new List<Day>();
-            if (this.checkBoxAdSchedulerMonday.Checked) adShd.Add(Day.Monday);
-            if (this.checkBoxAdSchedulerTuesday.Checked) adShd.Add(Day.Tuesday);
-            if (this.checkBoxAdSchedulerWednesday.Checked) adShd.Add(Day.Wednesday);
-            if (this.checkBoxAdSchedulerThursday.Checked) adShd.Add(Day.Thursday);
-            if (this.checkBoxAdSchedulerFriday.Checked) adShd.Add(Day.Friday);
-            if (this.checkBoxAdSchedulerSaturday.Checked) adShd.Add(Day.Saturday);
-            if (this.checkBoxAdSchedulerSunday.Checked) adShd.Add(Day.Sunday);
+            var adScheduleDays = new List<Day>();
+            if (this.checkBoxAdSchedulerMonday.Checked) adScheduleDays.Add(Day.Monday);
+            if (this.checkBoxAdSchedulerTuesday.Checked) adScheduleDays.Add(Day.Tuesday);
+            if (this.checkBoxAdSchedulerWednesday.Checked) adScheduleDays.Add(Day.Wednesday);
+            if (this.checkBoxAdSchedulerThursday.Checked) adScheduleDays.Add(Day.Thursday);
+            if (this.checkBoxAdSchedulerFriday.Checked) adScheduleDays.Add(Day.Friday);
+            if (this.checkBoxAdSchedulerSaturday.Checked) adScheduleDays.Add(Day.Saturday);
+            if (this.checkBoxAdSchedulerSunday.Checked) adScheduleDays.Add(Day.Sunday);
 
-            var adsShd = new List<Day>();
-            if (this.checkBoxAdsSchedulerMonday.Checked) adsShd.Add(Day.Monday);
-            if (this.checkBoxAdsSchedulerTuesday.Checked) adsShd.Add(Day.Tuesday);
-            if (this.checkBoxAdsSchedulerWednesday.Checked) adsShd.Add(Day.Wednesday);
-            if (this.checkBoxAdsSchedulerThursday.Checked) adsShd.Add(Day.Thursday);
-            if (this.checkBoxAdsSchedulerFriday.Checked) adsShd.Add(Day.Friday);
-            if (this.checkBoxAdsSchedulerSaturday.Checked) adsShd.Add(Day.Saturday);
-            if (this.checkBoxAdsSchedulerSunday.Checked) adsShd.Add(Day.Sunday);
+            var adsScheduleDays = new List<Day>();
+            if (this.checkBoxAdsSchedulerMonday.Checked) adsScheduleDays.Add(Day.Monday);
+            if (this.checkBoxAdsSchedulerTuesday.Checked) adsScheduleDays.Add(Day.Tuesday);
+            if (this.checkBoxAdsSchedulerWednesday.Checked) adsScheduleDays.Add(Day.Wednesday);
+            if (this.checkBoxAdsSchedulerThursday.Checked) adsScheduleDays.Add(Day.Thursday);
+            if (this.checkBoxAdsSchedulerFriday.Checked) adsScheduleDays.Add(Day.Friday);
+            if (this.checkBoxAdsSchedulerSaturday.Checked) adsScheduleDays.Add(Day.Saturday);
+            if (this.checkBoxAdsSchedulerSunday.Checked) adsScheduleDays.Add(Day.Sunday);
 
-            var dbShd = new List<Day>();
-            if (this.checkBoxDbSchedulerMonday.Checked) dbShd.Add(Day.Monday);
-            if (this.checkBoxDbSchedulerTuesday.Checked) dbShd.Add(Day.Tuesday);
-            if (this.checkBoxDbSchedulerWednesday.Checked) dbShd.Add(Day.Wednesday);
-            if (this.checkBoxDbSchedulerThursday.Checked) dbShd.Add(Day.Thursday);
-            if (this.checkBoxDbSchedulerFriday.Checked) dbShd.Add(Day.Friday);
-            if (this.checkBoxDbSchedulerSaturday.Checked) dbShd.Add(Day.Saturday);
-            if (this.checkBoxDbSchedulerSunday.Checked) dbShd.Add(Day.Sunday);
+            var dbScheduleDays = new List<Day>();
+            if (this.checkBoxDbSchedulerMonday.Checked) dbScheduleDays.Add(Day.Monday);
+            if (this.checkBoxDbSchedulerTuesday.Checked) dbScheduleDays.Add(Day.Tuesday);
+            if (this.checkBoxDbSchedulerWednesday.Checked) dbScheduleDays.Add(Day.Wednesday);
+            if (this.checkBoxDbSchedulerThursday.Checked) dbScheduleDays.Add(Day.Thursday);
+            if (this.checkBoxDbSchedulerFriday.Checked) dbScheduleDays.Add(Day.Friday);
+            if (this.checkBoxDbSchedulerSaturday.Checked) dbScheduleDays.Add(Day.Saturday);
+            if (this.checkBoxDbSchedulerSunday.Checked) dbScheduleDays.Add(Day.Sunday);
 
             // Provider, LoginUsername, PasswordSource and ScheduleHour are stored as combo box
             // indexes, not as the item values. Reordering or inserting items in those combo boxes
@@ -207,7 +207,7 @@ namespace ALVARIO.Server
                     RemoveNotPresented = this.checkBoxCsvRemoveNotPresented.Checked,
                     OverwriteActivated = this.checkBoxCsvOverwriteActivated.Checked,
                     ScheduleHour = this.comboBoxCsvSchedulerHour.SelectedIndex,
-                    ScheduleDays = DayHelpers.DaysToMask(csvShd)
+                    ScheduleDays = DayHelpers.DaysToMask(csvScheduleDays)
                 },
                 Ad = new ImportConfigAdModel
                 {
@@ -231,7 +231,7 @@ namespace ALVARIO.Server
                     RemoveNotPresented = this.checkBoxAdRemoveNotPresented.Checked,
                     OverwriteActivated = this.checkBoxAdOverwriteActivated.Checked,
                     ScheduleHour = this.comboBoxAdSchedulerHour.SelectedIndex,
-                    ScheduleDays = DayHelpers.DaysToMask(adShd)
+                    ScheduleDays = DayHelpers.DaysToMask(adScheduleDays)
                 },
                 Ads = new ImportConfigAdsModel
                 {
@@ -252,7 +252,7 @@ namespace ALVARIO.Server
                     RemoveNotPresented = this.checkBoxAdsRemoveNotPresented.Checked,
                     OverwriteActivated = this.checkBoxAdsOverwriteActivated.Checked,
                     ScheduleHour = this.comboBoxAdsSchedulerHour.SelectedIndex,
-                    ScheduleDays = DayHelpers.DaysToMask(adsShd)
+                    ScheduleDays = DayHelpers.DaysToMask(adsScheduleDays)
                 },
                 Db = new ImportConfigDbModel
                 {
@@ -270,7 +270,7 @@ namespace ALVARIO.Server
                     PasswordSource = this.comboBoxDbPasswordSource.SelectedIndex,
                     PasswordSourceCsvFile = this.textBoxDbPasswordSourceCsvFile.Text,
                     ScheduleHour = this.comboBoxDbSchedulerHour.SelectedIndex,
-                    ScheduleDays = DayHelpers.DaysToMask(dbShd)
+                    ScheduleDays = DayHelpers.DaysToMask(dbScheduleDays)
                 }
             };
             return config;
@@ -299,14 +299,14 @@ namespace ALVARIO.Server
                 // The mask is unpacked with DayHelpers.DaysFromMask, the counterpart of DaysToMask
                 // in GetFormConfig. Each day checkbox is then set from membership, so days missing
                 // from the mask are cleared rather than left as they were.
-                var csvShd = DayHelpers.DaysFromMask(config.Csv.ScheduleDays);
-                this.checkBoxCsvSchedulerMonday.Checked = csvShd.Contains(Day.Monday);
-                this.checkBoxCsvSchedulerTuesday.Checked = csvShd.Contains(Day.Tuesday);
-                this.checkBoxCsvSchedulerWednesday.Checked = csvShd.Contains(Day.Wednesday);
-                this.checkBoxCsvSchedulerThursday.Checked = csvShd.Contains(Day.Thursday);
-                this.checkBoxCsvSchedulerFriday.Checked = csvShd.Contains(Day.Friday);
-                this.checkBoxCsvSchedulerSaturday.Checked = csvShd.Contains(Day.Saturday);
-                this.checkBoxCsvSchedulerSunday.Checked = csvShd.Contains(Day.Sunday);
+                var csvScheduleDays = DayHelpers.DaysFromMask(config.Csv.ScheduleDays);
+                this.checkBoxCsvSchedulerMonday.Checked = csvScheduleDays.Contains(Day.Monday);
+                this.checkBoxCsvSchedulerTuesday.Checked = csvScheduleDays.Contains(Day.Tuesday);
+                this.checkBoxCsvSchedulerWednesday.Checked = csvScheduleDays.Contains(Day.Wednesday);
+                this.checkBoxCsvSchedulerThursday.Checked = csvScheduleDays.Contains(Day.Thursday);
+                this.checkBoxCsvSchedulerFriday.Checked = csvScheduleDays.Contains(Day.Friday);
+                this.checkBoxCsvSchedulerSaturday.Checked = csvScheduleDays.Contains(Day.Saturday);
+                this.checkBoxCsvSchedulerSunday.Checked = csvScheduleDays.Contains(Day.Sunday);
                 // The hour is restored as an index. A stored -1 clears the selection, and a value
                 // beyond the item count throws and ends the load here.
                 this.comboBoxCsvSchedulerHour.SelectedIndex = config.Csv.ScheduleHour;
@@ -333,14 +333,14 @@ namespace ALVARIO.Server
                 this.checkBoxAdImportNewOnly.Checked = config.Ad.ImportNewOnly;
                 this.checkBoxAdRemoveNotPresented.Checked = config.Ad.RemoveNotPresented;
                 this.checkBoxAdOverwriteActivated.Checked = config.Ad.OverwriteActivated;
-                var adShd = DayHelpers.DaysFromMask(config.Ad.ScheduleDays);
-                this.checkBoxAdSchedulerMonday.Checked = adShd.Contains(Day.Monday);
-                this.checkBoxAdSchedulerTuesday.Checked = adShd.Contains(Day.Tuesday);
-                this.checkBoxAdSchedulerWednesday.Checked = adShd.Contains(Day.Wednesday);
-                this.checkBoxAdSchedulerThursday.Checked = adShd.Contains(Day.Thursday);
-                this.checkBoxAdSchedulerFriday.Checked = adShd.Contains(Day.Friday);
-                this.checkBoxAdSchedulerSaturday.Checked = adShd.Contains(Day.Saturday);
-                this.checkBoxAdSchedulerSunday.Checked = adShd.Contains(Day.Sunday);
+                var adScheduleDays = DayHelpers.DaysFromMask(config.Ad.ScheduleDays);
+                this.checkBoxAdSchedulerMonday.Checked = adScheduleDays.Contains(Day.Monday);
+                this.checkBoxAdSchedulerTuesday.Checked = adScheduleDays.Contains(Day.Tuesday);
+                this.checkBoxAdSchedulerWednesday.Checked = adScheduleDays.Contains(Day.Wednesday);
+                this.checkBoxAdSchedulerThursday.Checked = adScheduleDays.Contains(Day.Thursday);
+                this.checkBoxAdSchedulerFriday.Checked = adScheduleDays.Contains(Day.Friday);
+                this.checkBoxAdSchedulerSaturday.Checked = adScheduleDays.Contains(Day.Saturday);
+                this.checkBoxAdSchedulerSunday.Checked = adScheduleDays.Contains(Day.Sunday);
                 this.comboBoxAdSchedulerHour.SelectedIndex = config.Ad.ScheduleHour;
 
                 // Ads
@@ -361,14 +361,14 @@ namespace ALVARIO.Server
                 this.checkBoxAdsImportNewOnly.Checked = config.Ads.ImportNewOnly;
                 this.checkBoxAdsRemoveNotPresented.Checked = config.Ads.RemoveNotPresented;
                 this.checkBoxAdsOverwriteActivated.Checked = config.Ads.OverwriteActivated;
-                var adsShd = DayHelpers.DaysFromMask(config.Ads.ScheduleDays);
-                this.checkBoxAdsSchedulerMonday.Checked = adsShd.Contains(Day.Monday);
-                this.checkBoxAdsSchedulerTuesday.Checked = adsShd.Contains(Day.Tuesday);
-                this.checkBoxAdsSchedulerWednesday.Checked = adsShd.Contains(Day.Wednesday);
-                this.checkBoxAdsSchedulerThursday.Checked = adsShd.Contains(Day.Thursday);
-                this.checkBoxAdsSchedulerFriday.Checked = adsShd.Contains(Day.Friday);
-                this.checkBoxAdsSchedulerSaturday.Checked = adsShd.Contains(Day.Saturday);
-                this.checkBoxAdsSchedulerSunday.Checked = adsShd.Contains(Day.Sunday);
+                var adsScheduleDays = DayHelpers.DaysFromMask(config.Ads.ScheduleDays);
+                this.checkBoxAdsSchedulerMonday.Checked = adsScheduleDays.Contains(Day.Monday);
+                this.checkBoxAdsSchedulerTuesday.Checked = adsScheduleDays.Contains(Day.Tuesday);
+                this.checkBoxAdsSchedulerWednesday.Checked = adsScheduleDays.Contains(Day.Wednesday);
+                this.checkBoxAdsSchedulerThursday.Checked = adsScheduleDays.Contains(Day.Thursday);
+                this.checkBoxAdsSchedulerFriday.Checked = adsScheduleDays.Contains(Day.Friday);
+                this.checkBoxAdsSchedulerSaturday.Checked = adsScheduleDays.Contains(Day.Saturday);
+                this.checkBoxAdsSchedulerSunday.Checked = adsScheduleDays.Contains(Day.Sunday);
                 this.comboBoxAdsSchedulerHour.SelectedIndex = config.Ads.ScheduleHour;
 
                 // Db                
@@ -387,14 +387,14 @@ namespace ALVARIO.Server
                 // loaded whatever source is selected.
                 this.comboBoxDbPasswordSource.SelectedIndex = config.Db.PasswordSource;
                 this.textBoxDbPasswordSourceCsvFile.Text = config.Db.PasswordSourceCsvFile ?? string.Empty;
-                var dbShd = DayHelpers.DaysFromMask(config.Db.ScheduleDays);
-                this.checkBoxDbSchedulerMonday.Checked = dbShd.Contains(Day.Monday);
-                this.checkBoxDbSchedulerTuesday.Checked = dbShd.Contains(Day.Tuesday);
-                this.checkBoxDbSchedulerWednesday.Checked = dbShd.Contains(Day.Wednesday);
-                this.checkBoxDbSchedulerThursday.Checked = dbShd.Contains(Day.Thursday);
-                this.checkBoxDbSchedulerFriday.Checked = dbShd.Contains(Day.Friday);
-                this.checkBoxDbSchedulerSaturday.Checked = dbShd.Contains(Day.Saturday);
-                this.checkBoxDbSchedulerSunday.Checked = dbShd.Contains(Day.Sunday);
+                var dbScheduleDays = DayHelpers.DaysFromMask(config.Db.ScheduleDays);
+                this.checkBoxDbSchedulerMonday.Checked = dbScheduleDays.Contains(Day.Monday);
+                this.checkBoxDbSchedulerTuesday.Checked = dbScheduleDays.Contains(Day.Tuesday);
+                this.checkBoxDbSchedulerWednesday.Checked = dbScheduleDays.Contains(Day.Wednesday);
+                this.checkBoxDbSchedulerThursday.Checked = dbScheduleDays.Contains(Day.Thursday);
+                this.checkBoxDbSchedulerFriday.Checked = dbScheduleDays.Contains(Day.Friday);
+                this.checkBoxDbSchedulerSaturday.Checked = dbScheduleDays.Contains(Day.Saturday);
+                this.checkBoxDbSchedulerSunday.Checked = dbScheduleDays.Contains(Day.Sunday);
                 this.comboBoxDbSchedulerHour.SelectedIndex = config.Db.ScheduleHour;
             }
             catch
@@ -410,7 +410,7 @@ namespace ALVARIO.Server
         {
             // The same file name is used by SaveForm. Changing one without the other means saved
             // settings are no longer found.
-            var config = ALVARIO.Server.Utils.BaseXmlSerializable<ImportConfigModel>.LoadFromXml("ImportConfig.xml");
+            var config = ALVARIO.Server.Utils.BaseXmlSerializable<ImportConfigModel>.LoadFromXml(ImportConfig.IMPORT_CONFIG_FILENAME);
             if (config != null) this.SetFormConfig(config);
         }
 
@@ -420,7 +420,7 @@ namespace ALVARIO.Server
         /// </summary>
         private void SaveForm()
         {
-            ALVARIO.Server.Utils.BaseXmlSerializable<ImportConfigModel>.SaveToXml(this.GetFormConfig(), "ImportConfig.xml");
+            ALVARIO.Server.Utils.BaseXmlSerializable<ImportConfigModel>.SaveToXml(this.GetFormConfig(), ImportConfig.IMPORT_CONFIG_FILENAME);
         }
 
         /// <summary>

@@ -84,8 +84,8 @@ namespace ALVARIO.Server
 
         private void CheckBoxAdIntegratedSecurity_CheckedChanged(object sender, EventArgs e)
         {
-            bool enabled = checkBoxAdIntegratedSecurity.Checked;
-            if (enabled)
+            bool integratedSecurity = checkBoxAdIntegratedSecurity.Checked;
+            if (integratedSecurity)
             {
                 // With integrated security the stored account is not used, so the fields are
                 // cleared and remember-password is unchecked before they are disabled.
@@ -97,9 +97,9 @@ namespace ALVARIO.Server
             // run does not unlock single controls.
             if (FormEnabled)
             {
-                textBoxAdUsername.Enabled = !enabled;
-                textBoxAdPassword.Enabled = !enabled;
-                checkBoxAdRememberPassword.Enabled = !enabled;
+                textBoxAdUsername.Enabled = !integratedSecurity;
+                textBoxAdPassword.Enabled = !integratedSecurity;
+                checkBoxAdRememberPassword.Enabled = !integratedSecurity;
             }
             // Calls the scheduler rule last so a ticked schedule day can lock remember-password
             // again once integrated security is turned off. Swapping the order would let the
@@ -126,7 +126,7 @@ namespace ALVARIO.Server
 
             // Card-number conversion options are read again from the shared options file on each
             // run, so edits made in the options dialog apply to the next import.
-            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
             var report = new List<string>();
             var externalIdentifiers = new List<ExternalIdentifierModel>();
             // The identifier list is passed by ref, so the provider may replace it; the later
@@ -147,7 +147,7 @@ namespace ALVARIO.Server
             SetEnabledForm(false);
             Cursor.Current = Cursors.WaitCursor;
 
-            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
             var report = new List<string>();
             var externalIdentifiers = new List<ExternalIdentifierModel>();
             ImportProvider.AdToExternalIdentifiers(importConfig.Ad, report, ref externalIdentifiers, id => id.ConvertMediaId(mediaIdConvertOptions));
@@ -279,8 +279,8 @@ namespace ALVARIO.Server
 
         private void CheckBoxAdsIntegratedSecurity_CheckedChanged(object sender, EventArgs e)
         {
-            bool enabled = checkBoxAdsIntegratedSecurity.Checked;
-            if (enabled)
+            bool integratedSecurity = checkBoxAdsIntegratedSecurity.Checked;
+            if (integratedSecurity)
             {
                 textBoxAdsUsername.Clear();
                 textBoxAdsPassword.Clear();
@@ -288,9 +288,9 @@ namespace ALVARIO.Server
             }
             if (FormEnabled)
             {
-                textBoxAdsUsername.Enabled = !enabled;
-                textBoxAdsPassword.Enabled = !enabled;
-                checkBoxAdsRememberPassword.Enabled = !enabled;
+                textBoxAdsUsername.Enabled = !integratedSecurity;
+                textBoxAdsPassword.Enabled = !integratedSecurity;
+                checkBoxAdsRememberPassword.Enabled = !integratedSecurity;
             }
             // Runs the scheduler rule after the security change so the remember-password lock
             // matches the ticked days.
@@ -309,7 +309,7 @@ namespace ALVARIO.Server
             SetEnabledForm(false);
             Cursor.Current = Cursors.WaitCursor;
 
-            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
             var report = new List<string>();
             var externalIdentifiers = new List<ExternalIdentifierModel>();
             ImportProvider.AdsToExternalIdentifiers(importConfig.Ads, report, ref externalIdentifiers, id => id.ConvertMediaId(mediaIdConvertOptions));
@@ -328,7 +328,7 @@ namespace ALVARIO.Server
             SetEnabledForm(false);
             Cursor.Current = Cursors.WaitCursor;
 
-            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
             var report = new List<string>();
             var externalIdentifiers = new List<ExternalIdentifierModel>();
             ImportProvider.AdsToExternalIdentifiers(importConfig.Ads, report, ref externalIdentifiers, id => id.ConvertMediaId(mediaIdConvertOptions));
@@ -441,8 +441,8 @@ namespace ALVARIO.Server
 
         private void CheckBoxDbIntegratedSecurity_CheckedChanged(object sender, EventArgs e)
         {
-            bool enabled = checkBoxDbIntegratedSecurity.Checked;
-            if (enabled)
+            bool integratedSecurity = checkBoxDbIntegratedSecurity.Checked;
+            if (integratedSecurity)
             {
                 textBoxDbUsername.Clear();
                 textBoxDbPassword.Clear();
@@ -450,9 +450,9 @@ namespace ALVARIO.Server
             }
             if (FormEnabled)
             {
-                textBoxDbUsername.Enabled = !enabled;
-                textBoxDbPassword.Enabled = !enabled;
-                checkBoxDbRememberPassword.Enabled = !enabled;
+                textBoxDbUsername.Enabled = !integratedSecurity;
+                textBoxDbPassword.Enabled = !integratedSecurity;
+                checkBoxDbRememberPassword.Enabled = !integratedSecurity;
             }
             // Runs the scheduler rule after the security change so the remember-password lock
             // matches the ticked days.
@@ -486,7 +486,7 @@ namespace ALVARIO.Server
             SetEnabledForm(false);
             Cursor.Current = Cursors.WaitCursor;
 
-            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
             var report = new List<string>();
             var externalIdentifiers = new List<ExternalIdentifierModel>();
             ImportProvider.DbToExternalIdentifiers(importConfig.Db, report, ref externalIdentifiers, id => id.ConvertMediaId(mediaIdConvertOptions));
@@ -505,7 +505,7 @@ namespace ALVARIO.Server
             SetEnabledForm(false);
             Cursor.Current = Cursors.WaitCursor;
 
-            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+            MediaIdConvertorModel mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
             var report = new List<string>();
             var externalIdentifiers = new List<ExternalIdentifierModel>();
             ImportProvider.DbToExternalIdentifiers(importConfig.Db, report, ref externalIdentifiers, id => id.ConvertMediaId(mediaIdConvertOptions));
@@ -670,10 +670,10 @@ namespace ALVARIO.Server
         {
             // The provider takes an overwrite flag, so "import new only" is passed inverted:
             // new-only true means existing tag labels are kept.
-            bool overwriteTagLabels = !importNewOnly;
+            bool overrideExisting = !importNewOnly;
             // The argument order differs from this method's own parameters: overwriteActivated
             // comes before removeNotPresented here.
-            ImportProvider.ImportExternalIdentifiers(report, externalIdentifiers, overwriteTagLabels, overwriteActivated, removeNotPresented);
+            ImportProvider.ImportExternalIdentifiers(report, externalIdentifiers, overrideExisting, overwriteActivated, removeNotPresented);
 
             // Raised after the import and before the form is unlocked, so subscribers see the new
             // data first.
@@ -686,9 +686,9 @@ namespace ALVARIO.Server
             // The file name keeps the {Y} and {M} placeholders for the logger to fill in. The
             // header, report lines and a blank separator are written as three calls, in that
             // order.
-            Logs.LogToFile("import-report-{Y}-{M}.log", $"--- {string.Format(Import.ReportManualImport, now.ToShortDateString(), now.ToShortTimeString())} -------------------------");
-            Logs.LogToFile("import-report-{Y}-{M}.log", report);
-            Logs.LogToFile("import-report-{Y}-{M}.log", string.Empty);
+            Logs.LogToFile(Logs.LOG_FILE_IMPORT_REPORT, $"--- {string.Format(Import.ReportManualImport, now.ToShortDateString(), now.ToShortTimeString())} -------------------------");
+            Logs.LogToFile(Logs.LOG_FILE_IMPORT_REPORT, report);
+            Logs.LogToFile(Logs.LOG_FILE_IMPORT_REPORT, string.Empty);
 
             var importResultForm = new ImportResultForm(report);
             importResultForm.ShowDialog();
@@ -721,7 +721,7 @@ namespace ALVARIO.Server
         {
             // All three source pages open the same options dialog on the same options file that
             // the import handlers read.
-            var options = new MediaIdConvertorForm(Assets.ALVARIO, Global.AppTitle, "ImportOptions.xml", null);
+            var options = new MediaIdConvertorForm(Assets.ALVARIO, Global.AppTitle, ImportConfig.IMPORT_OPTIONS_FILENAME, null);
             options.ShowDialog();
         }
 

@@ -489,7 +489,7 @@ namespace ALVARIO.Server
 		{
 			// The form config is read before validation, and the validation itself looks at
 			// textBoxCsvFile directly. Both must therefore refer to the same file path.
-			ImportConfigModel data = GetFormConfig();
+			ImportConfigModel importConfig = GetFormConfig();
 
 			if (!BasicCsvValidation()) { return; }
 
@@ -501,17 +501,17 @@ namespace ALVARIO.Server
 			// The card-number conversion options are reloaded from ImportOptions.xml on every
 			// click. Changes made through the Options dialog therefore apply to the next run
 			// without reopening this form.
-			var mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+			var mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
 
-			List<string> uniqueDivisions = new List<string>();
+			List<string> report = new List<string>();
 			List<ExternalIdentifierModel> csvData = new List<ExternalIdentifierModel>();
-			// uniqueDivisions and csvData both start empty and are filled by
+			// report and csvData both start empty and are filled by
 			// CsvToExternalIdentifiers. Each identifier read from the file goes through
 			// ConvertMediaId with the loaded options before it is stored.
-			ImportProvider.CsvToExternalIdentifiers(data.Csv, uniqueDivisions, ref csvData, (id) => id.ConvertMediaId(mediaIdConvertOptions));
+			ImportProvider.CsvToExternalIdentifiers(importConfig.Csv, report, ref csvData, (id) => id.ConvertMediaId(mediaIdConvertOptions));
 			// The new-only, removal and overwrite flags come from the config read at the start of
 			// the click, not from the check boxes at this moment.
-			ImportExternalIdentifiers(uniqueDivisions, csvData, data.Csv.ImportNewOnly, data.Csv.RemoveNotPresented, data.Csv.OverwriteActivated);
+			ImportExternalIdentifiers(report, csvData, importConfig.Csv.ImportNewOnly, importConfig.Csv.RemoveNotPresented, importConfig.Csv.OverwriteActivated);
 		}
 
 		/// <summary>
@@ -521,19 +521,19 @@ namespace ALVARIO.Server
 		/// </summary>
 		private void ButtonCsvTest_Click(object sender, EventArgs e)
 		{
-			ImportConfigModel data = GetFormConfig();
+			ImportConfigModel importConfig = GetFormConfig();
 
 			if (!BasicCsvValidation()) { return; }
 
 			SetEnabledForm(false);
 			Cursor.Current = Cursors.WaitCursor;
 
-			var mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml("ImportOptions.xml");
+			var mediaIdConvertOptions = MediaIdConvertorModel.LoadFromXml(ImportConfig.IMPORT_OPTIONS_FILENAME);
 
-			List<string> uniqueDivisions = new List<string>();
+			List<string> report = new List<string>();
 			List<ExternalIdentifierModel> csvData = new List<ExternalIdentifierModel>();
-			ImportProvider.CsvToExternalIdentifiers(data.Csv, uniqueDivisions, ref csvData, (id) => id.ConvertMediaId(mediaIdConvertOptions));
-			TestExternalIdentifiers(uniqueDivisions, csvData);
+			ImportProvider.CsvToExternalIdentifiers(importConfig.Csv, report, ref csvData, (id) => id.ConvertMediaId(mediaIdConvertOptions));
+			TestExternalIdentifiers(report, csvData);
 		}
 
 		/// <summary>
