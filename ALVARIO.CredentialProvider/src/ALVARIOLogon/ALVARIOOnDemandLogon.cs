@@ -541,7 +541,11 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                 }
                             }
                         }
-                        catch { }
+                        catch
+                        {
+                            // A lookup that fails, the PIN settings' among them, logs no one on.
+                            credentials = null;
+                        }
 
                         // A null hash logs on without a PIN, and an empty one denies with
                         // PinRequired. Any other value parks the read in pinHashModel until
@@ -643,7 +647,10 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                 }
                             }
                         }
-                        catch { }
+                        catch
+                        {
+                            credentials = null;
+                        }
 
                         if (pinHash != null)
                         {
@@ -705,7 +712,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                                     }
                                 }
 
-                                if (result.Success)
+                                if (result.Success && result.AlvarioCredentials != null)
                                 {
                                     var signedThumbprint = ((IRDXCredentialsCertificate)result.AlvarioCredentials).CertificateSignedThumbprint;
                                     sendDataVerifyCertificateRequest.SignedThumbprint = signedThumbprint;
@@ -774,6 +781,7 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                         }
                         catch (Exception)
                         {
+                            this.ALVARIOReader_DataReceived_Finish(null, args, LoginHistoryType.Certificate, error);
                         }
                     }
 
@@ -1155,11 +1163,12 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
         {
             var jsonResponse = new CommandSendDataResponse(response);
             var currentResponse = new DeviceIdentity(jsonResponse.DeviceID);
+            // The round's dictionary, taken once: each TurnOnReaderNotification call makes a new one.
+            var devicesToNotify = this.devicesToNotify;
 
             lock (devicesToNotify)
             {
-                // Replies for devices not in the current dictionary are ignored. The dictionary is
-                // rebuilt on each TurnOnReaderNotification call.
+                // Replies for devices not in the current dictionary are ignored.
                 if (devicesToNotify.ContainsKey(currentResponse))
                 {
                     devicesToNotify[currentResponse] = jsonResponse.Status;
@@ -1207,8 +1216,8 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
         /// </summary>
         private void TurnOnReaderNotification(bool firstCycle = true)
         {
-            // get devices
-            devicesToNotify = new Dictionary<DeviceIdentity, ResponseStatus>();
+            // get devices; the new round's dictionary is filled before replies can see it
+            var devicesToNotify = new Dictionary<DeviceIdentity, ResponseStatus>();
             var devices = this.GetNotificationDevices();
 
             foreach (var device in devices)
@@ -1241,8 +1250,9 @@ namespace ALVARIO.CredentialProvider.ALVARIOLogon
                 }
             }
 
-            // blink for devicesToNotify list
-            foreach (var deviceToNotify in devicesToNotify)
+            // blink for devicesToNotify list (a copy: replies write the dictionary meanwhile)
+            this.devicesToNotify = devicesToNotify;
+            foreach (var deviceToNotify in devicesToNotify.ToList())
             {
                 // The blink value is twice NOTIFICATION_CYCLE_LENGTH: 300 * 2 = 600.
                 var sendDataToReaderRequest = new CommandSendDataRequest(deviceToNotify.Key.ToString(), ReaderCommands.Blink(NOTIFICATION_CYCLE_LENGTH * 2), true);
