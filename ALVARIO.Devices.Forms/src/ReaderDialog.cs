@@ -813,6 +813,8 @@ namespace ALVARIO.Devices.Forms
         {
             CommandSendDataResponse responseFormatted = new CommandSendDataResponse(response);
             var deviceID = new DeviceIdentity(responseFormatted.DeviceID);
+            // The round's dictionary, taken once: each TurnOnReaderNotification call makes a new one.
+            var devicesToNotify = this.devicesToNotify;
             lock (devicesToNotify)
             {
                 // Replies from devices not in the current round are ignored, which covers late
@@ -892,8 +894,8 @@ namespace ALVARIO.Devices.Forms
             {
                 // A fresh dictionary on every call drops the statuses of the previous round.
                 // ProcessNotificationDeviceResponse then only counts replies to this round's
-                // requests.
-                devicesToNotify = new Dictionary<DeviceIdentity, ResponseStatus>();
+                // requests. It is filled before replies can see it.
+                var devicesToNotify = new Dictionary<DeviceIdentity, ResponseStatus>();
 
                 var notificationDevices = GetNotificationDevices();
                 foreach (var device in notificationDevices)
@@ -925,7 +927,8 @@ namespace ALVARIO.Devices.Forms
                     }
                 }
 
-                foreach (var device in devicesToNotify)
+                this.devicesToNotify = devicesToNotify;
+                foreach (var device in devicesToNotify.ToList())
                 {
                     // The blink length sent is 2 × 300 = 600. The refresh timer below fires well
                     // before that.

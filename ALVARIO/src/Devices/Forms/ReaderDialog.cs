@@ -928,6 +928,8 @@ namespace ALVARIO.Devices.Forms
             var commandResponse = new CommandSendDataResponse(response);
 
             var deviceID = new DeviceIdentity(commandResponse.DeviceID);
+            // The round's dictionary, taken once: each TurnOnReaderNotification call makes a new one.
+            var devicesToNotify = this.devicesToNotify;
             lock (devicesToNotify)
             {
                 // Replies for IDs not in the current round are ignored.
@@ -1002,7 +1004,8 @@ namespace ALVARIO.Devices.Forms
             // single request only.
             if (readerType == ReaderTypes.CardReaders || readerType == ReaderTypes.All)
             {
-                devicesToNotify = new Dictionary<DeviceIdentity, ResponseStatus>();
+                // The new round's dictionary is filled before replies can see it.
+                var devicesToNotify = new Dictionary<DeviceIdentity, ResponseStatus>();
 
                 //first turn on new devices
                 IList<IDeviceBase> devices = GetNotificationDevices();
@@ -1030,7 +1033,8 @@ namespace ALVARIO.Devices.Forms
                     }
                 }
 
-                foreach (var pair in devicesToNotify)
+                this.devicesToNotify = devicesToNotify;
+                foreach (var pair in devicesToNotify.ToList())
                 {
                     var commandRequest = new CommandSendDataRequest(pair.Key.ToString(), ReaderCommands.Blink(600), true);
                     ALVARIOReader.SendCommand(Commands.SendDataToReader, commandRequest.SerializeAsByteArray(), ProcessNotificationDeviceResponse);
