@@ -123,7 +123,7 @@ namespace ALVARIO.Live.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Are you sure you want to allow beta updates? Beta updates will be always on.
+        ///   Looks up a localized string similar to Are you sure you want to disable automatic program updates?.
         /// </summary>
         internal static string DisabledAutoUpdatesConfirmation {
             get {
