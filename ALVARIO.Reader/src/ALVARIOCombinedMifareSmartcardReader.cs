@@ -410,9 +410,10 @@ namespace ALVARIO.Reader {
         }
 
         /// <summary>
-        /// Sends the PC/SC get-data APDU for the card UID and always keeps the first four response
+        /// Sends the PC/SC get-data APDU for the card UID and keeps the first four response
         /// bytes, reversed and in lowercase hex, padded with '0' to 16 characters; bytes 04 A1 B2
-        /// C3 become "c3b2a10400000000". Returns null when the transmit fails.
+        /// C3 become "c3b2a10400000000". Returns null when the transmit fails or the card does not
+        /// answer with status 90 00.
         /// </summary>
         private string getCardUID() {
             String UID = null;
@@ -430,7 +431,7 @@ namespace ALVARIO.Reader {
             int recvLength = recvBuff.Length;
 
             int retCode = SCardLib.SCardTransmit(hCardMifare, ref ioRequest, ref GetData[0], GetData.Length, ref ioRequest, ref recvBuff[0], ref recvLength);
-            if (retCode != SCardLib.SCARD_S_SUCCESS) {
+            if (retCode != SCardLib.SCARD_S_SUCCESS || recvLength < 2 || recvBuff[recvLength - 2] != 0x90 || recvBuff[recvLength - 1] != 0x00) {
                 UID = null;
             }
             else {
@@ -492,7 +493,12 @@ namespace ALVARIO.Reader {
                 readCardSmartcard();
             }
 
-            readTimer = new Timer(ReadTimer_Callback, null, Configuration.READ_TIME, Timeout.Infinite);
+            // The one read timer is re-armed: one that a status tick has replaced or Stop has
+            // disposed meanwhile starts no second chain.
+            try {
+                readTimer?.Change(Configuration.READ_TIME, Timeout.Infinite);
+            } catch (ObjectDisposedException) {
+            }
         }
 
         /// <summary>

@@ -1023,12 +1023,14 @@ namespace ALVARIO.Reader
 			byte[] command = new byte[] { 0xFF, 0xCA, 0x00, 0x00, 0x00 };
 			int receiveLength = receive.Length;
 
-			if (SCardLib.SCardTransmit(hCard, ref ioRequest, ref command[0], command.Length, ref ioRequest, ref receive[0], ref receiveLength) != 0)
+			// A reply that does not end in status 90 00 holds no UID.
+			if (SCardLib.SCardTransmit(hCard, ref ioRequest, ref command[0], command.Length, ref ioRequest, ref receive[0], ref receiveLength) != 0
+				|| receiveLength < 2 || receive[receiveLength - 2] != 0x90 || receive[receiveLength - 1] != 0x00)
 				return null;
 
 			// Takes the first 4 bytes of the reply in reverse order as upper-case hex and pads to
 			// 16 characters. For example, bytes 01 02 03 04 give "04030201" followed by eight
-			// zeros. Status bytes that follow are ignored.
+			// zeros.
 			return BitConverter.ToString(receive.Take(4).Reverse().ToArray()).Replace("-", string.Empty).ToLower().PadRight(16, '0');
 		}
 

@@ -26,11 +26,14 @@ namespace ALVARIO.Tests.Readers
         private readonly TcpClient reader;
         private readonly Thread thread;
         private readonly byte[] uid;
+        private readonly byte[] status;
 
-        public VirtualCard(TcpClient reader, byte[] uid)
+        /// <param name="status">The status word that ends its answer to the UID command: 90 00 unless given.</param>
+        public VirtualCard(TcpClient reader, byte[] uid, byte[] status = null)
         {
             this.reader = reader;
             this.uid = uid;
+            this.status = status ?? new byte[] { 0x90, 0x00 };
             thread = new Thread(Answer) { IsBackground = true };
             thread.Start();
         }
@@ -73,7 +76,7 @@ namespace ALVARIO.Tests.Readers
                     }
                     else if (message.Take(4).SequenceEqual(new byte[] { 0xFF, 0xCA, 0x00, 0x00 }))
                     {
-                        Write(stream, uid.Concat(new byte[] { 0x90, 0x00 }).ToArray());
+                        Write(stream, uid.Concat(status).ToArray());
                     }
                     else
                     {
@@ -163,6 +166,13 @@ namespace ALVARIO.Tests.Readers
                     Assert.Contains(status.ToArray(), x => x.EventType == StatusEventTypes.InFieldMifare);
                 }
                 Assert.True(WaitFor(() => status.ToArray().Last().EventType == StatusEventTypes.OutFieldMifare), "the card's removal was not seen");
+
+                // A card that refuses the UID command (status 6A 81) is in the field, but gives no card data.
+                using (new VirtualCard(ReaderServiceHost.InNetwork($"/proc/{pcscd.Id}/ns/net", () => new TcpClient("127.0.0.1", 0x8C7B)), new byte[0], new byte[] { 0x6A, 0x81 }))
+                {
+                    Assert.True(WaitFor(() => status.ToArray().Last().EventType == StatusEventTypes.InFieldMifare), "the second card was not seen");
+                    Assert.False(data.TryTake(out var refused, TimeSpan.FromSeconds(2)), "card data from a refused UID command: " + (refused == null ? "" : Encoding.ASCII.GetString(refused.Data)));
+                }
             }
         }
 
