@@ -80,7 +80,7 @@ namespace ALVARIO.Reader
         // A queue for the send data operations
         private Queue<SendDataQueueItem> writeDataQueue = new Queue<SendDataQueueItem>();
         /// <summary>
-        /// Guards only the queue; writeDataInProgress is a plain flag without a lock.
+        /// Guards only the queue; writeDataInProgress is tested and set under a lock on the queue.
         /// </summary>
         private ReaderWriterLockSlim writeDataQueueLock = new ReaderWriterLockSlim();
 
@@ -220,8 +220,8 @@ namespace ALVARIO.Reader
                                     // Raise response event
                                     SendResponse(data);
 
-                                    // Reset response carry
-                                    respCarry = string.Empty;
+                                    // Keep what follows the response for the next read cycle
+                                    respCarry = respCarry.Substring(data.Length);
 
                                     continue;
                                 }
@@ -309,9 +309,12 @@ namespace ALVARIO.Reader
             EnqueueSendDataItem(qItem);
 
             // Only one command is in flight: a new one is just queued while another awaits its
-            // reply.
-            if (!writeDataInProgress)
-                DoSendData();
+            // reply. The flag is tested under the lock that a finished command opens it with.
+            lock (writeDataQueue)
+            {
+                if (!writeDataInProgress)
+                    DoSendData();
+            }
         }
 
         private void DoSendData()
@@ -320,7 +323,7 @@ namespace ALVARIO.Reader
             writeDataInProgress = true;
 
             SendDataQueueItem qItem = PeekSendDataItem();
-            if (qItem != null && client.Connected && device.IsConnected())
+            if (qItem != null && client != null && client.Connected && device.IsConnected())
             {
                 try
                 {
@@ -375,7 +378,12 @@ namespace ALVARIO.Reader
 
         private void SendResponse(byte[] data)
         {
-            SendResponse(ResponseStatus.Success, null, data);
+            // A reply ends the command only while its timeout has not ended it already.
+            if (Interlocked.Exchange(ref timeoutTimer, null) is System.Threading.Timer timer)
+            {
+                timer.Dispose();
+                SendResponse(ResponseStatus.Success, null, data);
+            }
         }
 
         /// <summary>
@@ -397,11 +405,14 @@ namespace ALVARIO.Reader
                 ResponseReceived?.Invoke(null, responseEventArgs);
             }
 
-            // Open send queue
-            writeDataInProgress = false;
+            lock (writeDataQueue)
+            {
+                // Open send queue
+                writeDataInProgress = false;
 
-            // Process pending items in the send queue, if any
-            DoSendData();
+                // Process pending items in the send queue, if any
+                DoSendData();
+            }
         }
 
         private void EnqueueSendDataItem(SendDataQueueItem item)

@@ -64,12 +64,16 @@ namespace ALVARIO.Tests.Readers
                     reader.SendData(Guid.NewGuid(), Encoding.ASCII.GetBytes("#\r\n"), tag, true);
                     var buffer = new byte[16];
                     Assert.Equal("#\r\n", Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
-                    var reply = Encoding.ASCII.GetBytes("RD3B-1.02\r\n");
+                    // A card line that follows the reply in the same read is kept and passed on with the next read.
+                    var reply = Encoding.ASCII.GetBytes("RD3B-1.02\r\n0087654321\r\n");
                     stream.Write(reply, 0, reply.Length);
                     Assert.True(responses.TryTake(out var response, Wait));
                     Assert.Equal(ResponseStatus.Success, response.Status);
                     Assert.Equal(tag, response.Tag);
                     Assert.Equal("RD3B-1.02\r\n", Encoding.ASCII.GetString(response.Data));
+                    stream.Write(card, 0, card.Length);
+                    Assert.True(data.TryTake(out read, Wait));
+                    Assert.StartsWith("0087654321\r\n", Encoding.ASCII.GetString(read.Data));
 
                     // A command that gets no reply ends in NoResponse.
                     reader.SendData(Guid.NewGuid(), Encoding.ASCII.GetBytes("$RDS\r\n"), tag, true);
