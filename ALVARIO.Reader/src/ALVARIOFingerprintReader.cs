@@ -127,13 +127,15 @@ namespace ALVARIO.Reader
                 }
                 catch (CommunicationException dcEx)
                 {
-                    // Communication failures end the loop; there is no automatic restart from
-                    // here.
+                    // Communication failures end the loop; as for an absent device, Start runs
+                    // again a second later with a new capture thread.
                     deviceThreadRunning = false;
+                    statusTimer = new System.Threading.Timer(StatusTimer_Callback, null, 1000, -1);
                 }
                 catch (Exception ex2)
                 {
                     deviceThreadRunning = false;
+                    statusTimer = new System.Threading.Timer(StatusTimer_Callback, null, 1000, -1);
                 }
             }
         }
