@@ -254,7 +254,11 @@ namespace ALVARIO.Reader.Service
 
                     pipeServer.OpenedAt = DateTime.UtcNow;
                 }
-                catch { }
+                catch
+                {
+                    // A client that left or sent no request: the pipe thread lets its pipe go.
+                    pipeServer.OpenedAt = pipeServer.ClosedAt = DateTime.UtcNow;
+                }
             }
             ProcessServiceRequest(uid);
         }
@@ -361,8 +365,13 @@ namespace ALVARIO.Reader.Service
                             try
                             {
                                 byte[] seed = new byte[1];
-                                pipeServer.Stream.Write(seed, 0, 1);
-                                pipeServer.Stream.WaitForPipeDrain();
+                                NamedPipeServerStream stream = pipeServer.Stream;
+                                // A client that takes no byte within a second is let go, so the
+                                // lock is not held while it does not read.
+                                if (!Task.Run(() => { stream.Write(seed, 0, 1); stream.WaitForPipeDrain(); }).Wait(1000))
+                                {
+                                    pipeServer.ClosedAt = now;
+                                }
                             }
                             catch { }
                         }
@@ -1403,6 +1412,7 @@ namespace ALVARIO.Reader.Service
                                 if (deviceOccupied)
                                 {
                                     ALVARIOReader_ResponseReceived(null, new ReaderResponseEventArgs(sendDataToReaderRequest.PipeUid, ResponseStatus.CouldNotConnect, Exceptions.SendDataCouldNotConnectException, sendDataToReaderRequest.DeviceID, sendDataToReaderRequest.Data, null, sendDataToReaderRequest.Tag));
+                                    return;
                                 }
                                 else
                                 {

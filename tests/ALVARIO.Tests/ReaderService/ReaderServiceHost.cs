@@ -184,6 +184,19 @@ namespace ALVARIO.Tests.ReaderService
             return true;
         }
 
+        /// <summary>The files (pipes, sockets) the service's process holds open.</summary>
+        public int OpenFiles => Directory.GetFileSystemEntries($"/proc/{process.Id}/fd").Length;
+
+        /// <summary>The processor time the service's process has used, in clock ticks (user and system time of /proc/PID/stat).</summary>
+        public long ProcessorTicks
+        {
+            get
+            {
+                var fields = File.ReadAllText($"/proc/{process.Id}/stat").Split(')').Last().Split(' ');
+                return long.Parse(fields[12]) + long.Parse(fields[13]);
+            }
+        }
+
         /// <summary>Waits for a line of the service's output that contains text.</summary>
         public bool Printed(string text, TimeSpan wait)
         {

@@ -147,6 +147,18 @@ namespace ALVARIO.Tests.ReaderService
         {
             using (var host = new ReaderServiceHost())
             {
+                // Asking whether the service runs (a connection closed at once) leaves no pipe behind.
+                using (var client = ReaderServiceHost.Client(AppTypes.Keyboard))
+                {
+                    Assert.True(client.HelloService(out _, 500));
+                    System.Threading.Thread.Sleep(1000);
+                    int open = host.OpenFiles;
+                    for (int i = 0; i < 20; i++)
+                        Assert.True(client.HelloService(out _, 500));
+                    System.Threading.Thread.Sleep(1000);
+                    Assert.True(host.OpenFiles < open + 10, $"{host.OpenFiles - open} more files open after 20 hellos");
+                }
+
                 Assert.True(host.Stop(), "the service did not end after SIGTERM");
                 using (var client = ReaderServiceHost.Client(AppTypes.Keyboard))
                     Assert.False(client.HelloService(out _, 500));
@@ -189,11 +201,30 @@ namespace ALVARIO.Tests.ReaderService
     [Collection(ReaderServiceCollection.Name)]
     public class ReaderServiceLicensedTests
     {
-        /// <summary>Data for a reader the service does not know, and for a configured reader whose entry is gone since.</summary>
+        /// <summary>
+        /// Data for a reader the service does not know, for a configured reader whose entry is gone since, and for a
+        /// serial reader whose port cannot be opened (the USB fixture's RD5 on COM5), which is answered once.
+        /// </summary>
         [Fact]
-        public void SendingDataAnswersAnUnknownAndADisconnectedReader()
+        public void SendingDataAnswersAnUnknownADisconnectedAndAnOccupiedReader()
         {
-            using (var host = new ReaderServiceHost(licensed: true))
+            // The USB fixture, written to the tests' registry, goes to the service's.
+            Devices.DevicesTests.WriteUsbFixture();
+            var system = Directory.GetDirectories(Path.Combine(TestRegistry.Folder, "LocalMachine")).Single(x => Path.GetFileName(x).ToLower() == "system");
+            void Copy(string from, string to)
+            {
+                Directory.CreateDirectory(to);
+                foreach (var file in Directory.GetFiles(from))
+                    File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+                foreach (var folder in Directory.GetDirectories(from))
+                    Copy(folder, Path.Combine(to, Path.GetFileName(folder)));
+            }
+            void Move(string folder)
+            {
+                Copy(system, Path.Combine(folder, "registry", "LocalMachine", Path.GetFileName(system)));
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree("SYSTEM", false);
+            }
+            using (var host = new ReaderServiceHost(Move, licensed: true))
             using (var client = ReaderServiceHost.Client(AppTypes.Keyboard))
             {
                 CommandSendDataResponse Send(string deviceId) =>
@@ -209,6 +240,20 @@ namespace ALVARIO.Tests.ReaderService
                 Assert.Equal(ResponseStatus.DeviceNotConnected, answer.Status);
                 Assert.Equal(Exceptions.SendDataDeviceNotConnectedException, answer.Error);
                 Assert.Equal(reader, answer.DeviceID);
+
+                // The RD5 is the keyboard's reader, and the keyboard listens: the service keeps its reader running.
+                const string rd5 = Devices.DevicesTests.Rd5;
+                ReaderServiceHost.Command(client, Commands.SetDevicesConfiguration, new CommandSetDevicesConfigRequest(new[] { rd5 }).SerializeAsByteArray());
+                client.DataReceived += (s, e) => { };
+                Assert.True(host.Printed("INITIALIZE: " + rd5, ReaderServiceHost.Wait));
+                answer = Send(rd5);
+                Assert.Equal(ResponseStatus.CouldNotConnect, answer.Status);
+                Assert.Equal(Exceptions.SendDataCouldNotConnectException, answer.Error);
+                // The request's thread has ended: the service is idle again.
+                System.Threading.Thread.Sleep(1000);
+                long ticks = host.ProcessorTicks;
+                System.Threading.Thread.Sleep(2000);
+                Assert.True(host.ProcessorTicks - ticks < 100, $"the service used {host.ProcessorTicks - ticks} ticks in 2 s after the answer");
             }
         }
     }
