@@ -207,10 +207,13 @@ namespace ALVARIO.Reader
             EnqueueSendDataItem(item);
 
             // Only starts sending when idle; otherwise the item waits until the current command
-            // completes and SendResponse sends the next one.
-            if (!writeDataInProgress)
+            // completes and SendResponse sends the next one, under the same lock as this test.
+            lock (writeDataQueue)
             {
-                DoSendData();
+                if (!writeDataInProgress)
+                {
+                    DoSendData();
+                }
             }
         }
 
@@ -283,7 +286,12 @@ namespace ALVARIO.Reader
 
         private void SendResponse(byte[] data)
         {
-            SendResponse(ResponseStatus.Success, null, data);
+            // A reply ends the command only while its timeout has not ended it already.
+            if (Interlocked.Exchange(ref timeoutTimer, null) is Timer timer)
+            {
+                timer.Dispose();
+                SendResponse(ResponseStatus.Success, null, data);
+            }
         }
 
         #endregion
@@ -324,11 +332,14 @@ namespace ALVARIO.Reader
                 // No need to catch this error
             }
 
-            // switch off
-            writeDataInProgress = false;
+            lock (writeDataQueue)
+            {
+                // switch off
+                writeDataInProgress = false;
 
-            // try to send next item
-            DoSendData();
+                // try to send next item
+                DoSendData();
+            }
         }
 
         private void SerialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)

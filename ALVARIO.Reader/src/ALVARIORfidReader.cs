@@ -229,9 +229,13 @@ namespace ALVARIO.Reader
 				EnqueueSendDataItem(queueItem);
 
 				// Only one command is on the wire at a time. Later items wait in the queue until
-				// SendResponse dequeues the current one and calls DoSendData again.
-				if (!writeDataInProgress)
-					DoSendData();
+				// SendResponse dequeues the current one and calls DoSendData again, under the same
+				// lock as this test of the flag.
+				lock (writeDataQueue)
+				{
+					if (!writeDataInProgress)
+						DoSendData();
+				}
 			}
 		}
 
@@ -340,7 +344,12 @@ namespace ALVARIO.Reader
 
 		private void SendResponse(byte[] data)
 		{
-			SendResponse(ResponseStatus.Success, null, data);
+			// A reply ends the command only while its timeout has not ended it already.
+			if (Interlocked.Exchange(ref timeoutTimer, null) is Timer timer)
+			{
+				timer.Dispose();
+				SendResponse(ResponseStatus.Success, null, data);
+			}
 		}
 
 		/// <summary>
@@ -369,8 +378,11 @@ namespace ALVARIO.Reader
 			}
 			catch { }
 
-			writeDataInProgress = false;
-			DoSendData();
+			lock (writeDataQueue)
+			{
+				writeDataInProgress = false;
+				DoSendData();
+			}
 		}
 
 		private void SerialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
