@@ -178,11 +178,10 @@ namespace ALVARIO.Reader.Shared.Communication
                 if (data.Length == 0)
                 {
                     initialSent = true;
-                    if (!string.IsNullOrEmpty(onConnectedData))
-                    {
-                        Debugger.Log(1, "ALVARIO", $"Initial On Connected Data{Environment.NewLine}");
-                        Broadcast(onConnectedData);
-                    }
+                    // The server takes the first message after the keys as the on-connect data,
+                    // so it is sent even when empty.
+                    Debugger.Log(1, "ALVARIO", $"Initial On Connected Data{Environment.NewLine}");
+                    Broadcast(onConnectedData ?? string.Empty);
 
                     Debugger.Log(1, "ALVARIO", $"Initial Sent{Environment.NewLine}");
                     OnClientConnected?.Invoke();
