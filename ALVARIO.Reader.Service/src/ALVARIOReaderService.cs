@@ -366,9 +366,9 @@ namespace ALVARIO.Reader.Service
                             {
                                 byte[] seed = new byte[1];
                                 NamedPipeServerStream stream = pipeServer.Stream;
-                                // A client that takes no byte within a second is let go, so the
-                                // lock is not held while it does not read.
-                                if (!Task.Run(() => { stream.Write(seed, 0, 1); stream.WaitForPipeDrain(); }).Wait(1000))
+                                // A client that takes no byte within five seconds is let go, so
+                                // the lock is not held for as long as it does not read.
+                                if (!Task.Run(() => { stream.Write(seed, 0, 1); stream.WaitForPipeDrain(); }).Wait(5000))
                                 {
                                     pipeServer.ClosedAt = now;
                                 }
